@@ -1,0 +1,16 @@
+namespace SyvoRo.Windows.Controls
+{
+    public enum DialogResult
+    {
+        /// <summary>
+        /// OK is zero, so default(DialogResult) reads as OK.
+        /// </summary>
+        OK,
+        Cancel,
+        Yes,
+        NO,
+        Abort,
+        Retry,
+        Ignore
+    };
+}

@@ -1,0 +1,45 @@
+using System;
+
+namespace WelneTro.UiObject
+{
+    public class UiAccessInitClass : IDisposable
+    {
+        protected bool m_bExit;
+
+        /// <summary>
+        /// Once set, the flag stays true; nothing here clears it.
+        /// </summary>
+        public bool IsExit()
+        {
+            bool result = m_bExit;
+            return result;
+        }
+
+        protected UiAccessInitClass()
+        {
+            m_bExit = false;
+        }
+
+        private void MarkExit()
+        {
+            m_bExit = true;
+        }
+
+        /// <summary>
+        /// Overrides must call this base method, or IsExit never reports true after Dispose.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                MarkExit();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,529 @@
+namespace WelneTro.UiObject
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.ExceptionServices;
+    using System.Runtime.InteropServices;
+
+    public partial class UiNameObject : IDisposable
+    {
+        public UiNameObjectAttribute ObjectAttribute;
+        public UiNameObjectExtData ObjectExtData;
+        public UiNameObjectProperty ObjectProperty;
+        protected unsafe CLINameObject* m_pCacheObject;
+        /// <summary>
+        /// This table is static, so it is shared by every instance and subclass. It maps a class id
+        /// to a factory that wraps a native pointer.
+        /// </summary>
+        protected static Dictionary<UiClassID, Func<IntPtr, UiNameObject>> sm_dicCreators = new Dictionary<UiClassID, Func<IntPtr, UiNameObject>>();
+        protected unsafe CNameObject* m_pObject;
+
+        public UiNameObject(IntPtr pObject)
+        {
+            this.SetObject(pObject);
+        }
+
+        public UiNameObject()
+        {
+            // A zero pointer is passed so the instance starts without a native record. Guarded
+            // members then return their fallbacks.
+            IntPtr pObject = new IntPtr(0);
+            this.SetObject(pObject);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("ServerNO({0}) NameObject(ClassID: {1}, Id: {2}, FullName: {3})", new object[] { this.ServerNO, this.ObjectClassId, this.Id, this.FullName });
+        }
+
+        private void DisposeNativeObject()
+        {
+            this.DeleteCNameObject();
+        }
+
+        private void FinalizeNativeObject()
+        {
+            this.DeleteCNameObject();
+        }
+
+        public static unsafe IntPtr ObjectPtrToIntPtr(void* pObject)
+        {
+            IntPtr ptr;
+            IntPtr ptr2 = new IntPtr(pObject);
+            ptr = ptr2;
+            return ptr;
+        }
+
+        public unsafe IntPtr GetIntPtr()
+        {
+            IntPtr ptr;
+            IntPtr ptr2 = new IntPtr(this.m_pObject);
+            ptr = ptr2;
+            return ptr;
+        }
+
+        /// <summary>
+        /// Only Area is mapped. The cast does not check that propertyId is a defined AreaProperty
+        /// member, so any int comes back boxed. Every other class returns null.
+        /// </summary>
+        public static object GetObjectPropertyEnum(UiClassID classId, int propertyId)
+        {
+            object obj2;
+            UiClassID id = classId;
+            if (id == UiClassID.Area)
+            {
+                obj2 = (AreaProperty) propertyId;
+            }
+            else
+            {
+                obj2 = null;
+            }
+            return obj2;
+        }
+
+        public static Type GetObjectPropertyEnumType(UiClassID classId)
+        {
+            Type type;
+            UiClassID id = classId;
+            // Only exact class ids match here, and derived classes get null.
+            // GetUiClasssIDPropertyEnum is the method that follows the hierarchy.
+            if (id != UiClassID.Device)
+            {
+                if (id == UiClassID.Area)
+                {
+                    return typeof(AreaProperty);
+                }
+                if (id == UiClassID.AreaGroup)
+                {
+                    return typeof(AreaGroupProperty);
+                }
+            }
+            else
+            {
+                return typeof(DeviceProperty);
+            }
+            type = null;
+            return type;
+        }
+
+        /// <summary>
+        /// This is static, so it belongs to the type rather than to an instance. ObjectClassId
+        /// gives the class of a particular instance.
+        /// </summary>
+        public static UiClassID ClassId
+        {
+            get
+            {
+                UiClassID generalItem = (UiClassID) Module1.dgy();
+                return generalItem;
+            }
+        }
+
+        public static int TestGetDicCount
+        {
+            get
+            {
+                int count = sm_dicCreators.Count;
+                return count;
+            }
+        }
+
+        /// <summary>
+        /// With no native object, this returns -1 and the setter does nothing. The setter casts to
+        /// uint without a check, so a negative value keeps its bits (-1 becomes 4294967295).
+        /// </summary>
+        public virtual unsafe int Id
+        {
+            get
+            {
+                int num2;
+                if (this.m_pObject == null)
+                {
+                    num2 = -1;
+                }
+                else
+                {
+                    num2 = (int) Module1.dgx(this.m_pObject);
+                }
+                return num2;
+            }
+            set
+            {
+                if (this.m_pObject != null)
+                {
+                    Module1.dgw(this.m_pObject, (uint) value);
+                }
+            }
+        }
+
+        public virtual unsafe UiClassID ObjectClassId
+        {
+            get
+            {
+                UiClassID generalItem;
+                if (this.m_pObject == null)
+                {
+                    // UnKnow marks an instance that wraps no native object.
+                    generalItem = UiClassID.UnKnow;
+                }
+                else
+                {
+                    generalItem = (UiClassID) Module1.dgv(this.m_pObject);
+                }
+                return generalItem;
+            }
+        }
+
+        public unsafe UiObjectSaveMode SaveMode
+        {
+            get
+            {
+                UiObjectSaveMode generalItem;
+                if (this.m_pObject == null)
+                {
+                    // With no native object, the mask reports that no data is saved.
+                    generalItem = UiObjectSaveMode.ObjectSaveDataMaskNone;
+                }
+                else
+                {
+                    generalItem = (UiObjectSaveMode) Module1.dgn(this.m_pObject);
+                }
+                return generalItem;
+            }
+        }
+
+        /// <summary>
+        /// With no native object, this reads as 0 and writes are ignored. A negative value is
+        /// passed on as its uint bit pattern.
+        /// </summary>
+        public virtual unsafe int Attribute
+        {
+            get
+            {
+                int num2;
+                if (this.m_pObject == null)
+                {
+                    num2 = 0;
+                }
+                else
+                {
+                    num2 = (int) Module1.dgg(this.m_pObject);
+                }
+                return num2;
+            }
+            set
+            {
+                if (this.m_pObject != null)
+                {
+                    Module1.dgf(this.m_pObject, (uint) value);
+                }
+            }
+        }
+
+        public UiNameObjectAttribute NameObjectAttribute
+        {
+            get
+            {
+                UiNameObjectAttribute objectAttribute = this.ObjectAttribute;
+                return objectAttribute;
+            }
+            set
+            {
+                Dictionary<UiClassID, HashSet<int>> objectAttribute = null;
+                Dictionary<UiClassID, HashSet<int>> dictionary2 = null;
+                // value must not be null. If value holds no attribute map, the current attributes
+                // stay unchanged. Otherwise every existing class is cleared first, so the result
+                // is a replacement, not a merge.
+                objectAttribute = value.GetObjectAttribute();
+                if (objectAttribute != null)
+                {
+                    dictionary2 = this.ObjectAttribute.GetObjectAttribute();
+                    foreach (KeyValuePair<UiClassID, HashSet<int>> pair in dictionary2)
+                    {
+                        this.ObjectAttribute.ClearAttribute(pair.Key);
+                    }
+                    foreach (KeyValuePair<UiClassID, HashSet<int>> pair2 in objectAttribute)
+                    {
+                        HashSet<int>.Enumerator enumerator = pair2.Value.GetEnumerator();
+                        while (enumerator.MoveNext())
+                        {
+                            int num2 = enumerator.Current;
+                            this.ObjectAttribute.AddAttribute(pair2.Key, num2);
+                        }
+                    }
+                }
+            }
+        }
+
+        public UiNameObjectProperty NameObjectProperty
+        {
+            get
+            {
+                UiNameObjectProperty objectProperty = this.ObjectProperty;
+                return objectProperty;
+            }
+        }
+
+        public unsafe int PrivateData
+        {
+            get
+            {
+                // This is 0 when no native object is wrapped.
+                int num2 = 0;
+                if (this.m_pObject != null)
+                {
+                    num2 = (int) Module1.dge(this.m_pObject);
+                }
+                int num = num2;
+                return num;
+            }
+        }
+
+        public static Type GetUiClasssIDPropertyEnum(UiClassID classID)
+        {
+            Type type;
+            // The first match wins, so the order of these checks decides the result when a class
+            // derives from more than one listed class. Unmatched classes get typeof(object), never
+            // null.
+            if (IsDerivedFrom(classID, UiClassID.Device))
+            {
+                return typeof(DeviceProperty);
+            }
+            if (IsDerivedFrom(classID, UiClassID.Server))
+            {
+                return typeof(ServerProperty);
+            }
+            if (IsDerivedFrom(classID, UiClassID.Area))
+            {
+                return typeof(AreaProperty);
+            }
+            if (IsDerivedFrom(classID, UiClassID.AreaGroup))
+            {
+                return typeof(AreaGroupProperty);
+            }
+            type = typeof(object);
+            return type;
+        }
+
+        public virtual ImageInfo GetImageInfo(int index)
+        {
+            ImageInfo info;
+            Dictionary<int, ImageInfo> infos = null;
+            ImageInfo info2 = null;
+            infos = this.GetAllImageInfo();
+            // An index without an entry gives null, not an exception.
+            if (!infos.TryGetValue(index, out info2))
+            {
+                info = null;
+            }
+            else
+            {
+                info = info2;
+            }
+            return info;
+        }
+
+        /// <summary>
+        /// Index 0 is the default image. Null is returned when there is no image map or no entry at
+        /// 0.
+        /// </summary>
+        public byte[] DefalutIamgeBytes
+        {
+            get
+            {
+                Dictionary<int, ImageInfo> allImageInfo = null;
+                byte[] bitmap;
+                allImageInfo = this.GetAllImageInfo();
+                if (allImageInfo == null)
+                {
+                    return null;
+                }
+                ImageInfo info = new ImageInfo();
+                if (!allImageInfo.TryGetValue(0, out info))
+                {
+                    return null;
+                }
+                bitmap = info.Bitmap;
+                return bitmap;
+            }
+            set
+            {
+                // Each write stamps the image with the current local time.
+                DateTime now = DateTime.Now;
+                this.SetPhotoImage(0, now, value);
+            }
+        }
+
+        public static UiNameObject CreateObject(UiNameObject obj, UiObjectSaveMode nObjectDataMask)
+        {
+            IntPtr zero;
+            int pnObjectDataLength;
+            UiNameObject obj4;
+            obj4 = null;
+            zero = new IntPtr();
+            pnObjectDataLength = 0;
+            // Two-pass copy. The first SaveData call passes a zero pointer and length 0 to learn
+            // the buffer size. A reported length of 0 means there is nothing to copy, so null is
+            // returned.
+            obj.SaveData(zero, ref pnObjectDataLength, nObjectDataMask);
+            if (pnObjectDataLength == 0)
+            {
+                return null;
+            }
+            try
+            {
+                // If the co-task allocation fails, the caller gets null instead of an exception.
+                zero = Marshal.AllocCoTaskMem(pnObjectDataLength);
+            }
+            catch (OutOfMemoryException)
+            {
+                return null;
+            }
+            // A zero result from the second SaveData call means the save failed. The buffer is
+            // freed here because no object was built from it.
+            if (obj.SaveData(zero, ref pnObjectDataLength, nObjectDataMask) == 0)
+            {
+                Marshal.FreeCoTaskMem(zero);
+                return null;
+            }
+            obj4 = CreateObject(zero, pnObjectDataLength, nObjectDataMask);
+            // The buffer only lives for this call. It is released once CreateObject has read it.
+            Marshal.FreeCoTaskMem(zero);
+            return obj4;
+        }
+
+        public static UiNameObject CreateObject(byte[] objectData)
+        {
+            UiNameObject obj2 = null;
+            obj2 = null;
+            // A null array gives null instead of an exception.
+            if (objectData != null)
+            {
+                obj2 = CreateObject(objectData, 0, objectData.Length);
+            }
+            UiNameObject obj3 = obj2;
+            return obj3;
+        }
+
+        public static UiNameObject CreateObject(byte[] objectData, int offSet, int objectDataLength)
+        {
+            // The byte[] overloads always load with the Auto mask.
+            UiNameObject obj2 = CreateObject(objectData, offSet, objectDataLength, UiObjectSaveMode.ObjectLoadDataMaskAuto);
+            return obj2;
+        }
+
+        /// <summary>
+        /// The native call returns nonzero for true. U1 marshals the bool as a single byte.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static bool IsDerivedFrom(UiClassID child, UiClassID parent)
+        {
+            bool flag;
+            if (Module1.IsDerivedFrom((uint) child, (uint) parent) != 0)
+            {
+                flag = true;
+            }
+            else
+            {
+                flag = false;
+            }
+            bool flag2 = flag;
+            return flag2;
+        }
+
+        public static UiClassID GetParentClassID(UiClassID nChildClassID)
+        {
+            UiClassID generalItem = (UiClassID) Module1.GetParentClassID((uint) nChildClassID);
+            return generalItem;
+        }
+
+        public static List<UiClassID> GetParentClassIDs(UiClassID nChildClassID)
+        {
+            UiClassID parentClassID;
+            List<UiClassID> list2 = null;
+            list2 = new List<UiClassID>();
+            parentClassID = GetParentClassID(nChildClassID);
+            // The walk stops at UnKnow. The list is ordered nearest parent first. The child itself
+            // is never included, and a root class gives an empty list. For a chain C under B under
+            // A, C yields [B, A].
+            while (parentClassID != UiClassID.UnKnow)
+            {
+                list2.Add(parentClassID);
+                nChildClassID = parentClassID;
+                parentClassID = GetParentClassID(nChildClassID);
+            }
+            return list2;
+        }
+
+        public static HashSet<UiClassID> GetAllChildClassID(UiClassID parentClassID)
+        {
+            HashSet<UiClassID> iDs;
+            HashSet<UiClassID> dicCreators = null;
+            iDs = null;
+            dicCreators = GetChildClassID(parentClassID);
+            // This loop enumerates a copy because UnionWith grows dicCreators inside it. Changing
+            // a HashSet while enumerating it throws InvalidOperationException. The result holds
+            // every descendant, not only direct children.
+            foreach (UiClassID nChildClassID in new List<UiClassID>(dicCreators))
+            {
+                iDs = GetAllChildClassID(nChildClassID);
+                if ((iDs != null) && (iDs.Count != 0))
+                {
+                    dicCreators.UnionWith(iDs);
+                }
+            }
+            return dicCreators;
+        }
+
+        public static int GetClassGradeGap(UiClassID classID1, UiClassID classID2)
+        {
+            int num2 = Module1.GetClassGradeGap((uint) classID1, (uint) classID2);
+            return num2;
+        }
+
+        public unsafe UiServerNO ServerNO
+        {
+            get
+            {
+                UiServerNO nO;
+                UiServerNO nO2 = new UiServerNO((int) Module1.dgd(this.m_pObject));
+                nO = nO2;
+                return nO;
+            }
+            set
+            {
+                Module1.dgc(this.m_pObject, (uint) value.Value);
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            if (b)
+            {
+                this.DisposeNativeObject();
+            }
+            else
+            {
+                this.FinalizeNativeObject();
+            }
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            // After explicit disposal the finalizer does not run, so the native object is not
+            // deleted twice.
+            GC.SuppressFinalize(this);
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public class ImageInfo
+        {
+            public int Index;
+            public DateTime LastTime;
+            public byte[] Bitmap;
+        }
+    }
+}

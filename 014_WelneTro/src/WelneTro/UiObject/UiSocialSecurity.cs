@@ -1,0 +1,71 @@
+namespace WelneTro.UiObject
+{
+    using System;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.ExceptionServices;
+    using System.Runtime.InteropServices;
+
+    public partial class UiSocialSecurity : IDisposable
+    {
+        private unsafe CSocialSecurity* m_pSocialSecurity;
+
+        /// <summary>
+        /// This reads as 0 when no native record is wrapped, and writes are then ignored.
+        /// </summary>
+        public unsafe int Type
+        {
+            get
+            {
+                int num2;
+                if (this.m_pSocialSecurity == null)
+                {
+                    num2 = 0;
+                }
+                else
+                {
+                    num2 = Module1.dfx(this.m_pSocialSecurity);
+                }
+                return num2;
+            }
+            set
+            {
+                if (this.m_pSocialSecurity != null)
+                {
+                    Module1.dfw(this.m_pSocialSecurity, value);
+                }
+            }
+        }
+
+        public void Release()
+        {
+            // this is never null, so Release always disposes, exactly like Dispose.
+            IDisposable disposable = this;
+            int num;
+            if (disposable != null)
+            {
+                disposable.Dispose();
+                num = 0;
+            }
+            else
+            {
+                num = 0;
+            }
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        {
+            // Only the explicit path destroys the native record. With b false, nothing is released
+            // here.
+            if (b)
+            {
+                this.DestroySocialSecurity();
+            }
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+
+
+
+namespace WelneTro.UiObject
+{
+    public partial class UiDeviceAct :IDisposable
+    {
+        protected unsafe CDeviceActInfo* m_pObject;
+        public unsafe CDeviceActInfo* PCDeviceActInfo
+        {
+            get { return m_pObject; }
+        }
+
+
+
+        /// <summary>
+        /// Values pass through uint bit for bit, so -1 is stored as 4294967295 and read back as -1;
+        /// Action behaves likewise.
+        /// </summary>
+        public unsafe int Device
+        {
+            get { return (int)global::Module1.fgp(m_pObject); }
+            set { global::Module1.fgd(m_pObject, (uint)value); }
+        }
+
+        public unsafe int Action
+        {
+            get { return (int)global::Module1.fgo(m_pObject); }
+            set { global::Module1.fgc(m_pObject, (uint)value); }
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

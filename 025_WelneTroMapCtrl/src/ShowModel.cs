@@ -1,0 +1,94 @@
+namespace WelneTro.MapCtrl
+{
+    /// <summary>
+    /// 展示模式
+    /// </summary>
+    public enum ShowModel
+    {
+        /// <summary>
+        /// 没有赋值
+        /// </summary>
+        None = -1,
+        /// <summary>
+        /// 时间展示模式
+        /// </summary>
+        ShowTimeModel = 0,
+        /// <summary>
+        /// 编辑个体项
+        /// </summary>
+        EditItemModel,
+        /// <summary>
+        /// 绘制区域单个样式
+        /// </summary>
+        DrawAreaModel,
+        /// <summary>
+        /// 绘制单个矩形样式
+        /// </summary>
+        DrawRectangleModel,
+        /// <summary>
+        /// 移动画布模式
+        /// </summary>
+        MoveCanvasModel,
+        /// <summary>
+        /// 删除区域
+        /// </summary>
+        DeleteAreaModel,
+        /// <summary>
+        /// 绘制椭圆形
+        /// </summary>
+        DrawEllipseModel,
+        /// <summary>
+        /// 改变画布大小
+        /// </summary>
+        CanvasSizeChangeModel,
+        /// <summary>
+        /// 修改自项类线
+        /// </summary>
+        MapCustomizeBaseCell,
+        /// <summary>
+        /// 修改自项
+        /// </summary>
+        MapCustomizeCell,
+        /// <summary>
+        /// 画曲线
+        /// </summary>
+        MapCurveView,
+
+        /// <summary>
+        /// 组合
+        /// </summary>
+        MapItemGroup,
+        /// <summary>
+        /// 自动排列
+        /// </summary>
+        MapAutoArrangementItem,
+        /// <summary>
+        /// 饼图
+        /// </summary>
+        MapItemPie,
+        /// <summary>
+        /// 字符
+        /// </summary>
+        MapText,
+        /// <summary>
+        /// 比率
+        /// </summary>
+        MapInterval,
+        /// <summary>
+        /// 人物区域
+        /// </summary>
+        MapPersonArea,
+        /// <summary>
+        /// 人物项
+        /// </summary>
+        MapPseronItem,
+        /// <summary>
+        /// 主人物区域
+        /// </summary>
+        MapMainPersonArea,
+        /// <summary>
+        /// 表格项
+        /// </summary>
+        MapTableItem
+    }
+}

@@ -1,0 +1,19 @@
+namespace WelneTro.Reporting
+{
+    /// <summary>
+    /// Types of table to display the chart.
+    /// </summary>
+    public enum ChartType
+    {
+        //Table mode
+        Table,
+        //Clustered column chart
+        ClusteredColumn,
+        //Clustered bar chart
+        ClusteredBar,
+        //Pie chart
+        Pie,
+        //Spline chart
+        Spline,
+    }
+}

@@ -1,0 +1,39 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using WelneTro.Common;
+using WelneTro.Resources;
+using WelneTro.MarkupLanguage.Command;
+using WelneTro.MarkupLanguage.Runtime;
+using WelneTro.Message.MessageGroup;
+using WelneTro.Page;
+using WelneTro.TreeView;
+using WelneTro.UiCommand;
+using WelneTro.Utility.MultiLanguage;
+using WelneTro.WorkSpace;
+
+namespace WelneTro.Tree
+{
+    /// <summary>
+    /// 树节点的排序方式
+    /// </summary>
+    public enum TreeNodeSortType
+    {
+        /// <summary>
+        /// 不排序
+        /// </summary>
+        None,
+        /// <summary>
+        /// 类型排序
+        /// </summary>
+        Class,
+        /// <summary>
+        /// 全名排序
+        /// </summary>
+        FullName,
+        /// <summary>
+        /// 类型和全名排序
+        /// </summary>
+        ClassAndFullName,
+    }
+}

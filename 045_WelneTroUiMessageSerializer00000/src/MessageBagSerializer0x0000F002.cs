@@ -1,0 +1,42 @@
+using System.IO;
+using WelneTro.UiMessage;
+using WelneTro.UiObject;
+using WelneTro.MessageCommonStruct;
+
+namespace WelneTro.UiMessageSerializer0000_0001
+{
+    /// <summary>
+    /// Command 61442 carries two object identities in a fixed order.
+    /// </summary>
+    public class MessageBagSerializer0x0000F002 : Serializer
+    {
+        public override int[] SerializeCommandIDs { get { return new int[] { 61442 }; } }
+        public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
+        {
+
+            int offset = 0;
+            var messageBody = new UiMessageBag(head);
+            /* 
+             *UiObejctIdentity
+             *UiObjectIdentity
+             * */
+            messageBody.MessageData.Add(ParseUtility.ReadUiObjectIdentity(bodyBytes, ref offset));
+
+            messageBody.MessageData.Add(ParseUtility.ReadUiObjectIdentity(bodyBytes, ref offset));
+
+            return messageBody;
+        }
+
+        public override void ToBytes(UiMessageBag bag, Stream stream)
+        {
+            // On a failed error code nothing is written.
+            if (ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode))
+            {
+                var messageBody = bag as UiMessageBag;
+                ParseUtility.WriteObject(stream, (UiObjectIdentity)bag.MessageData[0]);
+                ParseUtility.WriteObject(stream, (UiObjectIdentity)bag.MessageData[1]);
+        }
+    }
+
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+using System.Runtime.Serialization.Formatters.Binary;
+using System.IO;
+using WelneTro.UiMessage;
+using WelneTro.UiMessageCommonStruct;
+using WelneTro.UiObject;
+
+namespace WelneTro.UiMessageSerializer0002_0003
+{
+    public class MessageBagSerializer0x0002001C : Serializer
+    {
+        public override void ToBytes(UiMessageBag bag, Stream stream)
+        {
+            ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[0]);
+            ParseUtility.WriteObject(stream, (UiClassID)((List<object>)bag.MessageData)[1]);
+            ParseUtility.WriteObject(stream, ((byte[])((List<object>)bag.MessageData)[2]).Length);
+            ParseUtility.WriteObject(stream, (byte[])((List<object>)bag.MessageData)[2]);
+        }
+        public override int[] SerializeCommandIDs
+        {
+            get { return new int[] { 131100 }; }
+        }
+    }
+}

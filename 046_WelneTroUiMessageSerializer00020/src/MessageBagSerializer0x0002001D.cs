@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+using System.Runtime.Serialization.Formatters.Binary;
+using System.IO;
+using WelneTro.UiMessage;
+using WelneTro.UiMessageCommonStruct;
+
+namespace WelneTro.UiMessageSerializer0002_0003
+{
+    public class MessageBagSerializer0x0002001D : Serializer
+    {
+        public override void ToBytes(UiMessageBag bag, Stream stream)
+        {
+            ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[0]);
+            ParseUtility.WriteObject(stream, (bool)((List<object>)bag.MessageData)[1]);
+        }
+        public override int[] SerializeCommandIDs
+        {
+            get { return new int[] { 0x0002001D }; }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using WelneTro.UiMessage;
+
+using WelneTro.UiObject;
+namespace WelneTro.UiMessageSerializer0002_0003
+{
+   public class MessageBagSerializer0x0003001C : Serializer
+   {
+
+      #region 实现接口
+
+      public override int[] SerializeCommandIDs
+      {
+         get { return new int[] { 0x0003001C }; }
+      }
+
+      public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
+      {
+         UiMessage.UiMessageBag findTargetObjBag = new UiMessage.UiMessageBag(head);
+         return findTargetObjBag;
+      }
+
+      
+      #endregion
+   }
+}

@@ -1,0 +1,77 @@
+using System.IO;
+using System.Collections.Generic;
+
+using WelneTro.UiMessageCommonStruct;
+using WelneTro.UiMessageWorkStationStruct;
+using ddd = WelneTro.MessageCommonStruct;
+using WelneTro.UiData;
+
+
+namespace WelneTro.UiMessageSerializer0012_0013
+{
+    /// <summary>
+    /// Serializer for command 1179697 (0x00120031). The reply parses as a string, while the request
+    /// writes an identity and then a counted list of packed identities.
+    /// </summary>
+    public class MessageBagSerializer0x00120031 : UiMessage.Serializer
+    {
+        #region --命令序列化方法--
+        /// <summary>
+        /// 数据序列化方法
+        /// </summary>
+        /// <param name="head"></param>
+        /// <param name="bodyBytes"></param>
+        /// <returns></returns>
+        public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
+        {
+            UiMessage.UiMessageBag messageBag = new UiMessage.UiMessageBag(head);
+            if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(messageBag.Head.ErrorCode))
+            {
+                int position = 0;
+                messageBag.MessageData.Add(UiMessage.ParseUtility.ReadString(bodyBytes, ref position)); // 解析设备服务器NoJson
+            }
+            return messageBag;
+        }
+
+
+        /// <summary>
+        /// 本序列化类支持操作码集合
+        /// </summary>
+        public override int[] SerializeCommandIDs
+        {
+            get { return new int[] { 1179697 }; }
+        }
+
+        /// <summary>
+        /// 本类序列化方法
+        /// </summary>
+        /// <param name="bag"></param>
+        /// <param name="stream"></param>
+        public override void ToBytes(UiMessage.UiMessageBag bag, Stream stream)
+        {
+            if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode))
+            {
+                UiMessage.UiMessageBag messageBag = bag;
+                ddd.UiObjectIdentity device = (ddd.UiObjectIdentity)messageBag.MessageData[0];
+                HashSet<ddd.UiObjectIdentity> date = messageBag.MessageData[1] as HashSet<ddd.UiObjectIdentity>;
+                // If item 1 is not a HashSet, the device identity is skipped too, so the body is
+                // empty.
+                if (date != null)
+                {
+                    UiMessage.ParseUtility.WriteObject(stream, device);
+                    UiMessage.ParseUtility.WriteObject(stream, date.Count);
+                    foreach (var item in date)
+                    {
+                        // Same packing as elsewhere: ClassId in the high 32 bits, Id in the low 32
+                        // bits. Example: ClassId 1, Id 3 gives 0x0000000100000003.
+                        long itemCombine = ((long)item.ClassId << 32 | item.Id);
+                        UiMessage.ParseUtility.WriteObject(stream, itemCombine);
+                    }
+                }
+            }
+        }
+ #endregion
+
+    }
+
+ }

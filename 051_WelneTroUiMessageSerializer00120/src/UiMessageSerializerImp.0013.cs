@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using WelneTro.MessageCommonStruct;
+using WelneTro.UiMessage;
+
+namespace WelneTro.UiMessageSerializer0012_0013
+{
+    // 0x00120009
+    public class MessageBagSerializer0x00120009 : WelneTro.UiMessage.Serializer
+    {
+        /// <summary>
+        /// Parses the body of command 0x00120009 into a bag whose MessageData holds six values in
+        /// wire order: identity, int, DateTime, int, int, identity list.
+        /// </summary>
+        public override WelneTro.UiMessage.UiMessageBag ParseBody(WelneTro.UiMessage.MessageHead head, byte[] bodyBytes)
+        {
+            WelneTro.UiMessage.UiMessageBag bag = new WelneTro.UiMessage.UiMessageBag(head);
+            WelneTro.MessageCommonStruct.UiObjectIdentity temp_0;
+            System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity> temp_5;
+            int temp_1;
+            int temp_2;
+            System.DateTime temp_3;
+            int temp_4;
+            int temp_120009 = 0;
+            // The read offset starts at 0 and each ParseUtility call advances it, so these reads
+            // must stay in the same order as the writes in ToBytes.
+            temp_0 = WelneTro.UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref temp_120009);
+            temp_2 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref temp_120009);
+            temp_3 = WelneTro.UiMessage.ParseUtility.ReadDateTime(bodyBytes, ref temp_120009);
+            temp_4 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref temp_120009);
+            int temp_value_120009 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref temp_120009);
+            temp_5 = new System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity>();
+            {
+                // The list is prefixed by an Int32 count. A count of zero or less leaves the list
+                // empty, and each counted entry is one identity read in sequence.
+                temp_1 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref temp_120009);
+                for (int i = 0; i < temp_1; i++)
+                {
+                    temp_5.Add(WelneTro.UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref temp_120009));
+                }
+            }
+            // The bag order must match the indices ToBytes casts from: [0] identity through [5]
+            // list.
+            bag.MessageData.Add(temp_0);
+            bag.MessageData.Add(temp_2);
+            bag.MessageData.Add(temp_3);
+            bag.MessageData.Add(temp_4);
+            bag.MessageData.Add(temp_value_120009);
+            bag.MessageData.Add(temp_5);
+            return bag;
+        }
+
+        public override int[] SerializeCommandIDs
+        {
+            get
+            {
+                int[] ret = new int[1];
+                // 1179657 is 0x00120009, the command this converter registers for.
+                ret[0] = 1179657;
+                return ret;
+            }
+        }
+
+        /// <summary>
+        /// Expects MessageData filled as ParseBody leaves it. The casts on [0] to [4] throw if an
+        /// entry is missing or has another type.
+        /// </summary>
+        public override void ToBytes(WelneTro.UiMessage.UiMessageBag bag, Stream stream)
+        {
+            WelneTro.MessageCommonStruct.UiObjectIdentity aa_uid = (WelneTro.MessageCommonStruct.UiObjectIdentity)(bag.MessageData[0]);
+            System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity> temp_0;
+            int temp_1;
+            int temp_2 = (int)(bag.MessageData[1]);
+            System.DateTime temp_3 = (System.DateTime)(bag.MessageData[2]);
+            int temp_4 = (int)(bag.MessageData[3]);
+            int temp_value_120009 = (int)(bag.MessageData[4]);
+            WelneTro.UiMessage.ParseUtility.WriteObject(stream, aa_uid);
+            WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_2);
+            WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_3);
+            WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_4);
+            WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_value_120009);
+            temp_1 = 0;
+            // The "as" cast turns a null or non-list entry at [5] into a count of 0 with no
+            // entries, so the output still parses as an empty list.
+            temp_0 = bag.MessageData[5] as System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity>;
+            if (temp_0 != null)
+            {
+                temp_1 = temp_0.Count;
+            }
+            WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_1);
+            if (temp_0 != null)
+            {
+                foreach (WelneTro.MessageCommonStruct.UiObjectIdentity temp_value_120009_0 in temp_0)
+                {
+                    WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_value_120009_0);
+                }
+            }
+
+        }
+    }
+
+    // 0x00130031
+    public class MessageBagSerializer0x00130031 : WelneTro.UiMessage.Serializer
+    {
+        /// <summary>
+        /// This message has no body. Only the head is kept, and bodyBytes is ignored.
+        /// </summary>
+        public override WelneTro.UiMessage.UiMessageBag ParseBody(WelneTro.UiMessage.MessageHead head, byte[] bodyBytes)
+        {
+            WelneTro.UiMessage.UiMessageBag bag = new WelneTro.UiMessage.UiMessageBag(head);
+            // The result of IsSucceeded is discarded, so a failing error code still yields a bag.
+            WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode);
+            return bag;
+        }
+
+        public override int[] SerializeCommandIDs
+        {
+            get
+            {
+                int[] ret = new int[1];
+                // 1245233 is 0x00130031.
+                ret[0] = 1245233;
+                return ret;
+            }
+        }
+
+        public override void ToBytes(WelneTro.UiMessage.UiMessageBag bag, Stream stream)
+        {
+            // Nothing is written to the stream, so the body is empty.
+            WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode);
+        }
+    }
+
+    // 0x0013000A
+    public class MessageBagSerializer0x0013000A : WelneTro.UiMessage.Serializer
+    {
+        public override WelneTro.UiMessage.UiMessageBag ParseBody(WelneTro.UiMessage.MessageHead head, byte[] bodyBytes)
+        {
+            WelneTro.UiMessage.UiMessageBag bag = new WelneTro.UiMessage.UiMessageBag(head);
+            WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(head.ErrorCode);
+            return bag;
+        }
+
+        public override int[] SerializeCommandIDs
+        {
+            get
+            {
+                int[] ret = new int[1];
+                // 1245194 is 0x0013000A.
+                ret[0] = 1245194;
+                return ret;
+            }
+        }
+
+        public override void ToBytes(WelneTro.UiMessage.UiMessageBag bag, Stream stream)
+        {
+            WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode);
+        }
+    }
+}
