@@ -334,6 +334,7 @@ namespace WelneTro.UiObject
     public enum MsgProperty
     {
         None = 0,
+        NORMAL = None,
         Zip = 1,
     }
 

@@ -10,7 +10,6 @@ using System.Xml.Linq;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiObject;
 using WelneTro.UiMessageCommonStruct;
-using WelneTro.UiComm;
 
 namespace WelneTro.UiMessage
 {

@@ -142,6 +142,16 @@ namespace WelneTro.UiMessage
             return null;
         }
 
+        /// <summary>
+        /// 该命令的序列化器是否实现了组包方法
+        /// </summary>
+        public virtual bool CanGroupMessageBag(int commandID)
+        {
+            Serializer serializer;
+            return _dicSerializers.TryGetValue(commandID, out serializer)
+                && serializer.GetType().GetMethod("GroupMessageBag").DeclaringType != typeof(Serializer);
+        }
+
         public virtual Byte[] ToBytes(UiMessageBag bag)
         {
             int CheckCodeLength = 4;

@@ -73,7 +73,11 @@ namespace WelneTro.UiMessage
         /// <summary>
         /// 数据初始化完成
         /// </summary>
-        InitDataLoaded = 4
+        InitDataLoaded = 4,
+        /// <summary>
+        /// 已登录, 可以收发业务消息
+        /// </summary>
+        Connected = InitDataLoaded
     }
 
     /// <summary>

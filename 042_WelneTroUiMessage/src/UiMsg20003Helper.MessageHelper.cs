@@ -118,6 +118,7 @@ namespace WelneTro.UiMessage
                         uiMsg_0x20003.MessageData[4] = newExtendParam;
 
                         bool isLockTaken = false;
+                        Dictionary<int, ActionNotifyInfo> actionNotifyInfoDicByActionOrderID;
 
                         try
                         {
@@ -128,7 +129,6 @@ namespace WelneTro.UiMessage
                                 s_actionIDSet.Add(actionID);
                             }
 
-                            Dictionary<int, ActionNotifyInfo> actionNotifyInfoDicByActionOrderID;
                             if (!s_actionNotifyInfoDic.TryGetValue(communication, out actionNotifyInfoDicByActionOrderID))
                             {
                                 actionNotifyInfoDicByActionOrderID = new Dictionary<int, ActionNotifyInfo>();
