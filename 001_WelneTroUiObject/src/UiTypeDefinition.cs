@@ -334,7 +334,6 @@ namespace WelneTro.UiObject
     public enum MsgProperty
     {
         None = 0,
-        NORMAL = None,
         Zip = 1,
     }
 
