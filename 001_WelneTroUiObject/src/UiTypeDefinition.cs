@@ -335,6 +335,20 @@ namespace WelneTro.UiObject
     {
         None = 0,
         Zip = 1,
+        // Names that callers use for the members above.
+        NORMAL = None,
+        Normal = None,
+        Null = None,
+        _NULL = None,
+        Default = None,
+        Original = None,
+        EncoderZip = Zip,
+        // Properties that callers use and no member above stands for.
+        FROM_WORK_STATION = 2,
+        MSG_PROPERTY_SEND_WORKSTATION = FROM_WORK_STATION,
+        Request = 4,
+        Fast = 8,
+        Reliable = 0x10,
     }
 
     public enum PhoneAlarmMode

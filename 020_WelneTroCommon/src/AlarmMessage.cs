@@ -12,7 +12,33 @@ namespace WelneTro.Common
         /// <summary>
         /// Set to int.MaxValue so it sorts after every real level.
         /// </summary>
-        LevelUnkown = 0x7FFFFFFF
+        LevelUnkown = 0x7FFFFFFF,
+        // Names that callers use for the levels above.
+        AlarmLevel0 = Level0,
+        AlarmLevel1 = Level1,
+        AlarmLevel2 = Level2,
+        AlarmLevel3 = Level3,
+        A = Level0,
+        B = Level1,
+        C = Level2,
+        D = Level3,
+        Idle = Level0,
+        Informational = Level1,
+        Warning = Level2,
+        Fault = Level3,
+        None = Level0,
+        Low = Level1,
+        Medium = Level2,
+        Severe = Level3,
+        _Normal = Level0,
+        _Level0 = Level1,
+        _Level1 = Level2,
+        _Level2 = Level3,
+        Normal = Level1,
+        Important = Level2,
+        Urgent = Level3,
+        DetailPrompt = Level0,
+        CriticalErro = Level3,
     }
 
     
@@ -58,5 +84,23 @@ namespace WelneTro.Common
         /// 关门
         /// </summary>
         CloseDoor = 1001,
+        // Names that callers use for the states above.
+        _Normal = Normal,
+        _Alarm0 = NormalAlarm,
+        _Alarm1 = ImportantAlarm,
+        _Alarm2 = UrgentAlarm,
+        // States that callers use and no member above stands for.
+        /// <summary>
+        /// 禁用
+        /// </summary>
+        _Disable = 6,
+        /// <summary>
+        /// 延时失效
+        /// </summary>
+        _DelayInvalid = 7,
+        /// <summary>
+        /// 根节点状态
+        /// </summary>
+        TheRootState = 8,
     }
 }

@@ -219,7 +219,24 @@ namespace WelneTro.Common
         RESULT_FIRSTCARDOPEN_BRUSHEDAFTER = 12,
         RESULT_FIRSTCARDOPEN_CLOSE  = 13,
         RESULT_FIND_NO_AREA         = 14,
-        RESULT_WRONG_PASSWORD       = 15
+        RESULT_WRONG_PASSWORD       = 15,
+        // Names that callers use for the results above.
+        PunchCardMailPieceLoadedFromHoldTransport = RESULT_SUCCESS,
+        PunchCardInProcess = RESULT_CARD_WAIT_PWD,
+        PunchCardRejectLetterInsert = RESULT_PWD_WAIT_CARD,
+        PunchCardMailPieceWrongSeqInsert = RESULT_NOT_ENOUGH_CARD,
+        PunchCardMailPieceLoadedFromInvalidState = RESULT_FIRSTCARD_UNSTART,
+        PunchCardMailPieceLoadedFromMailStop = RESULT_FIRSTCARDOPEN_BRUSHEDAFTER,
+        PunchCardSealedMailPieceToHoldTransport = RESULT_FIRSTCARDOPEN_CLOSE,
+        PunchCardMailPieceLoadedFromFeeder = RESULT_FIND_NO_AREA,
+        PunchCardNoStart = RESULT_FIND_NO_PERSON,
+        PunchCardUnchangedRate = RESULT_NO_AUTHORIZATION,
+        PunchCardMailPieceSealNotAllowed = RESULT_ENTERLIMITE,
+        PunchCardMailPieceSealTooLarge = RESULT_DOOR_INTTERLOCK,
+        PunchCardMailPieceSealedInVerticalOrientation = RESULT_NOT_MULTICARD,
+        PunchCardMailPieceFewerDepositsBinsMixing = RESULT_NOT_VALID_MULTICARD,
+        PunchCardInvalidIndiciaInserted = RESULT_MULTIOPEN_FAIL,
+        PunchCardInvalidMailPieceInserted = RESULT_WRONG_PASSWORD,
     };
 
     /// <summary>

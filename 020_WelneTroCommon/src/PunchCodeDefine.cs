@@ -34,6 +34,7 @@ namespace WelneTro.Common
         DoorLockOpen = 0x80000004,      //打开门锁
         DoorLockClose = 0x80000005,     //关闭门锁
         PunchCard = 0x80000006,         //刷卡
+        AlarmConditionPunchCard = PunchCard,
         PasswordInput = 0x80000007,     //密码输入
         /// <summary>
         /// 阻塞开门

@@ -101,6 +101,34 @@ public static class CClassTable
         {
             Add(id, UiClassID.FileObject);
         }
+
+        Add(UiClassID.UiAlarm, UiClassID.NameObject);
+        Add(UiClassID.LinkageClass, UiClassID.AccessObject);
+        Add(UiClassID.LinkageTemplate, UiClassID.AccessObject);
+        foreach (UiClassID id in new UiClassID[] { UiClassID.Accumulation, UiClassID.AO, UiClassID.VirtualPoint, UiClassID.CalculatePoint,
+            UiClassID.ControlPoint, UiClassID.SvrMonitorPoint, UiClassID.UiOtherState, UiClassID.ResponseMessage })
+        {
+            Add(id, UiClassID.DevicePoint);
+        }
+        Add(UiClassID.UiAnalogLimitPoint, UiClassID.AnalogPoint);
+        foreach (UiClassID id in new UiClassID[] { UiClassID.DeviceController, UiClassID.AlarmDevice, UiClassID.CID_DEVICE_PASSIVE_DEVICE,
+            UiClassID.CID_DeviceAirCondition, UiClassID.CID_DeviceCollector, UiClassID.CID_DevicePDU, UiClassID.DetachDevice,
+            UiClassID.Uid12BaseTypCurveDevice, UiClassID._INPUTDEVICE })
+        {
+            Add(id, UiClassID.Device);
+        }
+        foreach (UiClassID id in new UiClassID[] { UiClassID.PROSPECT_STATION_CONTROLLER, UiClassID.RFID_CONTROLLER, UiClassID.YOU_KU_OIL_CONTROLLER })
+        {
+            Add(id, UiClassID.DeviceController);
+        }
+        Add(UiClassID.RFID_READER_WRITER, UiClassID.Device);
+        Add(UiClassID.DvrChannel, UiClassID.DeviceChannel);
+        Add(UiClassID.DevicePointFLOAT, UiClassID.DevicePointClass);
+        Add(UiClassID.RootNetworkAlarmClassDefine, UiClassID.AlarmClass);
+        Add(UiClassID.NetworkAlarmClass, UiClassID.RootNetworkAlarmClassDefine);
+        Add(UiClassID.AlarmDeviceGroup, UiClassID.AreaGroup);
+        Add(UiClassID.UiProductCheckFile, UiClassID.FileObject);
+        Add(UiClassID.UiProjectFile, UiClassID.FileObject);
     }
 
     private static void Add(UiClassID child, UiClassID parent)
