@@ -57,8 +57,8 @@ namespace WelneTro.UiObject
         }
 
         /// <summary>
-        /// The length is an int at 420 and the data pointer is at 0x1a0 (416). Reading the pointer
-        /// as an int assumes a 32-bit process.
+        /// The length is an int at 420; the bytes are held by the native point (a pointer read as
+        /// an int would cut it in a 64-bit process).
         /// </summary>
         public unsafe byte[] GetValue()
         {
@@ -68,7 +68,7 @@ namespace WelneTro.UiObject
             // makes the array allocation throw.
             if (destination.Length > 0)
             {
-                Marshal.Copy((IntPtr) (*((int*) (((IntPtr) pBinaryPoint) + 0x1a0))), destination, 0, destination.Length);
+                Array.Copy(CBinaryPoint.GetValue(pBinaryPoint), destination, destination.Length);
             }
             return destination;
         }

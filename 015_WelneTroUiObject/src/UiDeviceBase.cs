@@ -2,10 +2,9 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using UiAccess;
-using WelneTro.Utility.MultiLanguage;
 using UiTypeDefinition;
 
-using SyvoRo.DevicePointConverter;
+using SyvoRo.DevicePointConverterLib;
 
 namespace WelneTro.UiObject
 {

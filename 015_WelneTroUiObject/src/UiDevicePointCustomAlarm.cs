@@ -5,7 +5,7 @@ namespace WelneTro.UiObject
     /// <summary>
     /// Groups the custom alarm items of one point, keyed by device and point index.
     /// </summary>
-    public class UiDevicePointCustomAlarm
+    public partial class UiDevicePointCustomAlarm
     {
         public int Device;
         public int PointIndex;

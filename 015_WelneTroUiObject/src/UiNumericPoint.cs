@@ -10,7 +10,7 @@ namespace WelneTro.UiObject
     /// Wraps a native numeric point. A nonzero DataType routes text formatting through
     /// DevicePointConverter.
     /// </summary>
-    public class UiNumericPoint : UiDevicePoint
+    public partial class UiNumericPoint : UiDevicePoint
     {
         protected unsafe CNumericPoint* m_pNumericPoint;
 

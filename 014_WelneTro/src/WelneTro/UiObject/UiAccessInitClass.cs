@@ -26,6 +26,23 @@ namespace WelneTro.UiObject
         }
 
         /// <summary>
+        /// Registers the wrapper of every access class.
+        /// </summary>
+        public static void InitDllAllClass()
+        {
+            UiNameObject.Init_NameObject();
+            UiAccessObject.Init_NameObject();
+            UiContainer.Init_NameObject();
+            UiAreaGroup.Init_NameObject();
+            UiOperator.Init_NameObject();
+            UiAdminActor.Init_NameObject();
+            UiOperatorGroup.Init_NameObject();
+            WelneTroManagerGroupMJ.Init_NameObject();
+            UiServiceGroupMJ.Init_NameObject();
+            UiOndutyGroupMJ.Init_NameObject();
+        }
+
+        /// <summary>
         /// Overrides must call this base method, or IsExit never reports true after Dispose.
         /// </summary>
         protected virtual void Dispose(bool disposing)

@@ -57,7 +57,7 @@ namespace WelneTro.UiObject
             }
         }
 
-        internal unsafe CNameObjectData NativeData
+        protected internal unsafe CNameObjectData NativeData
         {
             get
             {
