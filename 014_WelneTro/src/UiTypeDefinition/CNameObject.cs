@@ -277,11 +277,10 @@ public unsafe struct CNameObject
                 }
                 if ((nLoadMask & (uint)UiObjectSaveMode.ObjectSaveDataMaskBase) != 0)
                 {
-                    if (block.Length > SavedHeaderEnd)
-                    {
-                        block.AsSpan(SavedHeaderEnd, Math.Min(NotSavedEnd, block.Length) - SavedHeaderEnd).Clear();
-                    }
-                    block.CopyTo(new Span<byte>(pObject, BlockSize));
+                    IntPtr hData = pObject->m_hData;
+                    block.AsSpan(0, Math.Min(block.Length, BlockSize)).CopyTo(new Span<byte>(pObject, BlockSize));
+                    new Span<byte>((byte*)pObject + SavedHeaderEnd, NotSavedEnd - SavedHeaderEnd).Clear();
+                    pObject->m_hData = hData;
                     data.FullName = fullName;
                     data.Description = description;
                     foreach (KeyValuePair<int, string> pair in strings)
