@@ -33,6 +33,27 @@ namespace WelneTro
             IntPtr source,
             uint sourceLen);
 
+        // zlib 的 uLong 在 Linux 等 LP64 系统上是 64 位
+        [DllImport("libz.so.1", CallingConvention = CallingConvention.Cdecl, EntryPoint = "uncompress")]
+        private static extern ZipResultCode UncompressLP64(IntPtr dest, ref nuint destLen, IntPtr source, nuint sourceLen);
+
+        [DllImport("libz.so.1", CallingConvention = CallingConvention.Cdecl, EntryPoint = "compress")]
+        private static extern ZipResultCode CompressLP64(IntPtr dest, ref nuint destLen, IntPtr source, nuint sourceLen);
+
+        private static DlgCompressOrUncompress ForThisSystem(DlgCompressOrUncompress action, Func<IntPtr, nuint, IntPtr, nuint, Tuple<ZipResultCode, nuint>> lp64)
+        {
+            if (OperatingSystem.IsWindows())
+            {
+                return action;
+            }
+            return delegate(IntPtr dest, ref uint destLen, IntPtr source, uint sourceLen)
+            {
+                var result = lp64(dest, destLen, source, sourceLen);
+                destLen = (uint)result.Item2;
+                return result.Item1;
+            };
+        }
+
         /// <summary>
         /// 解压，若失败则返回空
         /// </summary>
@@ -40,7 +61,7 @@ namespace WelneTro
         /// <returns></returns>
         public static byte[] Uncompress(this byte[] source)
         {
-            return source.CompressOrUncompress(Uncompress);
+            return source.CompressOrUncompress(ForThisSystem(Uncompress, (d, n, src, len) => Tuple.Create(UncompressLP64(d, ref n, src, len), n)));
         }
 
         /// <summary>
@@ -50,7 +71,7 @@ namespace WelneTro
         /// <returns></returns>
         public static byte[] Compress(this byte[] source)
         {
-            return source.CompressOrUncompress(Compress);
+            return source.CompressOrUncompress(ForThisSystem(Compress, (d, n, src, len) => Tuple.Create(CompressLP64(d, ref n, src, len), n)));
         }
 
         // 压缩或者解压
@@ -72,7 +93,7 @@ namespace WelneTro
                         fixed (byte* pSource = source)
                         {
                             ZipResultCode rstCode = action((IntPtr)pDest, ref nDestLen, (IntPtr)pSource, (uint)source.Length);
-                            if (ZipResultCode.Ok != rstCode)
+                            if (ZipResultCode.OK != rstCode)
                             {
                                 TestHelper.OutputMsg(String.Format("调用{0}方法失败,结果:{1},值:{2}", action.Method.Name, rstCode, (int)rstCode), true);
                             }
