@@ -27,7 +27,7 @@ using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageDeviceStruct;
 using WelneTro.UiObject;
 using WelneTro.Utility.MultiLanguage;
-using LanraBex.Windows;
+using VCom.Windows;
 
 namespace SyvoRo.MapControl
 {

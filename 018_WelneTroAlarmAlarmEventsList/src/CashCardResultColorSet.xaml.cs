@@ -6,9 +6,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using LanraBex.Windows;
-using LanraBex.Windows.SystemDialogControl;
-using LanraBex.Windows.UiDataGridViewControl;
+using VCom.Windows;
+using VCom.Windows.SystemDialogControl;
+using VCom.Windows.UiDataGridViewControl;
 using SyvoRo.Windows.Controls;
 using WelneTro.Utility.MultiLanguage;
 
@@ -126,7 +126,7 @@ namespace WelneTro.Alarm.AlarmEventsList
 
     private void Button_Click(object sender, RoutedEventArgs e)
         {
-            UiOpenFileDialog fileDialog = new LanraBex.Windows.SystemDialogControl.UiOpenFileDialog();
+            UiOpenFileDialog fileDialog = new VCom.Windows.SystemDialogControl.UiOpenFileDialog();
             String SoundFileName = "";
             System.Collections.IList SelectedItems;
             fileDialog.Filter = "Wave Files(*.wav)|*.wav";

@@ -2,8 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using LanraBex.Windows;
-using LanraBex.Windows.Controls.Editor;
+using VCom.Windows;
+using VCom.Windows.Controls.Editor;
 using WelneTro.TTSVoiceManager;
 using WelneTro.Services;
 using WelneTro.Utility.MultiLanguage;

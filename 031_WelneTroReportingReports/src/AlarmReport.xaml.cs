@@ -9,7 +9,7 @@ using System.Windows.Documents;
 using System.Windows.Shapes;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using LanraBex.Windows;
+using VCom.Windows;
 using Stimulsoft.Report;
 using WelneTro.Utility;
 using WelneTro.MessageCommonStruct;

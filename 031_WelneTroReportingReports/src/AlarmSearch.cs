@@ -17,8 +17,8 @@ using WelneTro.Tree;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
 using WelneTro.Utility.MultiLanguage;
-using LanraBex.Windows;
-using LanraBex.Windows.Controls;
+using VCom.Windows;
+using VCom.Windows.Controls;
 using WelneTro.Services.Virtuous.Query;
 using UiAccess.DVRBusinessLogic;
 using WelneTro.MessageCommonStruct.UiPlatForm;
@@ -171,7 +171,7 @@ namespace WelneTro.Reporting.Reports
                 }
                 catch
                 {
-                    LanraBex.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("AlarmReport.OpenFileFalse", this)); return;
+                    VCom.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("AlarmReport.OpenFileFalse", this)); return;
                 }
             }
         }
@@ -642,7 +642,7 @@ namespace WelneTro.Reporting.Reports
             {
                 if (m_alarmConditionChoose.beginTime.EditingDateTime > m_alarmConditionChoose.endTime.EditingDateTime)
                 {
-                    LanraBex.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("IntegrationWorkStation.Reporting.SearchTipInfo")); return null;
+                    VCom.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("IntegrationWorkStation.Reporting.SearchTipInfo")); return null;
                 }
                 GetAllSelectAlarmClasses();
             }
@@ -651,7 +651,7 @@ namespace WelneTro.Reporting.Reports
             if (dicUiTreeData.Count == 0)
             {
                 string msg = Services.Text.GetText("AlarmSearch.ChooiceAnyNode", this);
-                LanraBex.Windows.UiMessageBox.ShowDialog(msg); return null;
+                VCom.Windows.UiMessageBox.ShowDialog(msg); return null;
             }
             string sqlSearchCondition = "";
             foreach (var item in dicUiTreeData)

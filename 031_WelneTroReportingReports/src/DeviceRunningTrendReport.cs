@@ -10,7 +10,7 @@ using System.Data;
 
 using WelneTro.Reporting.SQL;
 
-using LanraBex.Windows;
+using VCom.Windows;
 using WelneTro.TimeServer;
 using WelneTro.UiMessage;
 using WelneTro.MessageCommonStruct;

@@ -12,9 +12,9 @@ using WelneTro.MessageCommonStruct;
 using WelneTro.UiObject;
 using WelneTro.Tree;
 
-using LanraBex.Windows.Controls;
-using LanraBex.Windows;
-using LanraBex.Windows.Controls.DateTimePicker;
+using VCom.Windows.Controls;
+using VCom.Windows;
+using VCom.Windows.Controls.DateTimePicker;
 using WelneTro.Utility.MultiLanguage;
 
 namespace WelneTro.Reporting.Reports

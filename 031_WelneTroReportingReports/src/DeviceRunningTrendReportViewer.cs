@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Linq;
 using Stimulsoft.Base.Drawing;
 using Stimulsoft.Report.Components;
-using LanraBex.Windows;
+using VCom.Windows;
 
 namespace WelneTro.Reporting.Reports
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Xml;
 using WelneTro.Services;
-using LanraBex.Windows;
+using VCom.Windows;
 
 namespace WelneTro.Reporting.Reports
 {

@@ -4,7 +4,7 @@ using System.Data;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
-using LanraBex.Windows;
+using VCom.Windows;
 using WelneTro.UiMessage;
 using WelneTro.Tree;
 using WelneTro.UiObject;
@@ -252,7 +252,7 @@ namespace WelneTro.Reporting.Reports
                         {
                             string machinecode = xn.Attributes["MechineCode"].Value;
                             UiTreeServerDataNode serverNode =
-                                LanraBex.Windows.FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetServerNodeByMachineCode(
+                                VCom.Windows.FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetServerNodeByMachineCode(
                                     machinecode);
                             if (serverNode != null)
                             {

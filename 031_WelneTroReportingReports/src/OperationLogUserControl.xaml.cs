@@ -17,7 +17,7 @@ using WelneTro.UiObject;
 using WelneTro.Utility.Common;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.Utility.MultiLanguage.Services;
-using LanraBex.Windows;
+using VCom.Windows;
 
 namespace WelneTro.Reporting.Reports
 {

@@ -1,6 +1,6 @@
 using System.Data;
 using WelneTro.Services;
-using LanraBex.Windows;
+using VCom.Windows;
 
 namespace WelneTro.Reporting.Reports
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using LanraBex.Windows;
+using VCom.Windows;
 using SyvoRo.Windows.Controls.Chart;
 using WelneTro.Services;
 using SyvoRo.Windows.Controls;

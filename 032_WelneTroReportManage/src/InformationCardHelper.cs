@@ -9,7 +9,7 @@ using WelneTro.Services;
 using WelneTro.Utility.MultiLanguage;
 using SyvoRo.Data.ReportTemplateManage;
 using SyvoRo.Common;
-using LanraBex.Windows;
+using VCom.Windows;
 using SyvoRo.ExceptionLogging;
 using WelneTro.Utility;
 
@@ -178,10 +178,10 @@ namespace WelneTro.ReportManage
 
         private static void info_DeleteReportTemplate(InformationCard obj)
         {
-            LanraBex.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("ReportManage.Menu.IsDeleteReport"), MultiLanguageHelper.GetMultiLanguage("Common.AppTitle"), UiMessageButtons.OKCancel, result =>
+            VCom.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("ReportManage.Menu.IsDeleteReport"), MultiLanguageHelper.GetMultiLanguage("Common.AppTitle"), UiMessageButtons.OKCancel, result =>
             {
                 // Cancel leaves files and lists untouched.
-                if (result == LanraBex.Windows.DialogResult.OK)
+                if (result == VCom.Windows.DialogResult.OK)
                 {
 
                     // The relation entry goes first, then the button and template file are

@@ -23,7 +23,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
         private bool m_IsDisposed = false;
 
         private int m_CurrentIndex;
-             Dictionary<int, LanraBex.Windows.Common.DevicePointRelationInfo> m_DevicePointRelationInfoList = new Dictionary<int, LanraBex.Windows.Common.DevicePointRelationInfo>();
+             Dictionary<int, VCom.Windows.Common.DevicePointRelationInfo> m_DevicePointRelationInfoList = new Dictionary<int, VCom.Windows.Common.DevicePointRelationInfo>();
         /// <summary>
         /// 点值关联信息列表的线程锁对象
         /// </summary>
@@ -95,7 +95,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
         /// <returns></returns>
         private IntPtr CreateDeviceHandle(UiComDeviceBase deviceObject, IntPtr connectHandle)
         {
-            IntPtr handle = LanraBex.DeviceAPI.KonNaDAPI.CreateSerialPortDevice(deviceObject.ComDeviceType, deviceObject.Address, connectHandle);
+            IntPtr handle = VCom.DeviceAPI.KonNaDAPI.CreateSerialPortDevice(deviceObject.ComDeviceType, deviceObject.Address, connectHandle);
             return handle;
         }
 
@@ -125,22 +125,22 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                     // number and given its own serial settings. Direct mode instead gets a connect
                     // handle from the port manager. Init is called before every poll and every
                     // write, so it must stay cheap once the handles exist.
-                    if (LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceConnectHandle) && LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceHandle))
+                    if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceConnectHandle) && VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceHandle))
                     {
-                        if (!LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
+                        if (!VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
                         {
                             m_DeviceHandle = CreateDeviceHandle(m_DeviceObject, IntPtr.Zero);
                         }
-                        if (LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
+                        if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
                         {
                             // A nonzero return leaves result false, so the next Init tries the
                             // bind again using the existing device handle.
-                            int err = LanraBex.DeviceAPI.KonNaDAPI.BindCascadeDevice(m_MainDeviceHandle, m_DeviceHandle, m_DeviceObject.Com);
+                            int err = VCom.DeviceAPI.KonNaDAPI.BindCascadeDevice(m_MainDeviceHandle, m_DeviceHandle, m_DeviceObject.Com);
                             if (err == 0)
                             {
                                 // The settings string has the form
                                 // "S:rate,parity,databits,stopbits". Example: "S:9600,N,8,1".
-                                LanraBex.DeviceAPI.KonNaDAPI.SetConnectOptW(m_DeviceHandle, string.Format("S:{0},{1},{2},{3}", new object[] { m_DeviceObject.Rate, GetParityString(m_DeviceObject.Parity), m_DeviceObject.DataBits, m_DeviceObject.StopBit }));
+                                VCom.DeviceAPI.KonNaDAPI.SetConnectOptW(m_DeviceHandle, string.Format("S:{0},{1},{2},{3}", new object[] { m_DeviceObject.Rate, GetParityString(m_DeviceObject.Parity), m_DeviceObject.DataBits, m_DeviceObject.StopBit }));
                                 result = true;
                             }
                         }
@@ -151,14 +151,14 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                     }
                     else
                     {
-                        if (!LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
+                        if (!VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
                         {
                             m_DeviceHandle = CreateDeviceHandle(m_DeviceObject, IntPtr.Zero);
                         }
-                        if (LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
+                        if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
                         {
                             m_ConnectHandle = CreateConnectHandle(m_DeviceObject, m_DeviceHandle);
-                            if (LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_ConnectHandle))
+                            if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_ConnectHandle))
                             {
                                 result = true;
                             }
@@ -251,7 +251,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                         interType = 10;
                     }
 
-                    LanraBex.DeviceAPI.KonNaDAPI.KND_GetCurrentThread(-1);
+                    VCom.DeviceAPI.KonNaDAPI.KND_GetCurrentThread(-1);
                     // This thread only keeps polling while no later StartInit, StartCollectData or
                     // Dispose has changed m_CurrentIndex.
                     int currentIndex = m_CurrentIndex;
@@ -279,7 +279,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                             // Stops the whole polling thread, not just this block,
                                             // once the object is disposed or the device handle has
                                             // been closed.
-                                            if (this.m_IsDisposed || !LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
+                                            if (this.m_IsDisposed || !VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
                                             {
                                                 return;
                                             }
@@ -301,14 +301,14 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                             // the same time on the same handle.
                                             lock (m_SerialPortLock)
                                             {
-                                                if (LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
+                                                if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_DeviceHandle))
                                                 {
                                                     // With a main device the command goes through the
                                                     // cascaded device handle; otherwise it goes through
                                                     // the shared port manager for this COM port.
                                                     if (m_MainDeviceConnectHandle != IntPtr.Zero)
                                                     {
-                                                        result = LanraBex.DeviceAPI.KonNaDAPI.SyncModbusCmd(m_DeviceHandle, commandBlockInfo.ReadCommand, startAdd, addCount, data, data.Length, ref returnLen, collectTimeout);
+                                                        result = VCom.DeviceAPI.KonNaDAPI.SyncModbusCmd(m_DeviceHandle, commandBlockInfo.ReadCommand, startAdd, addCount, data, data.Length, ref returnLen, collectTimeout);
                                                     }
                                                     else
                                                     {
@@ -330,8 +330,8 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                     {
                                                         List<byte> receiveData = new List<byte>();
                                                         string bitStr = "";
-                                                        if (commandBlockInfo.ConversionType == LanraBex.Windows.Common.DataConversionType.Float_InvertByte_InvertWord ||
-                                                            commandBlockInfo.ConversionType == LanraBex.Windows.Common.DataConversionType.Float_NoChange_InvertWord)
+                                                        if (commandBlockInfo.ConversionType == VCom.Windows.Common.DataConversionType.Float_InvertByte_InvertWord ||
+                                                            commandBlockInfo.ConversionType == VCom.Windows.Common.DataConversionType.Float_NoChange_InvertWord)
                                                         {
                                                             // For these two conversion types the raw reply bytes
                                                             // are reversed before unpacking, which changes which
@@ -453,14 +453,14 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
 
                                             if (getData != null)
                                             {
-                                                if (pair.Value.ConversionType == LanraBex.Windows.Common.DataConversionType.Float_InvertByte_InvertWord)    //如果是先按照单元反转，再按照字反转
+                                                if (pair.Value.ConversionType == VCom.Windows.Common.DataConversionType.Float_InvertByte_InvertWord)    //如果是先按照单元反转，再按照字反转
                                                 {
                                                     for (int readAdd = 0; readAdd < pair.Value.AddressCount; readAdd++)
                                                     {
                                                         Array.Reverse(getData, readAdd * 2, 2);  //只反转按位
                                                     }
                                                 }
-                                                else if (pair.Value.ConversionType == LanraBex.Windows.Common.DataConversionType.Float_NoChange_InvertWord)   //如果是不反转单元，而反转字
+                                                else if (pair.Value.ConversionType == VCom.Windows.Common.DataConversionType.Float_NoChange_InvertWord)   //如果是不反转单元，而反转字
                                                 {
                                                     // Reverses the whole span, which swaps both the
                                                     // register order and the bytes within each register.
@@ -468,7 +468,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                 }
                                                 int indexTmp = 0;
 
-                                                object value = LanraBex.Windows.Common.DeviceDataParse.BytesToObject(getData, pair.Value.AddressCount * 2, ref indexTmp, pair.Value.DevicePointType, false, pair.Value.Ratio, false);
+                                                object value = VCom.Windows.Common.DeviceDataParse.BytesToObject(getData, pair.Value.AddressCount * 2, ref indexTmp, pair.Value.DevicePointType, false, pair.Value.Ratio, false);
                                                 if (value != null)
                                                 {
                                                     if (pair.Value.Bit > 0)
@@ -543,11 +543,11 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
         {
             lock (m_SerialPortLock)
             {
-                if (LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceHandle))
+                if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceHandle))
                 {
                     // A COM number of -1 unbinds the device from the main device before its handle
                     // is closed.
-                    LanraBex.DeviceAPI.KonNaDAPI.BindCascadeDevice(m_MainDeviceHandle, m_DeviceHandle, -1);
+                    VCom.DeviceAPI.KonNaDAPI.BindCascadeDevice(m_MainDeviceHandle, m_DeviceHandle, -1);
                 }
                 if (m_ConnectHandle != IntPtr.Zero)
                 {
@@ -560,7 +560,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
 
                 if (m_DeviceHandle != IntPtr.Zero)
                 {
-                    LanraBex.DeviceAPI.KonNaDAPI.CloseKndHandle(m_DeviceHandle);
+                    VCom.DeviceAPI.KonNaDAPI.CloseKndHandle(m_DeviceHandle);
                     m_DeviceHandle = IntPtr.Zero;
                 }
             }
@@ -588,7 +588,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                 return false;
             }
             bool result = false;
-            LanraBex.Windows.Common.DevicePointRelationInfo devicePointRelationInfo = null;
+            VCom.Windows.Common.DevicePointRelationInfo devicePointRelationInfo = null;
             lock (this.m_DevicePointRelationInfoListLock)
             {
                 if (!this.m_DevicePointRelationInfoList.TryGetValue(devicePointIndex, out devicePointRelationInfo))
@@ -599,7 +599,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
             if (devicePointRelationInfo != null && devicePointRelationInfo.WriteMultipleCommand > 0)
             {
                 DateTime startTime = DateTime.Now;
-                LanraBex.Windows.Common.DevicePointConfigInfo deviceConfigInfo = LanraBex.Windows.Common.DevicePointConfigManager.Single.GetDevicePointConfigInfo(this.m_DeviceObject.ComDeviceType);
+                VCom.Windows.Common.DevicePointConfigInfo deviceConfigInfo = VCom.Windows.Common.DevicePointConfigManager.Single.GetDevicePointConfigInfo(this.m_DeviceObject.ComDeviceType);
                 if (deviceConfigInfo != null)
                 {
                     lock (m_SerialPortLock)
@@ -633,7 +633,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                             }
                             else
                             {
-                                setData = LanraBex.Windows.Common.DeviceDataParse.ObjectToBytes(value, devicePointRelationInfo.DevicePointType, false, devicePointRelationInfo.ValueLength, devicePointRelationInfo.Ratio);
+                                setData = VCom.Windows.Common.DeviceDataParse.ObjectToBytes(value, devicePointRelationInfo.DevicePointType, false, devicePointRelationInfo.ValueLength, devicePointRelationInfo.Ratio);
                             }
 
                             if (setData == null)
@@ -653,7 +653,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                             // read back decodes the same way.
                             if (setData.Length > 1 && devicePointRelationInfo.Bit == 0)
                             {
-                                if (devicePointRelationInfo.ConversionType == LanraBex.Windows.Common.DataConversionType.Float_InvertByte_InvertWord)
+                                if (devicePointRelationInfo.ConversionType == VCom.Windows.Common.DataConversionType.Float_InvertByte_InvertWord)
                                 {
                                     for (int add = 0; add < setData.Length; add += 2)
                                     {
@@ -663,7 +663,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                         }
                                     }
                                 }
-                                else if (devicePointRelationInfo.ConversionType == LanraBex.Windows.Common.DataConversionType.Float_NoChange_InvertWord)
+                                else if (devicePointRelationInfo.ConversionType == VCom.Windows.Common.DataConversionType.Float_NoChange_InvertWord)
                                 {
                                     Array.Reverse(setData);
                                 }
@@ -683,11 +683,11 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                             else
                             {
                                 Array.Copy(setData, sendData, setData.Length);
-                                if (devicePointRelationInfo.DevicePointType == LanraBex.Windows.Common.FieldType.Byte)
+                                if (devicePointRelationInfo.DevicePointType == VCom.Windows.Common.FieldType.Byte)
                                 {
                                     if (sendData.Length > 1 && devicePointRelationInfo.Bit == 0)
                                     {
-                                        if (devicePointRelationInfo.ConversionType == LanraBex.Windows.Common.DataConversionType.Float_InvertByte_InvertWord)
+                                        if (devicePointRelationInfo.ConversionType == VCom.Windows.Common.DataConversionType.Float_InvertByte_InvertWord)
                                         {
                                             for (int add = 0; add < sendData.Length; add += 2)
                                             {
@@ -697,7 +697,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                 }
                                             }
                                         }
-                                        else if (devicePointRelationInfo.ConversionType == LanraBex.Windows.Common.DataConversionType.Float_NoChange_InvertWord)
+                                        else if (devicePointRelationInfo.ConversionType == VCom.Windows.Common.DataConversionType.Float_NoChange_InvertWord)
                                         {
                                             Array.Reverse(sendData);
                                         }
@@ -721,7 +721,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                 Array.Copy(deviceConfigInfo.WriteProtectionData, wpData, wpData.Length);
                                 if (m_MainDeviceConnectHandle != IntPtr.Zero)
                                 {
-                                    returnValue = LanraBex.DeviceAPI.KonNaDAPI.SyncModbusCmd(this.m_DeviceHandle, deviceConfigInfo.WriteProtectionCommand, deviceConfigInfo.WriteProtectionAddress, deviceConfigInfo.WriteProtectionAddressCount, wpData, wpData.Length, ref returnLen, 2000);
+                                    returnValue = VCom.DeviceAPI.KonNaDAPI.SyncModbusCmd(this.m_DeviceHandle, deviceConfigInfo.WriteProtectionCommand, deviceConfigInfo.WriteProtectionAddress, deviceConfigInfo.WriteProtectionAddressCount, wpData, wpData.Length, ref returnLen, 2000);
                                 }
                                 else
                                 {
@@ -743,9 +743,9 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     byte c = (byte)(0x00 - bitByte);
                                     sendData = new byte[] { c };
 
-                                    if (LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceConnectHandle))
+                                    if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceConnectHandle))
                                     {
-                                        returnValue = LanraBex.DeviceAPI.KonNaDAPI.SyncModbusCmd(this.m_DeviceHandle, devicePointRelationInfo.WriteMultipleCommand, startAdd, (int)devicePointRelationInfo.AddressCount, sendData, sendData.Length, ref returnLen, 2000);
+                                        returnValue = VCom.DeviceAPI.KonNaDAPI.SyncModbusCmd(this.m_DeviceHandle, devicePointRelationInfo.WriteMultipleCommand, startAdd, (int)devicePointRelationInfo.AddressCount, sendData, sendData.Length, ref returnLen, 2000);
                                     }
                                     else
                                     {
@@ -755,9 +755,9 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                             }
                             else
                             {
-                                if (LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceConnectHandle))
+                                if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceConnectHandle))
                                 {
-                                    returnValue = LanraBex.DeviceAPI.KonNaDAPI.SyncModbusCmd(this.m_DeviceHandle, devicePointRelationInfo.WriteMultipleCommand, startAdd, (int)devicePointRelationInfo.AddressCount, sendData, sendData.Length, ref returnLen, 2000);
+                                    returnValue = VCom.DeviceAPI.KonNaDAPI.SyncModbusCmd(this.m_DeviceHandle, devicePointRelationInfo.WriteMultipleCommand, startAdd, (int)devicePointRelationInfo.AddressCount, sendData, sendData.Length, ref returnLen, 2000);
                                 }
                                 else
                                 {
@@ -773,9 +773,9 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                 System.Threading.Thread.Sleep(100);
                                 sendData = new byte[devicePointRelationInfo.AddressCount * 2];
                                 startTime = DateTime.Now;
-                                if (LanraBex.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceConnectHandle))
+                                if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceConnectHandle))
                                 {
-                                    returnValue = LanraBex.DeviceAPI.KonNaDAPI.SyncModbusCmd(this.m_DeviceHandle, devicePointRelationInfo.ReadCommand, startAdd, devicePointRelationInfo.AddressCount, sendData, sendData.Length, ref returnLen, 1000);
+                                    returnValue = VCom.DeviceAPI.KonNaDAPI.SyncModbusCmd(this.m_DeviceHandle, devicePointRelationInfo.ReadCommand, startAdd, devicePointRelationInfo.AddressCount, sendData, sendData.Length, ref returnLen, 1000);
                                 }
                                 else
                                 {
@@ -790,7 +790,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     Array.Copy(sendData, 0, getData, 0, getData.Length);
                                     if (getData.Length > 1)
                                     {
-                                        if (devicePointRelationInfo.ConversionType == LanraBex.Windows.Common.DataConversionType.Float_InvertByte_InvertWord)    //如果是先按照单元反转，再按照字反转
+                                        if (devicePointRelationInfo.ConversionType == VCom.Windows.Common.DataConversionType.Float_InvertByte_InvertWord)    //如果是先按照单元反转，再按照字反转
                                         {
                                             for (int readAdd = 0; readAdd < devicePointRelationInfo.AddressCount; readAdd++)
                                             {
@@ -807,7 +807,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
 
                                     List<KeyValuePair<int, object>> devicePointValueList = new List<KeyValuePair<int, object>>();
                                     int indexTmp = 0;
-                                    object value2 = LanraBex.Windows.Common.DeviceDataParse.BytesToObject(getData, devicePointRelationInfo.AddressCount * 2, ref indexTmp, devicePointRelationInfo.DevicePointType, false, devicePointRelationInfo.Ratio, false);
+                                    object value2 = VCom.Windows.Common.DeviceDataParse.BytesToObject(getData, devicePointRelationInfo.AddressCount * 2, ref indexTmp, devicePointRelationInfo.DevicePointType, false, devicePointRelationInfo.Ratio, false);
                                     if (value2 != null)
                                     {
                                         if (devicePointRelationInfo.Bit > 0)
@@ -873,7 +873,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
 
                 if (m_DeviceHandle != IntPtr.Zero)
                 {
-                    LanraBex.DeviceAPI.KonNaDAPI.CloseKndHandle(m_DeviceHandle);
+                    VCom.DeviceAPI.KonNaDAPI.CloseKndHandle(m_DeviceHandle);
                     m_DeviceHandle = IntPtr.Zero;
                 }
             }
@@ -914,10 +914,10 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
             {
                 try
                 {
-                    LanraBex.Windows.Common.DevicePointConfigInfo deviceConfigInfo = LanraBex.Windows.Common.DevicePointConfigManager.Single.GetDevicePointConfigInfo(this.m_DeviceObject.ComDeviceType);
+                    VCom.Windows.Common.DevicePointConfigInfo deviceConfigInfo = VCom.Windows.Common.DevicePointConfigManager.Single.GetDevicePointConfigInfo(this.m_DeviceObject.ComDeviceType);
                     if (deviceConfigInfo != null)
                     {
-                        this.m_DevicePointRelationInfoList = LanraBex.Windows.Common.DevicePointConfigManager.Single.GetDevicePointRelationInfoList(deviceConfigInfo);
+                        this.m_DevicePointRelationInfoList = VCom.Windows.Common.DevicePointConfigManager.Single.GetDevicePointRelationInfoList(deviceConfigInfo);
 
                         this.m_CommandBlockInfoList = GetCommandBlockInfoList(m_DevicePointRelationInfoList);
                     }

@@ -7,8 +7,8 @@ using System.Windows.Input;
 using WelneTro.Alarm.AlarmEventsList.Utility;
 using WelneTro.Alarm.AlarmEventsList.WizarUserControl;
 using WelneTro.Utility.MultiLanguage;
-using LanraBex.Windows;
-using LanraBex.Windows.UiDataGridViewControl;
+using VCom.Windows;
+using VCom.Windows.UiDataGridViewControl;
 using WelneTro.Tree;
 using WelneTro.UiMessage;
 

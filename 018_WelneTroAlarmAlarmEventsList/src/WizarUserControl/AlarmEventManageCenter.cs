@@ -23,7 +23,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
     using WelneTro.UiMessage;
     using WelneTro.UiObject;
     using WelneTro.Utility.MultiLanguage;
-    using LanraBex.Windows;
+    using VCom.Windows;
     using WelneTro.UiDevice;
     using MultiLanguageService = WelneTro.Utility.MultiLanguage.Services;
     using Text = WelneTro.Utility.MultiLanguage.Services.Text;
@@ -153,9 +153,9 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
             }
 
             AlarmEventConfig.SingleInstance.ConfigChanged += SingleInstance_ConfigChanged;
-            LanraBex.Windows.AlarmFilterWayUtility.Singleton.AlarmFilterWayAdded += new EventHandler<ObjectInfoChangeArgs>(Singleton_AlarmFilterWayAdded);
-            LanraBex.Windows.AlarmFilterWayUtility.Singleton.AlarmFilterWayDeleted += new EventHandler<ObjectInfoChangeArgs>(Singleton_AlarmFilterWayDeleted);
-            LanraBex.Windows.AlarmFilterWayUtility.Singleton.AlarmFilterWayChanged += new EventHandler<ObjectInfoChangeArgs>(Singleton_AlarmFilterWayChanged);
+            VCom.Windows.AlarmFilterWayUtility.Singleton.AlarmFilterWayAdded += new EventHandler<ObjectInfoChangeArgs>(Singleton_AlarmFilterWayAdded);
+            VCom.Windows.AlarmFilterWayUtility.Singleton.AlarmFilterWayDeleted += new EventHandler<ObjectInfoChangeArgs>(Singleton_AlarmFilterWayDeleted);
+            VCom.Windows.AlarmFilterWayUtility.Singleton.AlarmFilterWayChanged += new EventHandler<ObjectInfoChangeArgs>(Singleton_AlarmFilterWayChanged);
         }
 
         void Singleton_AlarmFilterWayChanged(object sender, ObjectInfoChangeArgs e)
@@ -452,7 +452,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
                     else
                     {
                         //打卡电子告警的最大记录数 - 现有己经处理告警记录数 = 0
-                        LanraBex.Windows.UiMessageBox.ShowDialog("本地缓存告警数己满, 无法获取己处理的告警!", MultiLanguageHelper.GetMultiLanguage("Common.MsgBoxTitle.Tip"));
+                        VCom.Windows.UiMessageBox.ShowDialog("本地缓存告警数己满, 无法获取己处理的告警!", MultiLanguageHelper.GetMultiLanguage("Common.MsgBoxTitle.Tip"));
                     }
                 }
             }
@@ -1063,7 +1063,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
                     {
                         // One unknown server node aborts the whole operation before anything is
                         // sent.
-                        LanraBex.Windows.UiMessageBox.ShowDialog(Text.GetText("AlarmEventInfoList.ServerNodeNotFind", this));
+                        VCom.Windows.UiMessageBox.ShowDialog(Text.GetText("AlarmEventInfoList.ServerNodeNotFind", this));
                         return;
                     }
 
@@ -1165,7 +1165,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
                                              isConfirmAlarm,
                                              delegate(ResponseError errorCode)
                                              {
-                                                 LanraBex.Windows.UiMessageBox.ShowDialog(MultiLanguageService.GetText(errorCode));
+                                                 VCom.Windows.UiMessageBox.ShowDialog(MultiLanguageService.GetText(errorCode));
                                              });
                 }
             }
@@ -1461,7 +1461,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
         {
             if (communicator != null && !string.IsNullOrEmpty(communicator.RemoteStringMachineCode))
             {
-                List<UiAlarmFilterWay> alarmfilterWayList = LanraBex.Windows.AlarmFilterWayUtility.Singleton.GetAlarmFilterWayList(communicator.RemoteStringMachineCode);
+                List<UiAlarmFilterWay> alarmfilterWayList = VCom.Windows.AlarmFilterWayUtility.Singleton.GetAlarmFilterWayList(communicator.RemoteStringMachineCode);
                 if (alarmfilterWayList != null)
                 {
                     SaveAllAlarmFilterWayList(alarmfilterWayList, communicator.RemoteStringMachineCode);
@@ -1475,7 +1475,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
         private void GetAlarmFilterWay(string machineCode, int id)
         {
             // The single filter way is wrapped in a list to reuse the bulk save path.
-            UiAlarmFilterWay alarmFilterWay = LanraBex.Windows.AlarmFilterWayUtility.Singleton.GetAlarmFilterWay(machineCode, id);
+            UiAlarmFilterWay alarmFilterWay = VCom.Windows.AlarmFilterWayUtility.Singleton.GetAlarmFilterWay(machineCode, id);
             List<UiAlarmFilterWay> alarmFilterWayList = new List<UiAlarmFilterWay>();
             alarmFilterWayList.Add(alarmFilterWay);
             SaveAllAlarmFilterWayList(alarmFilterWayList, machineCode);

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using LanraBex.Windows;
-using LanraBex.Windows.SystemDialogControl;
-using LanraBex.Windows.UiDataGridViewControl;
-using LanraBex.Windows.Controls.Dialog;
+using VCom.Windows;
+using VCom.Windows.SystemDialogControl;
+using VCom.Windows.UiDataGridViewControl;
+using VCom.Windows.Controls.Dialog;
 
 
 
