@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using System.Windows;
-using WelneTro.BaseTestHelper;
 using System.Xml.Linq;
 
 namespace WelneTro.BaseProcessIsolationManage

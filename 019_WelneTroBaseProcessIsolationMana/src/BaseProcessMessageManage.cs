@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Timers;
 using System.Threading;
 using System.Diagnostics;
-using WelneTro.BaseTestHelper;
 
 using System.Net.NetworkInformation;
 using System.Net;

@@ -7,7 +7,6 @@ using System.IO;
 
 using System.Timers;
 using System.Xml.Linq;
-using WelneTro.BaseTestHelper;
 
 namespace WelneTro.BaseProcessIsolationManage
 {
@@ -387,7 +386,7 @@ namespace WelneTro.BaseProcessIsolationManage
         }
 
         /// <summary>
-        /// Callbacks run asynchronously through BeginInvoke so a slow caller cannot block the
+        /// Callbacks run asynchronously on the thread pool so a slow caller cannot block the
         /// connection event while the lock is held.
         /// </summary>
         void m_Communication_Opened(object sender, EventArgs e)
@@ -399,7 +398,7 @@ namespace WelneTro.BaseProcessIsolationManage
                 {
                     if (action != null)
                     {
-                        action.BeginInvoke(true, null, null);
+                        System.Threading.Tasks.Task.Run(() => action(true));
                     }
                 }
 

@@ -90,14 +90,14 @@ namespace WelneTro.TTSVoiceManager
                             }
                         }
                         // The callback runs outside the lock so a callback that calls Speak or
-                        // DeleteSpeak cannot block on the list lock; BeginInvoke also keeps this
+                        // DeleteSpeak cannot block on the list lock; running it on the thread pool keeps this
                         // receive path from waiting on it.
                         if (bRemove)
                         {
                             //如果放音播放完成回调不为空，则回调
                             if (info.PlayEndAction != null)
                             {
-                                info.PlayEndAction.BeginInvoke(key, null, null);
+                                System.Threading.Tasks.Task.Run(() => info.PlayEndAction(key));
                             }
                         }
                     }

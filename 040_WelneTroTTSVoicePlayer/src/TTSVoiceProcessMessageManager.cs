@@ -164,12 +164,12 @@ namespace WelneTro.TTSVoicePlayer
                 }));
 
                 // The 0x60001 report carrying the key is sent after every play, not only the last
-                // one. BeginInvoke sends it without holding up the loop.
+                // one. It is sent on the thread pool without holding up the loop.
                 if (info.PlayEndAction != null)
                 {
                     ProcessMessageBag msg = new ProcessMessageBag(0x60001);
                     msg.MessageData.Add(info.Key);
-                    info.PlayEndAction.BeginInvoke(msg, null, null);
+                    System.Threading.Tasks.Task.Run(() => info.PlayEndAction(msg));
                 }
 
                 if (info.PlayCount == 0)
