@@ -108,8 +108,8 @@ namespace WelneTro.ProcessWatcher
             m_process = process;
             m_fileName = filename;
             m_arguments = arguments;
-            // The Exited event fires only if the caller enabled EnableRaisingEvents on the
-            // process.
+            // The Exited event fires only with EnableRaisingEvents on.
+            process.EnableRaisingEvents = true;
             process.Exited += new EventHandler(process_Exited);
             m_processid = m_process.Id;
             m_Name = m_process.ProcessName;

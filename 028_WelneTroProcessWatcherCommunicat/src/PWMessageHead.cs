@@ -13,6 +13,7 @@ namespace WelneTro.ProcessWatcher.Communication
     {   
         public const int FIX_HEAD = 0x0EFFF111;                    
         public const int MSG_HEAD_LENGTH = 20;
+        public const int HeadLength = MSG_HEAD_LENGTH;
         public const int CHECK_CODE_LENGTH = 0;
         public const float VERSION = 1.00f;
         

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using WelneTro.DataSerialization;
+using WelneTro.Communication;
 
 namespace WelneTro.ProcessWatcher.Communication
 {

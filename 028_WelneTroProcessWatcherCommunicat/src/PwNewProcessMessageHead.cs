@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using WelneTro.DataSerialization;
+using WelneTro.Communication;
 
 namespace WelneTro.ProcessWatcher.Communication
 {

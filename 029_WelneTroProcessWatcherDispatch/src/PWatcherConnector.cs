@@ -254,6 +254,7 @@ namespace WelneTro.ProcessWatcher.Dispatch
                             {
 
                                 m_Process = proc;
+                                m_Process.EnableRaisingEvents = true;
                                 m_Process.Exited += new EventHandler(m_Process_Exited);
                                 m_isStart = false;
                                 return;

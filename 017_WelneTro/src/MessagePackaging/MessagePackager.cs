@@ -8,7 +8,7 @@ namespace WelneTro.MessagePackaging
     /// 检验码位置
     /// </summary>
     public enum CheckCodePosition
-    { Begin, End }
+    { Begin, End, None }
 
     /// <summary>
     /// 通信数据消息打包器
