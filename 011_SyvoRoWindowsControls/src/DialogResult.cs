@@ -1,6 +1,6 @@
 namespace SyvoRo.Windows.Controls
 {
-    public enum DialogResult
+    internal enum DialogResult
     {
         /// <summary>
         /// OK is zero, so default(DialogResult) reads as OK.

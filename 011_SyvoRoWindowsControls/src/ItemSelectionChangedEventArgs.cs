@@ -1,0 +1,8 @@
+using System;
+
+namespace SyvoRo.Windows.Controls
+{
+    public class ItemSelectionChangedEventArgs : EventArgs
+    {
+    }
+}
