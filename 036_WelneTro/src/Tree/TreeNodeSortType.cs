@@ -35,5 +35,9 @@ namespace WelneTro.Tree
         /// 类型和全名排序
         /// </summary>
         ClassAndFullName,
+        /// <summary>
+        /// 未配置时的排序方式
+        /// </summary>
+        Default = ClassAndFullName,
     }
 }

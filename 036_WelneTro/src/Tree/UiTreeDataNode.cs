@@ -60,6 +60,30 @@ namespace WelneTro.Tree
             this.ObjectInfo = ItemDisplayerBuilder.CreateItemDisplayer(uiClassId, uiClassName, id);
         }
 
+        /// <summary>
+        /// 根节点 (显示文本)
+        /// </summary>
+        public UiTreeDataNode(String displayText)
+            : this(displayText, (UiTreeServerDataNode)null)
+        {
+        }
+
+        /// <summary>
+        /// 服务器节点 (服务器对象), 它本身即是自己的 ServerNode
+        /// </summary>
+        public UiTreeDataNode(UiNameObject nameObject)
+            : this(nameObject, (UiTreeServerDataNode)null)
+        {
+        }
+
+        /// <summary>
+        /// 服务器节点 (类型, 名称, ID)
+        /// </summary>
+        public UiTreeDataNode(UiClassID uiClassId, String uiClassName, Int32 id)
+            : this(uiClassId, uiClassName, id, null)
+        {
+        }
+
         public UiTreeDataNode(ItemDisplayer itemDisplayer, UiTreeServerDataNode serverDataNode)
             : this(serverDataNode)
         {
