@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WelneTro.Common;
-using WelneTro.LogService;
 using WelneTro.UiObject;
 namespace WelneTro.Tree
 {

@@ -1,5 +1,4 @@
 using System;
-using WelneTro.LogService;
 
 namespace WelneTro.Tree
 {

@@ -2,15 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using WelneTro.Common;
-using WelneTro.Resources;
-using WelneTro.MarkupLanguage.Command;
-using WelneTro.MarkupLanguage.Runtime;
-using WelneTro.Message.MessageGroup;
-using WelneTro.Page;
 using WelneTro.TreeView;
-using WelneTro.UiCommand;
 using WelneTro.Utility.MultiLanguage;
-using WelneTro.WorkSpace;
 
 namespace WelneTro.Tree
 {

@@ -4,16 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using UiAccess;
-using WelneTro.UiUtility.AE;
-using WelneTro.UiUtility.Common;
-using UiWorkStation.Properties;
 using WelneTro.UiObject;
-using WelneTro.DatabaseRouter.UiCommonLib;
-using WelneTro.Common.UiDebug;
-using WelneTro.UiCoordinator;
-using WelneTro.UiInteractive;
-using WelneTro.UiLog.Owner;
-using WelneTro.UiEntity;
 using System.Windows.Threading;
 
 namespace WelneTro.Tree

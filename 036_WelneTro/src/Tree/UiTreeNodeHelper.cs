@@ -26,3 +26,19 @@ namespace WelneTro.Tree
         }
     }
 }
+
+namespace WelneTro.Tree
+{
+    using WelneTro.UiObject;
+
+    internal static class UiClassIDHelper
+    {
+        /// <summary>
+        /// classId 是否为 parent 或其子类型
+        /// </summary>
+        public static bool IsDerivedFrom(this UiClassID classId, UiClassID parent)
+        {
+            return UiNameObject.IsDerivedFrom(classId, parent);
+        }
+    }
+}

@@ -2,9 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using WelneTro.Resources;
-using WelneTro.Message.MessageGroup;
-using WelneTro.LogViewer;
 
 namespace WelneTro.TypeConverterLib
 {
