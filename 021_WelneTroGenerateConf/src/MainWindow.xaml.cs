@@ -8,10 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Library;
-using WelneTro.ControlEx;
 using VCom.Windows;
-using VCom.Windows.UiGridViewControl;
 using VCom.Windows.UiDataGridViewControl;
 using System.Windows.Media;
 using System.Collections.Specialized;
@@ -665,7 +662,7 @@ namespace WelneTro.GenerateConf
                     AddWindow win = new AddWindow(false);
                     win.ShowDialog((object obj, UiWindowStateChangedEventArgs win_e) =>
                     {
-                        if (win.DialogResult == VCom.Windows.DialogResult.True)
+                        if (win.DialogResult == VCom.Windows.DialogResult.OK)
                         {
                             try
                             {
@@ -742,7 +739,7 @@ namespace WelneTro.GenerateConf
                             AddWindow win = new AddWindow(true);
                             win.ShowDialog((object obj, UiWindowStateChangedEventArgs win_e) =>
                             {
-                                if (win.DialogResult == VCom.Windows.DialogResult.True)
+                                if (win.DialogResult == VCom.Windows.DialogResult.OK)
                                 {
                                     string tempName = con.ConfName;
                                     int tempMode = Convert.ToInt32(win.Mode);
@@ -1201,7 +1198,7 @@ namespace WelneTro.GenerateConf
                             InputCopyTimesDialog input = new InputCopyTimesDialog();
                             input.ShowDialog((object obj, UiWindowStateChangedEventArgs win_e) =>
                             {
-                                if (input.DialogResult == VCom.Windows.DialogResult.True)
+                                if (input.DialogResult == VCom.Windows.DialogResult.OK)
                                 {
                                     List<Point> copyPointList = new List<Point>();
                                     foreach (var cdCell in dgvDeviceList.SelectedItems)
@@ -1922,30 +1919,30 @@ namespace WelneTro.GenerateConf
 
             if (CanRestart)
             {
-                AddCmd(temp, 3, 40018, 1);
-                AddCmd(temp, 6, 40018, 1);
-                AddCmd(temp, 16, 40018, 1);
+                StatisticsInfo.AddCmd(temp, 3, 40018, 1);
+                StatisticsInfo.AddCmd(temp, 6, 40018, 1);
+                StatisticsInfo.AddCmd(temp, 16, 40018, 1);
             }
             if (CanRestore)
             {
-                AddCmd(temp, 3, 40015, 1);
-                AddCmd(temp, 6, 40015, 1);
-                AddCmd(temp, 16, 40015, 1);
+                StatisticsInfo.AddCmd(temp, 3, 40015, 1);
+                StatisticsInfo.AddCmd(temp, 6, 40015, 1);
+                StatisticsInfo.AddCmd(temp, 16, 40015, 1);
             }
             // The write-protection address is offset by 40000 before it is recorded. Example:
             // address 100 with count 2 gives the range 40100 to 40101.
             if (WriteProtectionAddressCount > 0)
             {
-                AddCmd(temp, 3, 40000 + WriteProtectionAddress, WriteProtectionAddressCount);
-                AddCmd(temp, 6, 40000 + WriteProtectionAddress, WriteProtectionAddressCount);
-                AddCmd(temp, 16, 40000 + WriteProtectionAddress, WriteProtectionAddressCount);
+                StatisticsInfo.AddCmd(temp, 3, 40000 + WriteProtectionAddress, WriteProtectionAddressCount);
+                StatisticsInfo.AddCmd(temp, 6, 40000 + WriteProtectionAddress, WriteProtectionAddressCount);
+                StatisticsInfo.AddCmd(temp, 16, 40000 + WriteProtectionAddress, WriteProtectionAddressCount);
             }
             // Each point records the same address range once for each of its three commands.
             foreach (var item in DevicePoints)
             {
-                AddCmd(temp, item.ReadCommand, item.Address, item.Count);
-                AddCmd(temp, item.WriteSingleCommand, item.Address, item.Count);
-                AddCmd(temp, item.WriteMultipleCommand, item.Address, item.Count);
+                StatisticsInfo.AddCmd(temp, item.ReadCommand, item.Address, item.Count);
+                StatisticsInfo.AddCmd(temp, item.WriteSingleCommand, item.Address, item.Count);
+                StatisticsInfo.AddCmd(temp, item.WriteMultipleCommand, item.Address, item.Count);
             }
 
             // A deferred query over temp that is enumerated twice. The first loop sorts and merges
@@ -1959,7 +1956,7 @@ namespace WelneTro.GenerateConf
             {
                 keys.Value.Sort(new KeyValueComarer());
 
-                UnionAdd(keys.Value);
+                StatisticsInfo.UnionAdd(keys.Value);
             }
             #endregion
             // The collection is created once and cleared after that, so the bound grid keeps the
@@ -1994,77 +1991,11 @@ namespace WelneTro.GenerateConf
 
 
         /// <summary>
-        /// 添加
-        /// </summary>
-        private void AddCmd(Dictionary<int, List<KeyValuePair<int, int>>> dic, int cmd, int add, int num)
-        {
-            // Command numbers of zero or below are skipped, so a command left at 0 adds nothing to
-            // the statistics.
-            if (cmd <= 0)
-            {
-                return;
-            }
-            List<KeyValuePair<int, int>> tt;
-            if (dic.ContainsKey(cmd))
-            {
-                tt = dic[cmd];
-            }
-            else
-            {
-                tt = new List<KeyValuePair<int, int>>();
-                dic.Add(cmd, tt);
-            }
-            // Stores an inclusive range. Example: add 40018 with num 1 gives (40018,40018); num 3
-            // gives (40018,40020). num 0 yields an end one below the start, which shows as a count
-            // of 0.
-            tt.Add(new KeyValuePair<int, int>(add, add + num - 1));
-        }
-
-        /// <summary>
         /// 删除
         /// </summary>
         private void DeleteCmd(int cmd, int add, int num)
         {
         }
-
-        /// <summary>
-        /// Merges one command's ranges in place and expects the list already ordered by the Sort
-        /// with KeyValueComarer just before it. A range lying inside the previous one is dropped. A
-        /// range starting right after the previous end is joined to it. Any other pair stays as
-        /// separate rows. Example: (40015,40015),(40016,40016),(40016,40016),(40018,40018) becomes
-        /// (40015,40016),(40018,40018).
-        /// </summary>
-        private void UnionAdd(List<KeyValuePair<int, int>> list)
-        {
-            for (int i = 1; i < list.Count; i++)
-            {
-                KeyValuePair<int, int> old = list[i - 1];
-                KeyValuePair<int, int> now = list[i];
-                if (now.Key >= old.Key && now.Value <= old.Value)
-                {
-                    // After the removal, i steps back so the same previous range is compared with
-                    // the entry that slid into position i.
-                    list.RemoveAt(i);
-                    i--;
-                }
-
-                // This uses the now and old read before any removal above. A contained range
-                // always starts at or before old.Value, so both branches never fire for the same
-                // pair.
-                if (now.Key == old.Value + 1)
-                {
-                    // The two removals at i - 1 take out old and then now, which has shifted down
-                    // into that slot. The joined range goes back where old was, and i steps back
-                    // so it is compared with the next entry. Example: (10,12),(13,15) becomes
-                    // (10,15).
-                    list.RemoveAt(i - 1);
-                    list.RemoveAt(i - 1);
-                    list.Insert(i - 1, new KeyValuePair<int, int>(old.Key, now.Value));
-                    i--;
-                }
-            }
-        }
-
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
