@@ -8,17 +8,17 @@ using System.Windows.Documents;
 using System.Threading;
 using System.Diagnostics;
 using System.Windows.Media.TextFormatting;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.UiObject;
-using LanraBex.Windows;
+using VCom.Windows;
 
 namespace WelneTro.GenerateDatabase
 {
     /// <summary>
     /// MainWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class MainWindow : LanraBex.Windows.BasePopupDialog
+    public partial class MainWindow : VCom.Windows.BasePopupDialog
     {
         /// <summary>
         /// Bound as the item source of the server combo box; it is replaced by a new list, never
@@ -107,7 +107,7 @@ namespace WelneTro.GenerateDatabase
                 // has stopped; any other choice closes the window.
                 treatment = treatment ?? new UiMessageBox.OKAndCanelEvenTreatment(ret =>
                    {
-                       if (DialogResult == DialogResult.OK)
+                       if (ret == DialogResult.OK)
                        {
                            CheckingBeforeUpgrade();
                            return;
@@ -182,7 +182,7 @@ namespace WelneTro.GenerateDatabase
                 UiMessageButtons btn = UiMessageButtons.YesNo;
                 treatment = treatment ?? new UiMessageBox.OKAndCanelEvenTreatment((ret) =>
                 {
-                    if (ret == DialogResult.OK)
+                    if (ret == DialogResult.Yes)
                     {
                         ProBar.Value = 0;
                         m_Count = 0;
@@ -199,13 +199,13 @@ namespace WelneTro.GenerateDatabase
                             sb.Append(MultiLanguageHelper.GetMultiLanguage("MainWindow.YesInfo", this));
                             sb.Append("\r\n");
                             sb.Append(MultiLanguageHelper.GetMultiLanguage("MainWindow.NoInfo", this));
-                            string message1 = MultiLanguageHelper.GetMultiLanguage("MainWindow.ConfirmRegenerate", this);
+                            string message1 = sb.ToString();
                             string caption1 = MultiLanguageHelper.GetMultiLanguage("MainWindow.Tip", this);
                             UiMessageButtons btn1 = UiMessageButtons.YesNo;
                             UiMessageBox.OKAndCanelEvenTreatment treatment1 = null;
                             treatment1 = treatment1 ?? new UiMessageBox.OKAndCanelEvenTreatment((msgResult) =>
                             {
-                                if (msgResult == DialogResult.OK)
+                                if (msgResult == DialogResult.Yes)
                                 {
                                     foreach (var p in pros)
                                     {
@@ -275,7 +275,7 @@ namespace WelneTro.GenerateDatabase
                                     // The version is recorded only after both runs finish without
                                     // throwing.
                                     LogVersionInfo();
-                                    ChangeButton(MultiLanguageHelper.GetMultiLanguage("MainWindow.GenerateFailure", this), true);
+                                    ChangeButton(MultiLanguageHelper.GetMultiLanguage("MainWindow.GenerateSuccess", this), true);
                                 }
                                 catch (SqlException)
                                 {

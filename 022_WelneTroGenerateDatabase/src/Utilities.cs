@@ -6,8 +6,9 @@ namespace WelneTro.GenerateDatabase
     using System.IO;
     using System.Runtime.InteropServices;
     using System.Text;
+    using System.Text.RegularExpressions;
     using WelneTro.Services;
-    using WelneTro.Utility.MultiLanguage.Services;
+    using static WelneTro.Utility.MultiLanguage.Services;
 
     internal class Utilities
     {
@@ -163,12 +164,10 @@ namespace WelneTro.GenerateDatabase
         {
             List<string> commands = new List<string>();
             string allText = File.ReadAllText(info.FullName, Encoding.Default);
-            // Every case of "go" becomes "GO", even inside names and strings, so the
-            // case-sensitive split below sees every batch separator. Only a "GO" right after a
-            // line break splits; the rest of that line stays in the next batch.
-            allText = allText.Replace("go", "GO").Replace("Go", "GO").Replace("gO", "GO");
             RemoveCommont(ref allText);
-            var cmds = allText.Split(new string[] { "\r\nGO" }, StringSplitOptions.None);
+            // "GO" in any letter case right after a line break splits; the rest of that line stays
+            // in the next batch. Names and strings keep their letter case.
+            var cmds = Regex.Split(allText, "\r\nGO", RegexOptions.IgnoreCase);
             foreach (var item in cmds)
             {
                 // Line breaks are dropped only to test for blank batches; the batch is added with
