@@ -4,7 +4,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using WelneTro.UiAccess;
 
 namespace WelneTro.UiMessageSerializer0002_0003
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
 using ddd = WelneTro.MessageCommonStruct;
-using WelneTro.UiData;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013

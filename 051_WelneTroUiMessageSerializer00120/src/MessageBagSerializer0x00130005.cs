@@ -3,7 +3,6 @@ using System.IO;
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
 using ddd = WelneTro.MessageCommonStruct;
-using WelneTro.UiData;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013
