@@ -1,0 +1,448 @@
+// Stands in for the platform server that the workstation, the collection server and the
+// reports log in to. It speaks 042's protocol through the project's own classes (034's
+// TCPServer, MessageHead, SerializerManager and the serializer DLLs) and answers what the
+// project sends: login (0x40001), insert/delete/get/modify objects (1, 2, 7, 13), sub objects
+// (8, 9), parents (11) and all objects of a class (12) from an in-memory store, and pushes the
+// add/delete/modify notices (0xF001/0xF003/0xF004) to the other logged-in clients.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using WelneTro.MessageCommonStruct;
+using WelneTro.TCPCommunication;
+using WelneTro.UiMessage;
+using WelneTro.UiObject;
+
+namespace WelneTro.UiServer
+{
+    public class UiServerStandIn
+    {
+        public const int DEFAULT_PORT = 22110;
+
+        /// <summary>
+        /// 对象树中顶层服务器节点的ID
+        /// </summary>
+        public const int TOP_LEVEL_SERVER_NODE_ID = 1;
+
+        private class ClientInfo
+        {
+            public StateObject State;
+            public bool IsLogin;
+            public int OperatorId;
+        }
+
+        private class StoredObject
+        {
+            public UiNameObject NameObject;
+            public UiObjectIdentity Parent;
+        }
+
+        private readonly object m_lock = new object();
+        private readonly TCPServer m_server;
+        private readonly Dictionary<string, string> m_users;
+        private readonly Dictionary<Socket, ClientInfo> m_clients = new Dictionary<Socket, ClientInfo>();
+        private readonly Dictionary<UiObjectIdentity, StoredObject> m_objects = new Dictionary<UiObjectIdentity, StoredObject>();
+        private readonly UiServerNO m_serverNO = new UiServerNO(1);
+        private int m_maxObjectId = 1000;
+
+        public UiServerStandIn(int port, Dictionary<string, string> users)
+        {
+            m_users = users;
+            m_server = new TCPServer(64 * 1024);
+            m_server.Port = port;
+            m_server.NewConnected += server_NewConnected;
+            m_server.DisConnected += server_DisConnected;
+            m_server.ReceiveMessage += server_ReceiveMessage;
+        }
+
+        public void Start()
+        {
+            UiAccessInitClass.InitDllAllClass();
+            UiDeviceInitClass.InitDllAllClass();
+            if (UiMessageBag.ApplicationPath == null)
+            {
+                UiMessageBag.ApplicationPath = AppContext.BaseDirectory;
+            }
+            if (SerializerManager.Manager == null)
+            {
+                SerializerManager.Manager = new SerializerManager();
+            }
+            m_server.StartListern();
+        }
+
+        public void Stop()
+        {
+            m_server.StopListern();
+        }
+
+        #region 连接
+
+        private void server_NewConnected(object sender, NetEventArgs e)
+        {
+            lock (m_lock)
+            {
+                m_clients[e.Data.WorkSocket] = new ClientInfo() { State = e.Data };
+            }
+        }
+
+        private void server_DisConnected(object sender, NetEventArgs e)
+        {
+            lock (m_lock)
+            {
+                m_clients.Remove(e.Data.WorkSocket);
+            }
+        }
+
+        private void server_ReceiveMessage(object sender, NetEventArgs e)
+        {
+            lock (m_lock)
+            {
+                ClientInfo client;
+                if (!m_clients.TryGetValue(e.Data.WorkSocket, out client))
+                {
+                    return;
+                }
+                byte[] packet;
+                while ((packet = UiServerTcpCommunication.TakePacket(e.Data.ReceiveDataList)) != null)
+                {
+                    UiMessageBag bag = UiServerTcpCommunication.ParseMessageBag(packet);
+                    if (bag != null)
+                    {
+                        try
+                        {
+                            Handle(client, bag);
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.Error.WriteLine("0x{0:X}: {1}", bag.Head.CommandID, ex);
+                            Reply(client, bag, ResponseError.ErrorCode_UnknownCommand);
+                        }
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        #region 处理请求
+
+        private void Handle(ClientInfo client, UiMessageBag bag)
+        {
+            if ((bag.Head.CommandID & UiServerTcpCommunication.RESPONSE_MASK) != 0)
+            {
+                return;
+            }
+            if (bag.Head.CommandID == UiServerTcpCommunication.LOGIN_REQUEST_CMD)
+            {
+                Login(client, bag);
+                return;
+            }
+            if (!client.IsLogin)
+            {
+                Reply(client, bag, ResponseError.ErrorCode_LoginFailed);
+                return;
+            }
+            byte[] body = bag.SourceBodyData ?? new byte[0];
+            int offset = 0;
+            switch (bag.Head.CommandID)
+            {
+                case 1:
+                    {
+                        UiObjectIdentity parent = body.ReadUiObjectIdentity(ref offset);
+                        UiNameObject nameObject = body.ReadUiNameObject(ref offset, body.Length - offset);
+                        InsertObject(client, bag, parent, nameObject);
+                    }
+                    break;
+                case 2:
+                    DeleteObject(client, bag, body.ReadUiObjectIdentity(ref offset));
+                    break;
+                case 7:
+                    {
+                        body.ReadInt32(ref offset);
+                        int count = body.ReadInt32(ref offset);
+                        List<OperatingResultsStruct> results = new List<OperatingResultsStruct>();
+                        List<byte[]> objects = new List<byte[]>();
+                        for (int i = 0; i < count; i++)
+                        {
+                            UiObjectIdentity identity = body.ReadUiObjectIdentity(ref offset);
+                            StoredObject stored;
+                            bool found = m_objects.TryGetValue(identity, out stored);
+                            results.Add(Result(identity, found ? ResponseError.ErrorCode_OK : ResponseError.ErrorCode_ObjectNotExist));
+                            if (found)
+                            {
+                                objects.Add(stored.NameObject.ToBytes());
+                            }
+                        }
+                        Reply(client, bag, ResponseError.ErrorCode_OK, 0, results, objects);
+                    }
+                    break;
+                case 8:
+                case 9:
+                    {
+                        int saveMode = body.ReadInt32(ref offset);
+                        UiObjectIdentity identity = body.ReadUiObjectIdentity(ref offset);
+                        int count = body.ReadInt32(ref offset);
+                        List<GetSpecialSubObjectsType> types = new List<GetSpecialSubObjectsType>();
+                        for (int i = 0; i < count; i++)
+                        {
+                            types.Add(new GetSpecialSubObjectsType() { ClassID = body.ReadUiClassID(ref offset), IsDerivedClass = body.ReadBoolean(ref offset) });
+                        }
+                        List<UiNameObject> children = new List<UiNameObject>();
+                        foreach (StoredObject stored in m_objects.Values)
+                        {
+                            if (stored.Parent.Equals(identity) && IsOfTypes(stored.NameObject.ObjectClassId, types))
+                            {
+                                children.Add(stored.NameObject);
+                            }
+                        }
+                        Reply(client, bag, ResponseError.ErrorCode_OK, saveMode, identity, children);
+                    }
+                    break;
+                case 11:
+                    {
+                        int saveMode = body.ReadInt32(ref offset);
+                        UiObjectIdentity identity = body.ReadUiObjectIdentity(ref offset);
+                        UiClassID parentClassID = body.ReadUiClassID(ref offset);
+                        List<UiNameObject> parents = new List<UiNameObject>();
+                        StoredObject stored;
+                        UiObjectIdentity current = identity;
+                        while (m_objects.TryGetValue(current, out stored) && m_objects.ContainsKey(stored.Parent))
+                        {
+                            current = stored.Parent;
+                            UiNameObject parent = m_objects[current].NameObject;
+                            if (IsOfTypes(parent.ObjectClassId, new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = parentClassID, IsDerivedClass = true } }))
+                            {
+                                parents.Add(parent);
+                            }
+                        }
+                        Reply(client, bag, ResponseError.ErrorCode_OK, saveMode, identity, parents);
+                    }
+                    break;
+                case 12:
+                    {
+                        int saveMode = body.ReadInt32(ref offset);
+                        UiClassID classID = body.ReadUiClassID(ref offset);
+                        bool sort = body.ReadBoolean(ref offset);
+                        List<UiNameObject> objects = new List<UiNameObject>();
+                        foreach (StoredObject stored in m_objects.Values)
+                        {
+                            if (IsOfTypes(stored.NameObject.ObjectClassId, new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = classID, IsDerivedClass = true } }))
+                            {
+                                objects.Add(stored.NameObject);
+                            }
+                        }
+                        if (sort)
+                        {
+                            objects.Sort((a, b) => a.Id.CompareTo(b.Id));
+                        }
+                        Reply(client, bag, ResponseError.ErrorCode_OK, saveMode, classID, sort, m_serverNO, objects.Count, objects.Count, objects);
+                    }
+                    break;
+                case 13:
+                    {
+                        int count = body.ReadInt32(ref offset);
+                        List<OperatingResultsStruct> results = new List<OperatingResultsStruct>();
+                        List<UiNameObject> modified = new List<UiNameObject>();
+                        for (int i = 0; i < count; i++)
+                        {
+                            int length = body.ReadInt32(ref offset);
+                            UiNameObject nameObject = body.ReadUiNameObject(ref offset, length);
+                            UiObjectIdentity identity = new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id);
+                            StoredObject stored;
+                            if (m_objects.TryGetValue(identity, out stored))
+                            {
+                                stored.NameObject = nameObject;
+                                modified.Add(nameObject);
+                                results.Add(Result(identity, ResponseError.ErrorCode_OK));
+                            }
+                            else
+                            {
+                                results.Add(Result(identity, ResponseError.ErrorCode_ObjectNotExist));
+                            }
+                        }
+                        Reply(client, bag, ResponseError.ErrorCode_OK, results, modified.Count > 0 ? modified[0] : null, modified);
+                        foreach (UiNameObject nameObject in modified)
+                        {
+                            Push(client, 0xF004, (int)nameObject.SaveMode, (int)nameObject.SaveMode, nameObject);
+                        }
+                    }
+                    break;
+                default:
+                    Reply(client, bag, ResponseError.ErrorCode_UnknownCommand);
+                    break;
+            }
+        }
+
+        private void Login(ClientInfo client, UiMessageBag bag)
+        {
+            byte[] body = bag.SourceBodyData ?? new byte[0];
+            int offset = 0;
+            string userName = body.ReadString(ref offset);
+            string password = body.ReadString(ref offset);
+            int loginType = body.ReadInt32(ref offset);
+            int workStationType = body.ReadInt32(ref offset);
+            string expected;
+            client.IsLogin = userName != null && m_users.TryGetValue(userName, out expected) && expected == password;
+            client.OperatorId = client.IsLogin ? new List<string>(m_users.Keys).IndexOf(userName) + 1 : 0;
+
+            // 操作员ID, 操作员组ID, 登录类型, 是否系统操作员组, 工作站类型, 服务器编号,
+            // 顶层服务器节点ID及保留值, 服务器机器码(16字节), 剩余条数
+            MemoryStream reply = new MemoryStream();
+            reply.WriteObject(client.OperatorId);
+            reply.WriteObject(client.IsLogin ? 1 : 0);
+            reply.WriteObject(loginType);
+            reply.WriteObject(client.IsLogin ? 1 : 0);
+            reply.WriteObject(workStationType);
+            reply.WriteObject(m_serverNO.Value);
+            reply.WriteObject(client.IsLogin ? TOP_LEVEL_SERVER_NODE_ID : 0);
+            reply.WriteObject(0);
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                reply.WriteObject(md5.ComputeHash(System.Text.Encoding.Unicode.GetBytes("WelneTro.UiServer:" + Environment.MachineName)));
+            }
+            reply.WriteObject(0);
+
+            UiMessageBag replyBag = new UiMessageBag(ReplyHead(bag, client.IsLogin ? ResponseError.ErrorCode_OK : ResponseError.ErrorCode_LoginFailed));
+            replyBag.SourceBodyData = reply.ToArray();
+            Send(client, replyBag);
+        }
+
+        private void InsertObject(ClientInfo client, UiMessageBag bag, UiObjectIdentity parent, UiNameObject nameObject)
+        {
+            if (nameObject == null)
+            {
+                Reply(client, bag, ResponseError.ErrorCode_ObjectNotExist);
+                return;
+            }
+            if (nameObject.Id <= 0)
+            {
+                nameObject.Id = ++m_maxObjectId;
+            }
+            else
+            {
+                m_maxObjectId = Math.Max(m_maxObjectId, nameObject.Id);
+            }
+            nameObject.ServerNO = m_serverNO;
+            UiObjectIdentity identity = new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id);
+            m_objects[identity] = new StoredObject() { NameObject = nameObject, Parent = parent };
+            Reply(client, bag, ResponseError.ErrorCode_OK,
+                new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) },
+                nameObject, new List<UiNameObject>() { nameObject });
+            Push(client, 0xF001, parent, nameObject);
+        }
+
+        private void DeleteObject(ClientInfo client, UiMessageBag bag, UiObjectIdentity identity)
+        {
+            if (!m_objects.ContainsKey(identity))
+            {
+                Reply(client, bag, ResponseError.ErrorCode_ObjectNotExist,
+                    new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_ObjectNotExist) }, null, new List<UiNameObject>());
+                return;
+            }
+            List<UiObjectIdentity> deleted = new List<UiObjectIdentity>() { identity };
+            for (int i = 0; i < deleted.Count; i++)
+            {
+                m_objects.Remove(deleted[i]);
+                foreach (KeyValuePair<UiObjectIdentity, StoredObject> pair in m_objects)
+                {
+                    if (pair.Value.Parent.Equals(deleted[i]))
+                    {
+                        deleted.Add(pair.Key);
+                    }
+                }
+            }
+            Reply(client, bag, ResponseError.ErrorCode_OK,
+                new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) }, null, new List<UiNameObject>());
+            foreach (UiObjectIdentity deletedIdentity in deleted)
+            {
+                Push(client, 0xF003, deletedIdentity);
+            }
+        }
+
+        private static bool IsOfTypes(UiClassID classID, List<GetSpecialSubObjectsType> types)
+        {
+            if (types == null || types.Count == 0)
+            {
+                return true;
+            }
+            foreach (GetSpecialSubObjectsType type in types)
+            {
+                if (classID == type.ClassID || (type.IsDerivedClass && UiNameObject.IsDerivedFrom(classID, type.ClassID)))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private OperatingResultsStruct Result(UiObjectIdentity identity, ResponseError error)
+        {
+            return new OperatingResultsStruct() { ObjectIdentity = identity, nServerID = m_serverNO.Value, OperationResult = error };
+        }
+
+        #endregion
+
+        #region 发送
+
+        private MessageHead ReplyHead(UiMessageBag request, ResponseError error)
+        {
+            MessageHead head = new MessageHead(MsgProperty.None, true);
+            head.CommandID = request.Head.CommandID | UiServerTcpCommunication.RESPONSE_MASK;
+            head.SerialNumber = request.Head.SerialNumber;
+            head.OrderID = request.Head.OrderID;
+            head.ServerNO = m_serverNO;
+            head.ErrorCode = error;
+            return head;
+        }
+
+        private void Reply(ClientInfo client, UiMessageBag request, ResponseError error, params object[] data)
+        {
+            UiMessageBag reply = new UiMessageBag(ReplyHead(request, error));
+            reply.MessageData.AddRange(data);
+            Send(client, reply);
+        }
+
+        /// <summary>
+        /// 推送给其他已登录的客户端
+        /// </summary>
+        private void Push(ClientInfo sender, int commandID, params object[] data)
+        {
+            UiMessageBag push = new UiMessageBag(commandID, m_serverNO);
+            push.MessageData.AddRange(data);
+            foreach (ClientInfo client in new List<ClientInfo>(m_clients.Values))
+            {
+                if (client != sender && client.IsLogin)
+                {
+                    Send(client, push);
+                }
+            }
+        }
+
+        private void Send(ClientInfo client, UiMessageBag bag)
+        {
+            byte[] bytes = null;
+            try
+            {
+                bytes = SerializerManager.Manager.ToBytes(bag);
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("0x{0:X}: {1}", bag.Head.CommandID, ex.Message);
+            }
+            if (bytes == null)
+            {
+                // 没有序列化器的应答只带包头
+                byte[] body = bag.SourceBodyData ?? new byte[0];
+                bag.Head.BodyLength = body.Length;
+                byte[] head = bag.Head.ToBytesV3();
+                bytes = new byte[head.Length + body.Length + 4];
+                Buffer.BlockCopy(head, 0, bytes, 0, head.Length);
+                Buffer.BlockCopy(body, 0, bytes, head.Length, body.Length);
+                Buffer.BlockCopy(ParseUtility.GetBytes(ParseUtility.CalcCheckCode(head, body)), 0, bytes, bytes.Length - 4, 4);
+            }
+            m_server.SendMessage(client.State.WorkSocket, bytes);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using WelneTro.MessageCommonStruct;
+using WelneTro.UiMessage;
+using WelneTro.UiObject;
+using WelneTro.UiServer;
+using Xunit;
+
+namespace Protocol.Tests
+{
+    public class ServerCommunicationTests
+    {
+        private static int StartServer()
+        {
+            SerializerManager manager = ProtocolSetup.Manager;
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } }).Start();
+            return port;
+        }
+
+        private static UiServerTcpCommunication Connect(int port, string password)
+        {
+            UiServerInfo info = new UiServerInfo();
+            info.ServerAddress = "127.0.0.1";
+            info.ServerPort = port;
+            info.m_strOperatorName = "admin";
+            info.m_strPassword = password;
+            return new UiServerTcpCommunication(info);
+        }
+
+        [Fact]
+        public void SavedObjectCanBeReadBackAndIsPushedToOtherClient()
+        {
+            int port = StartServer();
+            UiServerTcpCommunication first = Connect(port, "secret");
+            UiServerTcpCommunication second = Connect(port, "secret");
+            Assert.True(first.OpenWait());
+            Assert.True(second.OpenWait());
+            Assert.Equal(UiServerStandIn.TOP_LEVEL_SERVER_NODE_ID, first.TopLevelServerNodeID);
+            Assert.NotEqual("", first.RemoteStringMachineCode);
+
+            UiMessageBag pushed = null;
+            ManualResetEvent pushArrived = new ManualResetEvent(false);
+            second.MessageBagReceived += (sender, e) =>
+            {
+                if (e.MessageBag.Head.CommandID == 0xF001)
+                {
+                    pushed = e.MessageBag;
+                    pushArrived.Set();
+                }
+            };
+
+            UiOperator op = (UiOperator)UiNameObject.CreateObject(UiClassID.Operator);
+            op.FullName = "operator one";
+            UiMessageBag insert = new UiMessageBag(1, first.TopLevelServerNO);
+            insert.MessageData.Add(new UiObjectIdentity(UiClassID.Operator, 0));
+            insert.MessageData.Add(op);
+            UiMessageBag inserted = first.SendMessageBagWait(insert);
+            Assert.True(ResultCodeEnumJudgeHelper.IsSucceeded(inserted.Head.ErrorCode));
+            UiNameObject created = Assert.IsAssignableFrom<UiNameObject>(inserted.MessageData[1]);
+            Assert.True(created.Id > 0);
+
+            List<UiMessageBag> replies = new List<UiMessageBag>();
+            ManualResetEvent got = new ManualResetEvent(false);
+            UiMessageBag get = new UiMessageBag(7, first.TopLevelServerNO);
+            get.MessageData.Add(UiObjectSaveMode.FullSaveMode);
+            get.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(created.ObjectClassId, created.Id) });
+            int orderID = first.SendMessageBag(get, (comm, reply, request) =>
+            {
+                replies.Add(reply);
+                got.Set();
+            });
+            Assert.True(got.WaitOne(5000));
+            Assert.Equal(orderID, replies[0].Head.OrderID);
+            List<UiNameObject> objects = Assert.IsType<List<UiNameObject>>(replies[0].MessageData[1]);
+            Assert.Equal("operator one", Assert.IsType<UiOperator>(Assert.Single(objects)).FullName);
+
+            Assert.True(pushArrived.WaitOne(5000));
+            Assert.Equal(created.Id, ((UiNameObject)pushed.MessageData[1]).Id);
+            first.Close();
+            second.Close();
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefused()
+        {
+            int port = StartServer();
+            UiServerTcpCommunication comm = Connect(port, "wrong");
+            Assert.False(comm.OpenWait());
+            Assert.Equal(ResponseError.ErrorCode_LoginFailed, comm.LoginError);
+            Assert.False(comm.ServerInfo.m_bHasLogin);
+            comm.Close();
+        }
+    }
+}
