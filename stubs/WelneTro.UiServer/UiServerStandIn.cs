@@ -2,7 +2,8 @@
 // reports log in to. It speaks 042's protocol through the project's own classes (034's
 // TCPServer, MessageHead, SerializerManager and the serializer DLLs) and answers what the
 // project sends: login (0x40001), insert/delete/get/modify objects (1, 2, 7, 13), sub objects
-// (8, 9), parents (11) and all objects of a class (12) from an in-memory store, and pushes the
+// (8, 9), parents (11), all objects of a class (12) and point values (0x20021 upload, 0x2000F
+// read) from an in-memory store, and pushes the
 // add/delete/modify notices (0xF001/0xF003/0xF004) to the other logged-in clients.
 using System;
 using System.Collections.Generic;
@@ -265,6 +266,60 @@ namespace WelneTro.UiServer
                         {
                             Push(client, 0xF004, (int)nameObject.SaveMode, (int)nameObject.SaveMode, nameObject);
                         }
+                    }
+                    break;
+                case 0x00020021:
+                    {
+                        // 上传设备点值: 设备类ID, 设备ID, 点数, (点类ID, 点ID, 点索引, 值长度, 值)
+                        body.ReadInt32(ref offset);
+                        body.ReadInt32(ref offset);
+                        int count = body.ReadInt32(ref offset);
+                        for (int i = 0; i < count; i++)
+                        {
+                            UiObjectIdentity identity = body.ReadUiObjectIdentity(ref offset);
+                            body.ReadInt32(ref offset);
+                            byte[] value = body.ReadByteArray(ref offset, body.ReadInt32(ref offset));
+                            StoredObject stored;
+                            UiDevicePoint point = m_objects.TryGetValue(identity, out stored) ? stored.NameObject as UiDevicePoint : null;
+                            if (point != null)
+                            {
+                                point.SetValue(value);
+                            }
+                        }
+                        Reply(client, bag, ResponseError.ErrorCode_OK);
+                    }
+                    break;
+                case 0x0002000F:
+                    {
+                        // 取设备点值: 点数, (设备ID, 点索引, 掩码); 应答每个点: 错误码, 点对象长度, 点对象, 最新报警数
+                        int count = body.ReadInt32(ref offset);
+                        MemoryStream reply = new MemoryStream();
+                        reply.WriteObject(count);
+                        for (int i = 0; i < count; i++)
+                        {
+                            int deviceID = body.ReadInt32(ref offset);
+                            int pointIndex = body.ReadInt32(ref offset);
+                            body.ReadInt32(ref offset);
+                            UiDevicePoint found = null;
+                            foreach (StoredObject stored in m_objects.Values)
+                            {
+                                UiDevicePoint point = stored.NameObject as UiDevicePoint;
+                                if (point != null && point.ParentDeviceID == deviceID && point.Index == pointIndex)
+                                {
+                                    found = point;
+                                    break;
+                                }
+                            }
+                            reply.WriteObject((int)(found == null ? ResponseError.ErrorCode_ObjectNotExist : ResponseError.ErrorCode_OK));
+                            if (found != null)
+                            {
+                                reply.WriteObjectWithLength(found);
+                                reply.WriteObject(0);
+                            }
+                        }
+                        UiMessageBag replyBag = new UiMessageBag(ReplyHead(bag, ResponseError.ErrorCode_OK));
+                        replyBag.SourceBodyData = reply.ToArray();
+                        Send(client, replyBag);
                     }
                     break;
                 default:

@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Threading;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
+using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiObject;
 using WelneTro.UiServer;
 using Xunit;
@@ -84,6 +85,39 @@ namespace Protocol.Tests
             Assert.Equal(created.Id, ((UiNameObject)pushed.MessageData[1]).Id);
             first.Close();
             second.Close();
+        }
+
+        [Fact]
+        public void UploadedPointValueIsReadBack()
+        {
+            int port = StartServer();
+            UiServerTcpCommunication collector = Connect(port, "secret");
+            Assert.True(collector.OpenWait());
+
+            UiNumericPoint point = (UiNumericPoint)UiNameObject.CreateObject(UiClassID.NumericPoint);
+            point.ParentDeviceID = 8;
+            point.Index = 4;
+            UiMessageBag insert = new UiMessageBag(1, collector.TopLevelServerNO);
+            insert.MessageData.Add(new UiObjectIdentity(UiClassID.NumericPoint, 0));
+            insert.MessageData.Add(point);
+            UiNameObject created = (UiNameObject)collector.SendMessageBagWait(insert).MessageData[1];
+
+            UiMessageBag upload = new UiMessageBag(0x00020021, collector.TopLevelServerNO);
+            upload.MessageData.Add(UiClassID.NumericPoint);
+            upload.MessageData.Add(8);
+            upload.MessageData.Add(new List<DevicePointValueUploadStruct>()
+            {
+                new DevicePointValueUploadStruct() { DevicePointClassID = created.ObjectClassId, DevicePointID = created.Id, DevicePointIndex = 4, DevicePointValue = System.BitConverter.GetBytes(1234) }
+            });
+            Assert.True(ResultCodeEnumJudgeHelper.IsSucceeded(collector.SendMessageBagWait(upload).Head.ErrorCode));
+
+            UiMessageBag read = new UiMessageBag(0x0002000F, collector.TopLevelServerNO);
+            read.MessageData.Add(new List<DevicePointMsg>() { new DevicePointMsg() { DeviceID = 8, PointIndex = 4, Mask = 0xFFFFFF } });
+            UiMessageBag values = collector.SendMessageBagWait(read);
+            DevicePointMsgReturn value = Assert.Single(Assert.IsType<List<DevicePointMsgReturn>>(values.MessageData[0]));
+            Assert.Equal(ResponseError.ErrorCode_OK, value.ErrorCode);
+            Assert.Equal(1234, Assert.IsType<UiNumericPoint>(value.NameObject).Value);
+            collector.Close();
         }
 
         [Fact]
