@@ -10,6 +10,7 @@ namespace Core.Tests
         {
             UiAccessInitClass.InitDllAllClass();
             UiDeviceInitClass.InitDllAllClass();
+            UiWorkStationInitClass.InitDllAllClass();
         }
 
         [Fact]
@@ -37,6 +38,49 @@ namespace Core.Tests
             Assert.True(copy.UsePolling);
             Assert.True(copy.ObjectAttribute.TestAttribute(UiClassID.Operator, 7));
             Assert.Equal(new[] { 11, 12 }, copy.ArrayAreaIDs);
+            Assert.Equal(bytes, copy.ToBytes());
+        }
+
+        [Fact]
+        public void DeviceFromBytesReadsBackFieldsAndWritesSameBytes()
+        {
+            UiModbusTcpDeviceBase device = (UiModbusTcpDeviceBase)UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
+            device.FullName = "meter";
+            device.MACAddress = 0x0000A1B2C3D4E5F6;
+            device.NetAddress = "127.0.0.1";
+            device.Port = 502;
+            device.InitiativeUpload = true;
+            device.ResponseTime = 1000;
+            device.ObjectExtData.ExtData_Set("SamplingFrequency", 30);
+            byte[] bytes = device.ToBytes();
+
+            UiModbusTcpDeviceBase copy = Assert.IsType<UiModbusTcpDeviceBase>(UiNameObject.CreateObject(bytes));
+            Assert.Equal("meter", copy.FullName);
+            Assert.Equal(0x0000A1B2C3D4E5F6, copy.MACAddress);
+            Assert.Equal("127.0.0.1", copy.NetAddress);
+            Assert.Equal(502, copy.Port);
+            Assert.True(copy.InitiativeUpload);
+            Assert.Equal(1000, copy.ResponseTime);
+            int sampling;
+            Assert.True(copy.ObjectExtData.ExtData_Get("SamplingFrequency", out sampling));
+            Assert.Equal(30, sampling);
+            Assert.Equal(bytes, copy.ToBytes());
+        }
+
+        [Fact]
+        public void ServerFromBytesReadsBackFieldsAndWritesSameBytes()
+        {
+            UiModbusCollectServer server = (UiModbusCollectServer)UiNameObject.CreateObject(UiClassID.ModbusCollectServer);
+            server.Id = 7;
+            server.PortList = new System.Collections.Generic.List<int> { 502, 503 };
+            server.MachineCode = new byte[] { 0x0A, 0xFF };
+            byte[] bytes = server.ToBytes();
+
+            UiModbusCollectServer copy = Assert.IsType<UiModbusCollectServer>(UiNameObject.CreateObject(bytes));
+            Assert.Equal(7, copy.Id);
+            Assert.Equal(new[] { 502, 503 }, copy.PortList);
+            Assert.Equal("0AFF", copy.StringMachineCode);
+            Assert.True(UiNameObject.IsDerivedFrom(copy.ObjectClassId, UiClassID.Server));
             Assert.Equal(bytes, copy.ToBytes());
         }
 
