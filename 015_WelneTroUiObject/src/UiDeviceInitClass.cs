@@ -42,6 +42,12 @@ namespace WelneTro.UiObject
             UiLinkageClass.Init_NameObject();
             UiLinkageTemplate.Init_NameObject();
             UiDeviceScheduledTask.Init_NameObject();
+            UiDevicePointClass.Init_NameObject();
+            UiAlarmCondition.Init_NameObject();
+            UiDevicePointAlarmCondition.Init_NameObject();
+            UiAlarmTemplate.Init_NameObject();
+            UiAlarmFilterWay.Init_NameObject();
+            UiLinkage.Init_NameObject();
         }
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool h)

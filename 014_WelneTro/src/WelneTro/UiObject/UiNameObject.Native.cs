@@ -65,6 +65,34 @@ namespace WelneTro.UiObject
             }
         }
 
+        /// <summary>
+        /// A reader over the named record the object keeps with it; null when it has none.
+        /// </summary>
+        protected System.IO.BinaryReader ReadBlob(string name)
+        {
+            byte[] bytes;
+            CNameObjectData data = this.NativeData;
+            if (data == null || !data.Blobs.TryGetValue(name, out bytes))
+            {
+                return null;
+            }
+            return new System.IO.BinaryReader(new System.IO.MemoryStream(bytes));
+        }
+
+        protected void WriteBlob(string name, Action<System.IO.BinaryWriter> write)
+        {
+            CNameObjectData data = this.NativeData;
+            if (data == null)
+            {
+                return;
+            }
+            System.IO.MemoryStream stream = new System.IO.MemoryStream();
+            System.IO.BinaryWriter writer = new System.IO.BinaryWriter(stream);
+            write(writer);
+            writer.Flush();
+            data.Blobs[name] = stream.ToArray();
+        }
+
         public static void AddTypeCreator(UiClassID classId, Func<IntPtr, UiNameObject> creator)
         {
             lock (sm_dicCreators)
