@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows;
-using Windows = System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -85,7 +84,7 @@ namespace WelneTro.MapCtrl
         public event Action<MapCtrlEx> LoadExtImageEvent;
 
         public event Action<Boolean> ExtChanage;
-        private Windows.Point mLastPoint;
+        private System.Windows.Point mLastPoint;
 
         public MapCtrlEx()
         {
@@ -113,7 +112,7 @@ namespace WelneTro.MapCtrl
             // for deletion, so an item being drawn does not also scroll the map.
             if (e.LeftButton == MouseButtonState.Pressed && (showModel == ShowModel.Edit || mMapCanvas.DeleItem == null))
             {
-                Windows.Point point = e.GetPosition(this);
+                System.Windows.Point point = e.GetPosition(this);
                 double zoom = mZoomPanControl.ContentScale;
                 //移动画布
                 double xx = mCanvasScroller.HorizontalOffset + (mLastPoint.X - point.X);
@@ -158,7 +157,7 @@ namespace WelneTro.MapCtrl
                             tmeplength = new double?(deta.Scale.X);
                             return;
                         }
-                        Windows.Point p1 = e.ManipulationOrigin;
+                        System.Windows.Point p1 = e.ManipulationOrigin;
                         e.Handled = true;
                         double tmpzoom;
                         // The scale step is relative: going from a cumulative scale of 1.0 to 1.1
@@ -240,7 +239,7 @@ namespace WelneTro.MapCtrl
             // does not rescale the map.
             if (mMapCanvas.SelectAreaPoint == null)
             {
-                Windows.Point mousePosition = Mouse.GetPosition(gridCanvas);
+                System.Windows.Point mousePosition = Mouse.GetPosition(gridCanvas);
 
                 double scrollWidth = gridCanvas.ActualWidth - mMapCanvas.ActualWidth;
                 double scrollHeight = gridCanvas.ActualHeight - mMapCanvas.ActualHeight;
@@ -257,12 +256,12 @@ namespace WelneTro.MapCtrl
 
         public void AutoSize()
         {
-            Windows.Rect rect = mMapCanvas.Bounds;
+            System.Windows.Rect rect = mMapCanvas.Bounds;
             // With no items, the bounds are empty and the view is fitted to the scroller's visible
             // size instead.
             if (rect.IsEmpty)
             {
-                rect = new Windows.Rect(0, 0, mCanvasScroller.ActualWidth, mCanvasScroller.ActualHeight);
+                rect = new System.Windows.Rect(0, 0, mCanvasScroller.ActualWidth, mCanvasScroller.ActualHeight);
             }
             mZoomPanControl.AnimatedZoomTo(rect, this);
         }

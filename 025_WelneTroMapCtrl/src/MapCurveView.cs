@@ -1,7 +1,6 @@
 namespace WelneTro.MapCtrl
 {
     using System;
-    using WelneTro.MapCtrl.MapSelectedRectHandle;
 using System.Collections.Generic;
     using System.Windows;
     using System.Windows.Controls;

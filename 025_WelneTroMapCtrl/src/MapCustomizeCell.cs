@@ -12,7 +12,6 @@ using System.Windows.Media.Imaging;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using WelneTro.MapCtrl.Expression;
 using System.IO;
 
 namespace WelneTro.MapCtrl

@@ -10,6 +10,14 @@ namespace WelneTro.MapCtrl
         // 未定义
         None = -1,
         // 贝尔曲线
-        BesselDrawType
+        BesselDrawType,
+        // 点集图形（矩形）：保存时写 0
+        Points = 0,
+        // 椭圆：保存时写 0
+        Ellipse = 0,
+        // 区域坐标：保存时写 0
+        AreaCoords = 0,
+        // 类型字中的扩展数据（版本）标志位，即 MapItem.CONTAINVERSION
+        ExtendDataType = 0x8000000
     }
 }

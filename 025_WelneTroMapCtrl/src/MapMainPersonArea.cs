@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Ink;
 using WelneTro.FlashControl;
 using System.IO;
-using WelneTro.Allot;
 
 namespace WelneTro.MapCtrl
 {

@@ -89,6 +89,35 @@ namespace WelneTro.MapCtrl
         /// <summary>
         /// 表格项
         /// </summary>
-        MapTableItem
+        MapTableItem,
+        /// <summary>
+        /// 编辑GIF单元（不移动子单元）
+        /// </summary>
+        GifEditModel,
+        /// <summary>
+        /// 在人员项上绘制标签（由编辑窗口处理鼠标）
+        /// </summary>
+        DrawCell,
+
+        /// <summary>
+        /// 运行展示（心跳跳动）；与时间展示模式相同
+        /// </summary>
+        Operating = ShowTimeModel,
+        Back = ShowTimeModel,
+        Background = ShowTimeModel,
+        ShowModel_Run = ShowTimeModel,
+        DeviceMapModel = ShowTimeModel,
+        /// <summary>
+        /// 编辑全部项；与编辑个体项相同
+        /// </summary>
+        Edit = EditItemModel,
+        All = EditItemModel,
+        SHOW_ALL = EditItemModel,
+        Middle = EditItemModel,
+        LiveShow = EditItemModel,
+        /// <summary>
+        /// 绘制人员区域
+        /// </summary>
+        DrwaPersonArea = MapPersonArea
     }
 }
