@@ -452,7 +452,7 @@ namespace WelneTro.MapCtrl
         {
             // The children are removed from the canvas before base handling runs on the Delete
             // key.
-            if(e.Key==Key.Delete&&m_Canvas.DeleItem is MapAutoArrangementItem)
+            if(e.Key==System.Windows.Input.Key.Delete&&m_Canvas.DeleItem is MapAutoArrangementItem)
             {
                 ((MapAutoArrangementItem)m_Canvas.DeleItem).RemoveAllChild();
             }

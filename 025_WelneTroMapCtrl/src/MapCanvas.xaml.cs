@@ -23,6 +23,7 @@ using System.Security.Cryptography;
 using WelneTro.MapCtrl;
 using System.Drawing.Imaging;
 using System.Windows.Controls.Primitives;
+using WelneTro.MapCtrl.Methods;
 namespace WelneTro.MapCtrl
 {
 	/// <summary>

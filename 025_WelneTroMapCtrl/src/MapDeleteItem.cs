@@ -67,7 +67,7 @@ namespace WelneTro.MapCtrl
             // HitResultList is filled by GetHitTestResultList through the callback, so it is
             // cleared before and after each test.
             canvasin.HitResultList.Clear();
-            HitTestResult result = VisualTreeHelper.HitTest(canvasin, new HitTestFilterCallback(canvasin.HitTestFilterNoAreaItem), new HitTestResultCallback(canvasin.GetHitTestResultList), new PointHitTestParameters(nowPoint));
+            VisualTreeHelper.HitTest(canvasin, new HitTestFilterCallback(canvasin.HitTestFilterNoAreaItem), new HitTestResultCallback(canvasin.GetHitTestResultList), new PointHitTestParameters(nowPoint));
             if (canvasin.HitResultList.Count > 0)
             {
                 // Items no longer under the pointer lose the main-select flag before the selection

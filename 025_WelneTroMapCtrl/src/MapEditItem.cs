@@ -117,7 +117,7 @@ namespace WelneTro.MapCtrl
 
         public void KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key != Key.Delete || m_Canvas.DeleItem == null)
+            if (e.Key != System.Windows.Input.Key.Delete || m_Canvas.DeleItem == null)
                 return;
             MapItem item = m_Canvas.DeleItem;
             m_Canvas.RemoveItem(item);

@@ -67,6 +67,7 @@ namespace WelneTro.MapCtrl
         /// 线条颜色
         /// </summary>
         private SolidColorBrush m_LineBrush = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0)); 
+        protected bool m_IsCanEdit;
 
         /// <summary>
         /// 初始化MapItemArea类的新实例

@@ -385,10 +385,10 @@ namespace WelneTro.MapCtrl
             memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.G);
             memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.B);
 
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Stroke).Color.A);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Stroke).Color.R);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Stroke).Color.G);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Stroke).Color.B);
+            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.A);
+            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.R);
+            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.G);
+            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.B);
 
             memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.A);
             memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.R);
@@ -482,7 +482,7 @@ namespace WelneTro.MapCtrl
                     color.R = bytes[pos * length + 6];
                     color.G = bytes[pos * length + 7];
                     color.B = bytes[pos * length + 8];
-                    Stroke = new System.Windows.Media.SolidColorBrush(color);
+                    SelectFill = new System.Windows.Media.SolidColorBrush(color);
                     pos += 2;
                 }
 

@@ -190,7 +190,7 @@ namespace WelneTro.MapCtrl
         {
             using (DrawingContext dc = this.RenderOpen())
             {
-                if (m_IsEdit)
+                if (IsCanEdit)
                 {
                     Pen pen = new Pen();
                     pen.Thickness = 1.0;
