@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using VCom.Windows;
 using WelneTro.MapCtrl;
 using System.Windows.Input;
-using SyvoRo.Data.MapData;
 using System.IO;
 using WelneTro.Utility.MultiLanguage;
 

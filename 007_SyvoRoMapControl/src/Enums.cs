@@ -20,7 +20,13 @@ namespace SyvoRo.MapControl
         /// <summary>
         /// 选择地图项类型
         /// </summary>
-        SelectmapItem = 3  
+        SelectmapItem = 3,
+
+        // 导出时的名称
+        NormalMapTemplateType = AreaOrAreaGroupType,
+        DeviceMapTemplateType = DeviceType,
+        SelectMapTemplateType = SelectmapItem,
+        SelectsType = SelectmapItem
     }
     /// <summary>
     /// Kinds of data a map item can be bound to.
@@ -47,7 +53,13 @@ namespace SyvoRo.MapControl
         /// <summary>
         /// 按钮类型
         /// </summary>
-        GeneralBinding=4
+        GeneralBinding=4,
+
+        // 导出时写入的绑定标识名称
+        DevicePoint = DevicePointBinding,
+        MapItemProperty = ObjectPropertyBinding,
+        DeviceAlarm = AlarmBinding,
+        AnyNameObject = GeneralBinding
     }
     /// <summary>
     /// Version3 has the implicit value 3. These values may be stored, so existing numbers must not
@@ -58,6 +70,15 @@ namespace SyvoRo.MapControl
         Version1 = 1,
         Version2 =2,
         Version3,
+
+        /// <summary>
+        /// 基本版本：无显示模式
+        /// </summary>
+        Base = Version1,
+        /// <summary>
+        /// 之后的版本才有显示比例
+        /// </summary>
+        AddSizeRatio = Version2,
     }
     public enum SimplenessViewCellRelationVersion
     {
@@ -85,7 +106,8 @@ namespace SyvoRo.MapControl
     public enum CustomSimpleWinModel
     {
          Default=0,
-         AllCovered=1
+         AllCovered=1,
+         Full = AllCovered
     }
 
 }

@@ -10,6 +10,8 @@ using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.Utility.MultiLanguage;
 using VCom.Windows;
+using MapTemplateType = SyvoRo.MapControl.MapTemeplateType;
+using BindingMarkEnum = SyvoRo.MapControl.MapBindingType;
 
 namespace SyvoRo.MapControl
 {
