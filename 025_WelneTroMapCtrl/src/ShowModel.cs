@@ -100,21 +100,24 @@ namespace WelneTro.MapCtrl
         DrawCell,
 
         /// <summary>
-        /// 运行展示（心跳跳动）；与时间展示模式相同
+        /// 运行展示：不用绘图工具（由 MapCtrlEx 平移），心跳跳动，饼图显示
         /// </summary>
-        Operating = ShowTimeModel,
-        Back = ShowTimeModel,
-        Background = ShowTimeModel,
-        ShowModel_Run = ShowTimeModel,
-        DeviceMapModel = ShowTimeModel,
+        Operating,
+        Back = Operating,
+        Background = Operating,
+        LiveShow = Operating,
+        ShowModel_Run = Operating,
+        DeviceMapModel = Operating,
+        /// <summary>
+        /// 拖动即平移画布（MapCtrlEx），不用绘图工具
+        /// </summary>
+        Edit,
         /// <summary>
         /// 编辑全部项；与编辑个体项相同
         /// </summary>
-        Edit = EditItemModel,
         All = EditItemModel,
         SHOW_ALL = EditItemModel,
         Middle = EditItemModel,
-        LiveShow = EditItemModel,
         /// <summary>
         /// 绘制人员区域
         /// </summary>
