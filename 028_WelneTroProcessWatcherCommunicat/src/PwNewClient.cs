@@ -123,7 +123,7 @@ namespace WelneTro.ProcessWatcher.Communication
                 }
             }
             catch { }
-            m_NamedPipeClientStream = new NamedPipeClientStream("localhost", this.m_pipeName, PipeDirection.InOut, PipeOptions.Asynchronous, TokenImpersonationLevel.None);
+            m_NamedPipeClientStream = new NamedPipeClientStream(".", this.m_pipeName, PipeDirection.InOut, PipeOptions.Asynchronous, TokenImpersonationLevel.None);
             ThreadPool.QueueUserWorkItem((obj =>
             {
                 // Retries every 5 s timeout plus 1 s pause until connected or disposed. After
