@@ -72,11 +72,13 @@ namespace Process.Tests
                 Assert.True(inited.Wait(10000));
                 Assert.True(initResult);
 
+                // a text longer than one TCP read, so the helper joins the frame from pieces
+                string text = string.Concat(System.Linq.Enumerable.Repeat("Door 3 forced open. ", 100));
                 ProcessMessageBag speak = new ProcessMessageBag(0x50001);
-                speak.MessageData.AddRange(new object[] { "alarm-1", 2, "Door 3 forced open", 1 });
+                speak.MessageData.AddRange(new object[] { "alarm-1", 2, text, 1 });
                 ProcessMessageBag done = SendAndWait(main, speak);
 
-                Assert.Equal(new List<object> { "alarm-1", 2, "Door 3 forced open", 1 }, helper.Received.MessageData);
+                Assert.Equal(new List<object> { "alarm-1", 2, text, 1 }, helper.Received.MessageData);
                 Assert.Equal(0x60001, done.CmdID);
                 Assert.Equal(speak.Head.TransactionNo, done.Head.TransactionNo);
                 Assert.Equal("alarm-1", done.MessageData[0]);
