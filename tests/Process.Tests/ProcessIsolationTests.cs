@@ -94,5 +94,33 @@ namespace Process.Tests
                 File.Delete(exePath);
             }
         }
+
+        [Fact]
+        public void ReceiverSkipsJunkAndABrokenFrameAndReadsTheNext()
+        {
+            ProcessMessageParserManager parser = ProcessMessageParserManager.SingleInstance;
+            ProcessMessageBag broken = new ProcessMessageBag(0x60001);
+            broken.MessageData.Add("broken");
+            byte[] brokenBytes = parser.ToBytes(broken);
+            brokenBytes[brokenBytes.Length - 6] ^= 0x01;
+            ProcessMessageBag good = new ProcessMessageBag(0x60001);
+            good.MessageData.Add("alarm-2");
+
+            List<byte> received = new List<byte> { 0x00, 0x33, 0x07 };
+            received.AddRange(brokenBytes);
+            received.AddRange(parser.ToBytes(good));
+
+            List<ProcessMessageBag> bags = new List<ProcessMessageBag>();
+            ProcessMessageBag bag;
+            while (parser.AnalyseData(received, out bag))
+            {
+                if (bag != null) bags.Add(bag);
+            }
+
+            Assert.Single(bags);
+            Assert.Equal(good.Head.TransactionNo, bags[0].Head.TransactionNo);
+            Assert.Equal("alarm-2", bags[0].MessageData[0]);
+            Assert.Empty(received);
+        }
     }
 }
