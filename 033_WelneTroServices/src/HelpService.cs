@@ -1,17 +1,12 @@
 using System;
 using System.IO;
 using System.Xml.Linq;
-using WelneTro.Common.DataTypes;
-using WelneTro.Common.ValueObjects;
 using System.Windows;
-using WelneTro.Common.CommandImplements;
 using WelneTro.Tree;
-using WelneTro.Common.Interfaces;
 using System.Security;
 using System.Windows.Shapes;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using mshtml;
 
 namespace WelneTro.Services
 {
@@ -29,7 +24,25 @@ namespace WelneTro.Services
         /// </summary>
         private HelpService()
         {
-            
+            // 默认在窗口中用 HelpBrowse 显示帮助文件
+            _showHelpAction = ShowHelpWindow;
+        }
+
+        private static void ShowHelpWindow(string helpFileName)
+        {
+            WelneTro.HelpManager.HelpBrowse helpBrowse = new WelneTro.HelpManager.HelpBrowse();
+            if (helpBrowse.LoadXML(helpFileName))
+            {
+                Window window = new Window
+                {
+                    Title = helpBrowse.HelpTitle,
+                    Content = helpBrowse,
+                    Width = 800,
+                    Height = 600,
+                    WindowStartupLocation = WindowStartupLocation.CenterScreen
+                };
+                window.Show();
+            }
         }
 
         /// <summary>

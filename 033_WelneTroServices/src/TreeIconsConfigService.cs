@@ -7,7 +7,6 @@ using WelneTro.Common;
 using WelneTro.UiObject;
 using System.IO;
 using WelneTro.Tree;
-using WelneTro.UiTypeDefinition;
 using System.Windows;
 using System.Windows.Media;
 
