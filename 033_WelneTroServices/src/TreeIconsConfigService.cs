@@ -305,15 +305,15 @@ namespace WelneTro.Services
             if (dataNode != null)
             {
                 UiNameObjectStatusIndex statusIndex = UiNameObjectStatusIndex._Normal;
-                Category category = Category.Basic;
-                // Root and server nodes always use the Basic category with Normal status, whatever
+                Category category = Category.UnDefined;
+                // Root and server nodes always use category 0 (UnDefined) with Normal status, whatever
                 // their node status is.
                 if (!(dataNode is UiTreeRootDataNode) && !(dataNode is UiTreeServerDataNode))//根节点图标应不受节点状态改变影响，始终为RootDataNode
                 {
                     category = dataNode.NameObjectCategory;
                     if (!IconCategoryIndex.ContainsKey(category))
                     {
-                        category = Category.Basic;
+                        category = Category.UnDefined;
                     }
                     if (dataNode.ObjectInfo != null)
                     {
