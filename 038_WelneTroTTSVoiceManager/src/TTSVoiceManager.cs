@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using WelneTro.BaseProcessIsolationManage;
 using WelneTro.BaseProcessIsolationMessage;
-using WelneTro.Services;
 namespace WelneTro.TTSVoiceManager
 {
     /// <summary>
@@ -90,14 +89,14 @@ namespace WelneTro.TTSVoiceManager
                             }
                         }
                         // The callback runs outside the lock so a callback that calls Speak or
-                        // DeleteSpeak cannot block on the list lock; BeginInvoke also keeps this
+                        // DeleteSpeak cannot block on the list lock; running it on the thread pool keeps this
                         // receive path from waiting on it.
                         if (bRemove)
                         {
                             //如果放音播放完成回调不为空，则回调
                             if (info.PlayEndAction != null)
                             {
-                                info.PlayEndAction.BeginInvoke(key, null, null);
+                                System.Threading.Tasks.Task.Run(() => info.PlayEndAction(key));
                             }
                         }
                     }
@@ -280,7 +279,8 @@ namespace WelneTro.TTSVoiceManager
         {
             // A missing file, a missing element or a value that does not parse as an integer
             // leaves the field default; a load error is only logged.
-            string filepath = Path.Combine(UiServices.Path.ConfigPath, "TTSSetting.xml");
+            // The Config folder next to the program, as UiServices.Path.ConfigPath gives it.
+            string filepath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "TTSSetting.xml");
             if (File.Exists(filepath))
             {
                 try

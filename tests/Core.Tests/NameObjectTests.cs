@@ -1,0 +1,114 @@
+using System;
+using WelneTro.UiObject;
+using Xunit;
+
+namespace Core.Tests
+{
+    public class NameObjectTests
+    {
+        static NameObjectTests()
+        {
+            UiAccessInitClass.InitDllAllClass();
+            UiDeviceInitClass.InitDllAllClass();
+            UiWorkStationInitClass.InitDllAllClass();
+        }
+
+        [Fact]
+        public void OperatorFromBytesReadsBackFieldsAndWritesSameBytes()
+        {
+            UiOperator op = (UiOperator)UiNameObject.CreateObject(UiClassID.Operator);
+            op.Id = 42;
+            op.ServerNO = new UiServerNO(3);
+            op.FullName = "admin";
+            op.InvalidLoginTimes = 2;
+            op.IdType = 5;
+            op.ExpirationDay = 90;
+            op.UsePolling = true;
+            op.ObjectAttribute.AddAttribute(UiClassID.Operator, 7);
+            op.AreaIDs = new System.Collections.Generic.HashSet<int> { 11, 12 };
+            byte[] bytes = op.ToBytes();
+
+            UiOperator copy = Assert.IsType<UiOperator>(UiNameObject.CreateObject(bytes));
+            Assert.Equal(42, copy.Id);
+            Assert.Equal(3, copy.ServerNO.Value);
+            Assert.Equal("admin", copy.FullName);
+            Assert.Equal(2, copy.InvalidLoginTimes);
+            Assert.Equal(5, copy.IdType);
+            Assert.Equal(90, copy.ExpirationDay);
+            Assert.True(copy.UsePolling);
+            Assert.True(copy.ObjectAttribute.TestAttribute(UiClassID.Operator, 7));
+            Assert.Equal(new[] { 11, 12 }, copy.ArrayAreaIDs);
+            Assert.Equal(bytes, copy.ToBytes());
+        }
+
+        [Fact]
+        public void DeviceFromBytesReadsBackFieldsAndWritesSameBytes()
+        {
+            UiModbusTcpDeviceBase device = (UiModbusTcpDeviceBase)UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
+            device.FullName = "meter";
+            device.MACAddress = 0x0000A1B2C3D4E5F6;
+            device.NetAddress = "127.0.0.1";
+            device.Port = 502;
+            device.InitiativeUpload = true;
+            device.ResponseTime = 1000;
+            device.ObjectExtData.ExtData_Set("SamplingFrequency", 30);
+            byte[] bytes = device.ToBytes();
+
+            UiModbusTcpDeviceBase copy = Assert.IsType<UiModbusTcpDeviceBase>(UiNameObject.CreateObject(bytes));
+            Assert.Equal("meter", copy.FullName);
+            Assert.Equal(0x0000A1B2C3D4E5F6, copy.MACAddress);
+            Assert.Equal("127.0.0.1", copy.NetAddress);
+            Assert.Equal(502, copy.Port);
+            Assert.True(copy.InitiativeUpload);
+            Assert.Equal(1000, copy.ResponseTime);
+            int sampling;
+            Assert.True(copy.ObjectExtData.ExtData_Get("SamplingFrequency", out sampling));
+            Assert.Equal(30, sampling);
+            Assert.Equal(bytes, copy.ToBytes());
+        }
+
+        [Fact]
+        public void ServerFromBytesReadsBackFieldsAndWritesSameBytes()
+        {
+            UiModbusCollectServer server = (UiModbusCollectServer)UiNameObject.CreateObject(UiClassID.ModbusCollectServer);
+            server.Id = 7;
+            server.PortList = new System.Collections.Generic.List<int> { 502, 503 };
+            server.MachineCode = new byte[] { 0x0A, 0xFF };
+            byte[] bytes = server.ToBytes();
+
+            UiModbusCollectServer copy = Assert.IsType<UiModbusCollectServer>(UiNameObject.CreateObject(bytes));
+            Assert.Equal(7, copy.Id);
+            Assert.Equal(new[] { 502, 503 }, copy.PortList);
+            Assert.Equal("0AFF", copy.StringMachineCode);
+            Assert.True(UiNameObject.IsDerivedFrom(copy.ObjectClassId, UiClassID.Server));
+            Assert.Equal(bytes, copy.ToBytes());
+        }
+
+        [Fact]
+        public void PointFromBytesKeepsValueTextAndStrings()
+        {
+            UiNumericPoint point = (UiNumericPoint)UiNameObject.CreateObject(UiClassID.NumericPoint);
+            point.ParentDeviceID = 8;
+            point.Index = 4;
+            point.Unit = "kWh";
+            Assert.True(point.SetValue(BitConverter.GetBytes(1234)));
+            byte[] bytes = point.ToBytes();
+
+            UiNumericPoint copy = Assert.IsType<UiNumericPoint>(UiNameObject.CreateObject(bytes));
+            Assert.Equal(1234, copy.Value);
+            Assert.Equal("1234", copy.ValueString);
+            Assert.Equal("kWh", copy.Unit);
+            Assert.Equal(8, copy.ParentDeviceID);
+            Assert.Equal(bytes, copy.ToBytes());
+        }
+
+        [Fact]
+        public void CreateObjectGivesRegisteredSubclassOrBase()
+        {
+            Assert.IsType<UiAnalogPoint>(UiNameObject.CreateObject(UiClassID.AnalogPoint));
+            // a class with no wrapper of its own gets its nearest registered parent's
+            Assert.IsType<UiAnalogPoint>(UiNameObject.CreateObject(UiClassID.UiAnalogLimitPoint));
+            Assert.IsType<UiNameObject>(UiNameObject.CreateObject((UiClassID)987654));
+        }
+    }
+}
