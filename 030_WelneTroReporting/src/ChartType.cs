@@ -15,5 +15,15 @@ namespace WelneTro.Reporting
         Pie,
         //Spline chart
         Spline,
+        //Temperature curve
+        Temperature,
+        //Air pressure curve
+        AirPresure,
+        //UPS curve
+        Ups,
+        //Humidity curve
+        Humidity,
+        //Wind speed curve
+        WindSpeed,
     }
 }

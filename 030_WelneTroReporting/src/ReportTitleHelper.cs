@@ -1,6 +1,5 @@
 using WelneTro.Services;
 using WelneTro.Utility.MultiLanguage;
-using Stimulsoft.Report.Components.Table;
 
 namespace WelneTro.Reporting
 {

@@ -13,5 +13,7 @@ namespace WelneTro.Reporting
         OutSide,
 
         Right,
+
+        Left,
     }
 }
