@@ -380,6 +380,10 @@ namespace WelneTro.ReportManage
                         libraryName.InnerText = reportItem.LibraryName.ToString();
                         button.AppendChild(libraryName);
 
+                        XmlNode parentLibraryName = doc.CreateElement("ParentLibraryName");
+                        parentLibraryName.InnerText = reportItem.ParentLibraryName;
+                        button.AppendChild(parentLibraryName);
+
                         //模板文件路径
                         XmlNode templatePath = doc.CreateElement("TemplatePath");
                         // TemplatePath is written from LibraryName, so both elements hold the same

@@ -14,6 +14,7 @@ using SyvoRo.Windows.Controls;
 using SyvoRo.Windows.ToolKit;
 using VCom.Windows.Controls;
 using VCom.Windows;
+using DialogResult = VCom.Windows.DialogResult;
 
 using System.Windows.Threading;
 using System.Xml;
@@ -44,6 +45,7 @@ namespace WelneTro.ReportManage
         public ReportArea()
         {
             InitializeComponent();
+            ReportManage.ReportViewChanged += ShowView;
             InformationCardHelper.GetReportTypes();
             InformationCardHelper.GetReportModel();
             InitRecentReport();
@@ -215,7 +217,7 @@ namespace WelneTro.ReportManage
                     keyDoc.Load(keyPath);
                 }
 
-                string typePath = WelneTro.Services.UiServices.Path.WorkStationConfigPath + "\\Report\\ReportRelation.xml";
+                string typePath = WelneTro.Services.UiServices.Path.WorkStationConfigPath + "\\" + ReportManage.FolderName + "\\ReportRelation.xml";
                 XmlDocument typeDoc = new XmlDocument();
                 typeDoc.Load(typePath);
 

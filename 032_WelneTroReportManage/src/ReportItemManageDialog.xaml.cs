@@ -188,13 +188,13 @@ namespace WelneTro.ReportManage
             {
                 string msgstr = MultiLanguageHelper.GetMultiLanguage("ReportItemManageDialog.IsDeleteReport", this);
                 string title = MultiLanguageHelper.GetMultiLanguage("ReportItemManageDialog.Tip", this);
-                UiMessageButtons but = UiMessageButtons.OKCANCEL;
+                UiMessageButtons but = UiMessageButtons.OKCancel;
 
                 if (FUNFireEventExample == null)
                 {
                     FUNFireEventExample = delegate(DialogResult result)
                     {
-                        if (result == DialogResult.Yes)
+                        if (result == DialogResult.OK)
                         {
                             // Runs backwards because DeleteItem removes rows while
                             // SelectedDataItem is being indexed; going forward would skip or

@@ -7,6 +7,7 @@ using SyvoRo.Windows.Controls;
 using WelneTro.Services;
 using WelneTro.Utility.MultiLanguage;
 using VCom.Windows;
+using DialogResult = VCom.Windows.DialogResult;
 using WelneTro.UiMessage;
 
 namespace WelneTro.ReportManage
@@ -87,13 +88,13 @@ namespace WelneTro.ReportManage
             {
                 string msgstr = MultiLanguageHelper.GetMultiLanguage("ReportTypeManageDialog.IsDeleteReportType", this);
                 string title= MultiLanguageHelper.GetMultiLanguage("ReportTypeManageDialog.Tip", this);
-                UiMessageButtons but= UiMessageButtons.OKCANCEL;
+                UiMessageButtons but= UiMessageButtons.OKCancel;
 
                 if (FUNFireEventExample == null)
                 {
                     FUNFireEventExample = delegate(DialogResult result)
                     {
-                        if (result == DialogResult.Yes)
+                        if (result == DialogResult.OK)
                         {
                             // Keyed by TypeKey, so a category selected twice is sent for deletion
                             // only once.
