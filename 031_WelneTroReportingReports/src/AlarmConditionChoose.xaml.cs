@@ -8,26 +8,15 @@ using System.Xml;
 using WelneTro.Utility.MultiLanguage;
 using VCom.Windows.Controls.DateTimePicker;
 using WelneTro.Tree;
-using WelneTro.Tree.BasicTreeItem;
 using System.IO;
 using WelneTro.Services;
 using System.Data;
-using WelneTro.AccessControl.BLL;
 using System.Drawing.Printing;
-using WelneTro.Reporting.Report;
-using Stimulsoft.Base.Serializing;
 using Stimulsoft.Report;
-using Stimulsoft.Report.Countries;
 using Stimulsoft.Report.Components;
-using Stimulsoft.Report.Export;
 using Stimulsoft.Report.Dictionary;
 using Stimulsoft.Base.Drawing;
-using WelneTro.Common.Network;
 using WelneTro.Common;
-using WelneTro.AccessControl.DAL;
-using WelneTro.AccessControl.Tree.TreeItem.Basic;
-using WelneTro.Common.Enums;
-using WelneTro.Common.StaffOrgStructure;
 namespace WelneTro.Reporting.Reports
 {
     /// <summary>

@@ -19,8 +19,6 @@ using WelneTro.UiObject;
 using WelneTro.Utility.MultiLanguage;
 using VCom.Windows;
 using VCom.Windows.Controls;
-using WelneTro.Services.Virtuous.Query;
-using UiAccess.DVRBusinessLogic;
 using WelneTro.MessageCommonStruct.UiPlatForm;
 using System.IO.Compression;
 using SyvoRo.Data;
@@ -946,7 +944,7 @@ namespace WelneTro.Reporting.Reports
                             }
                             XElement customerAlarm = new XElement("CustomerAlarm");
                             customerAlarm.SetAttributeValue("Value", customString);
-                            rootElement.Add(customerAlarm);
+                            store.Add(customerAlarm);
                             break;
                         }
                     }
@@ -1002,6 +1000,7 @@ namespace WelneTro.Reporting.Reports
                 doc.Load(filePath);
                 XmlNodeList list = doc.SelectNodes("/AlarmSearch/Server");
                 m_currentSelectedNodes = new Dictionary<UiTreeServerDataNode, List<UiTreeDataNode>>();
+                m_currentCustomAlarms = new Dictionary<string, List<int>>();
 
                 XmlNodeList listCustomcon = doc.SelectNodes("/AlarmSearch/SelectedAlarmCondition");
                 if (listCustomcon != null && listCustomcon.Count > 0)

@@ -8,10 +8,8 @@ using WelneTro.Tree;
 using WelneTro.UiObject;
 using System.Data;
 
-using WelneTro.Reporting.SQL;
 
 using VCom.Windows;
-using WelneTro.TimeServer;
 using WelneTro.UiMessage;
 using WelneTro.MessageCommonStruct;
 using System.Windows;
@@ -22,8 +20,6 @@ using UiAccess;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.Utility;
 using System.Xml.Linq;
-using WelneTro.Reporting.Arraies;
-using WelneTro.Reporting.Print;
 
 namespace WelneTro.Reporting.Reports
 {

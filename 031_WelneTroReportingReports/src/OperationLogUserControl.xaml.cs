@@ -14,9 +14,8 @@ using WelneTro.Services;
 using WelneTro.Tree;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using WelneTro.Utility.Common;
 using WelneTro.Utility.MultiLanguage;
-using WelneTro.Utility.MultiLanguage.Services;
+using static WelneTro.Utility.MultiLanguage.Services;
 using VCom.Windows;
 
 namespace WelneTro.Reporting.Reports

@@ -1,7 +1,6 @@
 using System.Windows;
 using WelneTro;
 using WelneTro.ReportManage;
-using WelneTro.ReportView;
 
 namespace WelneTro.ReportManage 
 {

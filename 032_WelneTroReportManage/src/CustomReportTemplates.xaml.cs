@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using VCom.Windows;
-using SyvoRo.Windows.Controls.Chart;
 using WelneTro.Services;
 using SyvoRo.Windows.Controls;
 using WelneTro.UiMessage;

@@ -7,10 +7,7 @@ using System.Xml.Linq;
 using System.Collections.ObjectModel;
 using WelneTro.Services;
 using WelneTro.Utility.MultiLanguage;
-using SyvoRo.Data.ReportTemplateManage;
-using SyvoRo.Common;
 using VCom.Windows;
-using SyvoRo.ExceptionLogging;
 using WelneTro.Utility;
 
 namespace WelneTro.ReportManage

@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using WelneTro.ReportManage;
 using SyvoRo.Windows.Controls;
-using SyvoRo.Windows.ToolKit;
 using VCom.Windows.Controls;
 using VCom.Windows;
 using DialogResult = VCom.Windows.DialogResult;
