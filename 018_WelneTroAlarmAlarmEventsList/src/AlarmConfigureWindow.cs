@@ -197,7 +197,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                 //车辆事件的在此界面都不显示
                 if (((TypeOfGridView)item) != TypeOfGridView.CarEvent)
                 {
-                    dictionary[(int)item] = Services.GetText((TypeOfGridView)item);
+                    dictionary[(int)item] = WelneTro.Utility.MultiLanguage.Services.GetText((TypeOfGridView)item);
                 }
 
             }

@@ -27,13 +27,13 @@ namespace WelneTro.Alarm.AlarmEventsList
             switch ((AlarmLevel)level)
             {
                 case AlarmLevel.Low:
-                    strLevel = Services.GetText(AlarmLevel.Low);
+                    strLevel = WelneTro.Utility.MultiLanguage.Services.GetText(AlarmLevel.Low);
                     break;
                 case AlarmLevel.Medium:
-                    strLevel = Services.GetText(AlarmLevel.Medium);
+                    strLevel = WelneTro.Utility.MultiLanguage.Services.GetText(AlarmLevel.Medium);
                     break;
                 case AlarmLevel.Severe:
-                    strLevel = Services.GetText(AlarmLevel.Severe);
+                    strLevel = WelneTro.Utility.MultiLanguage.Services.GetText(AlarmLevel.Severe);
                     break;
                 // None maps to an empty string. Any level outside the enum uses the text for None
                 // instead.
@@ -41,7 +41,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                     break;
                 default:
 
-                    strLevel = Services.GetText(AlarmLevel.None);
+                    strLevel = WelneTro.Utility.MultiLanguage.Services.GetText(AlarmLevel.None);
                     break;
             }
 

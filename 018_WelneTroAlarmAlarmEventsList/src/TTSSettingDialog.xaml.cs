@@ -29,22 +29,22 @@ namespace WelneTro.Alarm.AlarmEventsList
             cmbPauseType.Items.Add(MultiLanguageHelper.GetMultiLanguage("TTSSettingDialog.PauseForTime",this));
             cmbPauseType.Items.Add(MultiLanguageHelper.GetMultiLanguage("TTSSettingDialog.PauseForChar", this));
             Header=MultiLanguageHelper.GetMultiLanguage("TTSSettingDialog.Header",this);
-            Rate = TTSVoiceManager.Single.TTSRate;
-            PauseTypeIndex=TTSVoiceManager.Single.PauseTypeIndex;
-            PauseTime = TTSVoiceManager.Single.PauseTime;
-            PauseChar = TTSVoiceManager.Single.PauseChar;
+            Rate = TTSVoiceManager.TTSVoiceManager.Single.TTSRate;
+            PauseTypeIndex=TTSVoiceManager.TTSVoiceManager.Single.PauseTypeIndex;
+            PauseTime = TTSVoiceManager.TTSVoiceManager.Single.PauseTime;
+            PauseChar = TTSVoiceManager.TTSVoiceManager.Single.PauseChar;
 
             // The language list arrives through a callback that may run off the UI thread, so the
             // assignment is marshalled through the Dispatcher. An empty or null list leaves the
             // combo box empty and the selected index at its default.
-            TTSVoiceManager.Single.GetLanguageList(lst => {
+            TTSVoiceManager.TTSVoiceManager.Single.GetLanguageList(lst => {
                 if (lst != null && lst.Count > 0)
                 {
                     this.Dispatcher.BeginInvoke(new Action(() => { 
                         cmbLanguage.ItemsSource = lst;
                         // The index is applied only after ItemsSource is set; setting it earlier
                         // would select nothing, because the combo box has no items yet.
-                        LanguageSelectedIndex = TTSVoiceManager.Single.LanguageIndex;
+                        LanguageSelectedIndex = TTSVoiceManager.TTSVoiceManager.Single.LanguageIndex;
                     }));
                 }
             });

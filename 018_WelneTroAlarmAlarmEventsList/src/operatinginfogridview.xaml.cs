@@ -13,6 +13,7 @@ using WelneTro.UiObject;
 using WelneTro.Utility.Helper;
 using WelneTro.Alarm.AlarmEventsList.WizarUserControl;
 using WelneTro.Utility.MultiLanguage;
+using MessageBagHandler = WelneTro.Alarm.AlarmEventsList.WizarUserControl.MessageBagHandler;
 
 namespace WelneTro.Alarm.AlarmEventsList
 {

@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using SyvoRo.Windows.Controls;
 using System.Windows;
-using WelneTro.Alarm.AlarmEventsList.Resources;
 
 namespace WelneTro.Alarm.AlarmEventsList.ObjectGridViews
 {

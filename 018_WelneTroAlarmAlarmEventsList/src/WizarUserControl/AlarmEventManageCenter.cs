@@ -1778,6 +1778,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
                     {
                         temp = new Dictionary<string, AlarmTypeInfo>();
                         temp.Add(key, alarm);
+                        AlarmCustomType.s_dicAlaramCustom.Add(e.MachineCode, temp);
                         return;
                     }
                     if (!temp.TryGetValue(key, out tempType))
@@ -1825,7 +1826,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
             // missing.
             alarmClasss.Color = new SolidColorBrush(Color.FromRgb(0, 0, 0));
             alarmClasss.SoundFile = Text.GetText("AlarmEventInfoList.SoundFile", this);
-            string strConfigPath = UiServices.Path.WorkStationConfigPath + "DeviceMonitor\\ColorConfig.xml";
+            string strConfigPath = UiServices.Path.WorkStationConfigPath + "\\DeviceMonitor\\ColorConfig.xml";
 
             if (File.Exists(strConfigPath))
             {
@@ -1861,7 +1862,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
 
             alarmClasss.Color = new SolidColorBrush(Color.FromRgb(0, 0, 0));
             alarmClasss.SoundFile = Text.GetText("AlarmEventInfoList.SoundFile", this);
-            string strConfigPath = UiServices.Path.WorkStationConfigPath + "DeviceMonitor\\ColorConfig2.xml";
+            string strConfigPath = UiServices.Path.WorkStationConfigPath + "\\DeviceMonitor\\ColorConfig2.xml";
 
             if (File.Exists(strConfigPath))
             {
@@ -1902,7 +1903,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
             // matching entry wins.
             alarmClasss.Color = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0));
             alarmClasss.SoundFile = Text.GetText("AlarmTypeColorSet.SoundFile", typeof(AlarmTypeColorSet));
-            string strConfigPath = UiServices.Path.WorkStationConfigPath + "DeviceMonitor\\AlarmCustomClassColorConfig.xml";
+            string strConfigPath = UiServices.Path.WorkStationConfigPath + "\\DeviceMonitor\\AlarmCustomClassColorConfig.xml";
 
             if (File.Exists(strConfigPath))
             {
