@@ -17,10 +17,8 @@ using WelneTro.Tree;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
 using WelneTro.Utility.MultiLanguage;
-using LanraBex.Windows;
-using LanraBex.Windows.Controls;
-using WelneTro.Services.Virtuous.Query;
-using UiAccess.DVRBusinessLogic;
+using VCom.Windows;
+using VCom.Windows.Controls;
 using WelneTro.MessageCommonStruct.UiPlatForm;
 using System.IO.Compression;
 using SyvoRo.Data;
@@ -171,7 +169,7 @@ namespace WelneTro.Reporting.Reports
                 }
                 catch
                 {
-                    LanraBex.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("AlarmReport.OpenFileFalse", this)); return;
+                    VCom.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("AlarmReport.OpenFileFalse", this)); return;
                 }
             }
         }
@@ -642,7 +640,7 @@ namespace WelneTro.Reporting.Reports
             {
                 if (m_alarmConditionChoose.beginTime.EditingDateTime > m_alarmConditionChoose.endTime.EditingDateTime)
                 {
-                    LanraBex.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("IntegrationWorkStation.Reporting.SearchTipInfo")); return null;
+                    VCom.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("IntegrationWorkStation.Reporting.SearchTipInfo")); return null;
                 }
                 GetAllSelectAlarmClasses();
             }
@@ -651,7 +649,7 @@ namespace WelneTro.Reporting.Reports
             if (dicUiTreeData.Count == 0)
             {
                 string msg = Services.Text.GetText("AlarmSearch.ChooiceAnyNode", this);
-                LanraBex.Windows.UiMessageBox.ShowDialog(msg); return null;
+                VCom.Windows.UiMessageBox.ShowDialog(msg); return null;
             }
             string sqlSearchCondition = "";
             foreach (var item in dicUiTreeData)
@@ -946,7 +944,7 @@ namespace WelneTro.Reporting.Reports
                             }
                             XElement customerAlarm = new XElement("CustomerAlarm");
                             customerAlarm.SetAttributeValue("Value", customString);
-                            rootElement.Add(customerAlarm);
+                            store.Add(customerAlarm);
                             break;
                         }
                     }
@@ -1002,6 +1000,7 @@ namespace WelneTro.Reporting.Reports
                 doc.Load(filePath);
                 XmlNodeList list = doc.SelectNodes("/AlarmSearch/Server");
                 m_currentSelectedNodes = new Dictionary<UiTreeServerDataNode, List<UiTreeDataNode>>();
+                m_currentCustomAlarms = new Dictionary<string, List<int>>();
 
                 XmlNodeList listCustomcon = doc.SelectNodes("/AlarmSearch/SelectedAlarmCondition");
                 if (listCustomcon != null && listCustomcon.Count > 0)

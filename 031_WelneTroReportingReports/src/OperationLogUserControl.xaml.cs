@@ -14,10 +14,9 @@ using WelneTro.Services;
 using WelneTro.Tree;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using WelneTro.Utility.Common;
 using WelneTro.Utility.MultiLanguage;
-using WelneTro.Utility.MultiLanguage.Services;
-using LanraBex.Windows;
+using static WelneTro.Utility.MultiLanguage.Services;
+using VCom.Windows;
 
 namespace WelneTro.Reporting.Reports
 {

@@ -7,10 +7,7 @@ using System.Xml.Linq;
 using System.Collections.ObjectModel;
 using WelneTro.Services;
 using WelneTro.Utility.MultiLanguage;
-using SyvoRo.Data.ReportTemplateManage;
-using SyvoRo.Common;
-using LanraBex.Windows;
-using SyvoRo.ExceptionLogging;
+using VCom.Windows;
 using WelneTro.Utility;
 
 namespace WelneTro.ReportManage
@@ -178,10 +175,10 @@ namespace WelneTro.ReportManage
 
         private static void info_DeleteReportTemplate(InformationCard obj)
         {
-            LanraBex.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("ReportManage.Menu.IsDeleteReport"), MultiLanguageHelper.GetMultiLanguage("Common.AppTitle"), UiMessageButtons.OKCancel, result =>
+            VCom.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("ReportManage.Menu.IsDeleteReport"), MultiLanguageHelper.GetMultiLanguage("Common.AppTitle"), UiMessageButtons.OKCancel, result =>
             {
                 // Cancel leaves files and lists untouched.
-                if (result == LanraBex.Windows.DialogResult.OK)
+                if (result == VCom.Windows.DialogResult.OK)
                 {
 
                     // The relation entry goes first, then the button and template file are
@@ -379,6 +376,10 @@ namespace WelneTro.ReportManage
                         XmlNode libraryName = doc.CreateElement("LibraryName");
                         libraryName.InnerText = reportItem.LibraryName.ToString();
                         button.AppendChild(libraryName);
+
+                        XmlNode parentLibraryName = doc.CreateElement("ParentLibraryName");
+                        parentLibraryName.InnerText = reportItem.ParentLibraryName;
+                        button.AppendChild(parentLibraryName);
 
                         //模板文件路径
                         XmlNode templatePath = doc.CreateElement("TemplatePath");
