@@ -10,6 +10,15 @@ namespace WelneTro.UiObject
     public partial class UiDeviceBase
     {
         /// <summary>
+        /// The device's model within its class (an int at 0x134).
+        /// </summary>
+        public unsafe int ObjectSubClassID
+        {
+            get { return (this.m_pDevice == null) ? 0 : *((int*) (((byte*) this.m_pDevice) + 0x134)); }
+            set { if (this.m_pDevice != null) *((int*) (((byte*) this.m_pDevice) + 0x134)) = value; }
+        }
+
+        /// <summary>
         /// The item with the sequence number and the point record that holds it; null for both
         /// when none has it.
         /// </summary>

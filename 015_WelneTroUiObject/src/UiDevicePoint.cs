@@ -103,6 +103,22 @@ namespace WelneTro.UiObject
             set { if (this.m_pDevicePoint != null) ATL.CString.Set(&this.m_pDevicePoint->m_strSaveToDBCondition, value); }
         }
 
+        /// <summary>
+        /// The alarm conditions bound to the point; a copy is read and written.
+        /// </summary>
+        public System.Collections.Generic.HashSet<int> DevicePointAlarmCondition
+        {
+            get
+            {
+                System.IO.BinaryReader reader = this.ReadBlob("AlarmCondition");
+                return (reader == null) ? new System.Collections.Generic.HashSet<int>() : UiParamList.ReadIds(reader);
+            }
+            set
+            {
+                this.WriteBlob("AlarmCondition", writer => UiParamList.Write(writer, value));
+            }
+        }
+
         public unsafe DateTime GetLastUpdateTime()
         {
             return (this.m_pDevicePoint == null) ? DateTime.MinValue : DateTime.FromBinary(this.m_pDevicePoint->m_tLastUpdateTime);

@@ -8,7 +8,7 @@ namespace WelneTro.UiObject
     /// <summary>
     /// Wraps a native digital point whose state is a single byte.
     /// </summary>
-    public class UiDigitalPoint : UiDevicePoint
+    public partial class UiDigitalPoint : UiDevicePoint
     {
         protected unsafe CDigitalPoint* m_pDigitalPoint;
 

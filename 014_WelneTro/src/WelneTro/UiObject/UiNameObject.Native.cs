@@ -297,6 +297,11 @@ namespace WelneTro.UiObject
             return (data == null) ? new Dictionary<int, ImageInfo>() : new Dictionary<int, ImageInfo>(data.Images);
         }
 
+        public void ClearPhotoImage(int index)
+        {
+            this.SetPhotoImage(index, DateTime.Now, null);
+        }
+
         public void SetPhotoImage(int index, DateTime lastTime, byte[] bitmap)
         {
             CNameObjectData data = this.NativeData;
