@@ -1,0 +1,119 @@
+// Stand-in for the maker's VCom.Windows library (outside code that can't be had):
+// ExcelHepler, .xls import into a DataTable and DataSet export to .xls (over NPOI).
+using System;
+using System.Data;
+using System.IO;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+
+namespace VCom.Windows.Helper
+{
+    public static class ExcelHepler
+    {
+        /// <summary>
+        /// The first sheet as a table: the first row gives the column names, every later row a
+        /// data row (cells as text). Null when the file can't be read.
+        /// </summary>
+        public static DataTable Import(string fileName)
+        {
+            try
+            {
+                IWorkbook workbook;
+                using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                {
+                    workbook = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? (IWorkbook)new XSSFWorkbook(fs) : new HSSFWorkbook(fs);
+                }
+                ISheet sheet = workbook.GetSheetAt(0);
+                DataTable table = new DataTable(sheet.SheetName);
+                IRow header = sheet.GetRow(sheet.FirstRowNum);
+                if (header == null)
+                {
+                    return table;
+                }
+                DataFormatter formatter = new DataFormatter();
+                int columnCount = header.LastCellNum;
+                for (int i = 0; i < columnCount; i++)
+                {
+                    ICell cell = header.GetCell(i);
+                    string name = cell == null ? "" : formatter.FormatCellValue(cell);
+                    if (string.IsNullOrEmpty(name) || table.Columns.Contains(name))
+                    {
+                        name = "Column" + (i + 1);
+                    }
+                    table.Columns.Add(name);
+                }
+                for (int r = sheet.FirstRowNum + 1; r <= sheet.LastRowNum; r++)
+                {
+                    IRow row = sheet.GetRow(r);
+                    if (row == null)
+                    {
+                        continue;
+                    }
+                    DataRow dataRow = table.NewRow();
+                    for (int i = 0; i < columnCount; i++)
+                    {
+                        ICell cell = row.GetCell(i);
+                        dataRow[i] = cell == null ? "" : formatter.FormatCellValue(cell);
+                    }
+                    table.Rows.Add(dataRow);
+                }
+                return table;
+            }
+            catch (IOException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>Each table as a sheet, its column names in the first row. False when it can't be written.</summary>
+        public static bool Export(DataSet dataSet, string fileName)
+        {
+            if (dataSet == null)
+            {
+                return false;
+            }
+            try
+            {
+                IWorkbook workbook = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? (IWorkbook)new XSSFWorkbook() : new HSSFWorkbook();
+                foreach (DataTable table in dataSet.Tables)
+                {
+                    ISheet sheet = workbook.CreateSheet(string.IsNullOrEmpty(table.TableName) ? "Sheet" + (workbook.NumberOfSheets + 1) : table.TableName);
+                    IRow header = sheet.CreateRow(0);
+                    for (int i = 0; i < table.Columns.Count; i++)
+                    {
+                        header.CreateCell(i).SetCellValue(table.Columns[i].ColumnName);
+                    }
+                    for (int r = 0; r < table.Rows.Count; r++)
+                    {
+                        IRow row = sheet.CreateRow(r + 1);
+                        for (int i = 0; i < table.Columns.Count; i++)
+                        {
+                            object value = table.Rows[r][i];
+                            row.CreateCell(i).SetCellValue(value == null || value == DBNull.Value ? "" : value.ToString());
+                        }
+                    }
+                }
+                if (workbook.NumberOfSheets == 0)
+                {
+                    workbook.CreateSheet("Sheet1");
+                }
+                string folder = Path.GetDirectoryName(Path.GetFullPath(fileName));
+                Directory.CreateDirectory(folder);
+                using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                {
+                    workbook.Write(fs);
+                }
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
+        }
+    }
+}
