@@ -32,11 +32,7 @@ namespace WelneTro.Services
             // from loading; a failed load leaves its property null.
             try
             {
-                string m_strConfigPath = System.IO.Path.Combine(Path.ConfigPath, "TreeConfig.xml");
-                string strIconsPath = Path.TreeIconPath;
-                TreeIcons = new TreeIconsConfigService(m_strConfigPath, strIconsPath);
-                string m_strOtherConfigPath = System.IO.Path.Combine(Path.ConfigPath, "TreeOtherConfig.xml");
-                TreeIcons.LoadTreeOtherConfig(m_strOtherConfigPath);
+                LoadTreeIcons();
             }
             catch
             {
@@ -52,6 +48,17 @@ namespace WelneTro.Services
             {
                 TestHelper.OutputErrorMsg("加载离线配置文件失败 OfflineControllorConfig.xml", true);
             }
+        }
+
+        // The tree icons are WPF objects; loaded apart so that the type initializer also runs
+        // where WPF is not there (the path alone is used), and the failure lands in its catch.
+        private static void LoadTreeIcons()
+        {
+            string m_strConfigPath = System.IO.Path.Combine(Path.ConfigPath, "TreeConfig.xml");
+            string strIconsPath = Path.TreeIconPath;
+            TreeIcons = new TreeIconsConfigService(m_strConfigPath, strIconsPath);
+            string m_strOtherConfigPath = System.IO.Path.Combine(Path.ConfigPath, "TreeOtherConfig.xml");
+            TreeIcons.LoadTreeOtherConfig(m_strOtherConfigPath);
         }
     }
 }
