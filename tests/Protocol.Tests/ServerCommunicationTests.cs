@@ -120,6 +120,30 @@ namespace Protocol.Tests
             collector.Close();
         }
 
+        [Theory]
+        [InlineData(true, 2)]
+        [InlineData(false, 1)]
+        public void SequenceStopsAtFailedReplyOnlyWhenAsked(bool isContinueWhenFailed, int expectedReplies)
+        {
+            int port = StartServer();
+            UiServerTcpCommunication comm = Connect(port, "secret");
+            Assert.True(comm.OpenWait());
+            List<UiMessageBag> deletes = new List<UiMessageBag>();
+            foreach (int id in new[] { 4711, 4712 })
+            {
+                UiMessageBag delete = new UiMessageBag(2, comm.TopLevelServerNO);
+                delete.MessageData.Add(new UiObjectIdentity(UiClassID.Operator, id));
+                deletes.Add(delete);
+            }
+            List<UiMessageBag> replies = new List<UiMessageBag>();
+            ManualResetEvent done = new ManualResetEvent(false);
+            comm.SendMessageBagInSequence(deletes, (c, reply, request) => replies.Add(reply), isContinueWhenFailed, () => done.Set());
+            Assert.True(done.WaitOne(5000));
+            Assert.Equal(expectedReplies, replies.Count);
+            Assert.Equal(ResponseError.ErrorCode_ObjectNotExist, replies[0].Head.ErrorCode);
+            comm.Close();
+        }
+
         [Fact]
         public void WrongPasswordIsRefused()
         {
