@@ -100,6 +100,12 @@ namespace Core.Tests
             Assert.Equal("kWh", copy.Unit);
             Assert.Equal(8, copy.ParentDeviceID);
             Assert.Equal(bytes, copy.ToBytes());
+            // a display type sends the text through 006's converter, which without 005's
+            // assembly next to it gives the plain number
+            copy.DataType = (int)SyvoRo.DevicePointConverterLib.DevicePointDisplayFormat.Version;
+            string text = null;
+            Assert.True(copy.GetValueDesc(ref text));
+            Assert.Equal("1234", text);
         }
 
         [Fact]
@@ -109,6 +115,40 @@ namespace Core.Tests
             // a class with no wrapper of its own gets its nearest registered parent's
             Assert.IsType<UiAnalogPoint>(UiNameObject.CreateObject(UiClassID.UiAnalogLimitPoint));
             Assert.IsType<UiNameObject>(UiNameObject.CreateObject((UiClassID)987654));
+        }
+
+        [Fact]
+        public unsafe void SaveDataReportsLengthFirstAndCutBytesGiveNoObject()
+        {
+            UiNameObject obj = UiNameObject.CreateObject(UiClassID.AreaGroup);
+            obj.Id = 5;
+            int size = 0;
+            Assert.Equal(0, obj.SaveData(IntPtr.Zero, ref size));
+            Assert.True(size > 0);
+            byte[] buffer = new byte[size];
+            fixed (byte* p = buffer)
+            {
+                Assert.Equal(size, obj.SaveData(new IntPtr(p), ref size));
+                Assert.Equal(5, UiNameObject.CreateObject(new IntPtr(p), size, UiObjectSaveMode.All).Id);
+                Assert.Null(UiNameObject.CreateObject(new IntPtr(p), size - 1, UiObjectSaveMode.All));
+            }
+        }
+
+        [Fact]
+        public void AlarmRecordLoadsBackAndCutRecordIsRefused()
+        {
+            UiAlarm alarm = new UiAlarm { ID = 99, AlarmClass = 6, Level = 2, Status = UiAlarm.StatusConfirmed, Desc = "door" };
+            alarm.Param[4] = 3;
+            byte[] bytes = alarm.ToBytes();
+
+            UiAlarm copy = new UiAlarm();
+            Assert.True(copy.LoadData(bytes));
+            Assert.Equal(99UL, copy.ID);
+            Assert.Equal("door", copy.Desc);
+            Assert.True(copy.IsConfirmed());
+            Assert.False(copy.IsCleared());
+            Assert.Equal(3, copy.GetAlarmInfo().Param[4]);
+            Assert.False(new UiAlarm().LoadData(bytes[..^1]));
         }
     }
 }
