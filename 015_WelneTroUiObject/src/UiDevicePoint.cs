@@ -91,12 +91,6 @@ namespace WelneTro.UiObject
             set { if (this.m_pDevicePoint != null) ATL.CString.Set(&this.m_pDevicePoint->m_strFormat, value); }
         }
 
-        public unsafe string Unit
-        {
-            get { return (this.m_pDevicePoint == null) ? string.Empty : ATL.CString.Get(&this.m_pDevicePoint->m_strUnit); }
-            set { if (this.m_pDevicePoint != null) ATL.CString.Set(&this.m_pDevicePoint->m_strUnit, value); }
-        }
-
         public unsafe string SaveToDBCondition
         {
             get { return (this.m_pDevicePoint == null) ? string.Empty : ATL.CString.Get(&this.m_pDevicePoint->m_strSaveToDBCondition); }

@@ -97,15 +97,6 @@ namespace WelneTro.UiObject
       get { return *((int*) (this.m_pComDevice + 0x160)); }
       set { *((int*) (this.m_pComDevice + 0x160)) = value; }
     }
-
-    /// <summary>
-    /// The same model id as ComDeviceType.
-    /// </summary>
-    public int DeviceType
-    {
-      get { return this.ComDeviceType; }
-      set { this.ComDeviceType = value; }
-    }
   }
 
   /// <summary>

@@ -90,14 +90,14 @@ namespace Core.Tests
             UiNumericPoint point = (UiNumericPoint)UiNameObject.CreateObject(UiClassID.NumericPoint);
             point.ParentDeviceID = 8;
             point.Index = 4;
-            point.Unit = "kWh";
+            point.Format = "2";
             Assert.True(point.SetValue(BitConverter.GetBytes(1234)));
             byte[] bytes = point.ToBytes();
 
             UiNumericPoint copy = Assert.IsType<UiNumericPoint>(UiNameObject.CreateObject(bytes));
             Assert.Equal(1234, copy.Value);
             Assert.Equal("1234", copy.ValueString);
-            Assert.Equal("kWh", copy.Unit);
+            Assert.Equal("2", copy.Format);
             Assert.Equal(8, copy.ParentDeviceID);
             Assert.Equal(bytes, copy.ToBytes());
             // a display type sends the text through 006's converter, which without 005's
