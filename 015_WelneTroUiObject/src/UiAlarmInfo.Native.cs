@@ -12,16 +12,6 @@ namespace WelneTro.UiObject
             Dispose(false);
         }
 
-        public unsafe int AlarmClass
-        {
-            get { return m_pAlarmInfo->nAlarmClass; }
-        }
-
-        public unsafe int Level
-        {
-            get { return m_pAlarmInfo->nLevel; }
-        }
-
         /// <summary>
         /// A copy of the alarm's parameters.
         /// </summary>
