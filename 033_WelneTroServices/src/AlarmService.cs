@@ -338,10 +338,8 @@ namespace WelneTro.Services
                 }
 
                 bool NewAlarm = false;
-                // Level counters and the class, area, condition and card statistics below go up
-                // only on a first add. A repeated ID bumps the level lists again but not those
-                // counters. RemoveAlarm takes each away once, so re-adding the same ID leaves the
-                // level lists above the true count.
+                // Level counters, level lists and the class, area, condition and card statistics
+                // below go up only on a first add, since RemoveAlarm takes each away once.
                 if (!alarmObjectSet.ContainsKey(alarmObject.ID)) //This is a new alarm/event record
                 {
                     alarmObjectSet.Add(alarmObject.ID, alarmObject);
@@ -379,17 +377,18 @@ namespace WelneTro.Services
                     }
                 }
 
-                // Save alarm level
-                AddAlarmLevel(m_alarmAllLevelList, topLevelServerId, alarmObject.Level);
+                // Save alarm level; an alarm already stored is counted once, as RemoveAlarm takes it away once
+                if (NewAlarm)
+                    AddAlarmLevel(m_alarmAllLevelList, topLevelServerId, alarmObject.Level);
 
                 // Unconfirmed and uncleared entries are counted from the alarm's state at add
                 // time. Later changes to that state are not reflected in these lists.
-                if (!alarmObject.IsConfirmed())
+                if (NewAlarm && !alarmObject.IsConfirmed())
                 {
                     AddAlarmLevel(m_alarmUnconfirmedLevelList, topLevelServerId, alarmObject.Level);
                 }
 
-                if (!alarmObject.IsCleared())
+                if (NewAlarm && !alarmObject.IsCleared())
                 {
                     AddAlarmLevel(m_alarmUnendLevelList, topLevelServerId, alarmObject.Level);
                 }
@@ -422,14 +421,15 @@ namespace WelneTro.Services
                 }
 
                 // Device level lists mirror the server level lists but are split per AlarmSource.
-                AddDeviceAlarmLevel(m_deviceAlarmLevelList, alarmObject.AlarmSource, topLevelServerId, alarmObject.Level);
+                if (NewAlarm)
+                    AddDeviceAlarmLevel(m_deviceAlarmLevelList, alarmObject.AlarmSource, topLevelServerId, alarmObject.Level);
 
-                if (!alarmObject.IsConfirmed())
+                if (NewAlarm && !alarmObject.IsConfirmed())
                 {
                     AddDeviceAlarmLevel(m_deviceAlarmUnconfirmedLevelList, alarmObject.AlarmSource, topLevelServerId, alarmObject.Level);
                 }
 
-                if (!alarmObject.IsCleared())
+                if (NewAlarm && !alarmObject.IsCleared())
                 {
                     AddDeviceAlarmLevel(m_deviceAlarmUnendLevelList, alarmObject.AlarmSource, topLevelServerId, alarmObject.Level);
                 }
