@@ -41,6 +41,6 @@ namespace WelneTro.Alarm.AlarmEventsList
 
     public enum GlobalAlarmLevel
     {
-        UnKnown = AlarmLevel.LevelUnkown,
+        UnKnown = (int)AlarmLevel.LevelUnkown,
     }
 }
