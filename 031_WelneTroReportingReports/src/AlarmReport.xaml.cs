@@ -120,7 +120,7 @@ namespace WelneTro.Reporting.Reports
                 sbCommandText.Append(" and nLinkageDeviceID = '" + m_DeviceId + "'");
             }
 
-            UiMessageBag bagMessage = new UiMessageBag((long)NetMessageIndex.MSG_LocalServer_DynamicSQL_ReadReq, m_ServerNO, MsgProperty.None);
+            UiMessageBag bagMessage = new UiMessageBag((int)NetMessageIndex.MSG_LocalServer_DynamicSQL_ReadReq, m_ServerNO, MsgProperty.None);
             bagMessage.MessageData = new List<object>();
             ((List<object>)bagMessage.MessageData).Add(sbCommandText.ToString());
 
