@@ -111,7 +111,10 @@ namespace Core.Tests
         [Fact]
         public void CreateObjectGivesRegisteredSubclassOrBase()
         {
-            Assert.IsType<UiAnalogPoint>(UiNameObject.CreateObject(UiClassID.AnalogPoint));
+            UiNameObject point = UiNameObject.CreateObject(UiClassID.AnalogPoint);
+            Assert.IsType<UiAnalogPoint>(point);
+            // not saved yet
+            Assert.Equal(-1, point.Id);
             // a class with no wrapper of its own gets its nearest registered parent's
             Assert.IsType<UiAnalogPoint>(UiNameObject.CreateObject(UiClassID.UiAnalogLimitPoint));
             Assert.IsType<UiNameObject>(UiNameObject.CreateObject((UiClassID)987654));

@@ -89,6 +89,8 @@ public unsafe struct CNameObject
         CNameObject* pObject = (CNameObject*)NativeMemory.AlignedAlloc(BlockSize, BlockSize);
         new Span<byte>(pObject, BlockSize).Clear();
         pObject->m_nClassId = nClassId;
+        // A new object has no id until the server saves it (-1).
+        pObject->m_nId = uint.MaxValue;
         pObject->m_nSaveMode = (uint)UiObjectSaveMode.ObjectSaveDataMaskAll;
         pObject->m_hData = GCHandle.ToIntPtr(GCHandle.Alloc(new CNameObjectData()));
         return pObject;
