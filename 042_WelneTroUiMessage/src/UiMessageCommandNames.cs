@@ -128,27 +128,6 @@ namespace WelneTro.UiMessage
         public const int C_S_GET_CLASS_OBJ_REQ = UiMsgID.MSG_0x0000000C;
     }
 
-    public static class UiMessageCmdID
-    {
-        public const int UiMessageCmdID_0xA002 = 0xA002;
-        public const int UiMessageCmdID_0x80001 = UiMsgID.MSG_0x00080001;
-        public const int UiMessageCmdID_0xEF001 = UiMsgID.MSG_0x000EF001;
-        public const int UiMessageCmdID_0xEF005 = 0x000EF005;
-        public const int UiMessageCmdID_0xEF00A = 0x000EF00A;
-        public const int UiMessageCmdID_0xEF00B = 0x000EF00B;
-        public const int UiMessageCmdID_0xEF00D = 0x000EF00D;
-        public const int UiMessageCmdID_0xEF0E1 = 0x000EF0E1;
-        public const int UiMessageCmdID_0xEF0E2 = 0x000EF0E2;
-        public const int UiMessageCmdID_0xEF0E3 = 0x000EF0E3;
-    }
-
-    public static class UI_MESSAGE_ID
-    {
-        public const int UIMSGID_DEVICE_ACTION_CALL = UiMsgID.MSG_0x00030003;
-        public const int UIMSGID_USER_LOGIN_REQ_AND_PROC_SERVER = UiMsgID.MSG_0x00050001;
-        public const int UIMSGID_USER_CHANGE_SHIFT = UiMsgID.MSG_0x00050009;
-    }
-
     public static class WorkStationMsgId
     {
         public const int PREDEFINED_GROUP_GET_CELLS = UiMsgID.MSG_0x000A0007;
