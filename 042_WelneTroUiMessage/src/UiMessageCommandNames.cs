@@ -128,6 +128,11 @@ namespace WelneTro.UiMessage
         public const int C_S_GET_CLASS_OBJ_REQ = UiMsgID.MSG_0x0000000C;
     }
 
+    public static class UiMessageCmd
+    {
+        public const int SubObjectsValueReport = UiMsgID.MSG_0x0002F005;
+    }
+
     public static class WorkStationMsgId
     {
         public const int PREDEFINED_GROUP_GET_CELLS = UiMsgID.MSG_0x000A0007;
