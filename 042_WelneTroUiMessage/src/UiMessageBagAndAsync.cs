@@ -77,7 +77,11 @@ namespace WelneTro.UiMessage
         /// <summary>
         /// 已登录, 可以收发业务消息
         /// </summary>
-        Connected = InitDataLoaded
+        Connected = InitDataLoaded,
+        /// <summary>
+        /// 连接已关闭
+        /// </summary>
+        Closed = Disconnect
     }
 
     /// <summary>
