@@ -86,7 +86,7 @@ namespace VCom.Windows
         /// of all others when <paramref name="topmost"/>; <paramref name="stateChanged"/> is called once
         /// it has closed.
         /// </summary>
-        public void ShowDialog(EventHandler<UiWindowStateChangedEventArgs> stateChanged, bool showInTaskbar, bool topmost)
+        public void ShowDialog(EventHandler<UiWindowStateChangedEventArgs> stateChanged, bool showInTaskbar, bool topmost = false)
         {
             m_StateChanged = stateChanged;
             ShowInTaskbar = showInTaskbar;

@@ -64,6 +64,11 @@ namespace VCom.Windows
             ShowDialog(text, caption, UiMessageIcons.None, buttons, treatment);
         }
 
+        public static void ShowDialog(string text, string caption, DialogButtonStyle buttons)
+        {
+            ShowDialog(text, caption, UiMessageIcons.None, (UiMessageButtons)buttons, null);
+        }
+
         /// <summary>
         /// Shows the box modally on the UI thread; a box closed without a button gives Cancel
         /// (No for Yes/No).
