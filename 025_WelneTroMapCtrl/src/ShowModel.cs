@@ -89,6 +89,38 @@ namespace WelneTro.MapCtrl
         /// <summary>
         /// 表格项
         /// </summary>
-        MapTableItem
+        MapTableItem,
+        /// <summary>
+        /// 编辑GIF单元（不移动子单元）
+        /// </summary>
+        GifEditModel,
+        /// <summary>
+        /// 在人员项上绘制标签（由编辑窗口处理鼠标）
+        /// </summary>
+        DrawCell,
+
+        /// <summary>
+        /// 运行展示：不用绘图工具（由 MapCtrlEx 平移），心跳跳动，饼图显示
+        /// </summary>
+        Operating,
+        Back = Operating,
+        Background = Operating,
+        LiveShow = Operating,
+        ShowModel_Run = Operating,
+        DeviceMapModel = Operating,
+        /// <summary>
+        /// 拖动即平移画布（MapCtrlEx），不用绘图工具
+        /// </summary>
+        Edit,
+        /// <summary>
+        /// 编辑全部项；与编辑个体项相同
+        /// </summary>
+        All = EditItemModel,
+        SHOW_ALL = EditItemModel,
+        Middle = EditItemModel,
+        /// <summary>
+        /// 绘制人员区域
+        /// </summary>
+        DrwaPersonArea = MapPersonArea
     }
 }

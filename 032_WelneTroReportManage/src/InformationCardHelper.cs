@@ -7,10 +7,7 @@ using System.Xml.Linq;
 using System.Collections.ObjectModel;
 using WelneTro.Services;
 using WelneTro.Utility.MultiLanguage;
-using SyvoRo.Data.ReportTemplateManage;
-using SyvoRo.Common;
 using VCom.Windows;
-using SyvoRo.ExceptionLogging;
 using WelneTro.Utility;
 
 namespace WelneTro.ReportManage
@@ -379,6 +376,10 @@ namespace WelneTro.ReportManage
                         XmlNode libraryName = doc.CreateElement("LibraryName");
                         libraryName.InnerText = reportItem.LibraryName.ToString();
                         button.AppendChild(libraryName);
+
+                        XmlNode parentLibraryName = doc.CreateElement("ParentLibraryName");
+                        parentLibraryName.InnerText = reportItem.ParentLibraryName;
+                        button.AppendChild(parentLibraryName);
 
                         //模板文件路径
                         XmlNode templatePath = doc.CreateElement("TemplatePath");
