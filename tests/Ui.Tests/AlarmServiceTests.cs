@@ -1,0 +1,43 @@
+using WelneTro.Services;
+using WelneTro.UiObject;
+using Xunit;
+
+namespace Ui.Tests
+{
+    public class AlarmServiceTests
+    {
+        private static UiAlarm Alarm(ulong id, int level, int device)
+        {
+            return new UiAlarm { ID = id, Level = level, AlarmSource = device, AlarmClass = 4, AreaID = 9 };
+        }
+
+        [Fact]
+        public void CountsFollowAlarmsByLevelAndDeviceAsTheyComeAndGo()
+        {
+            AlarmService alarms = AlarmService.AlarmManager;
+            const int server = 501;
+            int important = alarms.ImportantAlarmCount;
+
+            alarms.AddAlarm(server, Alarm(1, 2, 70));
+            alarms.AddAlarm(server, Alarm(2, 2, 70));
+            alarms.AddAlarm(server, Alarm(3, 3, 71));
+            alarms.AddAlarm(server, Alarm(3, 3, 71));   // the same alarm again counts once in the totals
+
+            Assert.Equal(important + 2, alarms.ImportantAlarmCount);
+            Assert.Equal(2, alarms.GetAlarmLevelCount(server, 70, 2));
+            Assert.Equal(0, alarms.GetAlarmLevelCount(server, 70, 3));
+            Assert.Equal(3, alarms.GetMaxAlarmLevel(71, server));
+            Assert.Equal(2, alarms.GetAlarmsByDeviceId(70, server).Count);
+            Assert.Equal(3, alarms.GetAlarmTotalCountByArea(server, 9));
+
+            alarms.RemoveAlarm(server, 1);
+            alarms.RemoveAlarm(server, 3);
+
+            Assert.Equal(important + 1, alarms.ImportantAlarmCount);
+            Assert.Equal(1, alarms.GetAlarmLevelCount(server, 70, 2));
+            Assert.Equal(-1, alarms.GetMaxAlarmLevel(71, server));
+            Assert.False(alarms.Contains(server, 3));
+            Assert.True(alarms.Contains(server, 2));
+        }
+    }
+}
