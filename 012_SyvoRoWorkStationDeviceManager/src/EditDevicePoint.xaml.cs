@@ -21,7 +21,6 @@ using VCom.Windows;
 using WelneTro.UiMessageWorkStationStruct;
 using WelneTro.Utility.MultiLanguage;
 using SyvoRo.Windows.Controls;
-using WelneTro.Services.HelpService;
 
 namespace SyvoRo.WorkStation.DeviceManager
 {

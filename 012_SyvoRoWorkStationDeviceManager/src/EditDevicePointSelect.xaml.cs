@@ -9,7 +9,6 @@ using WelneTro.Common;
 using WelneTro.CommonLib;
 using WelneTro.MessageCommonStruct;
 using WelneTro.Services;
-using WelneTro.Services.HelpService;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
 using WelneTro.Utility.MultiLanguage;
