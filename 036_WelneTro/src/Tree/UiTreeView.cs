@@ -94,6 +94,18 @@ namespace WelneTro.Tree
         }
 
         /// <summary>
+        /// 勾选或取消一个已显示的节点
+        /// </summary>
+        public void CheckNode(UiTreeDataNode dataNode, bool? isChecked)
+        {
+            UiTreeDataHolder holder;
+            if (TryGetDataHolder(dataNode, out holder))
+            {
+                holder.IsChecked = isChecked;
+            }
+        }
+
+        /// <summary>
         /// 勾选或取消该节点及其所有已显示的子孙, 并更新祖先 (子项不一致时为不确定)
         /// </summary>
         public void CheckNodeInChainEffect(UiTreeDataNode dataNode, bool? isChecked)
