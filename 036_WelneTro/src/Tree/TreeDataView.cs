@@ -239,9 +239,9 @@ namespace WelneTro.Tree
 
             UiTreeNode viewNode = new UiTreeNode(new UiTreeDataHolder(dataNode, this));
             m_viewNodes[dataNode] = viewNode;
-            foreach (UiTreeNode child in children)
+            foreach (UiTreeNode child in Sort(children))
             {
-                InsertSorted(viewNode.Nodes, child);
+                viewNode.Nodes.Add(child);
             }
             return viewNode;
         }
@@ -287,6 +287,18 @@ namespace WelneTro.Tree
             return result;
         }
 
+        /// <summary>
+        /// 按 SortType 稳定排序, 相等时保持数据树中的次序
+        /// </summary>
+        private static List<UiTreeNode> Sort(List<UiTreeNode> nodes)
+        {
+            if (s_sortType == TreeNodeSortType.None)
+            {
+                return nodes;
+            }
+            return new List<UiTreeNode>(System.Linq.Enumerable.OrderBy(nodes, m => m, Comparer<UiTreeNode>.Create(Compare)));
+        }
+
         private static void InsertSorted(ObservableList<UiTreeListNode> nodes, UiTreeNode viewNode)
         {
             int index = nodes.Count;
@@ -319,9 +331,7 @@ namespace WelneTro.Tree
             {
                 return;
             }
-            List<UiTreeNode> sorted = new List<UiTreeNode>(children);
-            // 稳定排序, 相等时保持原来的次序
-            sorted = new List<UiTreeNode>(System.Linq.Enumerable.OrderBy(sorted, m => m, Comparer<UiTreeNode>.Create(Compare)));
+            List<UiTreeNode> sorted = Sort(children);
             for (int i = 0; i < sorted.Count; i++)
             {
                 if (parent.Nodes[i] != sorted[i])
