@@ -327,11 +327,22 @@ namespace WelneTro.Tree
             {
                 Resort(children[i]);
             }
-            if (s_sortType == TreeNodeSortType.None || children.Count < 2)
+            if (children.Count < 2)
             {
                 return;
             }
             List<UiTreeNode> sorted = Sort(children);
+            if (s_sortType == TreeNodeSortType.None)
+            {
+                // 不排序时回到数据树中的次序
+                Dictionary<UiTreeDataNode, int> dataOrder = new Dictionary<UiTreeDataNode, int>();
+                UiTreeDataNode parentData = ((UiTreeNode)parent).DataNode;
+                for (UiTreeDataNode child = parentData.FirstChildNode; child != null; child = child.NextNode)
+                {
+                    dataOrder[child] = dataOrder.Count;
+                }
+                sorted = new List<UiTreeNode>(System.Linq.Enumerable.OrderBy(children, m => dataOrder.TryGetValue(m.DataNode, out int index) ? index : int.MaxValue));
+            }
             for (int i = 0; i < sorted.Count; i++)
             {
                 if (parent.Nodes[i] != sorted[i])
@@ -344,9 +355,15 @@ namespace WelneTro.Tree
 
         private void TreeDataView_SortTypeChanged(object sender, EventArgs e)
         {
+            // 移动节点会清掉焦点, 排完后恢复
+            UiTreeListNode activeNode = ActiveNode;
             foreach (UiTreeListNode root in Nodes)
             {
                 Resort(root);
+            }
+            if (activeNode != null && ActiveNode != activeNode)
+            {
+                ActiveNode = activeNode;
             }
         }
 
@@ -435,9 +452,14 @@ namespace WelneTro.Tree
             UiTreeNode viewNode = GetViewNodeByDataNode(e.DataNode);
             if (viewNode != null && viewNode.ParentListNode != null && s_sortType != TreeNodeSortType.None)
             {
+                UiTreeListNode activeNode = ActiveNode;
                 ObservableList<UiTreeListNode> siblings = viewNode.ParentListNode.Nodes;
                 siblings.Remove(viewNode);
                 InsertSorted(siblings, viewNode);
+                if (activeNode != null && ActiveNode != activeNode)
+                {
+                    ActiveNode = activeNode;
+                }
             }
         }
 
