@@ -87,6 +87,13 @@ namespace SyvoRo.MapControl
                 m_DataObject = objs;
             }
         }
+        /// <summary>
+        /// The handler instance gets the clicked object's class ID and ID as ObjectDatas.
+        /// </summary>
+        public BaseMapMenu(UiServerTcpCommunication tcpComm, UiServerNO serverNo, int classId, int id)
+            : this(tcpComm, serverNo, new object[] { (UiClassID)classId, id })
+        {
+        }
         private object[] m_DataObject;
         /// <summary>
         /// Each "key" element gives an Assembly namespace and a FilePath folder. A duplicate

@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using SyvoRo.Services;
 using VCom.Windows;
 using WelneTro.MessageCommonStruct;
 using WelneTro.Tree;

@@ -15,7 +15,6 @@ using SyvoRo.Data;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
 using WelneTro.Services;
-using SyvoRo.Services;
 using WelneTro.TreeView;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro;

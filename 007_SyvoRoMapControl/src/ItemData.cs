@@ -1,6 +1,5 @@
 using System;
 using WelneTro.MapCtrl;
-using UiMediaObject;
 using System.Windows;
 using System.ComponentModel;
 

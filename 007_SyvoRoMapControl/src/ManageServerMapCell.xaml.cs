@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using WelneTro.UiMessage;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.UiObject;
-using WelneTro.GdiExtensions;
 using VCom.Windows.FolderBrowsers;
 using VCom.Windows.Win32.WinApi;
 using VCom.Windows.UIExtension;
@@ -40,12 +39,12 @@ namespace SyvoRo.MapControl
            }
        }
 
-       public WelneTro.UiObject.UiMJobjectKey ObjectKey
+       public UiMJobjectKey ObjectKey
        {
            get
            {
                // Without a picked item this returns the default key, not an error.
-               if (m_SelectedItem == null) { return default(WelneTro.UiObject.UiMJobjectKey); }
+               if (m_SelectedItem == null) { return default(UiMJobjectKey); }
                return m_SelectedItem.ObjectKey;
            }
        }

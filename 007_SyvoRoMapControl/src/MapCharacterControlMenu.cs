@@ -6,7 +6,6 @@ using WelneTro.Utility.MultiLanguage;
 using SyvoRo.MapControl;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using WelneTro.Maps;
 using WelneTro;
 
 

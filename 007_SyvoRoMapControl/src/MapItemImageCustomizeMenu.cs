@@ -16,7 +16,6 @@ using System.Windows.Media.Imaging;
 using WelneTro.MessageCommonStruct;
 using WelneTro.Common;
 using VCom.Windows.Dialog;
-using WelneTro.PublicInterface;
 
 namespace SyvoRo.MapControl
 {

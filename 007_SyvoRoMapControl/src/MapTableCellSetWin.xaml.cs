@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media;
 using SyvoRo.Windows.Controls;
-using WelneTro.Common.UiFilesHelper;
 using WelneTro.MapCtrl;
 using WelneTro.Services;
 using VCom.Windows;

@@ -1,7 +1,6 @@
 using WelneTro.UiMessage;
 using VCom.Windows;
 using SyvoRo.Data;
-using SyvoRo.Services;
 using WelneTro.UiObject;
 using WelneTro.MessageCommonStruct;
 using WelneTro.Utility.MultiLanguage;
@@ -75,7 +74,7 @@ namespace SyvoRo.MapControl
 
         private void AddUiObject(UiNameObject nameobject)
         {
-            UiMessageBag msg = new UiMessageBag((int)SyvoRo.Services.MessageRouteType.ADD_OR_UPDATE_NAME_OBJECT, m_tcpCom.TopLevelServerNO, MsgProperty.Normal, false);
+            UiMessageBag msg = new UiMessageBag((int)MessageRouteType.ADD_OR_UPDATE_NAME_OBJECT, m_tcpCom.TopLevelServerNO, MsgProperty.Normal, false);
 
             // The invalid identity with id -1 tells ADD_OR_UPDATE_NAME_OBJECT to add rather than
             // update.

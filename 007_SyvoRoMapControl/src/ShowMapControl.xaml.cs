@@ -16,7 +16,6 @@ using System.Windows.Threading;
 using System.Xml;
 using SyvoRo.Data;
 using SyvoRo.Windows.Controls;
-using WelneTro.Common.BaseEnumerateType;
 using WelneTro.MapCtrl;
 using WelneTro.MessageCommonStruct;
 using WelneTro.Services;

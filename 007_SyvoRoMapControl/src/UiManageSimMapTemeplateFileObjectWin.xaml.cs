@@ -2,7 +2,6 @@ using System;
 using WelneTro.UiMessage;
 using VCom.Windows;
 using SyvoRo.Data;
-using SyvoRo.Services;
 using WelneTro.UiObject;
 using WelneTro.MessageCommonStruct;
 using System.Collections.Generic;

@@ -23,7 +23,6 @@ using System.Security.Cryptography;
 using WelneTro.MapCtrl;
 using System.Drawing.Imaging;
 using System.Windows.Controls.Primitives;
-using WelneTro.MapCtrl.Methods;
 namespace WelneTro.MapCtrl
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-using WelneTro.MapCtrl.Methods;
 
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
-using WelneTro.MapCtrl.Methods;
 using System.IO;
 
 namespace WelneTro.MapCtrl

@@ -26,6 +26,11 @@ namespace WelneTro.MapCtrl
         /// </summary>
         public event Action<double> ScaleChange;
 
+        /// <summary>
+        /// 适应地图控件大小后通知：(缩放比例, 控件大小, 地图控件)
+        /// </summary>
+        public event Action<double, Size, MapCtrlEx> DisplayPanelSize;
+
         private ScaleTransform m_ScaleTransform = new ScaleTransform(1.0, 1.0);
         private bool m_IsShowExt;
         private const double AnimationDuration = 0.3;
@@ -186,6 +191,11 @@ namespace WelneTro.MapCtrl
                 // 结束后取消动画并保留最终值，之后仍可直接设置比例
                 ZoomPanAnimationHelper.CancelAnimation(this, ContentScaleProperty);
                 ContentScale = newScale;
+                MapCtrlEx mapCtrl = viewport as MapCtrlEx;
+                if (mapCtrl != null && DisplayPanelSize != null)
+                {
+                    DisplayPanelSize(newScale, new Size(mapCtrl.ActualWidth, mapCtrl.ActualHeight), mapCtrl);
+                }
                 ScrollViewer sv = Scroller;
                 if (sv != null)
                 {

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using WelneTro.MapCtrl;
-using WelneTro.Services.MapCtrl;
 using System.Windows;
 using VCom.Windows;
 using WelneTro.UiMessage;

@@ -1,4 +1,4 @@
-namespace SyvoRo.Services
+namespace SyvoRo.MapControl
 {
     /// <summary>
     /// 名称对象的消息命令号（与 UiMsgID 中的请求号相同）

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 
-namespace WelneTro.MapCtrl.Methods
+namespace WelneTro.MapCtrl
 {
     /// <summary>
     /// 饼图（仪表）扇形：半圆从左侧顺时针经顶部展开，整圆从顶部顺时针展开。
