@@ -11,9 +11,9 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using WelneTro.ReportManage;
 using SyvoRo.Windows.Controls;
-using SyvoRo.Windows.ToolKit;
 using VCom.Windows.Controls;
 using VCom.Windows;
+using DialogResult = VCom.Windows.DialogResult;
 
 using System.Windows.Threading;
 using System.Xml;
@@ -44,6 +44,7 @@ namespace WelneTro.ReportManage
         public ReportArea()
         {
             InitializeComponent();
+            ReportManage.ReportViewChanged += ShowView;
             InformationCardHelper.GetReportTypes();
             InformationCardHelper.GetReportModel();
             InitRecentReport();
@@ -215,7 +216,7 @@ namespace WelneTro.ReportManage
                     keyDoc.Load(keyPath);
                 }
 
-                string typePath = WelneTro.Services.UiServices.Path.WorkStationConfigPath + "\\Report\\ReportRelation.xml";
+                string typePath = WelneTro.Services.UiServices.Path.WorkStationConfigPath + "\\" + ReportManage.FolderName + "\\ReportRelation.xml";
                 XmlDocument typeDoc = new XmlDocument();
                 typeDoc.Load(typePath);
 
