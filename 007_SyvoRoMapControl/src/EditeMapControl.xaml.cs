@@ -157,7 +157,8 @@ namespace SyvoRo.MapControl
         }
 
         /// <summary>
-        /// 把改动的图元（编号头和数据）与删除的图元编号发给服务器，成功后调用 Finish(true)
+        /// 把改动的图元逐个发给服务器（PREDEFINED_GROUP_SAVE_CELLS：地图类型、编号、图元编号头、图元数据），
+        /// 删除的已保存图元以空数据发送；全部成功后调用 Finish(true)
         /// </summary>
         public void SaveMap()
         {
@@ -171,29 +172,24 @@ namespace SyvoRo.MapControl
                 }
                 return;
             }
-            List<List<byte[]>> changes = mMapCtrl.UiMapCanvas.SaveChangeData();
-            List<byte[]> deletes = new List<byte[]>();
+            List<List<byte[]>> cells = mMapCtrl.UiMapCanvas.SaveChangeData();
             foreach (GraphicItem item in m_DeleteItems)
             {
-                deletes.Add(item.GetIndexBytes(false));
+                GraphicItem deleted = item;
+                deleted.DateLength = 0;
+                cells.Add(new List<byte[]>() { deleted.GetIndexBytes(true), new byte[0] });
             }
-            UiMessageBag msg = new UiMessageBag((int)WorkStationMsgId.PREDEFINED_GROUP_SAVE_CELLS, com.TopLevelServerNO, MsgProperty.None, false);
-            msg.MessageData.Add(TabTreeData.ObjectInfo.ObjectClassId);
-            msg.MessageData.Add(TabTreeData.ObjectInfo.Id);
-            msg.MessageData.Add(changes);
-            msg.MessageData.Add(deletes);
             btnSave.IsEnabled = false;
-            com.SendMessageBag(msg, (subcom, responseMsg, requestMsg) =>
+            SaveCell(com, cells, 0);
+        }
+
+        private void SaveCell(UiServerTcpCommunication com, List<List<byte[]>> cells, int index)
+        {
+            if (index >= cells.Count)
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     btnSave.IsEnabled = true;
-                    bool isOk = responseMsg != null && ResultCodeEnumJudgeHelper.IsSucceeded(responseMsg.Head.ErrorCode);
-                    if (!isOk)
-                    {
-                        UiMessageBox.ShowDialog(responseMsg == null ? MultiLanguageHelper.GetMultiLanguage("EditeMapControl.Tips", this) : WelneTro.Utility.MultiLanguage.Services.GetText(responseMsg.Head.ErrorCode));
-                        return;
-                    }
                     foreach (Visual visual in mMapCtrl.UiMapCanvas.Children)
                     {
                         MapItem item = visual as MapItem;
@@ -208,6 +204,25 @@ namespace SyvoRo.MapControl
                         Finish(true);
                     }
                 }));
+                return;
+            }
+            UiMessageBag msg = new UiMessageBag((int)WorkStationMsgId.PREDEFINED_GROUP_SAVE_CELLS, com.TopLevelServerNO, MsgProperty.None, false);
+            msg.MessageData.Add((int)TabTreeData.ObjectInfo.ObjectClassId);
+            msg.MessageData.Add(TabTreeData.ObjectInfo.Id);
+            msg.MessageData.Add(cells[index][0]);
+            msg.MessageData.Add(cells[index][1]);
+            com.SendMessageBag(msg, (subcom, responseMsg, requestMsg) =>
+            {
+                if (responseMsg == null || !ResultCodeEnumJudgeHelper.IsSucceeded(responseMsg.Head.ErrorCode))
+                {
+                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        btnSave.IsEnabled = true;
+                        UiMessageBox.ShowDialog(responseMsg == null ? MultiLanguageHelper.GetMultiLanguage("EditeMapControl.ReadElementError", this) : WelneTro.Utility.MultiLanguage.Services.GetText(responseMsg.Head.ErrorCode));
+                    }));
+                    return;
+                }
+                SaveCell(com, cells, index + 1);
             });
         }
     }
