@@ -2,6 +2,7 @@ using System;
 using SyvoRo.Windows.Controls;
 using WelneTro.UiMessage;
 using WelneTro.Utility.MultiLanguage;
+using WelneTro.Reporting;
 
 namespace WelneTro.ReportManage
 {
