@@ -19,7 +19,6 @@ using WelneTro.UiObject;
 using WelneTro.Utility.MultiLanguage;
 using VCom.Windows;
 using VCom.Windows.Controls;
-using WelneTro.MessageCommonStruct.UiPlatForm;
 using System.IO.Compression;
 using SyvoRo.Data;
 

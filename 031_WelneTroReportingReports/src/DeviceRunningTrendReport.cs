@@ -15,7 +15,6 @@ using WelneTro.MessageCommonStruct;
 using System.Windows;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
-using UiDevice;
 using UiAccess;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.Utility;

@@ -13,12 +13,10 @@ using System.Data;
 using Stimulsoft.Report.Dictionary;
 using WelneTro.Reporting;
 using WelneTro.Utility.MultiLanguage;
-using UiWorkStation;
 using WelneTro.UiObject;
 using SyvoRo.Data;
 using WelneTro.Tree;
 using System.Xml;
-using UiDevice;
 namespace WelneTro.Reporting.Reports
 {
     public class PointValueInfo : BaseReportWindow
