@@ -1,6 +1,6 @@
 namespace SyvoRo.WorkStation.DeviceManager {
     #region Using Directives
-    using SyvoRo.Data.ServerManager;
+    using static SyvoRo.Data.ServerManager;
     using System;
     using System.Collections.Generic;
     using System.Data;

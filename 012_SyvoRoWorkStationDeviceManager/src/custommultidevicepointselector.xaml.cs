@@ -18,7 +18,7 @@ namespace SyvoRo.WorkStation.DeviceManager
     using System.Windows.Markup;
     using System.Windows.Threading;
     using System.Windows.Input;
-    using SyvoRo.Data.ServerManager;
+    using static SyvoRo.Data.ServerManager;
     using WelneTro.UiMessageCommonStruct;
     using SyvoRo.MapControl;
     using SyvoRo.Data;

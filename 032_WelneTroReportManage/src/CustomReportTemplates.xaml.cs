@@ -8,7 +8,7 @@ using VCom.Windows;
 using WelneTro.Services;
 using SyvoRo.Windows.Controls;
 using WelneTro.UiMessage;
-using SyvoRo.Data.ServerManager;
+using static SyvoRo.Data.ServerManager;
 using System.Xml;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
