@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using System.IO;
 using System.Xml.Linq;
 
+using WelneTro;
 using WelneTro.UiMessage;
 using VCom.Windows;
 using WelneTro.DumpHelper;
