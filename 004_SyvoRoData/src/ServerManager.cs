@@ -24,6 +24,7 @@ namespace SyvoRo.Data
         private readonly string m_workStationName;
         private readonly List<UiServerInfo> m_serverInfos = new List<UiServerInfo>();
         private UiTreeData m_treeData;
+        private bool m_isTreeDataCreated;
         private NameObjectConfig m_nameObjectConfig;
 
         public static ServerManager GlobalServerManager { get; private set; }
@@ -60,6 +61,7 @@ namespace SyvoRo.Data
                 if (m_treeData == null)
                 {
                     m_treeData = new UiTreeData(m_workStationName);
+                    m_isTreeDataCreated = true;
                 }
                 return m_treeData;
             }
@@ -132,7 +134,7 @@ namespace SyvoRo.Data
             communication.Close();
             Communications.Remove(communication);
             m_serverInfos.Remove(communication.ServerInfo);
-            if (m_treeData != null)
+            if (m_isTreeDataCreated)
             {
                 RemoveServerNode(communication);
             }
@@ -164,13 +166,13 @@ namespace SyvoRo.Data
                     }
                     break;
                 case 0xF001: // 添加对象的通知: 父对象标识, 新对象
-                    if (m_treeData != null && e.MessageBag.MessageData.Count > 1 && e.MessageBag.MessageData[0] is UiObjectIdentity)
+                    if (m_isTreeDataCreated && e.MessageBag.MessageData.Count > 1 && e.MessageBag.MessageData[0] is UiObjectIdentity)
                     {
                         AddNameObjectNode(e.Communication, (UiObjectIdentity)e.MessageBag.MessageData[0], e.MessageBag.MessageData[1] as UiNameObject);
                     }
                     break;
                 case 0xF003: // 删除对象的通知: 对象标识
-                    if (m_treeData != null && e.MessageBag.MessageData.Count > 0 && e.MessageBag.MessageData[0] is UiObjectIdentity)
+                    if (m_isTreeDataCreated && e.MessageBag.MessageData.Count > 0 && e.MessageBag.MessageData[0] is UiObjectIdentity)
                     {
                         RemoveNameObjectNodes(e.Communication, (UiObjectIdentity)e.MessageBag.MessageData[0]);
                     }
