@@ -90,25 +90,68 @@ namespace Core.Tests
             UiNumericPoint point = (UiNumericPoint)UiNameObject.CreateObject(UiClassID.NumericPoint);
             point.ParentDeviceID = 8;
             point.Index = 4;
-            point.Unit = "kWh";
+            point.Format = "2";
             Assert.True(point.SetValue(BitConverter.GetBytes(1234)));
             byte[] bytes = point.ToBytes();
 
             UiNumericPoint copy = Assert.IsType<UiNumericPoint>(UiNameObject.CreateObject(bytes));
             Assert.Equal(1234, copy.Value);
             Assert.Equal("1234", copy.ValueString);
-            Assert.Equal("kWh", copy.Unit);
+            Assert.Equal("2", copy.Format);
             Assert.Equal(8, copy.ParentDeviceID);
             Assert.Equal(bytes, copy.ToBytes());
+            // a display type sends the text through 006's converter, which without 005's
+            // assembly next to it gives the plain number
+            copy.DataType = (int)SyvoRo.DevicePointConverterLib.DevicePointDisplayFormat.Version;
+            string text = null;
+            Assert.True(copy.GetValueDesc(ref text));
+            Assert.Equal("1234", text);
         }
 
         [Fact]
         public void CreateObjectGivesRegisteredSubclassOrBase()
         {
-            Assert.IsType<UiAnalogPoint>(UiNameObject.CreateObject(UiClassID.AnalogPoint));
+            UiNameObject point = UiNameObject.CreateObject(UiClassID.AnalogPoint);
+            Assert.IsType<UiAnalogPoint>(point);
+            // not saved yet
+            Assert.Equal(-1, point.Id);
             // a class with no wrapper of its own gets its nearest registered parent's
             Assert.IsType<UiAnalogPoint>(UiNameObject.CreateObject(UiClassID.UiAnalogLimitPoint));
             Assert.IsType<UiNameObject>(UiNameObject.CreateObject((UiClassID)987654));
+        }
+
+        [Fact]
+        public unsafe void SaveDataReportsLengthFirstAndCutBytesGiveNoObject()
+        {
+            UiNameObject obj = UiNameObject.CreateObject(UiClassID.AreaGroup);
+            obj.Id = 5;
+            int size = 0;
+            Assert.Equal(0, obj.SaveData(IntPtr.Zero, ref size));
+            Assert.True(size > 0);
+            byte[] buffer = new byte[size];
+            fixed (byte* p = buffer)
+            {
+                Assert.Equal(size, obj.SaveData(new IntPtr(p), ref size));
+                Assert.Equal(5, UiNameObject.CreateObject(new IntPtr(p), size, UiObjectSaveMode.All).Id);
+                Assert.Null(UiNameObject.CreateObject(new IntPtr(p), size - 1, UiObjectSaveMode.All));
+            }
+        }
+
+        [Fact]
+        public void AlarmRecordLoadsBackAndCutRecordIsRefused()
+        {
+            UiAlarm alarm = new UiAlarm { ID = 99, AlarmClass = 6, Level = 2, Status = UiAlarm.StatusConfirmed, Desc = "door" };
+            alarm.Param[4] = 3;
+            byte[] bytes = alarm.ToBytes();
+
+            UiAlarm copy = new UiAlarm();
+            Assert.True(copy.LoadData(bytes));
+            Assert.Equal(99UL, copy.ID);
+            Assert.Equal("door", copy.Desc);
+            Assert.True(copy.IsConfirmed());
+            Assert.False(copy.IsCleared());
+            Assert.Equal(3, copy.GetAlarmInfo().Param[4]);
+            Assert.False(new UiAlarm().LoadData(bytes[..^1]));
         }
     }
 }
