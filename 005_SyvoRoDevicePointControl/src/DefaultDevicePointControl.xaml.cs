@@ -1,12 +1,9 @@
-using SyvoRo.DevicePointControl.DevicePointParams;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using UiDevice;
-using WelneTro.Configuration.Options;
 using WelneTro.UiObject;
 using VCom.Windows;
 using VCom.Windows.Controls.Editor;

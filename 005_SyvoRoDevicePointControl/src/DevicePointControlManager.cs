@@ -2,7 +2,6 @@ using SyvoRo.DevicePointConverterLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
 using System.Text;
 using System.Windows.Controls;
 using WelneTro.MessageCommonStruct;
@@ -83,7 +82,7 @@ namespace SyvoRo.DevicePointControl
                     switch (showType)
                     {
                         //点是枚举值类型
-                        case DevicePointDisplayFormat.NORMAL:
+                        case DevicePointDisplayFormat.Default:
                             // A NORMAL numeric point with a non-empty Values list is edited as a
                             // selection; with no list it falls back to free number entry.
                             if (numericPoint.Values != null && numericPoint.Values.Count > 0)
@@ -195,7 +194,7 @@ namespace SyvoRo.DevicePointControl
             // count, parameter bytes, then an empty value buffer.
             UiMessageBag bag = new UiMessageBag(131075, communication.TopLevelServerNO);
             bag.MessageData.Add(devicePoint.ParentDeviceID);
-            bag.MessageData.Add(ModbusDeviceAction.MODBUS_ACTON_SET_DEVICE_POINT_VALUE);//设置点值 
+            bag.MessageData.Add(ModbusDeviceAction.ModbusDeviceDevicePointSet);//设置点值 
 
             bag.MessageData.Add(1);//默认行业只有一个
             bag.MessageData.Add(actionParam);//设置点的点

@@ -1,4 +1,3 @@
-using SyvoRo.DevicePointControl.DevicePointParams;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -25,7 +25,7 @@ namespace SyvoRo.DevicePointControl
                         result = DeviceDataParse.UIntToIPString((uint)devicePointValue);
                         break;
 
-                    case DevicePointDisplayFormat.SELECT:
+                    case DevicePointDisplayFormat.Model:
                         string value = DeviceModelManager.Single.GetDeviceModelString(devicePointValue);
                         //TASK633 下拉框数据采用设备ID/模块ID 
                         if (!String.IsNullOrEmpty(value) && value != devicePointValue.ToString())
@@ -56,7 +56,7 @@ namespace SyvoRo.DevicePointControl
                         }
                         break;
 
-                    case DevicePointDisplayFormat.VERSION:
+                    case DevicePointDisplayFormat.Version:
                         // Parsing the decimal string to UInt16 throws for values outside 0..65535.
                         // The catch then keeps the plain number.
                         result = DeviceDataParse.UShortToVersionString(Convert.ToUInt16(devicePointValue.ToString()));
