@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using WelneTro.BaseProcessIsolationManage;
 using WelneTro.BaseProcessIsolationMessage;
+using WelneTro.Services;
 namespace WelneTro.TTSVoiceManager
 {
     /// <summary>
@@ -279,8 +280,7 @@ namespace WelneTro.TTSVoiceManager
         {
             // A missing file, a missing element or a value that does not parse as an integer
             // leaves the field default; a load error is only logged.
-            // The Config folder next to the program, as UiServices.Path.ConfigPath gives it.
-            string filepath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "TTSSetting.xml");
+            string filepath = Path.Combine(UiServices.Path.ConfigPath, "TTSSetting.xml");
             if (File.Exists(filepath))
             {
                 try
