@@ -239,9 +239,9 @@ namespace WelneTro.Tree
 
             UiTreeNode viewNode = new UiTreeNode(new UiTreeDataHolder(dataNode, this));
             m_viewNodes[dataNode] = viewNode;
-            foreach (UiTreeNode child in children)
+            foreach (UiTreeNode child in Sort(children))
             {
-                InsertSorted(viewNode.Nodes, child);
+                viewNode.Nodes.Add(child);
             }
             return viewNode;
         }
@@ -287,6 +287,18 @@ namespace WelneTro.Tree
             return result;
         }
 
+        /// <summary>
+        /// 按 SortType 稳定排序, 相等时保持数据树中的次序
+        /// </summary>
+        private static List<UiTreeNode> Sort(List<UiTreeNode> nodes)
+        {
+            if (s_sortType == TreeNodeSortType.None)
+            {
+                return nodes;
+            }
+            return new List<UiTreeNode>(System.Linq.Enumerable.OrderBy(nodes, m => m, Comparer<UiTreeNode>.Create(Compare)));
+        }
+
         private static void InsertSorted(ObservableList<UiTreeListNode> nodes, UiTreeNode viewNode)
         {
             int index = nodes.Count;
@@ -315,13 +327,22 @@ namespace WelneTro.Tree
             {
                 Resort(children[i]);
             }
-            if (s_sortType == TreeNodeSortType.None || children.Count < 2)
+            if (children.Count < 2)
             {
                 return;
             }
-            List<UiTreeNode> sorted = new List<UiTreeNode>(children);
-            // 稳定排序, 相等时保持原来的次序
-            sorted = new List<UiTreeNode>(System.Linq.Enumerable.OrderBy(sorted, m => m, Comparer<UiTreeNode>.Create(Compare)));
+            List<UiTreeNode> sorted = Sort(children);
+            if (s_sortType == TreeNodeSortType.None)
+            {
+                // 不排序时回到数据树中的次序
+                Dictionary<UiTreeDataNode, int> dataOrder = new Dictionary<UiTreeDataNode, int>();
+                UiTreeDataNode parentData = ((UiTreeNode)parent).DataNode;
+                for (UiTreeDataNode child = parentData.FirstChildNode; child != null; child = child.NextNode)
+                {
+                    dataOrder[child] = dataOrder.Count;
+                }
+                sorted = new List<UiTreeNode>(System.Linq.Enumerable.OrderBy(children, m => dataOrder.TryGetValue(m.DataNode, out int index) ? index : int.MaxValue));
+            }
             for (int i = 0; i < sorted.Count; i++)
             {
                 if (parent.Nodes[i] != sorted[i])
@@ -334,9 +355,15 @@ namespace WelneTro.Tree
 
         private void TreeDataView_SortTypeChanged(object sender, EventArgs e)
         {
+            // 移动节点会清掉焦点, 排完后恢复
+            UiTreeListNode activeNode = ActiveNode;
             foreach (UiTreeListNode root in Nodes)
             {
                 Resort(root);
+            }
+            if (activeNode != null && ActiveNode != activeNode)
+            {
+                ActiveNode = activeNode;
             }
         }
 
@@ -425,9 +452,14 @@ namespace WelneTro.Tree
             UiTreeNode viewNode = GetViewNodeByDataNode(e.DataNode);
             if (viewNode != null && viewNode.ParentListNode != null && s_sortType != TreeNodeSortType.None)
             {
+                UiTreeListNode activeNode = ActiveNode;
                 ObservableList<UiTreeListNode> siblings = viewNode.ParentListNode.Nodes;
                 siblings.Remove(viewNode);
                 InsertSorted(siblings, viewNode);
+                if (activeNode != null && ActiveNode != activeNode)
+                {
+                    ActiveNode = activeNode;
+                }
             }
         }
 
