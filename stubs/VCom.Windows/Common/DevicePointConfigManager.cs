@@ -14,7 +14,9 @@ namespace VCom.Windows.Common
     {
         public int ModelId { get; set; }
         public string Name { get; set; }
+        /// <summary>Full path of the point relation file (.xml).</summary>
         public string RelationFile { get; set; }
+        /// <summary>Full path of the point list file (.xls).</summary>
         public string DevicePointFile { get; set; }
         public int VersionPoint { get; set; }
         public int SubAddressOffset { get; set; }
@@ -98,7 +100,7 @@ namespace VCom.Windows.Common
             {
                 return list;
             }
-            string file = Path.Combine(ConfigFolder, info.RelationFile);
+            string file = info.RelationFile;
             if (!File.Exists(file))
             {
                 return list;
@@ -152,8 +154,8 @@ namespace VCom.Windows.Common
                 var info = new DevicePointConfigInfo();
                 info.ModelId = GetInt(node, "Model");
                 info.Name = (string)node.Attribute("Name") ?? "";
-                info.RelationFile = (string)node.Attribute("RelationFile") ?? "";
-                info.DevicePointFile = (string)node.Attribute("DevicePointFile") ?? "";
+                info.RelationFile = FullPath((string)node.Attribute("RelationFile"));
+                info.DevicePointFile = FullPath((string)node.Attribute("DevicePointFile"));
                 info.VersionPoint = GetInt(node, "VersionPoint");
                 info.SubAddressOffset = GetInt(node, "SubAddressOffset");
                 info.WriteProtectionAddress = GetInt(node, "WriteProtectionAddress");
@@ -167,6 +169,12 @@ namespace VCom.Windows.Common
             }
             m_Infos = infos;
             m_LoadedTime = time;
+        }
+
+        /// <summary>A file the config names, as a path in the config folder; empty when none is named.</summary>
+        string FullPath(string fileName)
+        {
+            return string.IsNullOrEmpty(fileName) ? "" : Path.Combine(ConfigFolder, fileName);
         }
 
         /// <summary>"0A 0B", "0x0A,0x0B" or "0A0B" as bytes; null when empty or not hex.</summary>

@@ -145,6 +145,17 @@ namespace VCom.Windows
             }
         }
 
+        /// <summary>Shows the current page again with the wizard's object (after the object has changed).</summary>
+        protected void ReEnterPage()
+        {
+            if (m_CurrentIndex >= 0)
+            {
+                int index = m_CurrentIndex;
+                m_CurrentIndex = -1;
+                GoTo(index, false);
+            }
+        }
+
         void GoTo(int index, bool exitCurrent)
         {
             if (index < 0 || index >= m_Pages.Count)
