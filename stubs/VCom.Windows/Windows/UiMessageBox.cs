@@ -10,6 +10,12 @@ namespace VCom.Windows
         /// <summary>Called with the button the user chose, after the box has closed.</summary>
         public delegate void OKAndCanelEvenTreatment(DialogResult result);
 
+        /// <summary>An empty box, for the caller's own content.</summary>
+        public UiMessageBox()
+        {
+            SizeToContent = SizeToContent.WidthAndHeight;
+        }
+
         UiMessageBox(string text, string caption, UiMessageIcons icon, UiMessageButtons buttons)
         {
             Header = string.IsNullOrEmpty(caption) ? (icon == UiMessageIcons.None ? "" : icon.ToString()) : caption;
