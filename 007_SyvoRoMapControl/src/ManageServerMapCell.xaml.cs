@@ -8,9 +8,6 @@ using System.Collections.ObjectModel;
 using WelneTro.UiMessage;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.UiObject;
-using VCom.Windows.FolderBrowsers;
-using VCom.Windows.Win32.WinApi;
-using VCom.Windows.UIExtension;
 using WelneTro;
 
 namespace SyvoRo.MapControl

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VCom.Windows.Controls.Editor.Base;
 using UiAccess;
 using WelneTro.MapCtrl;
 using VCom.Windows.Dialog;
@@ -9,8 +8,6 @@ using WelneTro.UiObject;
 using WelneTro.Services;
 using WelneTro.MessageCommonStruct;
 using System.Windows.Input;
-using VCom.Windows.Interface;
-using VCom.Windows.Framework;
 using System.Windows;
 using WelneTro.Tree;
 using WelneTro.Utility.MultiLanguage;
