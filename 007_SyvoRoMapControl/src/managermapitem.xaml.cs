@@ -147,7 +147,7 @@ namespace SyvoRo.MapControl
 
             NameObjectSelectDialog selctdialog = new NameObjectSelectDialog();
             selctdialog.Selector.FilterForLoadData = new FilterItem[]
-                { new FilterItem() { ClassaID = (long)UiClassID.Device, IsControlSubs = true, Enable = true } };
+                { new FilterItem() { ClassaID = (int)UiClassID.Device, IsControlSubs = true, Enable = true } };
             selctdialog.Selector.MultiSelect = false;
             selctdialog.ShowDialog(new EventHandler<UiWindowStateChangedEventArgs>(
                 (obj, even) =>
