@@ -293,8 +293,8 @@ namespace SyvoRo.MapControl
             if (e.MessageBag.CmdID == UiMessageCmd.SubObjectsValueReport && (e.MessageBag.MessageData as IList).Count > 2)
             {
                 List<UiObjectIdentity> listKey = new List<UiObjectIdentity>();
-                List<UiMessageDeviceStruct.DevicePoint> subobjectKeys = (e.MessageBag.MessageData as IList)[2] as List<UiMessageDeviceStruct.DevicePoint>;
-                foreach (UiMessageDeviceStruct.DevicePoint subobjectkey in subobjectKeys)
+                List<WelneTro.UiMessageDeviceStruct.DevicePoint> subobjectKeys = (e.MessageBag.MessageData as IList)[2] as List<WelneTro.UiMessageDeviceStruct.DevicePoint>;
+                foreach (WelneTro.UiMessageDeviceStruct.DevicePoint subobjectkey in subobjectKeys)
                 {
                     try
                     {
