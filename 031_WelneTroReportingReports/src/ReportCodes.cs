@@ -34,3 +34,16 @@ namespace WelneTro.Reporting.Reports
         MSG_LocalServer_DynamicSQL_ReadReq = UiMsgID.MSG_0x00080001,
     }
 }
+
+namespace WelneTro.Reporting.Reports
+{
+    /// <summary>
+    /// Kind of alarm report, which picks its template.
+    /// </summary>
+    public enum AlarmReportType
+    {
+        AlarmReportType_Normal,
+        AlarmReportType_SystemAlarmReport,
+        AlarmReportType_StatisticalReport,
+    }
+}
