@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Media;
 using SyvoRo.Windows.Controls;
-using SyvoRo.Windows.ExtendPropertyGrid;
 using WelneTro.Alarm.AlarmEventsList.Utility;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.Utility.SoundManage;

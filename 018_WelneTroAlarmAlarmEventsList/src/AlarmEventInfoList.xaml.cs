@@ -8,7 +8,6 @@ using WelneTro.Alarm.AlarmEventsList.Utility;
 using WelneTro.Alarm.AlarmEventsList.WizarUserControl;
 using WelneTro.Tree;
 using WelneTro.TreeView;
-using WelneTro.TreeView.Common;
 using WelneTro.UiMessage;
 using WelneTro.Utility.MultiLanguage;
 using VCom.Windows;

@@ -47,6 +47,10 @@ namespace WelneTro.Alarm.AlarmEventsList
         NormalAlarm,
         ImportantAlarm,
         UrgentAlarm,
-        EndedAlarm
+        EndedAlarm,
+        // The tabs the settings always show (AlarmEventConfig adds 0, 1 and 3 to the show list).
+        Alarm = AllAlarm,
+        CarTypeChange = OperatingInfo,
+        Vehicle = NormalEvent,
     }
 }

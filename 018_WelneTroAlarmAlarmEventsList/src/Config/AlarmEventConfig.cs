@@ -277,6 +277,7 @@ namespace WelneTro.Alarm.AlarmEventsList.Config
         public enum ConfigType
         {
             Event = 0x1,
+            NormalEvent = Event,
             Alarm = 0x2,
             CarEvent = 0x4
         }

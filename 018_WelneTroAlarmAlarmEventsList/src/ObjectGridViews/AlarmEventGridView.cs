@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using WelneTro.Tree.Windows.Controls.DataGrids;
 
 namespace WelneTro.Alarm.AlarmEventsList.ObjectGridViews
 {
-    using ObjetTreeView;
     using System.Windows;
     using System.Windows.Controls;
     using WelneTro.Alarm.AlarmEventsList.Config;
     using WelneTro.Alarm.AlarmEventsList.Utility;
     using WelneTro.Alarm.AlarmEventsList.WizarUserControl;
-    using WelneTro.Tree.Windows.Controls;
     using WelneTro.Services;
     using WelneTro.Utility.MultiLanguage;
 

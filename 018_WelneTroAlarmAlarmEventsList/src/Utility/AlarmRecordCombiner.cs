@@ -1,4 +1,3 @@
-using SyvoRo.Windows.macro;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -39,7 +39,7 @@ namespace WelneTro.Alarm.AlarmEventsList.Utility
                 {
                     // Parameters 0, 1, 3 and 4 are read, so fewer than five would overrun the
                     // list.
-                    if (alarminfo.Param.Count < 5)
+                    if (alarminfo.Param.Length < 5)
                     {
                         TestHelper.OutputMsg("RefreshPunchCardInfo：刷卡参数个数有误", true);
                         return;

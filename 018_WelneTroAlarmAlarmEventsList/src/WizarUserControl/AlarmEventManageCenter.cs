@@ -24,7 +24,6 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
     using WelneTro.UiObject;
     using WelneTro.Utility.MultiLanguage;
     using VCom.Windows;
-    using WelneTro.UiDevice;
     using MultiLanguageService = WelneTro.Utility.MultiLanguage.Services;
     using Text = WelneTro.Utility.MultiLanguage.Services.Text;
 

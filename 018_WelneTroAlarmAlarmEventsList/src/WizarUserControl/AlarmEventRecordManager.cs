@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WelneTro.Alarm.AlarmEventsList.Utility;
-using WelneTro.UiMessage.DataStruct;
 
 
 namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using VCom.Windows;
 using VCom.Windows.SystemDialogControl;
 using VCom.Windows.UiDataGridViewControl;
-using VCom.Windows.Controls.Dialog;
 
 
 
