@@ -185,7 +185,7 @@ namespace WelneTro.Reporting.Reports
             {
                 sbSql.Append(" and nLinkageDeviceID = '" + m_DeviceId + "'");
             }
-            UiMessageBag msg = new UiMessageBag((Int32)UiMessageType.SQLQueryCommand, this.m_ServerNO, MsgProperty.None);
+            UiMessageBag msg = new UiMessageBag((int)NetMessageIndex.MSG_LocalServer_DynamicSQL_ReadReq, this.m_ServerNO, MsgProperty.None);
             msg.MessageData = new List<object>();
             msg.MessageData.Add(sbSql.ToString());
             communication.SendMessageBag(msg, delegate(UiServerTcpCommunication comm, UiMessageBag rndMsg, UiMessageBag rstMsg)

@@ -47,3 +47,14 @@ namespace WelneTro.Reporting.Reports
         AlarmReportType_StatisticalReport,
     }
 }
+
+namespace WelneTro.Reporting.Reports
+{
+    /// <summary>
+    /// Order of the device points a sub-object request returns.
+    /// </summary>
+    public enum UiDevicePointSortType
+    {
+        IndexAsc,
+    }
+}
