@@ -98,6 +98,11 @@ namespace WelneTro.UiMessage
         public CommunicationState State { get; private set; }
 
         /// <summary>
+        /// 登录时的工作站类型 (Open 的参数)
+        /// </summary>
+        public WorkStationType WorkStationType { get; private set; }
+
+        /// <summary>
         /// 已登录
         /// </summary>
         public bool IsOpen
@@ -148,6 +153,7 @@ namespace WelneTro.UiMessage
             {
                 SerializerManager.Manager = new SerializerManager();
             }
+            this.WorkStationType = workStationType;
             m_isManualClose = false;
             this.State = CommunicationState.Connecting;
             StartDispatch();
