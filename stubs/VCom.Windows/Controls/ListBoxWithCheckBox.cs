@@ -26,7 +26,7 @@ namespace VCom.Windows
             m_IsChecked = isChecked;
         }
 
-        public object DataItem { get; private set; }
+        public object DataItem { get; set; }
 
         public bool IsChecked
         {
