@@ -202,17 +202,28 @@ namespace SyvoRo.Data
         }
 
         /// <summary>
-        /// 登录成功后: 取顶层服务器对象加入树中, 再逐层取其下的对象; 全部取完后通知LoginCompleted.
+        /// 登录成功后: 取服务器对象, 把顶层服务器(ID为登录应答中的顶层服务器节点ID)加入树中, 再逐层取其下的对象;
+        /// 全部取完后通知LoginCompleted.
         /// </summary>
         private void LoadServerData(UiServerTcpCommunication communication, UiMessageBag loginBag)
         {
-            UiMessageBag msgRnd = new UiMessageBag(7, communication.TopLevelServerNO);
+            UiMessageBag msgRnd = new UiMessageBag(12, communication.TopLevelServerNO);
             msgRnd.MessageData.Add(UiObjectSaveMode.Header);
-            msgRnd.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(UiClassID.Server, communication.TopLevelServerNodeID) });
+            msgRnd.MessageData.Add(UiClassID.Server);
+            msgRnd.MessageData.Add(false);
+            msgRnd.MessageData.Add(communication.TopLevelServerNO);
+            List<UiNameObject> servers = new List<UiNameObject>();
             int sended = communication.SendMessageBag(msgRnd, delegate(UiServerTcpCommunication comm, UiMessageBag msgRnd_, UiMessageBag msgRst_)
             {
-                List<UiNameObject> servers = ResultCodeEnumJudgeHelper.IsSucceeded(msgRnd_.Head.ErrorCode) && msgRnd_.MessageData.Count > 1 ? msgRnd_.MessageData[1] as List<UiNameObject> : null;
-                UiServer server = servers == null ? null : servers.OfType<UiServer>().FirstOrDefault();
+                if (ResultCodeEnumJudgeHelper.IsSucceeded(msgRnd_.Head.ErrorCode) && msgRnd_.MessageData.Count > 6 && msgRnd_.MessageData[6] is List<UiNameObject>)
+                {
+                    servers.AddRange((List<UiNameObject>)msgRnd_.MessageData[6]);
+                }
+                if (msgRnd_.Head.HasFollowMsg)
+                {
+                    return;
+                }
+                UiServer server = servers.OfType<UiServer>().FirstOrDefault(s => s.Id == comm.TopLevelServerNodeID);
                 if (server == null)
                 {
                     OnEvent(LoginCompleted, new LoginOutEventArgs(comm, loginBag));
