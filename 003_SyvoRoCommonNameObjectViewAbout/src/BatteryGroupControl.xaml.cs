@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using VCom.Windows;
 
-using WelneTro.MessageCode;
 using WelneTro.Tree;
 using VCom.Windows.Common;
 using WelneTro;
