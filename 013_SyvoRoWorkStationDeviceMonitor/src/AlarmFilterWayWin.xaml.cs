@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using WelneTro.UiObject;
 using WelneTro.UiMessage;
 using WelneTro.Utility;
-using WelneTro.Utility.Log;
 using VCom.Windows;
 using WelneTro.Tree;
 using WelneTro.MessageCommonStruct;
