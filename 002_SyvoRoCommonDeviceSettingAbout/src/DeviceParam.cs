@@ -1,0 +1,18 @@
+using VCom.DeviceAPI;
+
+namespace SyvoRo.Common.DeviceSettingAbout
+{
+    /// <summary>
+    /// 向导各页之间传递的设备参数(各型号的设置结构)
+    /// </summary>
+    public class DeviceParam
+    {
+        public DeviceStruct DeviceStruct;
+
+        public CustomAStruct CustomAStruct;
+
+        public DeviceMultiComStruct DeviceMultiComStruct;
+
+        public FourGIODeviceStruct FourGIODeviceStruct;
+    }
+}
