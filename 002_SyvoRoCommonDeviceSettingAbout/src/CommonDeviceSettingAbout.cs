@@ -415,7 +415,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
     /// </summary>
     public class ZGBDeviceSettingDialog : BaseSettingDialog
     {
-        ZGBDeviceInfoSettingPage m_DeviceInfoPage = null;
+        DeviceInfoSettingPage m_DeviceInfoPage = null;
         DeviceSettingConfigInfo m_ConfigInfo = null;
         DeviceSettingConfigInfo m_RtuConfigInfo = null;
 
@@ -463,7 +463,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
             this.Height = 590;
 
             
-            m_DeviceInfoPage = new ZGBDeviceInfoSettingPage(configInfo);
+            m_DeviceInfoPage = new DeviceInfoSettingPage(configInfo);
             m_DeviceInfoPage.WizardContentTitle = "设备参数";
             base.AddContentControl(m_DeviceInfoPage);
 

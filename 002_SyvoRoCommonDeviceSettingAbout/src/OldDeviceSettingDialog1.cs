@@ -19,7 +19,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
         /// <summary>
         /// 设备参数界面
         /// </summary>
-        private OldDeviceInfoSettingPage1 m_DeviceInfoPage = null;
+        private DeviceInfoSettingPage m_DeviceInfoPage = null;
         /// <summary>
         /// 设备设置结果
         /// </summary>
@@ -73,7 +73,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
             this.Height = 590;
 
             //参数的设置UI
-            this.m_DeviceInfoPage = new OldDeviceInfoSettingPage1(configInfo);
+            this.m_DeviceInfoPage = new DeviceInfoSettingPage(configInfo);
             this.m_DeviceInfoPage.WizardContentTitle = "设备参数";
 
             //级联设备的设置UI
