@@ -26,4 +26,15 @@ namespace SyvoRo.Common.NameObjectViewAbout
         /// </summary>
         UpdateNameObjectRspCmdId = 0xF004,
     }
+
+    /// <summary>
+    /// 设备相关的推送命令号
+    /// </summary>
+    public enum UiLinkDeviceRelatedCommandId
+    {
+        /// <summary>
+        /// 设备点值上报: 类ID, 设备ID, 点列表(UiMessageCmd.SubObjectsValueReport)
+        /// </summary>
+        RefreshDevicePointValueRspCmdId = 0x0002F005,
+    }
 }

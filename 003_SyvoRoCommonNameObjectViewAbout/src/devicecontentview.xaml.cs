@@ -878,9 +878,9 @@ namespace SyvoRo.Common.NameObjectViewAbout
                 miEdit.Click += new RoutedEventHandler(editItem_Click);
                 contextMenu.Items.Add(miEdit);
 
-                // The control item appears only for points whose Direction includes the Ctl flag.
+                // The control item appears only for points whose Direction includes Output.
                 // Edit is always offered.
-                if ((data.PointData.Direction & UiFunctionType.Ctl) != UiFunctionType.None)
+                if ((data.PointData.Direction & UiDevicePoint.IoDirection.Output) != 0)
                 {
                     MenuItem miControl = new MenuItem();
                     miControl.Header = "DeviceContentView.Control".GetMultiLanguage(this);
