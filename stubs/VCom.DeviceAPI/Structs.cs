@@ -88,14 +88,21 @@ namespace VCom.DeviceAPI
         public byte[] Reserved;
     }
 
-    /// <summary>One cascaded device of the new layout (36 bytes).</summary>
+    /// <summary>One cascaded device of the new layout (36 bytes): model, address, name, serial settings.</summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Ansi)]
     public struct NewSubDeviceSettingStruct
     {
         public ushort SubDeviceModel;
         public ushort SubDeviceAddress;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
         public string Name;
+        public uint Baudrate;
+        public byte Databit;
+        public byte Stopbit;
+        public byte Parity;
+        public byte Reserved;
+        public ushort HeaderTimeout;
+        public ushort SpanTimeout;
     }
 
     /// <summary>New layout: the network block, then a count and 16 cascaded devices (124 + 580 bytes).</summary>

@@ -42,6 +42,8 @@ namespace VCom.Windows.Common
         public int ValueLength { get; set; }
         public bool IsWriteProtection { get; set; }
         public bool IsAutoUploadData { get; set; }
+        /// <summary>Whether the point may be hidden.</summary>
+        public bool IsSupportHide { get; set; }
         public long MaxValue { get; set; }
         public long MinValue { get; set; }
         public double Ratio { get; set; }
@@ -124,6 +126,8 @@ namespace VCom.Windows.Common
                 point.ValueLength = GetInt(node, "ValueLength");
                 point.IsWriteProtection = GetBool(node, "IsWriteProtection");
                 point.IsAutoUploadData = GetBool(node, "IsAutoUpload");
+                bool supportHide;
+                point.IsSupportHide = !bool.TryParse((string)node.Attribute("IsSupportHide"), out supportHide) || supportHide;
                 point.MaxValue = GetLong(node, "MaxValue");
                 point.MinValue = GetLong(node, "MinValue");
                 double ratio;

@@ -43,6 +43,21 @@ namespace VCom.Windows.Controls
         /// <summary>Objects checked when the tree is shown, by top-level server node id.</summary>
         public Dictionary<int, IEnumerable<UiObjectIdentity>> PreselectedNameObject { get; set; }
 
+        /// <summary>Whether checking a node also checks its children and updates its parents.</summary>
+        public bool AutoCheck
+        {
+            get { return m_AutoCheck; }
+            set { m_AutoCheck = value; }
+        }
+
+        bool m_AutoCheck = true;
+
+        /// <summary>Sets the objects checked when the tree is shown (see PreselectedNameObject).</summary>
+        public void SetPreselectNameObject(Dictionary<int, IEnumerable<UiObjectIdentity>> preselected)
+        {
+            PreselectedNameObject = preselected;
+        }
+
         /// <summary>Which checked nodes count as chosen; null: all of them.</summary>
         public Func<UiTreeDataNode, bool> ValidateData { get; set; }
 
@@ -94,7 +109,14 @@ namespace VCom.Windows.Controls
                         UiObjectIdentity id = identity;
                         foreach (UiTreeDataNode node in m_TreeView.FindTreeDataNode(n => n.TopLevelServerNodeID == server.Key && n.ObjectInfo.Id == id.Id && n.ObjectInfo.ObjectClassId == id.ClassId))
                         {
-                            m_TreeView.CheckNodeInChainEffect(node, true);
+                            if (AutoCheck)
+                            {
+                                m_TreeView.CheckNodeInChainEffect(node, true);
+                            }
+                            else
+                            {
+                                m_TreeView.CheckNode(node, true);
+                            }
                             m_TreeView.BringTreeNodeIntoView(node);
                         }
                     }
