@@ -72,15 +72,22 @@ namespace VCom.Windows.Common
         Dictionary<int, DevicePointConfigInfo> m_Infos = new Dictionary<int, DevicePointConfigInfo>();
         DateTime m_LoadedTime = DateTime.MinValue;
 
-        /// <summary>The folder of DevicePointConfig.xml and its point files.</summary>
-        public string ConfigFolder
+        /// <summary>The program's folder as its callers write it (folder + "\\"), so every OS opens the files they write.</summary>
+        static string AppPath
         {
-            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "DevicePoint"); }
+            get { return Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + "\\"; }
         }
 
+        /// <summary>The folder of the point files, joined as the point file editor joins it.</summary>
+        public string ConfigFolder
+        {
+            get { return Path.Combine(AppPath, "Config", "DevicePoint"); }
+        }
+
+        /// <summary>Joined as the config editor joins it.</summary>
         string ConfigFile
         {
-            get { return Path.Combine(ConfigFolder, "DevicePointConfig.xml"); }
+            get { return AppPath + "Config\\DevicePoint\\DevicePointConfig.xml"; }
         }
 
         /// <summary>The model's entry, or null when the file has none.</summary>

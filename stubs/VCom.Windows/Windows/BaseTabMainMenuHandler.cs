@@ -40,7 +40,9 @@ namespace VCom.Windows
             {
                 return;
             }
-            string file = Path.IsPathRooted(mainMenuFileName) ? mainMenuFileName : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, mainMenuFileName);
+            // The configs name the file with Windows separators; it ships under the same folders.
+            string name = mainMenuFileName.Replace('\\', Path.DirectorySeparatorChar);
+            string file = Path.IsPathRooted(name) ? name : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
             if (File.Exists(file))
             {
                 XDocument doc = XDocument.Load(file);
