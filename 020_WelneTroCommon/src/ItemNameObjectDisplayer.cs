@@ -46,6 +46,7 @@ namespace WelneTro.Common
                 ServerNO = nameObject.ServerNO;
                 FullName = nameObject.FullName;
                 ModifiedTime = nameObject.ModifyTime;
+                NameObjectAttributeAttribute = new ItemDisplayerAttribute(nameObject.NameObjectAttribute);
             }
         }
 
