@@ -9,7 +9,6 @@ using WelneTro;
 using VCom.DeviceAPI;
 using VCom.Windows;
 using VCom.Windows.Common;
-using VCom.Windows.View;
 
 namespace SyvoRo.Common.DeviceSettingAbout
 {

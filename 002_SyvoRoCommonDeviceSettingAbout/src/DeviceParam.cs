@@ -7,12 +7,12 @@ namespace SyvoRo.Common.DeviceSettingAbout
     /// </summary>
     public class DeviceParam
     {
-        public DeviceStruct DeviceStruct;
+        public BaseSettingStruct DeviceStruct;
 
-        public CustomAStruct CustomAStruct;
+        public CustomASettingStruct CustomAStruct;
 
-        public DeviceMultiComStruct DeviceMultiComStruct;
+        public DeviceMultiComSettingStruct DeviceMultiComStruct;
 
-        public FourGIODeviceStruct FourGIODeviceStruct;
+        public Device4GIOSettingStruct FourGIODeviceStruct;
     }
 }

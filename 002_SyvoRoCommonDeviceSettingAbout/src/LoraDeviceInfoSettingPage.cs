@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using VCom.Windows;
 using System.Windows;
 using VCom.Windows.Controls.Editor;
-using VCom.Windows.Model;
 using WelneTro;
 using System.Reflection;
 using System.Windows.Threading;
