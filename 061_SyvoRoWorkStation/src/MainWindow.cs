@@ -14,10 +14,10 @@ using WelneTro.Utility.MultiLanguage;
 namespace SyvoRo.WorkStation
 {
     /// <summary>
-    /// 工作站主窗口: 按工位配置的每个Tab节点加载标签页插件(程序集, 标签窗口, 主菜单处理器和它的主菜单文件),
+    /// 工作站主窗口(FrameworkWindowHolder.FrameworkWindow): 按工位配置的每个Tab节点加载标签页插件(程序集, 标签窗口, 主菜单处理器和它的主菜单文件),
     /// 把标签窗口放入标签页, 按主菜单文件建立菜单, 菜单项调用主菜单处理器中同名的方法.
     /// </summary>
-    public class MainWindow : Window
+    public class MainWindow : Window, IFrameworkWindow
     {
         private readonly Menu m_mainMenu = new Menu();
         private readonly TabControl m_tabControl = new TabControl();
@@ -25,6 +25,7 @@ namespace SyvoRo.WorkStation
         public MainWindow(ServerManager serverManager, XElement workStationConfig)
         {
             ServerManager = serverManager;
+            FrameworkWindowHolder.FrameworkWindow = this;
             Title = UiServices.Path.WorkStationInfo.m_strName;
             Width = 1024;
             Height = 768;
