@@ -310,7 +310,7 @@ namespace WelneTro.GenerateDatabase
             Dispatcher.Invoke(new Action(delegate
             {
                 // Passing true shuts the whole application down after the user closes the message.
-                UiMessageBox.ShowDialog(message, MultiLanguageHelper.GetMultiLanguage("MainWindow.Tip", this), UiMessageButtons.OK, (dialogResult) => {
+                UiMessageBox.ShowDialog(message, MultiLanguageHelper.GetMultiLanguage("MainWindow.Tip", this), (dialogResult) => {
                     if (generateResult)
                     {
                         System.Windows.Application.Current.Shutdown();

@@ -65,6 +65,11 @@ namespace VCom.Windows
             ShowDialog(text, "", UiMessageIcons.None, UiMessageButtons.OK, treatment);
         }
 
+        public static void ShowDialog(string text, string caption, OKAndCanelEvenTreatment treatment)
+        {
+            ShowDialog(text, caption, UiMessageIcons.None, UiMessageButtons.OK, treatment);
+        }
+
         public static void ShowDialog(string text, string caption, UiMessageButtons buttons = UiMessageButtons.OK, OKAndCanelEvenTreatment treatment = null)
         {
             ShowDialog(text, caption, UiMessageIcons.None, buttons, treatment);
