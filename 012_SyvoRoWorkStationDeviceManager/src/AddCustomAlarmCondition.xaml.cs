@@ -8,7 +8,6 @@ using WelneTro.Tree;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.UiMessage;
 using System.Text.RegularExpressions;
-using UiDevice;
 using VCom.Windows;
 using System.Windows.Input;
 

@@ -20,11 +20,8 @@ using VCom.Windows.Controls.Editor;
 using System.Windows.Threading;
 using VCom.Windows.UiDataGridViewControl;
 using VCom.Windows;
-using VCom.Windows.Warning;
 using WelneTro.MessageCommonStruct;
-using WelneTro.Controls;
 using VCom.Windows.Dialog;
-using VCom.Windows.Trees.selector;
 using WelneTro.UiMessageCommonStruct;
 using System.Linq.Expressions;
 

@@ -11,10 +11,8 @@ using VCom.Windows.Controls;
 using WelneTro.UiObject;
 using WelneTro.UiMessage;
 using WelneTro.MessageCommonStruct;
-using WelneTro.MessageWorkStationStruct;
 using WelneTro.Utility.MultiLanguage;
 
-using SyvoRo.Utility;
 using WelneTro.Services;
 
 namespace SyvoRo.WorkStation.DeviceManager

@@ -10,16 +10,11 @@ using System.Windows.Media.Imaging;
 using VCom.Windows;
 using VCom.Windows.Common;
 using VCom.Windows.SystemDialogControl;
-using VCom.WinUiManagement;
 using VCom.DeviceAPI;
 
 using WelneTro;
 using WelneTro.UiObject;
-using WelneTro.UiAccessDataStructure;
-using WelneTro.UiMessage.ManagerCmdStructure;
-using WelneTro.UiMessage.CommonStruct;
 using WelneTro.Services;
-using WelneTro.Windows.Controls;
 
 #endregion
 

@@ -13,7 +13,6 @@ using SyvoRo.Data;
 using SyvoRo.MapControl;
 using WelneTro.MessageCommonStruct;
 using System.Windows.Forms;
-using SyvoRo.Common.UiRealTimeDataAbout;
 
 namespace SyvoRo.WorkStation.DeviceManager
 {

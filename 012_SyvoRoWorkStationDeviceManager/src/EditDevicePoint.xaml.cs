@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using VCom.Windows.Common;
 using VCom.Windows.UiDataGridViewControl;
-using VCom.Windows.View;
 using WelneTro.UiObject;
 using WelneTro.UiMessage;
 using SyvoRo.Common.DeviceSetting.Models;

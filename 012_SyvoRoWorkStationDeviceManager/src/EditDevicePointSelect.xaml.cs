@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WelneTro;
 using WelneTro.Common;
-using WelneTro.CommonLib;
 using WelneTro.MessageCommonStruct;
 using WelneTro.Services;
 using WelneTro.UiMessage;

@@ -10,7 +10,6 @@ using VCom.Windows.Controls.Editor;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.Services;
 
-using SyvoRo.Utility;
 #endregion
 
 namespace SyvoRo.WorkStation.DeviceManager

@@ -2,11 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 
 using WelneTro.UiObject;
-using WelneTro.Comm;
 using WelneTro.Services;
-using WelneTro.DataAccess;
 
-using SyvoRo.Windows.Etc;
 using SyvoRo.Windows.Controls;
 
 namespace SyvoRo.WorkStation.DeviceManager

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using VCom.Windows.HybirdContainers;
 using VCom.Windows;
 using VCom.Windows.Helper;
 using WelneTro.Utility.MultiLanguage;

@@ -2,17 +2,8 @@ using System.Collections.Generic;
 using VCom.Windows;
 using SyvoRo.Common.NameObjectViewAbout;
 using WelneTro.UiMessage;
-using WelneTro.UiMessage.MessgeDataPack.SendUiMessage;
-using WelneTro.UiMessage.AccessService;
-using WelneTro.UiMessage.AccessService.AccessData;
-using VCom.UiNetwork;
 using System.Windows;
 using SyvoRo.Data;
-using SyvoRo.Data.PublicData;
-using VCom.UiNetwork.UiMessage;
-using VCom.UiNetwork.UiMessage.Data;
-using VCom.UiNetwork.UiMessage.Struct.ComonStruct;
-using VCom.UiNetwork.UiMessage.Struct.Server;
 using SyvoRo.Common;
 using SyvoRo.MapControl;
 

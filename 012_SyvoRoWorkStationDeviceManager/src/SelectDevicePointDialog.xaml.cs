@@ -10,7 +10,6 @@ using VCom.Windows.Common;
 using System;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
-using WelneTro.UiTypeDefinition;
 
 namespace SyvoRo.WorkStation.DeviceManager
 {

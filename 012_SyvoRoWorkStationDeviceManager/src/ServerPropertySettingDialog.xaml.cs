@@ -1,4 +1,3 @@
-using SyvoRo.WorkStation.Resource;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,17 +8,10 @@ using WelneTro.UiMessage;
 using WelneTro.MessageCommonStruct;
 using VCom.Windows;
 using WelneTro.UiMessageCommonStruct;
-using VCom.ControlUiKit;
 using System.Windows;
 using SyvoRo.Data;
-using SyvoRo.WorkStation.Views;
 using System.Windows.Controls;
-using VCom.ControlUiKit.UControls;
-using WelneTro.UiDevice;
-using WelneTro.UiMap;
-using SyvoRo.WorkStation.Property;
 using SyvoRo.WorkStation.DeviceManager.Dialog;
-using WelneTro.UiMessageProtocol.UiModbus;
 
 namespace SyvoRo.WorkStation.DeviceManager
 {

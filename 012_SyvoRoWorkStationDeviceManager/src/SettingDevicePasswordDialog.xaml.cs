@@ -8,7 +8,6 @@ using System.Media;
 using VCom.DeviceAPI;
 using WelneTro;
 using SyvoRo.Common.DeviceSettingAbout;
-using VCom.Security;
 
 namespace SyvoRo.WorkStation.DeviceManager
 {

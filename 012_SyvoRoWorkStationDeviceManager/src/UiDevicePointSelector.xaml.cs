@@ -15,7 +15,6 @@ namespace SyvoRo.WorkStation.DeviceManager {
 
     using SyvoRo.Data;
     using WelneTro.Utility.MultiLanguage;
-    using WelneTro.Windows.Helper;
     using WelneTro.MessageCommonStruct;
     using WelneTro.UiMessageWorkStationStruct;
     using System.Windows.Controls.Primitives;

@@ -645,20 +645,5 @@ namespace SyvoRo.WorkStation.DeviceManager
       
     }
 
-    /// <summary>
-    /// One chosen point as shown in the selected-points grid; records are compared by reference
-    /// when removed from that grid.
-    /// </summary>
-    public class CustomDataRecord
-    {
-        public int DeviceId { get; set; }
-
-        //点索引
-        public int PointIndex { get; set; }
-
-        //点路径
-        public string Path { get; set; }
-
-    }
  
 }

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using UiDevice;
 using WelneTro.Tree;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
