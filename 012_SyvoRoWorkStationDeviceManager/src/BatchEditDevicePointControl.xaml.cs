@@ -578,7 +578,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 return;
             }
             m_alarmConditionDic.Clear();
-            UiMessageBag requestMsg = new UiMessageBag(MessageGetClassObjects, 
+            UiMessageBag requestMsg = new UiMessageBag((int)MessageGetClassObjects, 
                 m_Communication.TopLevelServerNO, MsgProperty.Normal, false);
 
             requestMsg.MessageData.Add(UiObjectSaveMode.FullSave);
@@ -695,7 +695,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 return;
 
             List<GeneralDevicePoint> devicePointData = new List<GeneralDevicePoint>();
-            UiMessageBag uimsg = new UiMessageBag(MessageGetSubObjects, nameObject.ServerNO, MsgProperty.Normal, false);
+            UiMessageBag uimsg = new UiMessageBag((int)MessageGetSubObjects, nameObject.ServerNO, MsgProperty.Normal, false);
 
             uimsg.MessageData = new List<object>();
 
@@ -957,7 +957,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                                 // The changed properties are merged onto the loaded point, and the
                                 // merged point is sent.
                                 UiDevicePoint newPoint = ComDevicePoint.ChangePro(belongsDevicePoint, devicePoint);
-                                UiMessageBag requestMsgBag = new UiMessageBag(MessageChangeObject, this.m_NameObject.ServerNO, MsgProperty.Normal, false);
+                                UiMessageBag requestMsgBag = new UiMessageBag((int)MessageChangeObject, this.m_NameObject.ServerNO, MsgProperty.Normal, false);
                                 requestMsgBag.MessageData = new List<object>();
                                 requestMsgBag.MessageData.Add(new List<UiNameObject>() { newPoint });
                                 requestMsgBag.MessageData.Add(requestMsgBag);
@@ -1167,7 +1167,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 {
                     return;
                 }
-                UiMessageBag uimsg = new UiMessageBag(MessageFindObjectKey,
+                UiMessageBag uimsg = new UiMessageBag((int)MessageFindObjectKey,
                     com.TopLevelServerNO, MsgProperty.Normal, false);
                 // ServerNO.Value requires the displayed object to have a server number.
                 uimsg.MessageData.Add(this.m_NameObject.ServerNO.Value);
@@ -1193,7 +1193,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// </summary>
         private void loadNameObject(UiServerTcpCommunication com, Action<UiNameObject> loadNameObject)
         {
-            UiMessageBag uimsg = new UiMessageBag(MessageGetObjectInfo, com.TopLevelServerNO, MsgProperty.Normal, false);
+            UiMessageBag uimsg = new UiMessageBag((int)MessageGetObjectInfo, com.TopLevelServerNO, MsgProperty.Normal, false);
             uimsg.MessageData.Add(UiObjectSaveMode.FullSave);
             uimsg.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(this.m_NameObject.ObjectClassId, this.m_NameObject.Id) });
 

@@ -6,7 +6,6 @@ using WelneTro.WindowsAPI;
 using WelneTro.Tree;
 using WelneTro.Common;
 using System.Windows;
-using SyvoRo.WorkStation.Device;
 
 namespace SyvoRo.WorkStation.DeviceManager
 { 

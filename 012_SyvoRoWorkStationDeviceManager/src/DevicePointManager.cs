@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SyvoRo.WorkStation.Device.Dialogs;
 using VCom.Windows;
 
 using WelneTro.UiObject;
@@ -22,8 +21,6 @@ using WelneTro.UiMessageWorkStationStruct;
 using WelneTro.Utility.MultiLanguage;
 using System.Windows.Threading;
 using System.ComponentModel;
-using SyvoRo.WorkStation.Device.ConfigObject;
-using SyvoRo.WorkStation.Converter;
 
 namespace SyvoRo.WorkStation.DeviceManager
 {

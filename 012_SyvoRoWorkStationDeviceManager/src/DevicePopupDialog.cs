@@ -1,5 +1,4 @@
 using VCom.Windows;
-using SyvoRo.WorkStation.Device;
 using Microsoft.Win32;
 
 namespace SyvoRo.WorkStation.DeviceManager

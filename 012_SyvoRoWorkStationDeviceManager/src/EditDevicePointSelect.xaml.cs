@@ -114,7 +114,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 if (UiNameObject.IsDerivedFrom(ContainerObject.ClassId, UiClassID.DevicePointMgr))
                 {
                     List<UiNameObject> GetAllDevicePointList = new List<UiNameObject>();
-                    var Message = new UiMessageBag((uint)UiMessageBasic.GetSubObjectById, serverNo);
+                    var Message = new UiMessageBag((int)UiMessageBasic.GetSubObjectById, serverNo);
                     Message.MessageData.Add((UiObjectSaveMode.Unit | UiObjectSaveMode.MainAttribute | UiObjectSaveMode.WorkspaceList | UiObjectSaveMode.SubAttribute | UiObjectSaveMode.AssociateAttribute));
                     Message.MessageData.Add((object)new UiObjectIdentity(ContainerObject.ClassId, ContainerObject.Id));
                     Message.MessageData.Add(new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = UiClassID.DevicePoint, IsDerivedClass = true } });

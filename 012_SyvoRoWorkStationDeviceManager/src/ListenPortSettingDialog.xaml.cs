@@ -105,7 +105,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     {
                         var modbusCollectServer =   item as UiModbusCollectServer;
                         if (modbusCollectServer != null &&
-                            IP2IntConverter.MachineCodeToString(modbusCollectServer.MachineCode).ToLower() == machineCode)
+                            ParseUtility.ConvertMachineCodeToString(modbusCollectServer.MachineCode).ToLower() == machineCode)
                         {
                             obj =   modbusCollectServer;
                             break;

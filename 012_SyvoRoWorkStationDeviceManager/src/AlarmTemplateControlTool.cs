@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using WelneTro.Tree;
+
+namespace SyvoRo.WorkStation.DeviceManager
+{
+    /// <summary>
+    /// Makes the editor of an alarm template's arguments for the custom alarm condition dialogs.
+    /// </summary>
+    public static class AlarmTemplateControlTool
+    {
+        public static UCAlarmTemplateBase GetControl(int alarmTemplateId, int alarmConditionId, UiTreeDataNode dataNode, List<string> alarmTemplateArgs, bool isShowDevicePanel)
+        {
+            UCAlarmTemplateEdit control = new UCAlarmTemplateEdit();
+            control.ObjectNode = dataNode;
+            control.AlarmConditionID = alarmConditionId;
+            control.IsShowDevicePanel = isShowDevicePanel;
+            control.AlarmTemplateArgs = alarmTemplateArgs;
+            return control;
+        }
+    }
+}
