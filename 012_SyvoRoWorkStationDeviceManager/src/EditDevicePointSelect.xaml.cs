@@ -262,7 +262,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 m_selectedDevicePoint = r;
                 // The caller reads SelectedDevicePoint only after an OK result; Cancel leaves it
                 // null.
-                DialogResult = DialogResult.OK; ;
+                DialogResult = VCom.Windows.DialogResult.OK; ;
                 
             }
         }

@@ -103,10 +103,10 @@ namespace SyvoRo.WorkStation.DeviceManager
             //过滤控制器
             this.treeWithSearch.TreeView.FilterItems.AddRange(new List<FilterItem>()
             {
-                new FilterItem() { ClassaID = UiClassID.RFID_CONTROLLER}, //RFID控制器
-                new FilterItem() { ClassaID = UiClassID.RFID_READER_WRITER}, //RFID读写器
-                new FilterItem() { ClassaID = UiClassID.PROSPECT_STATION_CONTROLLER, IsControlSubs = true}, //探测站控制器
-                new FilterItem() { ClassaID = UiClassID.YOU_KU_OIL_CONTROLLER, IsControlSubs = true} //油库控制器
+                new FilterItem() { ClassaID = (int)UiClassID.RFID_CONTROLLER}, //RFID控制器
+                new FilterItem() { ClassaID = (int)UiClassID.RFID_READER_WRITER}, //RFID读写器
+                new FilterItem() { ClassaID = (int)UiClassID.PROSPECT_STATION_CONTROLLER, IsControlSubs = true}, //探测站控制器
+                new FilterItem() { ClassaID = (int)UiClassID.YOU_KU_OIL_CONTROLLER, IsControlSubs = true} //油库控制器
             });
 
             if (this.TreeVisibility == Visibility.Visible)
