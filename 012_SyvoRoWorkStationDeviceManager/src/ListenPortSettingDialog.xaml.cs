@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using VCom.Windows.HybirdContainers;
 using VCom.Windows;
 using VCom.Windows.Helper;
 using WelneTro.Utility.MultiLanguage;
@@ -106,7 +105,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     {
                         var modbusCollectServer =   item as UiModbusCollectServer;
                         if (modbusCollectServer != null &&
-                            IP2IntConverter.MachineCodeToString(modbusCollectServer.MachineCode).ToLower() == machineCode)
+                            ParseUtility.ConvertMachineCodeToString(modbusCollectServer.MachineCode).ToLower() == machineCode)
                         {
                             obj =   modbusCollectServer;
                             break;
