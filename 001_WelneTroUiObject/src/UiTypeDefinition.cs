@@ -44,7 +44,8 @@ namespace WelneTro.UiObject
         JWTConnectionServer = 0x0001AAAA,
         PostAndTelecommunicationsServer = 0x0001AAA9,
         PSBMediaInfoServer = 0x0001AAA8,
-        ModbusCollectServerAssistServer = 0x0001AAAB
+        ModbusCollectServerAssistServer = 0x0001AAAB,
+        TemporaryDevice = ModbusCollectServerAssistServer,
     }
 
     public enum SchemeTableType
@@ -648,7 +649,8 @@ namespace WelneTro.UiObject
         WorkStation = 0x000000000,
         AssistServer = 0x000000001,
         WorkStationUserFinger = 0x00010000,
-        AssistServerUserFinger = 0x00010001
+        AssistServerUserFinger = 0x00010001,
+        LoginHighLevel = AssistServer,
     }
 
     /// <summary>权限类ID(8.0起增加)【数据库对应表ITAuthObjClass】 </summary>

@@ -48,27 +48,28 @@ namespace SyvoRo.ModbusCollectionServer
             //托盘
             m_NotifyIcon = new System.Windows.Forms.NotifyIcon();
             m_NotifyIcon.Icon = new System.Drawing.Icon(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Images", "syvoro.ico"));
-            System.Windows.Forms.ContextMenu notifyContextmenu = new System.Windows.Forms.ContextMenu();
-            System.Windows.Forms.MenuItem configItem = new System.Windows.Forms.MenuItem("配置");
+            System.Windows.Forms.ContextMenuStrip notifyContextmenu = new System.Windows.Forms.ContextMenuStrip();
+            System.Windows.Forms.ToolStripMenuItem configItem = new System.Windows.Forms.ToolStripMenuItem("配置");
             configItem.Click += new EventHandler(configItem_Click);
+            notifyContextmenu.Items.Add(configItem);
             // The remote door feature is switched on only by the presence of this file; without it
             // no door menu, HTTP server or status thread is created.
             if (File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "HttpServerConfig.xml")))
             {
                 //带远端开门功能，添加配置菜单
-                configItem = new System.Windows.Forms.MenuItem("远程开门配置");
+                configItem = new System.Windows.Forms.ToolStripMenuItem("远程开门配置");
                 configItem.Click += new EventHandler(openDoorConfig_Click);
-                notifyContextmenu.MenuItems.Add(configItem);
+                notifyContextmenu.Items.Add(configItem);
                 //启动远端开门HttpServer
                 OpenDoorHttpServer.Single.Start();
                 //启动检查设备状态线程
                 StartDeviceStatusCheckThread();
             }
 
-            configItem = new System.Windows.Forms.MenuItem("退出");
+            configItem = new System.Windows.Forms.ToolStripMenuItem("退出");
             configItem.Click += new EventHandler(exitItem_Click);
-            notifyContextmenu.MenuItems.Add(configItem);
-            m_NotifyIcon.ContextMenu = notifyContextmenu;
+            notifyContextmenu.Items.Add(configItem);
+            m_NotifyIcon.ContextMenuStrip = notifyContextmenu;
             m_NotifyIcon.Visible = true;
             m_NotifyIcon.ShowBalloonTip(2000, "提示", "Modbus数据采集服务", System.Windows.Forms.ToolTipIcon.Info);
             m_NotifyIcon.Text = MultiLanguageHelper.GetMultiLanguage("SyvoRo.ModbusCollectionServer");

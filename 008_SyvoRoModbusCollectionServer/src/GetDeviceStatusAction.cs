@@ -1,5 +1,4 @@
 using SyvoRo.ModbusCollectionServer;
-using SyvoRo.Server;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
 using SyvoRo.Data;
-using SyvoRo.Data.ObjectManagement;
 using WelneTro;
 using WelneTro.Tree;
 

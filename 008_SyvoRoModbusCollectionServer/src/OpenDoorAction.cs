@@ -1,5 +1,4 @@
 using SyvoRo.ModbusCollectionServer.DeviceCommunication;
-using SyvoRo.Server;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Data;
 using SyvoRo.Data;
-using SyvoRo.Data.ObjectManagement;
 using WelneTro;
 using WelneTro.Tree;
 

@@ -58,7 +58,7 @@ namespace WelneTro.UiMessageCommonStruct
     /// <summary>
     /// 上传的设备点值
     /// </summary>
-    public class DevicePointValueUploadStruct
+    public struct DevicePointValueUploadStruct
     {
         public UiClassID DevicePointClassID { get; set; }
 

@@ -1,9 +1,5 @@
 using System;
 using SyvoRo.Data;
-using SyvoRo.Data.ModbusCollection;
-using SyvoRo.Message.Device;
-using SyvoRo.Message.Workstation;
-using SyvoRo.Server;
 using WelneTro;
 using System.Net.Sockets;
 using WelneTro.Common;

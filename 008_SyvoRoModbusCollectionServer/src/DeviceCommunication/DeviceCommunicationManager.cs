@@ -207,10 +207,10 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                 {
                     ReceivedDevicePointData(args);
                 };
-                // BeginInvoke hands subscribers off to the thread pool, so a slow handler never
+                // Task.Run hands subscribers off to the thread pool, so a slow handler never
                 // blocks the communication thread that raised the update. Updates from one device
                 // can therefore reach subscribers out of order.
-                action.BeginInvoke(null, null);
+                System.Threading.Tasks.Task.Run(action);
             }
         }
 

@@ -215,12 +215,12 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
             TestHelper.OutputMsg("收到连接打开事件，通讯句柄：" + hConnec.ToString());
             FN_lpOnTcpOpen onTcpOpenEvent = null;
             // One static callback serves every connection. The per-instance handler is looked up
-            // by connection handle, and BeginInvoke runs it on a pool thread so the native
+            // by connection handle, and Task.Run runs it on a pool thread so the native
             // notification thread returns at once.
             if (s_TcpOpenEventList.TryGetValue(hConnec, out onTcpOpenEvent) && onTcpOpenEvent != null)
             {
                 TestHelper.OutputMsg("开始回调连接打开事件，通讯句柄：" + hConnec.ToString());
-                onTcpOpenEvent.BeginInvoke(hAcceptConnect, hConnec, pParam, null, null);
+                System.Threading.Tasks.Task.Run(() => onTcpOpenEvent(hAcceptConnect, hConnec, pParam));
             }
             else
             {
@@ -238,7 +238,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
             FN_lpOnTcpClose onTcpCloseEvent = null;
             if (s_TcpCloseEventList.TryGetValue(hConnect, out onTcpCloseEvent) && onTcpCloseEvent != null)
             {
-                onTcpCloseEvent.BeginInvoke(hConnect, pParam, null, null);
+                System.Threading.Tasks.Task.Run(() => onTcpCloseEvent(hConnect, pParam));
             }
         }
 
@@ -616,9 +616,9 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                   {
                                       if (index == m_CurrentIndex && action != null)
                                       {
-                                          // BeginInvoke keeps the caller's follow-up work, such as
+                                          // Task.Run keeps the caller's follow-up work, such as
                                           // starting collection, off this retry thread.
-                                          action.BeginInvoke(result, null, null);
+                                          System.Threading.Tasks.Task.Run(() => action(result));
                                       }
                                   }
                               });

@@ -154,7 +154,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     clientCommunication.Dispose();
                                     WelneTro.TestHelper.OutputMsg("DeviceConnected初始化失败!", true);
                                 }
-                                else if (result == DeviceConnectedResult.NothingDevice)
+                                else if (result == DeviceConnectedResult.DeviceNotFound)
                                 {
                                     WelneTro.TestHelper.OutputMsg("DeviceConnected返回找不到设备!", true);
                                     // An existing entry for the same handle is removed first
@@ -416,10 +416,9 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
 
             if (this.DeviceDisconnected != null)
             {
-                // BeginInvoke runs the handlers on a thread-pool thread so the native close
-                // callback does not wait on them; it only works when exactly one handler is
-                // subscribed.
-                this.DeviceDisconnected.BeginInvoke(hConnect, null, null);
+                // Task.Run runs the handlers on a thread-pool thread so the native close
+                // callback does not wait on them.
+                System.Threading.Tasks.Task.Run(() => this.DeviceDisconnected(hConnect));
             }
         }
 

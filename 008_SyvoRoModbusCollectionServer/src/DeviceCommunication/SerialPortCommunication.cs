@@ -212,7 +212,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                         {
                             // The callback is invoked asynchronously so that it never runs on this
                             // retry thread.
-                            action.BeginInvoke(true, null, null);
+                            System.Threading.Tasks.Task.Run(() => action(true));
                         }
                         break;
                     }
@@ -238,7 +238,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                     collectTimeout = 100;
                 }
                 GetDevicePointRelation();
-                System.Threading.ThreadPool.QueueUserWorkItem((args) =>
+                System.Threading.ThreadPool.QueueUserWorkItem((state) =>
                 {
                     int interType;
                     if (!m_DeviceObject.ObjectExtData.ExtData_Get("SamplingFrequency", out interType))
@@ -501,7 +501,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                         ReceivedDevicePointArgs args = new ReceivedDevicePointArgs();
                                         args.DeviceNameObject = m_DeviceObject;
                                         args.DevicePointValueList = devicePointValueList;
-                                        ReceivedDevicePointData.BeginInvoke(args, null, null);
+                                        System.Threading.Tasks.Task.Run(() => ReceivedDevicePointData(args));
                                     }
                                 }
                                 catch (Exception ex)
@@ -524,7 +524,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                 ReceivedDevicePointArgs args = new ReceivedDevicePointArgs();
                                 args.DeviceNameObject = m_DeviceObject;
                                 args.DevicePointValueList = new List<KeyValuePair<int, object>>();
-                                ReceivedDevicePointData.BeginInvoke(args, null, null);
+                                System.Threading.Tasks.Task.Run(() => ReceivedDevicePointData(args));
                             }
                         }
                         System.Threading.Thread.Sleep(interType);
@@ -831,7 +831,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                             ReceivedDevicePointArgs args = new ReceivedDevicePointArgs();
                                             args.DeviceNameObject = m_DeviceObject;
                                             args.DevicePointValueList = devicePointValueList;
-                                            ReceivedDevicePointData.BeginInvoke(args, null, null);
+                                            System.Threading.Tasks.Task.Run(() => ReceivedDevicePointData(args));
                                         }
                                     }
                                 }

@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using SyvoRo.ModbusCollectionServer;
+using Xunit;
+
+namespace Modbus.Tests
+{
+    public class OpenDoorHttpTests
+    {
+        private static JObject Post(HttpClient client, int port, string action, string content)
+        {
+            HttpResponseMessage response = client.PostAsync(string.Format("http://127.0.0.1:{0}/{1}", port, action), new StringContent(content)).Result;
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            return JObject.Parse(response.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void OpenDoorAnswersAnErrorForABadKeyAndForAPointNoDeviceCollects()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config");
+            Directory.CreateDirectory(configPath);
+            File.WriteAllText(Path.Combine(configPath, "HttpServerConfig.xml"),
+                string.Format("<Config><Enabled>True</Enabled><Port>{0}</Port><Doors /></Config>", port));
+
+            OpenDoorHttpServer.Single.Start();
+            try
+            {
+                using (HttpClient client = new HttpClient())
+                {
+                    JObject answer = Post(client, port, "OpenDoor", "{\"key\":\"door\",\"value\":true,\"controlType\":0}");
+                    Assert.Equal((int)ErrorCode.Failed, (int)answer["resultCode"]);
+                    Assert.Equal("参数不正确", (string)answer["msg"]);
+
+                    answer = Post(client, port, "OpenDoor", "{\"key\":\"9999_1\",\"value\":true,\"controlType\":0}");
+                    Assert.Equal((int)ErrorCode.Failed, (int)answer["resultCode"]);
+                    Assert.Equal("设置点值失败", (string)answer["msg"]);
+
+                    answer = Post(client, port, "Nothing", "{}");
+                    Assert.Equal("接口不存在", (string)answer["msg"]);
+                }
+            }
+            finally
+            {
+                OpenDoorHttpServer.Single.Stop();
+            }
+        }
+    }
+}
