@@ -20,7 +20,7 @@ namespace VCom.DeviceAPI
     public delegate void FN_lpOnAutoSendRegValue(IntPtr hDevice, int nCmd, int nResponseDataBytes, IntPtr pDataHandle, int nCount, IntPtr pParam);
     public delegate void FN_lpOnKndHandleClosing(IntPtr hKndHandle, int nHandleType, IntPtr pParam);
 
-    public static class KonNaDAPI
+    public static partial class KonNaDAPI
     {
         /// <summary>Commands of the device protocol (DoC2000ProtocolFunction).</summary>
         public enum DeviceProtocolCommandType
