@@ -168,6 +168,12 @@ namespace WelneTro.UiObject
         CarRecognition = 0x12607,
         CarRecognitionDontValidation = 0x12608,
     }
+    /// <summary>
+    /// 考勤服务器助手动作: 目前没有动作码
+    /// </summary>
+    public enum AttendanceServerAction
+    {
+    }
     public enum EmailAssistantServerAction
     {
         EmailServerSendEmail = 0x13001,
@@ -586,6 +592,8 @@ namespace WelneTro.UiObject
         DoorActionDoubleOpen,			//双门开
         DoorActionDoubleClose,			//双门关
         DoorActionDoubleCancel,  		//双门取消
+        Door_DoorAutoControll = DoorAutoManual,		//开、合关自动控制 (参数 1: 自动, 0: 手动)
+        Door_ControlElecEquipment = DoorActionCTRLEquipment,	//开、合进出挡车器
     };
 
     public enum ConsumptionType

@@ -38,6 +38,26 @@ namespace WelneTro.MessageCommonStruct
         {
             return string.Format("0x{0:X}:{1}", (int)this.ClassId, this.Id);
         }
+
+        public static bool operator ==(UiObjectIdentity left, UiObjectIdentity right)
+        {
+            return left.ClassId == right.ClassId && left.Id == right.Id;
+        }
+
+        public static bool operator !=(UiObjectIdentity left, UiObjectIdentity right)
+        {
+            return !(left == right);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is UiObjectIdentity && this == (UiObjectIdentity)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return ((int)this.ClassId * 397) ^ this.Id;
+        }
     }
 
     /// <summary>

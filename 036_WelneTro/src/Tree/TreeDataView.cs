@@ -65,6 +65,11 @@ namespace WelneTro.Tree
         public List<FilterItem> LeafNodeFiterItems { get; private set; }
 
         /// <summary>
+        /// 为 null 时不限; 否则没有显示的子节点的节点 (根和服务器节点除外) 只有它返回 true 时才显示
+        /// </summary>
+        public Func<UiTreeDataNode, bool> LeafNodeAllowedCallback { get; set; }
+
+        /// <summary>
         /// 是否显示勾选框
         /// </summary>
         public bool IsShowCheckBox { get; set; }
@@ -233,6 +238,10 @@ namespace WelneTro.Tree
                 }
             }
             if (m_isLeafNodeFilter && !isLeaf && !isRoot && children.Count == 0)
+            {
+                return null;
+            }
+            if (!isStructural && children.Count == 0 && LeafNodeAllowedCallback != null && !LeafNodeAllowedCallback(dataNode))
             {
                 return null;
             }

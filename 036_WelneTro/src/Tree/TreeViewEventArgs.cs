@@ -15,6 +15,11 @@ namespace WelneTro.Tree
 
         public UiTreeDataNode DataNode { get; private set; }
 
+        public UiTreeDataNode TreeDataNode
+        {
+            get { return DataNode; }
+        }
+
         public bool? IsChecked { get; private set; }
     }
 

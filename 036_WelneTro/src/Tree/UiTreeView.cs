@@ -32,6 +32,14 @@ namespace WelneTro.Tree
             LoadTree(treeData, rootNode, true);
         }
 
+        /// <summary>
+        /// 视图的根节点 (RootDataNode 的视图节点), 未加载时为 null
+        /// </summary>
+        public UiTreeNode RootNode
+        {
+            get { return Nodes.Count > 0 ? Nodes[0] as UiTreeNode : null; }
+        }
+
         public UiTreeNode FocusedNode
         {
             get { return ActiveNode as UiTreeNode; }
