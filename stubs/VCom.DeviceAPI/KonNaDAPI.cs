@@ -424,7 +424,7 @@ namespace VCom.DeviceAPI
                 IPAddress ip;
                 infos[i] = new SearchNetworkDeviceInfo
                 {
-                    dwModel = (uint)d.Model,
+                    dwModel = d.Model,
                     byMac = MacBytes(d.MAC),
                     dwIP = IPAddress.TryParse(d.IP, out ip) ? BitConverter.ToUInt32(ip.GetAddressBytes(), 0) : 0,
                     wVersion1 = d.Version1,
@@ -621,15 +621,18 @@ namespace VCom.DeviceAPI
 
         /// <summary>
         /// Packs the converter config file's bytes for protocol <paramref name="version"/>: the
-        /// version (4 bytes) then the file, in memory the caller does not free.
+        /// version (4 bytes) then the file, into the caller's config-data buffer; the point table
+        /// stays empty. False (and m_dwError set) when the file is no XML or the buffer is too small.
         /// </summary>
-        public static int MakeCovtConfigDataFromXml_Version(byte[] configFile, int length, int version, ref CovtConfigData covtData)
+        public static bool MakeCovtConfigDataFromXml_Version(byte[] configFile, int length, int version, ref CovtConfigData covtData)
         {
-            covtData = new CovtConfigData();
+            covtData.m_dwError = KND_OK;
+            covtData.m_nConfigDataSize = 0;
+            covtData.m_nPointTableSize = 0;
             if (configFile == null || length <= 0 || length > configFile.Length)
             {
                 covtData.m_dwError = KND_ERR_PARAM;
-                return KND_ERR_PARAM;
+                return false;
             }
             try
             {
@@ -638,16 +641,19 @@ namespace VCom.DeviceAPI
             catch (System.Xml.XmlException)
             {
                 covtData.m_dwError = KND_ERR_PARAM;
-                return KND_ERR_PARAM;
+                return false;
             }
             byte[] data = new byte[4 + length];
             Array.Copy(BitConverter.GetBytes(version), data, 4);
             Array.Copy(configFile, 0, data, 4, length);
-            covtData.m_pConfigData = Marshal.AllocHGlobal(data.Length);
+            if (covtData.m_pConfigData == IntPtr.Zero || covtData.m_nConfigDataBufferSize < data.Length)
+            {
+                covtData.m_dwError = KND_ERR_PARAM;
+                return false;
+            }
             Marshal.Copy(data, 0, covtData.m_pConfigData, data.Length);
-            covtData.m_nConfigDataSize = data.Length;
-            covtData.m_nConfigDataBufferSize = data.Length;
-            return KND_OK;
+            covtData.m_nConfigDataSize = (uint)data.Length;
+            return true;
         }
 
         /// <summary>Writes the connection's remote end (a TcpConnectW) into the buffer; returns its size, 0 when unknown.</summary>

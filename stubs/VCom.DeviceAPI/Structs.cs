@@ -12,7 +12,7 @@ namespace VCom.DeviceAPI
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct SearchNetworkDeviceInfo
     {
-        public uint dwModel;
+        public int dwModel;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
         public byte[] byMac;
         /// <summary>The address, its first part in the lowest byte.</summary>
@@ -52,13 +52,13 @@ namespace VCom.DeviceAPI
     {
         public int m_dwError;
         public IntPtr m_pConfigData;
-        public int m_nConfigDataSize;
-        public int m_nConfigDataBufferSize;
+        public uint m_nConfigDataSize;
+        public uint m_nConfigDataBufferSize;
         public IntPtr m_pPointTable;
-        public int m_nPointTableSize;
-        public int m_nPointTableBufferSize;
+        public uint m_nPointTableSize;
+        public uint m_nPointTableBufferSize;
         public IntPtr m_pMuxBaseTable;
-        public int m_nMuxBaseTableBufferSize;
+        public uint m_nMuxBaseTableBufferSize;
     }
 
     /// <summary>The 124-byte network block of a device's settings.</summary>
@@ -449,6 +449,11 @@ namespace VCom.DeviceAPI
         public BaseSettingStruct BaseSettingStruct;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
         public byte[] IOSetting;
+        /// <summary>0: MQTT, else socket.</summary>
+        public int ProtocolType;
+        /// <summary>The custom (register) data sent on connecting.</summary>
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+        public string RegisterData;
     }
 
     /// <summary>A WIFI device.</summary>
@@ -471,12 +476,12 @@ namespace VCom.DeviceAPI
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
         public string Password;
         public int SSL;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2048)]
-        public string CA;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2048)]
-        public string CERT;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2048)]
-        public string KEY;
+        /// <summary>1 when the certificate is on the device.</summary>
+        public int CA;
+        /// <summary>1 when the certificate is on the device.</summary>
+        public int CERT;
+        /// <summary>1 when the certificate is on the device.</summary>
+        public int KEY;
     }
 
     /// <summary>The MQTT settings written to a device.</summary>
