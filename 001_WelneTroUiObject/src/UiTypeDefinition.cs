@@ -46,6 +46,7 @@ namespace WelneTro.UiObject
         PSBMediaInfoServer = 0x0001AAA8,
         ModbusCollectServerAssistServer = 0x0001AAAB,
         TemporaryDevice = ModbusCollectServerAssistServer,
+        Server = SubServer,
     }
 
     public enum SchemeTableType
@@ -505,6 +506,8 @@ namespace WelneTro.UiObject
         //变量型动作
         ActionNumberPoint = 0x000001f6,
         PointOutPutValue=0X000001F4,		//内码,设置开关量输出
+        DEVICE_ACTION_LOCAL_CMD_SET_COMMAND = PointOutPutValue,
+        DEVICE_ACTION_LOCAL_CMD_SET_COMMAND_BY_NUM = ActionNumberPoint,
     };
     //设备属性
     public enum DeviceProperty

@@ -41,5 +41,10 @@ namespace SyvoRo.MapControl
         /// 服务器推送的设备点实时值（类型、设备编号、设备点列表）
         /// </summary>
         public const int DEVICE_READ_ALL_RT_PT_RESPONSE = UiMsgID.MSG_0x0002F005;
+
+        /// <summary>
+        /// 设备动作（设备编号、动作、点数、点数据、值数据）
+        /// </summary>
+        public const int DEVICE_WRITE = UiMsgID.MSG_0x00020003;
     }
 }

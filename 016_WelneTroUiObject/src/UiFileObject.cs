@@ -114,6 +114,69 @@ namespace WelneTro.UiObject
     public static new UiNameObject CreateCore(IntPtr ptr) { return new UiSimpleMapTemplateFileObject(ptr); }
     public new static void Init_NameObject() { UiNameObject.AddTypeCreator(ClassId, new Func<IntPtr, UiNameObject>(UiSimpleMapTemplateFileObject.CreateCore)); }
     public new static UiClassID ClassId { get { return UiClassID.SimpleMapTemplateFileObject; } }
+
+    /// <summary>
+    /// The template's ornament cells: the data of each cell bound to no object.
+    /// </summary>
+    public void GetOrnamentCell(ref List<byte[]> cells)
+    {
+      foreach (KeyValuePair<UiMJobjectKey, byte[]> cell in this.ReadCells())
+      {
+        if (cell.Key.ClassID == 0)
+        {
+          cells.Add(cell.Value);
+        }
+      }
+    }
+
+    /// <summary>
+    /// The template's custom cells: the data of each cell bound to a custom cell, by that cell's key.
+    /// </summary>
+    public void GetAllMapCustomCellInfo(ref Dictionary<UiMJobjectKey, List<byte[]>> cells)
+    {
+      foreach (KeyValuePair<UiMJobjectKey, byte[]> cell in this.ReadCells())
+      {
+        if (cell.Key.ClassID == 0)
+        {
+          continue;
+        }
+        List<byte[]> list;
+        if (!cells.TryGetValue(cell.Key, out list))
+        {
+          list = new List<byte[]>();
+          cells.Add(cell.Key, list);
+        }
+        list.Add(cell.Value);
+      }
+    }
+
+    /// <summary>
+    /// The cells kept with the template, each as its index header (bound class, bound id,
+    /// attribute class, attribute id, long index id, int data length) followed by its data.
+    /// </summary>
+    private List<KeyValuePair<UiMJobjectKey, byte[]>> ReadCells()
+    {
+      List<KeyValuePair<UiMJobjectKey, byte[]>> cells = new List<KeyValuePair<UiMJobjectKey, byte[]>>();
+      byte[] bytes;
+      CNameObjectData data = this.NativeData;
+      if (data == null || !data.Blobs.TryGetValue("Cells", out bytes))
+      {
+        return cells;
+      }
+      BinaryReader reader = new BinaryReader(new MemoryStream(bytes));
+      while (reader.BaseStream.Length - reader.BaseStream.Position >= 28)
+      {
+        UiMJobjectKey key = new UiMJobjectKey();
+        key.ClassID = reader.ReadInt32();
+        key.ID = reader.ReadInt32();
+        reader.ReadInt32();
+        reader.ReadInt32();
+        reader.ReadInt64();
+        int length = reader.ReadInt32();
+        cells.Add(new KeyValuePair<UiMJobjectKey, byte[]>(key, reader.ReadBytes(length)));
+      }
+      return cells;
+    }
   }
 
   public class UiMapCustomCellFileObject : UiFileObject

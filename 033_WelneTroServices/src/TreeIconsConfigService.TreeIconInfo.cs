@@ -25,6 +25,8 @@ namespace WelneTro.Services
             IMAGE_64 = 64,
             IMAGE_96 = 96,
             IMAGE_128 = 128,
+            Size64 = IMAGE_64,
+            Big = IMAGE_64,
         }
 
         public string m_strIconName = string.Empty;

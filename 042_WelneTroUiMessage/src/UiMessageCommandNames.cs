@@ -131,6 +131,8 @@ namespace WelneTro.UiMessage
     public static class UiMessageCmd
     {
         public const int SubObjectsValueReport = UiMsgID.MSG_0x0002F005;
+        // Device id and point id, the two ints its serializer writes.
+        public const int LoadSubObjectToStandardValue = UiMsgID.MSG_0x0002000C;
     }
 
     public static class WorkStationMsgId

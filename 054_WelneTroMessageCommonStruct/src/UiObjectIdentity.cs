@@ -130,6 +130,10 @@ namespace WelneTro.MessageCommonStruct
     /// </summary>
     public class UiObjectPropertyStuct
     {
+        public UiClassID ClassID { get; set; }
+
+        public int ID { get; set; }
+
         public int PropertyID { get; set; }
 
         public object PropertyValue { get; set; }

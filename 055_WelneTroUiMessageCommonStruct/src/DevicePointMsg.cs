@@ -17,6 +17,14 @@ namespace WelneTro.UiMessageCommonStruct
     }
 
     /// <summary>
+    /// 设备点值请求的变量掩码 (DevicePointMsg.Mask)
+    /// </summary>
+    public enum UiDevicePointVariableMask : uint
+    {
+        VALUE = 0x01,
+    }
+
+    /// <summary>
     /// 设备点值请求的一个结果: 错误码, 点对象, 最新报警的对象键
     /// </summary>
     public class DevicePointMsgReturn

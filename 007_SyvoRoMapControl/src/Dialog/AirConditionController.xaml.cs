@@ -14,6 +14,7 @@ namespace SyvoRo.MapControl.Dialog
     using WelneTro.UiObject;
     using WelneTro.Utility.MultiLanguage;
     using VCom.Windows;
+    using ResultCodeEnum = WelneTro.MessageCommonStruct.ResponseError;
 
     /// <summary>
     /// AirConditionController.xaml 的交互逻辑

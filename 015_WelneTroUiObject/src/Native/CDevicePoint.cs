@@ -18,6 +18,7 @@ public unsafe struct CDevicePoint
     [FieldOffset(0x110)] public int m_nIntervalTime;
     [FieldOffset(0x118)] public long m_tLastUpdateTime;
     [FieldOffset(0x120)] public ATL.CString m_strFormat;
+    [FieldOffset(0x128)] public ATL.CString m_strUnit;
     [FieldOffset(0x130)] public ATL.CString m_strSaveToDBCondition;
 
     /// <summary>

@@ -137,6 +137,45 @@ namespace VCom.Windows
         public BasePopupDialog()
         {
             ShowInTaskbar = false;
+            LoadResources();
+        }
+
+        Visibility m_MinimizeButtonVisibility = Visibility.Visible;
+        Visibility m_MaximizeButtonVisibility = Visibility.Visible;
+
+        /// <summary>The height of the title bar; 0 with no window style leaves only the content.</summary>
+        public double CaptionHeight { get; set; }
+
+        public Visibility CloseButtonVisibility { get; set; }
+
+        /// <summary>Hiding the minimize or maximize button takes that way of resizing from the window.</summary>
+        public Visibility MinimizeButtonVisibility
+        {
+            get { return m_MinimizeButtonVisibility; }
+            set { m_MinimizeButtonVisibility = value; SetResizeMode(); }
+        }
+
+        public Visibility MaximizeButtonVisibility
+        {
+            get { return m_MaximizeButtonVisibility; }
+            set { m_MaximizeButtonVisibility = value; SetResizeMode(); }
+        }
+
+        void SetResizeMode()
+        {
+            if (m_MaximizeButtonVisibility == Visibility.Visible)
+            {
+                ResizeMode = ResizeMode.CanResize;
+            }
+            else
+            {
+                ResizeMode = m_MinimizeButtonVisibility == Visibility.Visible ? ResizeMode.CanMinimize : ResizeMode.NoResize;
+            }
+        }
+
+        /// <summary>Sets the dialog's style; run once as the dialog is made.</summary>
+        protected virtual void LoadResources()
+        {
         }
     }
 }

@@ -27,7 +27,7 @@ namespace VCom.Windows
     }
 
     /// <summary>A tab's window over the object tree: its tree, tab image and folder; it loads its tree once shown.</summary>
-    public class BaseTreeViewTabWindow : UserControl
+    public class BaseTreeViewTabWindow : BaseTabWindow
     {
         bool m_IsTreeLoaded;
 
