@@ -120,6 +120,14 @@ namespace WelneTro.UiObject
         }
 
         /// <summary>
+        /// The unit shown after the value, kept in the device point's unit string.
+        /// </summary>
+        public unsafe string Units
+        {
+            get { return (this.m_pDevicePoint == null) ? string.Empty : ATL.CString.Get(&this.m_pDevicePoint->m_strUnit); }
+        }
+
+        /// <summary>
         /// The CString at 0x1b8 sits between Threshold and MaxValue. A new managed string is built
         /// per read.
         /// </summary>
