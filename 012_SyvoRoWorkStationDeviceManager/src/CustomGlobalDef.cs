@@ -14,7 +14,31 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// Whether the Modbus link acts as server or client.
         /// </summary>
         WorkMode_Server,
-        WorkMode_Client
+        WorkMode_Client,
+        /// <summary>
+        /// 03/04 holding-register read and write; the highest mode that needs a port (serial links use it).
+        /// </summary>
+        HoldingRegistReadAndWrite_03_04
+    }
+
+    /// <summary>
+    /// Work modes offered only for some models (ModbusDeviceManagerPage adds them to the list).
+    /// </summary>
+    public enum DeviceWorkMode : int
+    {
+        /// <summary>
+        /// RTU做主站: above HoldingRegistReadAndWrite_03_04, so no port is asked for.
+        /// </summary>
+        RTUMainStation = 3
+    }
+
+    /// <summary>
+    /// How a Modbus device is reached.
+    /// </summary>
+    public enum ModbusCommunicateType : int
+    {
+        TCP,
+        SerialPort
     }
 
     /// <summary>
@@ -24,6 +48,7 @@ namespace SyvoRo.WorkStation.DeviceManager
     {
         Comprise,
         Detach,
-        MoreDetach
+        MoreDetach,
+        CascadeServer
     }
 }

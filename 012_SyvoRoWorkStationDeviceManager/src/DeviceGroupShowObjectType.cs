@@ -13,6 +13,7 @@ using SyvoRo.Data;
 using SyvoRo.MapControl;
 using WelneTro.MessageCommonStruct;
 using System.Windows.Forms;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace SyvoRo.WorkStation.DeviceManager
 {

@@ -28,6 +28,7 @@ using WelneTro.UiMessageWorkStationStruct;
 using WelneTro.Utility.MultiLanguage;
 using System.IO;
 using System.Runtime.InteropServices;
+using SubDeviceInfo = SyvoRo.Common.NameObjectViewAbout.SubDeviceInfo;
 using VCom.DeviceAPI;
 
 namespace SyvoRo.WorkStation.DeviceManager

@@ -1249,7 +1249,7 @@ namespace SyvoRo.WorkStation.DeviceManager
 
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
-            Help.ShowHelp(this, "");
+            WelneTro.Services.HelpService.Help.ShowHelp(this, "");
         }
 
         /// <summary>

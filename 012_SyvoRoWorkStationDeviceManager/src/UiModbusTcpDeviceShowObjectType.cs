@@ -14,6 +14,7 @@ using WelneTro.Common;
 using WelneTro.Windows.DockingLibrary;
 using SyvoRo.MapControl;
 using System.Windows.Forms;
+using DialogResult = System.Windows.Forms.DialogResult;
 using SyvoRo.Data;
 using SyvoRo.DevicePointConverterLib;
 using MenuItem = System.Windows.Controls.MenuItem;

@@ -13,26 +13,17 @@ namespace SyvoRo.WorkStation.DeviceManager
     using VCom.Windows.Common;
     using VCom.Windows.SystemDialogControl;
     using System;
-    using System.CodeDom.Compiler;
     using System.ComponentModel;
-    using System.Diagnostics;
     using System.IO;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Markup;
     using WelneTro.Utility.MultiLanguage;
 
-    public class SettingMapPage : UserControl, IWizardContent, IComponentConnector
+    public partial class SettingMapPage : UserControl, IWizardContent
     {
         private UiTreeNode m_CurrentTreeNode;
         internal ShowMapControl m_MapCtrl;
         private UiServerTcpCommunication m_Communication;
-        internal SettingMapPage m_SettingMapPage;
-        internal ComboBox cmbMapTemplate;
-        internal System.Windows.Controls.TextBox txtMapImageFile;
-        internal Button btnSelect;
-        internal System.Windows.Controls.Border borderMap;
-        private bool _contentLoaded;
 
         public SettingMapPage(UiTreeNode node)
         {
@@ -143,57 +134,6 @@ namespace SyvoRo.WorkStation.DeviceManager
         public bool ExitPage(object dataAccepter)
         {
             return true;
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/SyvoRo.WorkStation.DeviceManager;component/settingmappage.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                {
-                    this.m_SettingMapPage = (SettingMapPage) target;
-                    break;
-                }
-                case 2:
-                {
-                    this.cmbMapTemplate = (ComboBox) target;
-                    this.cmbMapTemplate.SelectionChanged += new SelectionChangedEventHandler(this.cmbMapTemplate_SelectionChanged);
-                    break;
-                }
-                case 3:
-                {
-                    this.txtMapImageFile = (System.Windows.Controls.TextBox) target;
-                    break;
-                }
-                case 4:
-                {
-                    this.btnSelect = (Button) target;
-                    this.btnSelect.Click += new RoutedEventHandler(this.btnSelect_Click);
-                    break;
-                }
-                case 5:
-                {
-                    this.borderMap = (System.Windows.Controls.Border) target;
-                    break;
-                }
-                default:
-                {
-                    this._contentLoaded = true;
-                    break;
-                }
-            }
         }
 
         public MapTemplateConfigInfo SelectedMapTemplate
