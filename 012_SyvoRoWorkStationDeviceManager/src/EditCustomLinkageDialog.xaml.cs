@@ -464,7 +464,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// </summary>
         private void GetDevicePoint(int deviceId, int devicePointIndex, Action<UiNameObject> action)
         {
-            UiMessageBag mb = new UiMessageBag((uint)UiMessageType.GetSinglePointRequest,
+            UiMessageBag mb = new UiMessageBag((int)UiMessageType.GetSinglePointRequest,
                 m_Communication.TopLevelServerNO);
             mb.MessageData.Add(deviceId);
             mb.MessageData.Add(devicePointIndex);

@@ -144,7 +144,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 else
                 {
                     //Get all device point in work space                    
-                    var Message = new UiMessageBag((uint)UiMessageBasic.GetLab, serverNo);
+                    var Message = new UiMessageBag((int)UiMessageBasic.GetLab, serverNo);
                     Message.MessageData.Add(ContainerObject.Id);
                     Message.MessageData.Add((UiObjectSaveMode.Unit | UiObjectSaveMode.MainAttribute | UiObjectSaveMode.WorkspaceList | UiObjectSaveMode.SubAttribute | UiObjectSaveMode.AssociateAttribute));
                     communication.SendMessageBag(Message, (comm, responseMessage, req) =>
