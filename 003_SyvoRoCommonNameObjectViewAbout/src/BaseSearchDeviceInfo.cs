@@ -8,7 +8,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
         /// <summary>
         /// 设备型号
         /// </summary>
-        public uint ModelId { get; set; }
+        public int ModelId { get; set; }
 
         /// <summary>
         /// 型号名称
@@ -29,5 +29,15 @@ namespace SyvoRo.Common.NameObjectViewAbout
         public string IP { get; set; }
 
         public string MAC { get; set; }
+
+        /// <summary>
+        /// 设备名称 (添加到设备树时的名称)
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// 搜索时设备的应答
+        /// </summary>
+        public VCom.DeviceAPI.SearchNetworkDeviceInfo SearchDeviceInfo { get; set; }
     }
 }

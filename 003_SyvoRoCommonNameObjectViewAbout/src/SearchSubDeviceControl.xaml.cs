@@ -248,7 +248,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
                                             SubDeviceInfo info = new SubDeviceInfo();
                                             info.Address = deviceInfo.CascadeDevice[j].nAddress485;
                                             info.ModelString = DeviceModelManager.Single.GetSubDeviceModelString((int)deviceInfo.CascadeDevice[j].dwModel);
-                                            info.ModelId = deviceInfo.CascadeDevice[j].dwModel;
+                                            info.ModelId = (int)deviceInfo.CascadeDevice[j].dwModel;
                                             info.IsManage = MultiLanguageHelper.GetMultiLanguage("SearchSubDeviceControl.NotAdd", this);
                                             if (nameObjectList != null && nameObjectList.Count > 0)
                                             {

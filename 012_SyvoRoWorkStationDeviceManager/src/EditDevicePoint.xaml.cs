@@ -9,8 +9,6 @@ using VCom.Windows.Common;
 using VCom.Windows.UiDataGridViewControl;
 using WelneTro.UiObject;
 using WelneTro.UiMessage;
-using SyvoRo.Common.DeviceSetting.Models;
-using SyvoRo.Common.DeviceSetting.View;
 using SyvoRo.Data;
 using SyvoRo.DevicePointControl;
 using SyvoRo.DevicePointConverterLib;

@@ -166,6 +166,14 @@ namespace WelneTro.UiObject
         public static new UiNameObject CreateCore(IntPtr ptr) { return new UiDevicePointClass(ptr); }
         public new static void Init_NameObject() { UiNameObject.AddTypeCreator(ClassId, new Func<IntPtr, UiNameObject>(UiDevicePointClass.CreateCore)); }
         public new static UiClassID ClassId { get { return UiClassID.DevicePointClass; } }
+
+        /// <summary>
+        /// A class the system brings (nonzero int at 0x100), which the user may not edit or delete.
+        /// </summary>
+        public unsafe bool Inherent
+        {
+            get { return *((int*) (((byte*) this.m_pObject) + 0x100)) != 0; }
+        }
     }
 
     /// <summary>
@@ -194,6 +202,14 @@ namespace WelneTro.UiObject
         {
             get { return *((int*) (this.m_pAlarmTemplate + 0x100)); }
             set { *((int*) (this.m_pAlarmTemplate + 0x100)) = value; }
+        }
+
+        /// <summary>
+        /// The condition expression (a native string at 0x108); its parameters are written {0}, {1}...
+        /// </summary>
+        public unsafe string GetExpression()
+        {
+            return ATL.CString.Get((ATL.CString*) (this.m_pAlarmTemplate + 0x108));
         }
     }
 }

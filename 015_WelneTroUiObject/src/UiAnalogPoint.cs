@@ -166,6 +166,7 @@ namespace WelneTro.UiObject
         public unsafe string Units
         {
             get { return (this.m_pDevicePoint == null) ? string.Empty : ATL.CString.Get(&this.m_pDevicePoint->m_strUnit); }
+            set { if (this.m_pDevicePoint != null) ATL.CString.Set(&this.m_pDevicePoint->m_strUnit, value); }
         }
 
         public unsafe string Conversion
@@ -175,6 +176,10 @@ namespace WelneTro.UiObject
                 // 0x1c4 is 452, the first slot after MinValue, and holds an ATL CString. A new
                 // managed string is built on every read.
                 return new string(CAnalogPoint.GetConversion((ATL.CString*) (((IntPtr) this.m_pAnalogPoint) + 0x1c4)));
+            }
+            set
+            {
+                ATL.CString.Set((ATL.CString*) (((IntPtr) this.m_pAnalogPoint) + 0x1c4), value);
             }
         }
 

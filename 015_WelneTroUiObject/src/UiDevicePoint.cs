@@ -85,6 +85,39 @@ namespace WelneTro.UiObject
             set { if (this.m_pDevicePoint != null) this.m_pDevicePoint->m_nIntervalTime = value; }
         }
 
+        /// <summary>
+        /// The same interval as IntervalTime, in the unsigned form the point editors write.
+        /// </summary>
+        public uint PointIntervalTime
+        {
+            get { return (uint) this.IntervalTime; }
+            set { this.IntervalTime = (int) value; }
+        }
+
+        /// <summary>
+        /// Whether the value is saved to the database (every IntervalTime seconds).
+        /// </summary>
+        public unsafe bool PointSaveToDB
+        {
+            get { return (this.m_pDevicePoint != null) && (this.m_pDevicePoint->m_bSaveToDB != 0); }
+            set { if (this.m_pDevicePoint != null) this.m_pDevicePoint->m_bSaveToDB = value ? 1 : 0; }
+        }
+
+        /// <summary>
+        /// The first area the point is placed in; 0 when it is in none.
+        /// </summary>
+        public int FirstAreaID
+        {
+            get
+            {
+                foreach (int areaId in this.AreaIDs)
+                {
+                    return areaId;
+                }
+                return 0;
+            }
+        }
+
         public unsafe string Format
         {
             get { return (this.m_pDevicePoint == null) ? string.Empty : ATL.CString.Get(&this.m_pDevicePoint->m_strFormat); }

@@ -1,6 +1,15 @@
 namespace WelneTro.UiObject
 {
     /// <summary>
+    /// The Signal0Type values of a digital output that pulses (SignalType PulseThenResume).
+    /// </summary>
+    public enum DigitalPointSignalTypeEnum
+    {
+        PulseContrlFromOpen = 3,
+        PulseContrlFromClose = 4,
+    }
+
+    /// <summary>
     /// How a digital output signals (SignalType at 0x1a4) and the texts of its two states (native
     /// strings at 0x1a8 and 0x1b8).
     /// </summary>

@@ -7,7 +7,7 @@ namespace WelneTro.UiObject
         /// <summary>
         /// The named values of an enumerated point; null when it has none.
         /// </summary>
-        public unsafe List<KeyValuePair<int, string>> Values
+        public unsafe Dictionary<int, string> Values
         {
             get
             {

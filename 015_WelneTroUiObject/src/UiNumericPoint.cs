@@ -93,6 +93,15 @@ namespace WelneTro.UiObject
         }
 
         /// <summary>
+        /// How an output signals (UiDigitalPoint.SignalTypeDefine), a byte at 0x1b0.
+        /// </summary>
+        public unsafe byte SignalType
+        {
+            get { return *(((byte*) this.m_pNumericPoint) + 0x1b0); }
+            set { *(((byte*) this.m_pNumericPoint) + 0x1b0) = value; }
+        }
+
+        /// <summary>
         /// Threshold at 0x1b4 and SaveThreshold at 0x1cc are both ints.
         /// </summary>
         public unsafe int Threshold
@@ -125,6 +134,7 @@ namespace WelneTro.UiObject
         public unsafe string Units
         {
             get { return (this.m_pDevicePoint == null) ? string.Empty : ATL.CString.Get(&this.m_pDevicePoint->m_strUnit); }
+            set { if (this.m_pDevicePoint != null) ATL.CString.Set(&this.m_pDevicePoint->m_strUnit, value); }
         }
 
         /// <summary>
@@ -136,6 +146,10 @@ namespace WelneTro.UiObject
             get
             {
                 return new string(CNumericPoint.GetConversion((ATL.CString*) (((IntPtr) this.m_pNumericPoint) + 0x1b8)));
+            }
+            set
+            {
+                ATL.CString.Set((ATL.CString*) (((IntPtr) this.m_pNumericPoint) + 0x1b8), value);
             }
         }
 

@@ -9,6 +9,8 @@ namespace WelneTro.UiMessage
         public const int InsertObject = UiMsgID.MSG_0x00000001;
         public const int GetObject = UiMsgID.MSG_0x00000007;
         public const int UpdateObject = UiMsgID.MSG_0x0000F004;
+        // A list of MoveObjectIdentityInfo (object, new parent, old parent); no serializer in 045 carries it.
+        public const int MoveObject = UiMsgID.MSG_0x00000003;
     }
 
     public static class CommandTypeEnum
@@ -29,6 +31,8 @@ namespace WelneTro.UiMessage
         public const int SendGetObjectsPermitClass = UiMsgID.MSG_0x0000000C;
         public const int U_OS_MODIFY_SOME_INFO_OBJECT_PROPERTY = UiMsgID.MSG_0x0000000D;
         public const int SQLQueryCommand = UiMsgID.MSG_0x00080001;
+        // Device id, point index and save mode; answered with the point.
+        public const int GetSinglePointRequest = UiMsgID.MSG_0x0002000A;
     }
 
     public static class MessageClassTag
@@ -36,6 +40,7 @@ namespace WelneTro.UiMessage
         public const int c_ltAddObject = UiMsgID.MSG_0x00000001;
         public const int c_ltDeleteObject = UiMsgID.MSG_0x00000002;
         public const int c_ltQueryAttributeAllOfClassStaticly = UiMsgID.MSG_0x0000000C;
+        public const int c_ltResetAttributeOfClassStaticly = UiMsgID.MSG_0x0000000D;
     }
 
     public static class MsgOperator
@@ -58,6 +63,11 @@ namespace WelneTro.UiMessage
         public const int UiMessageXType_GetObject = UiMsgID.MSG_0x00000007;
         public const int UiMessageXType_GetSubObjects = UiMsgID.MSG_0x00000008;
         public const int UiMessageXType_SetObject = UiMsgID.MSG_0x0000000D;
+        // Container id and save mode; answered with the names and the objects it holds.
+        public const int UiMessageXType_GetObjectPara = UiMsgID.MSG_0x00020018;
+        // The devices (identities) and the alarm condition; no serializer in 046 carries them.
+        public const int UiMessageXType_BuildAlarmCondition = UiMsgID.MSG_0x00020001;
+        public const int UiMessageXType_SetAlarmCondition = UiMsgID.MSG_0x00020002;
     }
 
     public static class UiUcMessageCommon
@@ -72,6 +82,18 @@ namespace WelneTro.UiMessage
     public static class UiMessageBasic
     {
         public const int GetSubObjectById = UiMsgID.MSG_0x00000008;
+        public const int GetLab = UiMsgID.MSG_0x00020018;
+    }
+
+    public static class UiMessage
+    {
+        public static class Event
+        {
+            // Save mode, container and class filter; answered with the sub-objects.
+            public const int GetFilterFullNameObject = UiMsgID.MSG_0x00000009;
+            // A list of DevicePointMsg; answered with a DevicePointMsgReturn each.
+            public const int GetPointsInfo = UiMsgID.MSG_0x0002000F;
+        }
     }
 
     public static class UiWorkStationMsg

@@ -171,7 +171,7 @@ namespace WelneTro.UiObject
     /// <summary>
     /// Null when no port is set; a copy is read and written.
     /// </summary>
-    public List<int> PortList
+    public HashSet<int> PortList
     {
       get
       {
@@ -181,7 +181,7 @@ namespace WelneTro.UiObject
         {
           return null;
         }
-        List<int> ports = new List<int>();
+        HashSet<int> ports = new HashSet<int>();
         for (int i = 0; i + 4 <= bytes.Length; i += 4)
         {
           ports.Add(BitConverter.ToInt32(bytes, i));

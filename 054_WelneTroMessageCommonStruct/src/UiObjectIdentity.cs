@@ -116,7 +116,7 @@ namespace WelneTro.MessageCommonStruct
     /// </summary>
     public class MoveObjectIdentityInfo
     {
-        public UiObjectIdentityWithServerNO MoveObjectInfo { get; set; }
+        public UiObjectIdentityWithServerNO DraggingObjectInfo { get; set; }
 
         public UiObjectIdentityWithServerNO MoveToParentObjectInfo { get; set; }
 

@@ -72,7 +72,7 @@ namespace Core.Tests
         {
             UiModbusCollectServer server = (UiModbusCollectServer)UiNameObject.CreateObject(UiClassID.ModbusCollectServer);
             server.Id = 7;
-            server.PortList = new System.Collections.Generic.List<int> { 502, 503 };
+            server.PortList = new System.Collections.Generic.HashSet<int> { 502, 503 };
             server.MachineCode = new byte[] { 0x0A, 0xFF };
             byte[] bytes = server.ToBytes();
 

@@ -16,6 +16,7 @@ public unsafe struct CDevicePoint
     [FieldOffset(0x108)] public int m_nDirection;
     [FieldOffset(0x10c)] public int m_nDevicePointType;
     [FieldOffset(0x110)] public int m_nIntervalTime;
+    [FieldOffset(0x114)] public int m_bSaveToDB;
     [FieldOffset(0x118)] public long m_tLastUpdateTime;
     [FieldOffset(0x120)] public ATL.CString m_strFormat;
     [FieldOffset(0x128)] public ATL.CString m_strUnit;
@@ -105,25 +106,25 @@ public unsafe struct CNumericPoint
     /// <summary>
     /// The named values of an enumerated numeric point, kept with the object.
     /// </summary>
-    public static List<KeyValuePair<int, string>> GetValues(CNumericPoint* p)
+    public static Dictionary<int, string> GetValues(CNumericPoint* p)
     {
         byte[] bytes;
         if (!CNameObject.Data((CNameObject*)p).Blobs.TryGetValue("Values", out bytes))
         {
             return null;
         }
-        List<KeyValuePair<int, string>> values = new List<KeyValuePair<int, string>>();
+        Dictionary<int, string> values = new Dictionary<int, string>();
         BinaryReader reader = new BinaryReader(new MemoryStream(bytes));
         int count = reader.ReadInt32();
         for (int i = 0; i < count; i++)
         {
             int key = reader.ReadInt32();
-            values.Add(new KeyValuePair<int, string>(key, reader.ReadString()));
+            values[key] = reader.ReadString();
         }
         return values;
     }
 
-    public static void SetValues(CNumericPoint* p, List<KeyValuePair<int, string>> values)
+    public static void SetValues(CNumericPoint* p, Dictionary<int, string> values)
     {
         Dictionary<string, byte[]> blobs = CNameObject.Data((CNameObject*)p).Blobs;
         if (values == null)

@@ -182,6 +182,14 @@ namespace WelneTro.Tree
         }
 
         /// <summary>
+        /// 展开到该视图节点的数据节点并滚动到可见
+        /// </summary>
+        public void BringTreeNodeIntoView(UiTreeNode viewNode)
+        {
+            BringTreeNodeIntoView(viewNode == null ? null : viewNode.DataNode);
+        }
+
+        /// <summary>
         /// 已显示的数据节点中符合条件的, 按树的顺序
         /// </summary>
         public IEnumerable<UiTreeDataNode> FindTreeDataNode(Func<UiTreeDataNode, bool> predicate)

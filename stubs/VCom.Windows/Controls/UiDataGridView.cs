@@ -26,12 +26,35 @@ namespace VCom.Windows.UiDataGridViewControl
         /// <summary>The row under the mouse; null when there is none.</summary>
         public DataGridRow RowFromMousePos()
         {
-            DependencyObject hit = InputHitTest(Mouse.GetPosition(this)) as DependencyObject;
-            while (hit != null && !(hit is DataGridRow))
+            return RowFromRelativePosition(Mouse.GetPosition(this));
+        }
+
+        /// <summary>The row at a point relative to the grid; null when there is none.</summary>
+        public DataGridRow RowFromRelativePosition(Point point)
+        {
+            return FindAt<DataGridRow>(point);
+        }
+
+        /// <summary>The column of the cell or header at a point relative to the grid; null when there is none.</summary>
+        public DataGridColumn ColumnFromRelativePosition(Point point)
+        {
+            DataGridCell cell = FindAt<DataGridCell>(point);
+            if (cell != null)
+            {
+                return cell.Column;
+            }
+            DataGridColumnHeader header = FindAt<DataGridColumnHeader>(point);
+            return header == null ? null : header.Column;
+        }
+
+        T FindAt<T>(Point point) where T : DependencyObject
+        {
+            DependencyObject hit = InputHitTest(point) as DependencyObject;
+            while (hit != null && !(hit is T))
             {
                 hit = hit is Visual || hit is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(hit) : LogicalTreeHelper.GetParent(hit);
             }
-            return hit as DataGridRow;
+            return hit as T;
         }
 
         /// <summary>Sorts the rows again by the current sort columns.</summary>

@@ -14,6 +14,9 @@ namespace VCom.Windows
     public class BasePopupDialogWithComm : BasePopupDialog
     {
         public UiServerTcpCommunication Communicator { get; set; }
+
+        /// <summary>The server the dialog's objects belong to.</summary>
+        public UiServerNO ServerNO { get; set; }
     }
 
     public class NameObjectChangedEventArgs : EventArgs

@@ -84,7 +84,7 @@ namespace VCom.Windows
         /// Shows the box modally on the UI thread; a box closed without a button gives Cancel
         /// (No for Yes/No).
         /// </summary>
-        public static void ShowDialog(string text, string caption, UiMessageIcons icon, UiMessageButtons buttons, OKAndCanelEvenTreatment treatment = null)
+        public static void ShowDialog(string text, string caption, UiMessageIcons icon, UiMessageButtons buttons = UiMessageButtons.OK, OKAndCanelEvenTreatment treatment = null)
         {
             Application app = Application.Current;
             if (app != null && !app.Dispatcher.CheckAccess())
