@@ -268,7 +268,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                                         if (treeNode != node.DataNode)
                                         {
                                             treeNode = node.DataNode;
-                                            TreeView.BringTreeNodeIntoView(node.DataNode);
+                                            TreeView.BringTreeNodeIntoView(node);
                                             node.IsActive = true;
                                             node.IsExpanded = true;
                                             // A MAC match is focused here and stops the walk, so
