@@ -78,6 +78,9 @@ namespace SyvoRo.WorkStation.DeviceManager
                         info.ModelString = DeviceModelManager.Single.GetDeviceModelString((int)infos[i].dwModel);
                         info.MAC = DeviceDataParse.BytesToMACString(infos[i].byMac);
                         info.IP = new IPAddress(infos[i].dwIP).ToString();
+                        info.SearchDeviceInfo = infos[i];
+                        // A found device has no name yet; it is added under its model's name.
+                        info.Name = info.ModelString;
                         m_DeviceInfoList.Add(info);
                     }
                     btnSearch.IsEnabled = true;
