@@ -12,8 +12,8 @@ namespace VCom.Windows.Helper
     public static class ExcelHepler
     {
         /// <summary>
-        /// The first sheet as a table: the first row gives the column names, every later row a
-        /// data row (cells as text). Null when the file can't be read.
+        /// The first sheet as a table: every sheet row is a data row (cells as text), in columns
+        /// Column1..n as wide as the widest row. Null when the file can't be read.
         /// </summary>
         public static DataTable Import(string fileName)
         {
@@ -26,24 +26,21 @@ namespace VCom.Windows.Helper
                 }
                 ISheet sheet = workbook.GetSheetAt(0);
                 DataTable table = new DataTable(sheet.SheetName);
-                IRow header = sheet.GetRow(sheet.FirstRowNum);
-                if (header == null)
+                int columnCount = 0;
+                for (int r = sheet.FirstRowNum; r <= sheet.LastRowNum; r++)
                 {
-                    return table;
+                    IRow row = sheet.GetRow(r);
+                    if (row != null)
+                    {
+                        columnCount = Math.Max(columnCount, (int)row.LastCellNum);
+                    }
                 }
-                DataFormatter formatter = new DataFormatter();
-                int columnCount = header.LastCellNum;
                 for (int i = 0; i < columnCount; i++)
                 {
-                    ICell cell = header.GetCell(i);
-                    string name = cell == null ? "" : formatter.FormatCellValue(cell);
-                    if (string.IsNullOrEmpty(name) || table.Columns.Contains(name))
-                    {
-                        name = "Column" + (i + 1);
-                    }
-                    table.Columns.Add(name);
+                    table.Columns.Add("Column" + (i + 1));
                 }
-                for (int r = sheet.FirstRowNum + 1; r <= sheet.LastRowNum; r++)
+                DataFormatter formatter = new DataFormatter();
+                for (int r = sheet.FirstRowNum; r <= sheet.LastRowNum; r++)
                 {
                     IRow row = sheet.GetRow(r);
                     if (row == null)
