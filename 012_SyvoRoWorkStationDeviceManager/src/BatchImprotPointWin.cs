@@ -9,6 +9,7 @@ using WelneTro.Common;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
+using WelneTro.Utility.MultiLanguage;
 
 namespace SyvoRo.WorkStation.DeviceManager
 {
@@ -25,8 +26,8 @@ namespace SyvoRo.WorkStation.DeviceManager
         private readonly bool m_IsBatchEdit;
         private readonly ListBox m_lstResult = new ListBox();
         private readonly ProgressBar m_Progress = new ProgressBar { Height = 16, Margin = new Thickness(0, 5, 0, 5) };
-        private readonly Button m_btnStart = new Button { Content = "开始", MinWidth = 75, Margin = new Thickness(0, 0, 8, 0) };
-        private readonly Button m_btnClose = new Button { Content = "关闭", MinWidth = 75 };
+        private readonly Button m_btnStart = new Button { MinWidth = 75, Margin = new Thickness(0, 0, 8, 0) };
+        private readonly Button m_btnClose = new Button { MinWidth = 75 };
 
         public BatchImprotPointWin(List<UiObjectIdentity> targets, UiServerTcpCommunication communication, ObservableCollection<GeneralDevicePoint> points, bool isBatchEdit)
         {
@@ -34,6 +35,8 @@ namespace SyvoRo.WorkStation.DeviceManager
             m_Communication = communication;
             m_Points = points;
             m_IsBatchEdit = isBatchEdit;
+            m_btnStart.Content = MultiLanguageHelper.GetMultiLanguage("BatchImprotPointWin.Button.Import", this);
+            m_btnClose.Content = MultiLanguageHelper.GetMultiLanguage("BatchImprotPointWin.Button.Close", this);
 
             StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
             buttons.Children.Add(m_btnStart);
