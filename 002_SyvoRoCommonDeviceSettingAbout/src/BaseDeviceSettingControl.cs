@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace SyvoRo.Common.DeviceSettingAbout
@@ -60,6 +61,48 @@ namespace SyvoRo.Common.DeviceSettingAbout
     /// Lora设备的参数界面
     /// </summary>
     public class BaseLoraDeviceSettingControl : BaseDeviceSettingControl
+    {
+    }
+
+    /// <summary>
+    /// 新型号设备的参数界面: 工作模式为服务器、客户端, 支持RTU主站的型号另有主站模式(2)
+    /// </summary>
+    public class BaseNewDeviceSettingControl : BaseDeviceSettingControl
+    {
+        public List<KeyValuePair<int, string>> WorkTypeList
+        {
+            get { return (List<KeyValuePair<int, string>>)GetValue(WorkTypeListProperty); }
+            set { SetValue(WorkTypeListProperty, value); }
+        }
+
+        public static readonly DependencyProperty WorkTypeListProperty =
+            DependencyProperty.Register("WorkTypeList", typeof(List<KeyValuePair<int, string>>), typeof(BaseNewDeviceSettingControl), new UIPropertyMetadata(null));
+
+        public override void Init(int modelId, string styleFile, string styleKey)
+        {
+            base.Init(modelId, styleFile, styleKey);
+            List<KeyValuePair<int, string>> workTypeList = new List<KeyValuePair<int, string>>();
+            workTypeList.Add(new KeyValuePair<int, string>(0, "服务器模式"));
+            workTypeList.Add(new KeyValuePair<int, string>(1, "客户端模式"));
+            if (RTUMasterStationHelper.IsSupportRTUMasterStation(modelId))
+            {
+                workTypeList.Add(new KeyValuePair<int, string>(2, "主站模式"));
+            }
+            this.WorkTypeList = workTypeList;
+        }
+    }
+
+    /// <summary>
+    /// 新型号设备的级联设备参数界面
+    /// </summary>
+    public class BaseNewSubDeviceSettingControl : BaseDeviceSettingControl
+    {
+    }
+
+    /// <summary>
+    /// 旧型号设备的级联设备参数界面
+    /// </summary>
+    public class BaseOldSubDeviceSettingControl1 : BaseDeviceSettingControl
     {
     }
 }

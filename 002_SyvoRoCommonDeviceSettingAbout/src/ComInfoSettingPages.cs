@@ -78,7 +78,8 @@ namespace SyvoRo.Common.DeviceSettingAbout
     }
 
     /// <summary>
-    /// 4G通讯模块的串口参数页: 字段配置按整个4G设置结构取位置
+    /// 串口服务器、WIFI通讯模块、4G通讯模块的串口参数页: 字段配置按设备的整个设置结构取位置,
+    /// 结构取向导设备参数中已读入的那一个(串口服务器、WIFI, 否则4G)
     /// </summary>
     public class DeviceComInfoSettingPage : BaseComInfoSettingPage
     {
@@ -89,12 +90,33 @@ namespace SyvoRo.Common.DeviceSettingAbout
 
         protected override byte[] GetComData(object param)
         {
-            return DeviceDataParse.StructToBytes(((DeviceParam)param).FourGIODeviceStruct);
+            DeviceParam deviceParam = (DeviceParam)param;
+            if (deviceParam.DeviceComStruct.IPAddr != null)
+            {
+                return DeviceDataParse.StructToBytes(deviceParam.DeviceComStruct);
+            }
+            if (deviceParam.WIFIDeviceStruct.WIFISetting != null)
+            {
+                return DeviceDataParse.StructToBytes(deviceParam.WIFIDeviceStruct);
+            }
+            return DeviceDataParse.StructToBytes(deviceParam.FourGIODeviceStruct);
         }
 
         protected override void SetComData(object param, byte[] data)
         {
-            ((DeviceParam)param).FourGIODeviceStruct = (Device4GIOSettingStruct)DeviceDataParse.BytesToStruct(data, typeof(Device4GIOSettingStruct));
+            DeviceParam deviceParam = (DeviceParam)param;
+            if (deviceParam.DeviceComStruct.IPAddr != null)
+            {
+                deviceParam.DeviceComStruct = (DeviceComSettingStruct)DeviceDataParse.BytesToStruct(data, typeof(DeviceComSettingStruct));
+            }
+            else if (deviceParam.WIFIDeviceStruct.WIFISetting != null)
+            {
+                deviceParam.WIFIDeviceStruct = (DeviceWIFISettingStruct)DeviceDataParse.BytesToStruct(data, typeof(DeviceWIFISettingStruct));
+            }
+            else
+            {
+                deviceParam.FourGIODeviceStruct = (Device4GIOSettingStruct)DeviceDataParse.BytesToStruct(data, typeof(Device4GIOSettingStruct));
+            }
         }
     }
 }

@@ -14,5 +14,9 @@ namespace SyvoRo.Common.DeviceSettingAbout
         public DeviceMultiComSettingStruct DeviceMultiComStruct;
 
         public Device4GIOSettingStruct FourGIODeviceStruct;
+
+        public DeviceComSettingStruct DeviceComStruct;
+
+        public DeviceWIFISettingStruct WIFIDeviceStruct;
     }
 }
