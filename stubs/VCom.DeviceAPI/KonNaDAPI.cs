@@ -595,6 +595,11 @@ namespace VCom.DeviceAPI
             {
                 return KND_ERR_NODEVICE;
             }
+            int mqttResult;
+            if (DoMQTTCommand(device, sendCmd, sendData, sendLength, receiveCmd, receiveData, ref receiveLength, out mqttResult))
+            {
+                return mqttResult;
+            }
             if (!Enum.IsDefined(typeof(DeviceProtocolCommandType), sendCmd) || receiveCmd != sendCmd + 1)
             {
                 return KND_ERR_CMD;

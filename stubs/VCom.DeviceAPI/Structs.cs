@@ -471,9 +471,9 @@ namespace VCom.DeviceAPI
     {
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string URL;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string User;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string Password;
         public int SSL;
         /// <summary>1 when the certificate is on the device.</summary>
@@ -484,15 +484,15 @@ namespace VCom.DeviceAPI
         public int KEY;
     }
 
-    /// <summary>The MQTT settings written to a device.</summary>
+    /// <summary>The MQTT settings written to a device; without SSL only the first 196 bytes (up to SSL) are sent.</summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Ansi)]
     public struct MQTTSetStruct
     {
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string URL;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string User;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string Password;
         public int SSL;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2048)]

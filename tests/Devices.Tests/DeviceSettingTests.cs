@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
+using SyvoRo.Common.DeviceSettingAbout;
+using VCom.DeviceAPI;
+using Xunit;
+
+namespace Devices.Tests
+{
+    public class DeviceSettingTests
+    {
+        /// <summary>
+        /// The dialog is created by reflection from the name the table gives; the dialogs are WPF
+        /// windows, so the name is looked up in the assembly's metadata: a type of that name that
+        /// derives from BaseSettingDialog.
+        /// </summary>
+        private static bool IsSettingDialog(string fullName)
+        {
+            using (FileStream stream = File.OpenRead(typeof(DeviceSettingConfigManager).Assembly.Location))
+            using (PEReader peReader = new PEReader(stream))
+            {
+                MetadataReader reader = peReader.GetMetadataReader();
+                Dictionary<string, TypeDefinition> types = new Dictionary<string, TypeDefinition>();
+                foreach (TypeDefinitionHandle handle in reader.TypeDefinitions)
+                {
+                    TypeDefinition type = reader.GetTypeDefinition(handle);
+                    types[reader.GetString(type.Namespace) + "." + reader.GetString(type.Name)] = type;
+                }
+                TypeDefinition current;
+                if (!types.TryGetValue(fullName, out current))
+                {
+                    return false;
+                }
+                while (current.BaseType.Kind == HandleKind.TypeDefinition)
+                {
+                    current = reader.GetTypeDefinition((TypeDefinitionHandle)current.BaseType);
+                    if (reader.GetString(current.Name) == "BaseSettingDialog")
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        [Theory]
+        [InlineData(680)]
+        [InlineData(764)]
+        [InlineData(704)]
+        [InlineData(768)]
+        [InlineData(252)]
+        [InlineData(276)]
+        [InlineData(192)]
+        [InlineData(528)]
+        [InlineData(1404)]
+        [InlineData(452)]
+        [InlineData(476)]
+        [InlineData(127)]
+        [InlineData(140)]
+        public void ModelTableNamesASettingDialogForEachSettingLength(int settingDataLength)
+        {
+            DeviceSettingConfigInfo configInfo = DeviceSettingConfigManager.Single.GetDeviceSettingConfigInfo(7, settingDataLength);
+
+            Assert.Equal(7, configInfo.ModelId);
+            Assert.True(IsSettingDialog(configInfo.SettingDialog), configInfo.SettingDialog);
+        }
+
+        [Fact]
+        public void UnknownSettingLengthHasNoDialog()
+        {
+            Assert.Null(DeviceSettingConfigManager.Single.GetDeviceSettingConfigInfo(7, 100));
+        }
+
+        [Fact]
+        public void MQTTSettingsWithCertificateGoInPacketsTheDeviceJoins()
+        {
+            MQTTSetStruct mqtt = new MQTTSetStruct();
+            mqtt.URL = "127.0.0.1:1883";
+            mqtt.User = "device";
+            mqtt.Password = "secret";
+            mqtt.SSL = 1;
+            mqtt.CA = new string('C', 2000);
+            mqtt.CERT = "";
+            mqtt.KEY = "";
+            bool? setResult = null;
+
+            MQTTSettingHelper.Single.SetMQTTSetting("127.0.0.1", "02-00-00-00-21-01", (int)ConstValue.DeviceModelID.N7821, mqtt, result => setResult = result);
+
+            Assert.True(setResult);
+            MQTTGetStruct read = new MQTTGetStruct();
+            MQTTSettingHelper.Single.GetMQTTSetting("127.0.0.1", "02-00-00-00-21-01", (int)ConstValue.DeviceModelID.N7821, result => read = result);
+            Assert.Equal("127.0.0.1:1883", read.URL);
+            Assert.Equal("device", read.User);
+            Assert.Equal(1, read.SSL);
+            Assert.Equal(1, read.CA);
+            Assert.Equal(0, read.CERT);
+        }
+    }
+}
