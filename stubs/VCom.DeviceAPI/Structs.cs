@@ -1,7 +1,8 @@
 // Stand-in for the maker's device SDK wrapper VCom.DeviceAPI (KonNaDAPI, outside code that can't be
 // had): the marshalled structs the callers exchange with devices - search results, connection
 // info, config data and the devices' setting blocks. Layouts follow the callers' use: each setting
-// block has its own size, which is how the callers tell them apart; the new layout is a 124-byte
+// block has its own size, which is how the callers tell them apart (the lengths 002's model table
+// DeviceSettingConfigManager keys on; fields not used are reserved bytes); the new layout is a 124-byte
 // network block and a 580-byte cascaded-device block, the old one 40 + 640 bytes.
 using System;
 using System.Runtime.InteropServices;
@@ -176,6 +177,9 @@ namespace VCom.DeviceAPI
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string ServerName;
         public uint ServerPort;
+        /// <summary>Up to the block's length (764 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 38)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A ZigBee gateway: the network block only.</summary>
@@ -201,6 +205,9 @@ namespace VCom.DeviceAPI
         public ushort DeviceId;
         public ushort AutoUploadData;
         public uint Password;
+        /// <summary>Up to the block's length (768 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 664)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A serial port's settings.</summary>
@@ -254,6 +261,9 @@ namespace VCom.DeviceAPI
         public uint Password;
         public ComSettingStruct ComSetting;
         public SocketSettingStruct SocketSetting;
+        /// <summary>Up to the block's length (252 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 84)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A device with one serial channel, an encrypted password and a clock.</summary>
@@ -287,6 +297,9 @@ namespace VCom.DeviceAPI
         public uint Time;
         public ComSettingStruct ComSetting;
         public SocketSettingStruct SocketSetting;
+        /// <summary>Up to the block's length (276 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 86)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A protocol converter.</summary>
@@ -321,6 +334,9 @@ namespace VCom.DeviceAPI
         public int SerialPortWorkType;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 68)]
         public byte[] SubDeviceData;
+        /// <summary>Up to the block's length (192 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A Modbus gateway.</summary>
@@ -355,6 +371,9 @@ namespace VCom.DeviceAPI
         public int ComModbusType;
         public ushort HeaderTimeout;
         public ushort SpanTimeout;
+        /// <summary>Up to the block's length (528 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 404)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A LoRa gateway.</summary>
@@ -384,6 +403,9 @@ namespace VCom.DeviceAPI
         public byte Parity;
         public byte Reserved;
         public int ComWorkType;
+        /// <summary>Up to the block's length (127 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 13)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A device with a 140-series serial channel.</summary>
@@ -413,6 +435,9 @@ namespace VCom.DeviceAPI
         public byte Databit;
         public byte Stopbit;
         public byte Parity;
+        /// <summary>Up to the block's length (140 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 29)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A device with several serial channels.</summary>
@@ -438,8 +463,11 @@ namespace VCom.DeviceAPI
         public ushort DeviceId;
         public ushort AutoUploadData;
         public uint Password;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
         public ComSettingStruct[] ComSettings;
+        /// <summary>Up to the block's length (1404 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1140)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A 4G I/O device.</summary>
@@ -454,6 +482,9 @@ namespace VCom.DeviceAPI
         /// <summary>The custom (register) data sent on connecting.</summary>
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
         public string RegisterData;
+        /// <summary>Up to the block's length (476 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 220)]
+        public byte[] ReservedData;
     }
 
     /// <summary>A WIFI device.</summary>
@@ -463,6 +494,9 @@ namespace VCom.DeviceAPI
         public BaseSettingStruct BaseSettingStruct;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 96)]
         public byte[] WIFISetting;
+        /// <summary>Up to the block's length (452 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 232)]
+        public byte[] ReservedData;
     }
 
     /// <summary>The MQTT settings read from a device.</summary>
