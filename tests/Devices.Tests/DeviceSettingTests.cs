@@ -44,31 +44,21 @@ namespace Devices.Tests
             }
         }
 
-        [Theory]
-        [InlineData(680)]
-        [InlineData(764)]
-        [InlineData(704)]
-        [InlineData(768)]
-        [InlineData(252)]
-        [InlineData(276)]
-        [InlineData(192)]
-        [InlineData(528)]
-        [InlineData(1404)]
-        [InlineData(452)]
-        [InlineData(476)]
-        [InlineData(127)]
-        [InlineData(140)]
-        public void ModelTableNamesASettingDialogForEachSettingLength(int settingDataLength)
-        {
-            DeviceSettingConfigInfo configInfo = DeviceSettingConfigManager.Single.GetDeviceSettingConfigInfo(7, settingDataLength);
-
-            Assert.Equal(7, configInfo.ModelId);
-            Assert.True(IsSettingDialog(configInfo.SettingDialog), configInfo.SettingDialog);
-        }
-
         [Fact]
-        public void UnknownSettingLengthHasNoDialog()
+        public void ModelTableNamesASettingDialogForEachSettingLength()
         {
+            List<string> missing = new List<string>();
+            foreach (int settingDataLength in new int[] { 680, 764, 704, 768, 252, 276, 192, 528, 1404, 452, 476, 127, 140 })
+            {
+                DeviceSettingConfigInfo configInfo = DeviceSettingConfigManager.Single.GetDeviceSettingConfigInfo(7, settingDataLength);
+                Assert.Equal(7, configInfo.ModelId);
+                if (!IsSettingDialog(configInfo.SettingDialog))
+                {
+                    missing.Add(settingDataLength + ": " + configInfo.SettingDialog);
+                }
+            }
+
+            Assert.Empty(missing);
             Assert.Null(DeviceSettingConfigManager.Single.GetDeviceSettingConfigInfo(7, 100));
         }
 
