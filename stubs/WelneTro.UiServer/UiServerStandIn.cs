@@ -4,7 +4,10 @@
 // project sends: login (0x40001), insert/delete/get/modify objects (1, 2, 7, 13), sub objects
 // (8, 9), parents (11), all objects of a class (12) and point values (0x20021 upload, 0x2000F
 // read) from an in-memory store, and pushes the
-// add/delete/modify notices (0xF001/0xF003/0xF004) to the other logged-in clients.
+// add/delete/modify notices (0xF001/0xF003/0xF004) to the other logged-in clients. It stamps
+// the modify time of each object it saves, as the clients' caches compare it.
+// Like the platform server, the store always holds the server's own object (the top-level
+// server node the login reply names), under which the clients add their objects.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,6 +47,7 @@ namespace WelneTro.UiServer
         private readonly Dictionary<Socket, ClientInfo> m_clients = new Dictionary<Socket, ClientInfo>();
         private readonly Dictionary<UiObjectIdentity, StoredObject> m_objects = new Dictionary<UiObjectIdentity, StoredObject>();
         private readonly UiServerNO m_serverNO = new UiServerNO(1);
+        private readonly byte[] m_machineCode;
         private int m_maxObjectId = 1000;
 
         public UiServerStandIn(int port, Dictionary<string, string> users)
@@ -54,12 +58,17 @@ namespace WelneTro.UiServer
             m_server.NewConnected += server_NewConnected;
             m_server.DisConnected += server_DisConnected;
             m_server.ReceiveMessage += server_ReceiveMessage;
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                m_machineCode = md5.ComputeHash(System.Text.Encoding.Unicode.GetBytes("WelneTro.UiServer:" + Environment.MachineName + ":" + port));
+            }
         }
 
         public void Start()
         {
             UiAccessInitClass.InitDllAllClass();
             UiDeviceInitClass.InitDllAllClass();
+            UiWorkStationInitClass.InitDllAllClass();
             if (UiMessageBag.ApplicationPath == null)
             {
                 UiMessageBag.ApplicationPath = AppContext.BaseDirectory;
@@ -67,6 +76,17 @@ namespace WelneTro.UiServer
             if (SerializerManager.Manager == null)
             {
                 SerializerManager.Manager = new SerializerManager();
+            }
+            lock (m_lock)
+            {
+                // 服务器自己的对象: 顶层服务器节点
+                UiObject.UiServer server = (UiObject.UiServer)UiNameObject.CreateObject(UiClassID.Server);
+                server.Id = TOP_LEVEL_SERVER_NODE_ID;
+                server.FullName = "WelneTro.UiServer";
+                server.ServerNO = m_serverNO;
+                server.MachineCode = m_machineCode;
+                server.ModifyTime = DateTime.Now;
+                m_objects[new UiObjectIdentity(server.ObjectClassId, server.Id)] = new StoredObject() { NameObject = server };
             }
             m_server.StartListern();
         }
@@ -252,6 +272,7 @@ namespace WelneTro.UiServer
                             StoredObject stored;
                             if (m_objects.TryGetValue(identity, out stored))
                             {
+                                nameObject.ModifyTime = DateTime.Now;
                                 stored.NameObject = nameObject;
                                 modified.Add(nameObject);
                                 results.Add(Result(identity, ResponseError.ErrorCode_OK));
@@ -351,10 +372,7 @@ namespace WelneTro.UiServer
             reply.WriteObject(m_serverNO.Value);
             reply.WriteObject(client.IsLogin ? TOP_LEVEL_SERVER_NODE_ID : 0);
             reply.WriteObject(0);
-            using (var md5 = System.Security.Cryptography.MD5.Create())
-            {
-                reply.WriteObject(md5.ComputeHash(System.Text.Encoding.Unicode.GetBytes("WelneTro.UiServer:" + Environment.MachineName)));
-            }
+            reply.WriteObject(m_machineCode);
             reply.WriteObject(0);
 
             UiMessageBag replyBag = new UiMessageBag(ReplyHead(bag, client.IsLogin ? ResponseError.ErrorCode_OK : ResponseError.ErrorCode_LoginFailed));
@@ -378,6 +396,7 @@ namespace WelneTro.UiServer
                 m_maxObjectId = Math.Max(m_maxObjectId, nameObject.Id);
             }
             nameObject.ServerNO = m_serverNO;
+            nameObject.ModifyTime = DateTime.Now;
             UiObjectIdentity identity = new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id);
             m_objects[identity] = new StoredObject() { NameObject = nameObject, Parent = parent };
             Reply(client, bag, ResponseError.ErrorCode_OK,

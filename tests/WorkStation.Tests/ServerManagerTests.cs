@@ -12,12 +12,18 @@ using Xunit;
 
 namespace WorkStation.Tests
 {
+    /// <summary>
+    /// ServerManager's login and UiNameObjectInfoManager.GetNameObject against the server stand-in.
+    /// The tree ServerManager fills after a good login is a WPF DependencyObject (UiTreeData), which
+    /// does not load on Linux, so LoginCompleted after a good login is not reached here.
+    /// </summary>
     public class ServerManagerTests
     {
         static ServerManagerTests()
         {
             UiAccessInitClass.InitDllAllClass();
             UiDeviceInitClass.InitDllAllClass();
+            UiWorkStationInitClass.InitDllAllClass();
             UiMessageBag.ApplicationPath = AppContext.BaseDirectory;
             SerializerManager.Manager = new SerializerManager();
         }
@@ -30,6 +36,31 @@ namespace WorkStation.Tests
             listener.Stop();
             new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } }).Start();
             return port;
+        }
+
+        /// <summary>
+        /// 登录, 返回登录成功的通讯
+        /// </summary>
+        private static UiServerTcpCommunication Login(ServerManager serverManager, int port)
+        {
+            ManualResetEvent opened = new ManualResetEvent(false);
+            serverManager.CommunicationCreated += (sender, e) => e.Communication.Opened += (s, a) => opened.Set();
+            serverManager.StartLogin("PlatformServer", "127.0.0.1", port, "admin", "secret", LoginType.WorkStation, WorkStationType.MonitoringWorkStation);
+            Assert.True(opened.WaitOne(5000));
+            return serverManager.Communications[0];
+        }
+
+        private static T GetNameObject<T>(UiServerTcpCommunication comm, UiClassID classId, int id) where T : UiNameObject
+        {
+            T result = null;
+            ManualResetEvent got = new ManualResetEvent(false);
+            UiNameObjectInfoManager.GetNameObjectInfoManager().GetNameObject<T>(comm, comm.TopLevelServerNO, classId, id, obj =>
+            {
+                result = obj;
+                got.Set();
+            });
+            Assert.True(got.WaitOne(5000));
+            return result;
         }
 
         [Fact]
@@ -51,6 +82,65 @@ namespace WorkStation.Tests
             Assert.True(ResultCodeEnumJudgeHelper.IsFailed(result.ResultCode));
             Assert.Empty(serverManager.Communications);
             Assert.Empty(serverManager.ServerInfos);
+        }
+
+        [Fact]
+        public void GoodLoginKeepsTheCommunicationAndNamesTheTopLevelServerObject()
+        {
+            int port = StartServer();
+            ServerManager serverManager = new ServerManager("WorkStation");
+
+            UiServerTcpCommunication comm = Login(serverManager, port);
+
+            Assert.True(comm.IsOpen);
+            Assert.Single(serverManager.ServerInfos);
+            UiServer server = GetNameObject<UiServer>(comm, UiClassID.Server, comm.TopLevelServerNodeID);
+            Assert.NotNull(server);
+            Assert.Equal(comm.RemoteStringMachineCode, server.StringMachineCode);
+        }
+
+        [Fact]
+        public void GetNameObjectFetchesOnceThenServesTheCacheUntilAModifyPush()
+        {
+            int port = StartServer();
+            UiServerTcpCommunication comm = Login(new ServerManager("WorkStation"), port);
+            UiNameObjectInfoManager.GetNameObjectInfoManager().RegisterCommunicator(comm);
+            int fetches = 0;
+            ManualResetEvent modifyPushed = new ManualResetEvent(false);
+            comm.MessageBagReceived += (sender, e) =>
+            {
+                if (e.MessageBag.Head.CommandID == (7 | UiServerTcpCommunication.RESPONSE_MASK))
+                {
+                    Interlocked.Increment(ref fetches);
+                }
+                else if (e.MessageBag.Head.CommandID == 0xF004)
+                {
+                    modifyPushed.Set();
+                }
+            };
+
+            UiServer first = GetNameObject<UiServer>(comm, UiClassID.Server, comm.TopLevelServerNodeID);
+            UiServer cached = GetNameObject<UiServer>(comm, UiClassID.Server, comm.TopLevelServerNodeID);
+            Assert.Equal(1, fetches);
+            Assert.Equal(first.FullName, cached.FullName);
+
+            // 另一个客户端修改了服务器对象
+            UiServerInfo info = new UiServerInfo();
+            info.ServerAddress = "127.0.0.1";
+            info.ServerPort = port;
+            info.m_strOperatorName = "admin";
+            info.m_strPassword = "secret";
+            UiServerTcpCommunication other = new UiServerTcpCommunication(info);
+            Assert.True(other.OpenWait());
+            first.FullName = "renamed";
+            UiMessageBag modify = new UiMessageBag(13, other.TopLevelServerNO);
+            modify.MessageData.Add(new List<UiNameObject>() { first });
+            Assert.True(ResultCodeEnumJudgeHelper.IsSucceeded(other.SendMessageBagWait(modify).Head.ErrorCode));
+            Assert.True(modifyPushed.WaitOne(5000));
+
+            UiServer renamed = GetNameObject<UiServer>(comm, UiClassID.Server, comm.TopLevelServerNodeID);
+            Assert.Equal("renamed", renamed.FullName);
+            Assert.True(fetches >= 2);
         }
     }
 }
