@@ -15,12 +15,12 @@ namespace SyvoRo.WorkStation
 {
     /// <summary>
     /// 工作站主窗口(FrameworkWindowHolder.FrameworkWindow): 按工位配置的每个Tab节点加载标签页插件(程序集, 标签窗口, 主菜单处理器和它的主菜单文件),
-    /// 把标签窗口放入标签页, 按主菜单文件建立菜单, 菜单项调用主菜单处理器中同名的方法.
+    /// 把标签窗口放入标签页, 按主菜单文件建立菜单, 菜单项调用主菜单处理器中同名的方法; 有右键菜单文件的, 对象树的右键菜单由TreeContextMenu显示.
     /// </summary>
     public class MainWindow : Window, IFrameworkWindow
     {
         private readonly Menu m_mainMenu = new Menu();
-        private readonly TabControl m_tabControl = new TabControl();
+        private readonly BaseMainTabControl m_tabControl = new BaseMainTabControl();
 
         public MainWindow(ServerManager serverManager, XElement workStationConfig)
         {
@@ -61,7 +61,12 @@ namespace SyvoRo.WorkStation
             {
                 Assembly assembly = Assembly.LoadFrom(Path.Combine(UiServices.Path.AppPath, (string)tab.Attribute("Assembly")));
                 string header = MultiLanguageHelper.GetMultiLanguage((string)tab.Attribute("Title"));
-                m_tabControl.Items.Add(new TabItem() { Header = header, Content = Activator.CreateInstance(assembly.GetType((string)tab.Attribute("TabWindow"), true)) });
+                object tabWindow = Activator.CreateInstance(assembly.GetType((string)tab.Attribute("TabWindow"), true));
+                m_tabControl.Items.Add(new TabItem() { Header = header, Content = tabWindow });
+                if (tab.Attribute("ContextMenuFile") != null)
+                {
+                    new TreeContextMenu(assembly, (BaseTreeViewTabWindow)tabWindow, (string)tab.Attribute("ContextMenuFile"));
+                }
 
                 BaseTabMainMenuHandler handler = (BaseTabMainMenuHandler)Activator.CreateInstance(assembly.GetType((string)tab.Attribute("MainMenuHandler"), true), (string)tab.Attribute("MainMenuFile"));
                 MenuItem menuItem = new MenuItem() { Header = header };
