@@ -7,7 +7,9 @@
 // add/delete/modify notices (0xF001/0xF003/0xF004) to the other logged-in clients. It stamps
 // the modify time of each object it saves, as the clients' caches compare it.
 // Like the platform server, the store always holds the server's own object (the top-level
-// server node the login reply names), under which the clients add their objects.
+// server node the login reply names), under which the clients add their objects; a helper
+// server's login (the Modbus collection server) is answered with the node of the collection
+// server object it serves.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -361,6 +363,20 @@ namespace WelneTro.UiServer
             client.IsLogin = userName != null && m_users.TryGetValue(userName, out expected) && expected == password;
             client.OperatorId = client.IsLogin ? new List<string>(m_users.Keys).IndexOf(userName) + 1 : 0;
 
+            // 辅助服务器(如Modbus采集服务)登录时, 节点为它所服务的采集服务对象(存储中第一个), 没有时与工作站一样为服务器自己
+            int nodeID = TOP_LEVEL_SERVER_NODE_ID;
+            if (loginType == (int)LoginType.AssistServer)
+            {
+                foreach (StoredObject stored in m_objects.Values)
+                {
+                    if (IsOfTypes(stored.NameObject.ObjectClassId, new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = UiClassID.DeviceCollectServer, IsDerivedClass = true } }))
+                    {
+                        nodeID = stored.NameObject.Id;
+                        break;
+                    }
+                }
+            }
+
             // 操作员ID, 操作员组ID, 登录类型, 是否系统操作员组, 工作站类型, 服务器编号,
             // 顶层服务器节点ID及保留值, 服务器机器码(16字节), 剩余条数
             MemoryStream reply = new MemoryStream();
@@ -370,7 +386,7 @@ namespace WelneTro.UiServer
             reply.WriteObject(client.IsLogin ? 1 : 0);
             reply.WriteObject(workStationType);
             reply.WriteObject(m_serverNO.Value);
-            reply.WriteObject(client.IsLogin ? TOP_LEVEL_SERVER_NODE_ID : 0);
+            reply.WriteObject(client.IsLogin ? nodeID : 0);
             reply.WriteObject(0);
             reply.WriteObject(m_machineCode);
             reply.WriteObject(0);
