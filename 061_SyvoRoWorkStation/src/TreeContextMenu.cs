@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Linq;
@@ -52,13 +51,9 @@ namespace SyvoRo.WorkStation
 
         private void TabWindow_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
+            // 不在对象树的节点上时没有节点
             UiTreeView treeView = m_tabWindow.TreeView;
-            DependencyObject source = e.OriginalSource as DependencyObject;
-            if (treeView == null || source == null || !treeView.IsAncestorOf(source))
-            {
-                return;
-            }
-            UiTreeNode node = treeView.GetTreeNodeFromPosition(e.GetPosition(treeView));
+            UiTreeNode node = treeView != null ? treeView.GetTreeNodeFromPosition(e.GetPosition(treeView)) : null;
             if (node == null || node.DataNode == null || node.DataNode.ObjectInfo == null)
             {
                 return;
