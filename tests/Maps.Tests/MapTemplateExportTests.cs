@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using SyvoRo.MapControl;
+using WelneTro.MapCtrl;
+using WelneTro.MessageCommonStruct;
+using WelneTro.UiMessage;
+using WelneTro.UiObject;
+using WelneTro.UiServer;
+using Xunit;
+
+namespace Maps.Tests
+{
+    /// <summary>
+    /// ExportMapTemeplate writes the item count, then per item the binding mark (with the device
+    /// point's class and index looked up on the server) and the item data, in the layout
+    /// ImportMapTemeplate reads back. MapCanvas.SaveData (WPF) hands it key/data pairs; the test
+    /// hands the same pairs to the export's own record writer.
+    /// </summary>
+    public class MapTemplateExportTests
+    {
+        private static UiServerTcpCommunication Connect()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } }).Start();
+            UiServerInfo info = new UiServerInfo();
+            info.ServerAddress = "127.0.0.1";
+            info.ServerPort = port;
+            info.m_strOperatorName = "admin";
+            info.m_strPassword = "secret";
+            return new UiServerTcpCommunication(info);
+        }
+
+        private static void AddPair(List<byte[]> saveDatas, string key, byte[] data)
+        {
+            GraphicItem graItem = new GraphicItem();
+            graItem.DateLength = data.Length;
+            saveDatas.Add(graItem.GetStructBytes(key));
+            saveDatas.Add(data);
+        }
+
+        private static int ReadInt(BinaryReader reader)
+        {
+            return reader.ReadInt32();
+        }
+
+        [Fact]
+        public void ItemsAndBindingMarksAreWrittenInTheImportLayout()
+        {
+            UiServerTcpCommunication com = Connect();
+            Assert.True(com.OpenWait());
+
+            UiNumericPoint point = (UiNumericPoint)UiNameObject.CreateObject(UiClassID.NumericPoint);
+            point.Index = 4;
+            UiMessageBag insert = new UiMessageBag(1, com.TopLevelServerNO);
+            insert.MessageData.Add(new UiObjectIdentity(UiClassID.VirtualDevice, 8));
+            insert.MessageData.Add(point);
+            UiNameObject created = (UiNameObject)com.SendMessageBagWait(insert).MessageData[1];
+
+            List<byte[]> saveDatas = new List<byte[]>();
+            AddPair(saveDatas, (int)UiClassID.NumericPoint + ";" + created.Id + ";0;0", new byte[] { 1, 2, 3 });
+            AddPair(saveDatas, (int)UiClassID.VirtualDevice + ";8;" + (int)UiClassID.UiDeviceAlarmTemplateNode + ";6", new byte[] { 4, 5 });
+            AddPair(saveDatas, (int)UiClassID.Area + ";2;" + (int)UiClassID.Area + ";17", new byte[] { 6 });
+            AddPair(saveDatas, (int)UiClassID.Area + ";2;0;0", new byte[] { 7, 8, 9, 10 });
+
+            MemoryStream written = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            MethodInfo write = typeof(ExportMapTemeplate).GetMethod("writeMapTemeplateData", BindingFlags.Instance | BindingFlags.NonPublic);
+            Action<MemoryStream> end = stream => { written = stream; done.Set(); };
+            Assert.True((bool)write.Invoke(new ExportMapTemeplate(), new object[] { saveDatas, com, new MemoryStream(), end }));
+            Assert.True(done.WaitOne(5000));
+            com.Close();
+
+            BinaryReader reader = new BinaryReader(new MemoryStream(written.ToArray()));
+            Assert.Equal(4, ReadInt(reader));
+
+            Assert.Equal((int)MapBindingType.DevicePointBinding, ReadInt(reader));
+            Assert.Equal((int)UiClassID.NumericPoint, ReadInt(reader));
+            Assert.Equal(4, ReadInt(reader));
+            Assert.Equal(3, ReadInt(reader));
+            Assert.Equal(new byte[] { 1, 2, 3 }, reader.ReadBytes(3));
+
+            Assert.Equal((int)MapBindingType.AlarmBinding, ReadInt(reader));
+            Assert.Equal(6, ReadInt(reader));
+            Assert.Equal(2, ReadInt(reader));
+            Assert.Equal(new byte[] { 4, 5 }, reader.ReadBytes(2));
+
+            Assert.Equal((int)MapBindingType.ObjectPropertyBinding, ReadInt(reader));
+            Assert.Equal(17, ReadInt(reader));
+            Assert.Equal(1, ReadInt(reader));
+            Assert.Equal(new byte[] { 6 }, reader.ReadBytes(1));
+
+            Assert.Equal((int)MapBindingType.GeneralBinding, ReadInt(reader));
+            Assert.Equal(4, ReadInt(reader));
+            Assert.Equal(new byte[] { 7, 8, 9, 10 }, reader.ReadBytes(4));
+            Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
+        }
+    }
+}
