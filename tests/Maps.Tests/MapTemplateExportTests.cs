@@ -46,11 +46,6 @@ namespace Maps.Tests
             saveDatas.Add(data);
         }
 
-        private static int ReadInt(BinaryReader reader)
-        {
-            return reader.ReadInt32();
-        }
-
         [Fact]
         public void ItemsAndBindingMarksAreWrittenInTheImportLayout()
         {
@@ -79,26 +74,26 @@ namespace Maps.Tests
             com.Close();
 
             BinaryReader reader = new BinaryReader(new MemoryStream(written.ToArray()));
-            Assert.Equal(4, ReadInt(reader));
+            Assert.Equal(4, reader.ReadInt32());
 
-            Assert.Equal((int)MapBindingType.DevicePointBinding, ReadInt(reader));
-            Assert.Equal((int)UiClassID.NumericPoint, ReadInt(reader));
-            Assert.Equal(4, ReadInt(reader));
-            Assert.Equal(3, ReadInt(reader));
+            Assert.Equal((int)MapBindingType.DevicePointBinding, reader.ReadInt32());
+            Assert.Equal((int)UiClassID.NumericPoint, reader.ReadInt32());
+            Assert.Equal(4, reader.ReadInt32());
+            Assert.Equal(3, reader.ReadInt32());
             Assert.Equal(new byte[] { 1, 2, 3 }, reader.ReadBytes(3));
 
-            Assert.Equal((int)MapBindingType.AlarmBinding, ReadInt(reader));
-            Assert.Equal(6, ReadInt(reader));
-            Assert.Equal(2, ReadInt(reader));
+            Assert.Equal((int)MapBindingType.AlarmBinding, reader.ReadInt32());
+            Assert.Equal(6, reader.ReadInt32());
+            Assert.Equal(2, reader.ReadInt32());
             Assert.Equal(new byte[] { 4, 5 }, reader.ReadBytes(2));
 
-            Assert.Equal((int)MapBindingType.ObjectPropertyBinding, ReadInt(reader));
-            Assert.Equal(17, ReadInt(reader));
-            Assert.Equal(1, ReadInt(reader));
+            Assert.Equal((int)MapBindingType.ObjectPropertyBinding, reader.ReadInt32());
+            Assert.Equal(17, reader.ReadInt32());
+            Assert.Equal(1, reader.ReadInt32());
             Assert.Equal(new byte[] { 6 }, reader.ReadBytes(1));
 
-            Assert.Equal((int)MapBindingType.GeneralBinding, ReadInt(reader));
-            Assert.Equal(4, ReadInt(reader));
+            Assert.Equal((int)MapBindingType.GeneralBinding, reader.ReadInt32());
+            Assert.Equal(4, reader.ReadInt32());
             Assert.Equal(new byte[] { 7, 8, 9, 10 }, reader.ReadBytes(4));
             Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
         }
