@@ -559,13 +559,14 @@ namespace SyvoRo.MapControl
         }
 
         /// <summary>
-        /// The record holds one attribute id, which replaces the object id set just above.
+        /// The record holds one attribute id: the item is bound to that property of the target
+        /// object, under the key the server's property pushes (0x1F007) carry.
         /// </summary>
         void loadPropertyBinding(int index, byte[] allData, UiObjectIdentity identity, MapCtrlEx editControl, UiServerTcpCommunication com, Action loadEnd)
         {
             GraphicItem graphic = new GraphicItem();
             graphic.ChildClassID = (int)identity.ClassId;
-            graphic.AttributeID = (int)identity.Id;
+            graphic.ChildID = identity.Id;
             graphic.AttributeClassID = (int)identity.ClassId;
             Int32 alarmKeyId = BitConverter.ToInt32(allData, index);
             index += 4;
