@@ -797,7 +797,6 @@ namespace SyvoRo.ModbusCollectionServer
                         if (e.MessageBag.Head.ErrorCode == 0)
                         {
                             ServerConnectionStatus = "连接成功";
-                            App.ShowBalloonTip(2000, "提示", "Modbus数据采集服务连接成功", System.Windows.Forms.ToolTipIcon.Info);
                             TestHelper.OutputMsg(ServerConnectionStatus, true);
                             int[] ar = (int[])e.MessageBag.MessageData[6];
                             int nodeId = ar[0];
@@ -835,6 +834,7 @@ namespace SyvoRo.ModbusCollectionServer
                                     });
                                 }
                             });
+                            ShowBalloonTip("Modbus数据采集服务连接成功");
                         }
                         else
                         {
@@ -847,7 +847,7 @@ namespace SyvoRo.ModbusCollectionServer
                             ThreadPool.QueueUserWorkItem((obj) =>
                             {
                                 Thread.Sleep(2000);
-                                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                                BeginInvoke(new Action(() =>
                                 {
                                     StartLogin(ServerInfo.GetInstance());
                                 }));
@@ -1188,7 +1188,7 @@ namespace SyvoRo.ModbusCollectionServer
                                     // count followed by length-prefixed struct bytes, and items
                                     // whose bytes are null are skipped even though they are
                                     // included in the count.
-                                    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                                    BeginInvoke(new Action(() =>
                                     {
                                         var searchDevice = DeviceCommunicationManager.Single.SearchNetWorkDevice();
                                         MemoryStream actionResultBytes = new MemoryStream();
@@ -1221,6 +1221,21 @@ namespace SyvoRo.ModbusCollectionServer
             }
         }
         #endregion
+
+        /// <summary>
+        /// The tray icon (on the App) and the UI dispatcher are reached in methods of their own, so
+        /// the message handler also runs where no UI is loaded; the balloon follows the loading it
+        /// announces.
+        /// </summary>
+        private static void ShowBalloonTip(string text)
+        {
+            App.ShowBalloonTip(2000, "提示", text, System.Windows.Forms.ToolTipIcon.Info);
+        }
+
+        private static void BeginInvoke(Action action)
+        {
+            Application.Current.Dispatcher.BeginInvoke(action);
+        }
 
         #region 回复动作响应
         /// <summary>

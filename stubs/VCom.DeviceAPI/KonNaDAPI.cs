@@ -165,7 +165,7 @@ namespace VCom.DeviceAPI
             return Thread.CurrentThread.ManagedThreadId;
         }
 
-        /// <summary>A TCP connection to a known device's address; zero when no device is there.</summary>
+        /// <summary>A TCP connection to a known device's address (opened shortly after); zero when no device is there.</summary>
         public static IntPtr CreateTcpConnectW(string ip, int port, int timeout, FN_lpOnTcpOpen onOpen, IntPtr openParam, int openThreadId,
             FN_lpOnTcpClose onClose, IntPtr closeParam, int closeThreadId)
         {
@@ -180,7 +180,12 @@ namespace VCom.DeviceAPI
             IntPtr handle = NewHandle(new Handle { Kind = HandleKind.Connect, Address = ip ?? "", Port = port, OnClose = onClose, OnCloseParam = closeParam });
             if (onOpen != null)
             {
-                onOpen(IntPtr.Zero, handle, openParam);
+                // the connection opens after the call has returned its handle, as a TCP connect does
+                ThreadPool.QueueUserWorkItem(o =>
+                {
+                    Thread.Sleep(50);
+                    onOpen(IntPtr.Zero, handle, openParam);
+                });
             }
             return handle;
         }

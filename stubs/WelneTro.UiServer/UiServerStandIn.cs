@@ -3,7 +3,8 @@
 // TCPServer, MessageHead, SerializerManager and the serializer DLLs) and answers what the
 // project sends: login (0x40001), insert/delete/get/modify objects (1, 2, 7, 13), sub objects
 // (8, 9), parents (11), all objects of a class (12) and point values (0x20021 upload, 0x2000F
-// read) from an in-memory store, and pushes the
+// read) from an in-memory store, forwards device actions (0x20003) to the collection server and
+// its action records (0x2F003) back, and pushes the
 // add/delete/modify notices (0xF001/0xF003/0xF004) to the other logged-in clients. It stamps
 // the modify time of each object it saves, as the clients' caches compare it.
 // Like the platform server, the store always holds the server's own object (the top-level
@@ -345,6 +346,17 @@ namespace WelneTro.UiServer
                         Send(client, replyBag);
                     }
                     break;
+                case 0x00020003:
+                    // 设备动作: 转给采集服务执行(设备的设点动作即采集服务的设点动作), 动作数据与扩展参数原样带去
+                    Reply(client, bag, ResponseError.ErrorCode_OK, 0, bag.MessageData[1], 1, new byte[0], new byte[0]);
+                    Push(client, 0x00020003, bag.MessageData[0], MapAction((int)bag.MessageData[1], false), bag.MessageData[2], bag.MessageData[4], bag.MessageData[6]);
+                    break;
+                case 0x0002F003:
+                    // 采集服务的动作执行记录: 转给发起动作的客户端
+                    Reply(client, bag, ResponseError.ErrorCode_OK);
+                    bag.MessageData[2] = MapAction((int)bag.MessageData[2], true);
+                    Push(client, 0x0002F003, bag.MessageData.ToArray());
+                    break;
                 default:
                     Reply(client, bag, ResponseError.ErrorCode_UnknownCommand);
                     break;
@@ -447,6 +459,17 @@ namespace WelneTro.UiServer
             {
                 Push(client, 0xF003, deletedIdentity);
             }
+        }
+
+        private static int MapAction(int actionID, bool back)
+        {
+            int deviceAction = (int)ModbusDeviceAction.ModbusDeviceDevicePointSet;
+            int collectAction = (int)ModbusCollectAssistantServerAction.ModbusCollectDevicePointSet;
+            if (actionID == (back ? collectAction : deviceAction))
+            {
+                return back ? deviceAction : collectAction;
+            }
+            return actionID;
         }
 
         private static bool IsOfTypes(UiClassID classID, List<GetSpecialSubObjectsType> types)

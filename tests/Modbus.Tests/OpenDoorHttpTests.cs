@@ -4,7 +4,10 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
+using System.Threading;
 using SyvoRo.ModbusCollectionServer;
+using SyvoRo.ModbusCollectionServer.DeviceCommunication;
+using WelneTro.UiObject;
 using Xunit;
 
 namespace Modbus.Tests
@@ -18,8 +21,7 @@ namespace Modbus.Tests
             return JObject.Parse(response.Content.ReadAsStringAsync().Result);
         }
 
-        [Fact]
-        public void OpenDoorAnswersAnErrorForABadKeyAndForAPointNoDeviceCollects()
+        private static int StartHttpServer()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -29,8 +31,48 @@ namespace Modbus.Tests
             Directory.CreateDirectory(configPath);
             File.WriteAllText(Path.Combine(configPath, "HttpServerConfig.xml"),
                 string.Format("<Config><Enabled>True</Enabled><Port>{0}</Port><Doors /></Config>", port));
-
             OpenDoorHttpServer.Single.Start();
+            return port;
+        }
+
+        [Fact]
+        public void OpenDoorWritesTheDoorPointOfACollectedDevice()
+        {
+            UiModbusTcpDeviceBase device = DoorDevice.NewDevice(1);
+            device.Id = 611;
+            // as the login's device loading hands it on
+            DeviceCommunicationManager.Single.AddDevice(device);
+            int port = StartHttpServer();
+            try
+            {
+                using (HttpClient client = new HttpClient())
+                {
+                    JObject answer = null;
+                    // the device connects in the background
+                    for (int i = 0; i < 50; i++)
+                    {
+                        answer = Post(client, port, "OpenDoor", "{\"key\":\"611_1\",\"value\":true,\"controlType\":1}");
+                        if ((int)answer["resultCode"] == 0)
+                        {
+                            break;
+                        }
+                        Thread.Sleep(100);
+                    }
+                    Assert.Equal(0, (int)answer["resultCode"]);
+                    Assert.Equal(1, DoorDevice.ReadValue(1));
+                }
+            }
+            finally
+            {
+                OpenDoorHttpServer.Single.Stop();
+                DeviceCommunicationManager.Single.DeleteDevice(611);
+            }
+        }
+
+        [Fact]
+        public void OpenDoorAnswersAnErrorForABadKeyAndForAPointNoDeviceCollects()
+        {
+            int port = StartHttpServer();
             try
             {
                 using (HttpClient client = new HttpClient())

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using SyvoRo.ModbusCollectionServer;
+using WelneTro.MessageCommonStruct;
+using WelneTro.UiMessage;
+using WelneTro.UiMessageCommonStruct;
+using WelneTro.UiObject;
+using WelneTro.UiServer;
+using Xunit;
+
+namespace Modbus.Tests
+{
+    public class ServerCommunicationTests
+    {
+        private static UiNameObject Insert(UiServerTcpCommunication communication, UiObjectIdentity parent, UiNameObject nameObject)
+        {
+            UiMessageBag insert = new UiMessageBag(1, communication.TopLevelServerNO);
+            insert.MessageData.Add(parent);
+            insert.MessageData.Add(nameObject);
+            return (UiNameObject)communication.SendMessageBagWait(insert).MessageData[1];
+        }
+
+        [Fact]
+        public void LogsInLoadsItsDevicesAndCarriesOutASetPointAction()
+        {
+            UiModbusTcpDeviceBase door = DoorDevice.NewDevice(2);
+            UiMessageBag.ApplicationPath = AppContext.BaseDirectory;
+            SerializerManager.Manager = new SerializerManager();
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            UiServerStandIn server = new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } });
+            server.Start();
+
+            // the workstation's device manager adds the collection server, its device and the device's point
+            UiServerInfo info = new UiServerInfo();
+            info.ServerAddress = "127.0.0.1";
+            info.ServerPort = port;
+            info.m_strOperatorName = "admin";
+            info.m_strPassword = "secret";
+            UiServerTcpCommunication workStation = new UiServerTcpCommunication(info);
+            Assert.True(workStation.OpenWait());
+            UiNameObject collectServer = UiNameObject.CreateObject(UiClassID.ModbusCollectServer);
+            collectServer.FullName = "Modbus";
+            collectServer = Insert(workStation, new UiObjectIdentity(UiClassID.Server, UiServerStandIn.TOP_LEVEL_SERVER_NODE_ID), collectServer);
+            door = (UiModbusTcpDeviceBase)Insert(workStation, new UiObjectIdentity(collectServer.ObjectClassId, collectServer.Id), door);
+            UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(UiClassID.UD_TYPE_LONG);
+            point.ParentDeviceID = door.Id;
+            point.Index = 1;
+            Insert(workStation, new UiObjectIdentity(door.ObjectClassId, door.Id), point);
+
+            DoorDevice.WriteValue(2, 3);
+            ServerInfo serverInfo = ServerInfo.GetInstance();
+            serverInfo.IPAddress = "127.0.0.1";
+            serverInfo.Port = port;
+            serverInfo.UserName = "admin";
+            serverInfo.Password = "secret";
+            ServerCommunication.Single.StartLogin(serverInfo);
+            try
+            {
+                // the collection server loads its device, polls it and uploads the door point's value
+                int? uploaded = null;
+                for (int i = 0; i < 100 && uploaded != 3; i++)
+                {
+                    Thread.Sleep(100);
+                    ManualResetEvent got = new ManualResetEvent(false);
+                    ServerCommunication.Single.GetDevicePointValue(door.Id, 1, value =>
+                    {
+                        uploaded = value;
+                        got.Set();
+                    });
+                    got.WaitOne(5000);
+                }
+                Assert.Equal(3, uploaded);
+
+                // the device's set-point action, as the device point control sends it
+                byte[] param = Encoding.Unicode.GetBytes(string.Format("{{\"DeviceId\":{0},\"DevicePointIndex\":1,\"DevicePointValue\":7}}", door.Id));
+                UiMessageBag action = new UiMessageBag(0x20003, workStation.TopLevelServerNO);
+                action.MessageData.Add(door.Id);
+                action.MessageData.Add((int)ModbusDeviceAction.ModbusDeviceDevicePointSet);
+                action.MessageData.Add(1);
+                action.MessageData.Add(param);
+                action.MessageData.Add(new byte[0]);
+                ActionResultInfo result = null;
+                ManualResetEvent done = new ManualResetEvent(false);
+                workStation.Send20003MessageBag(action, null, (comm, actionInfo, rndMsg, sndMsg) =>
+                {
+                    result = actionInfo;
+                    done.Set();
+                });
+                Assert.True(done.WaitOne(5000));
+                Assert.True(result.IsActionOK);
+                Assert.Equal((int)ModbusDeviceAction.ModbusDeviceDevicePointSet, result.ActionID);
+                Assert.Equal(7, DoorDevice.ReadValue(2));
+            }
+            finally
+            {
+                workStation.Close();
+                server.Stop();
+            }
+        }
+    }
+}
