@@ -4,7 +4,8 @@
 // project sends: login (0x40001), insert/delete/get/modify objects (1, 2, 7, 13), sub objects
 // (8, 9), parents (11), all objects of a class (12) and point values (0x20021 upload, 0x2000F
 // read) from an in-memory store, and pushes the
-// add/delete/modify notices (0xF001/0xF003/0xF004) to the other logged-in clients. It stamps
+// add/delete/modify notices (0xF001/0xF003/0xF004), ahead of the reply, to every logged-in
+// client, the one that made the change too (its tree and lists follow the notices). It stamps
 // the modify time of each object it saves, as the clients' caches compare it.
 // Like the platform server, the store always holds the server's own object (the top-level
 // server node the login reply names), under which the clients add their objects; a helper
@@ -284,11 +285,11 @@ namespace WelneTro.UiServer
                                 results.Add(Result(identity, ResponseError.ErrorCode_ObjectNotExist));
                             }
                         }
-                        Reply(client, bag, ResponseError.ErrorCode_OK, results, modified.Count > 0 ? modified[0] : null, modified);
                         foreach (UiNameObject nameObject in modified)
                         {
-                            Push(client, 0xF004, (int)nameObject.SaveMode, (int)nameObject.SaveMode, nameObject);
+                            Push(0xF004, (int)nameObject.SaveMode, (int)nameObject.SaveMode, nameObject);
                         }
+                        Reply(client, bag, ResponseError.ErrorCode_OK, results, modified.Count > 0 ? modified[0] : null, modified);
                     }
                     break;
                 case 0x00020021:
@@ -415,10 +416,10 @@ namespace WelneTro.UiServer
             nameObject.ModifyTime = DateTime.Now;
             UiObjectIdentity identity = new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id);
             m_objects[identity] = new StoredObject() { NameObject = nameObject, Parent = parent };
+            Push(0xF001, parent, nameObject);
             Reply(client, bag, ResponseError.ErrorCode_OK,
                 new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) },
                 nameObject, new List<UiNameObject>() { nameObject });
-            Push(client, 0xF001, parent, nameObject);
         }
 
         private void DeleteObject(ClientInfo client, UiMessageBag bag, UiObjectIdentity identity)
@@ -441,12 +442,12 @@ namespace WelneTro.UiServer
                     }
                 }
             }
-            Reply(client, bag, ResponseError.ErrorCode_OK,
-                new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) }, null, new List<UiNameObject>());
             foreach (UiObjectIdentity deletedIdentity in deleted)
             {
-                Push(client, 0xF003, deletedIdentity);
+                Push(0xF003, deletedIdentity);
             }
+            Reply(client, bag, ResponseError.ErrorCode_OK,
+                new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) }, null, new List<UiNameObject>());
         }
 
         private static bool IsOfTypes(UiClassID classID, List<GetSpecialSubObjectsType> types)
@@ -493,15 +494,15 @@ namespace WelneTro.UiServer
         }
 
         /// <summary>
-        /// 推送给其他已登录的客户端
+        /// 推送给所有已登录的客户端, 包括发起修改的客户端(它的对象树和列表也靠推送更新); 在应答之前发送
         /// </summary>
-        private void Push(ClientInfo sender, int commandID, params object[] data)
+        private void Push(int commandID, params object[] data)
         {
             UiMessageBag push = new UiMessageBag(commandID, m_serverNO);
             push.MessageData.AddRange(data);
             foreach (ClientInfo client in new List<ClientInfo>(m_clients.Values))
             {
-                if (client != sender && client.IsLogin)
+                if (client.IsLogin)
                 {
                     Send(client, push);
                 }
