@@ -144,6 +144,24 @@ namespace SyvoRo.WorkStation.DeviceManager
                 }
             }
         }
+        /// <summary>
+        /// The "AddCascadeDevice" menu item (enabled in OnShowMenu for models with the cascade
+        /// flag): adds a cascaded device under the focused Modbus device, with no serial port row.
+        /// </summary>
+        public void AddCascadeDevice()
+        {
+            if (TreeView.FocusedNode != null)
+            {
+                UiTreeDataNode node = ((TreeDataViewNode)TreeView.FocusedNode).DataNode;
+                UiServerTcpCommunication communication = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(node);
+                if (communication != null)
+                {
+                    SubDeviceManagerDialog dialog = new SubDeviceManagerDialog(communication, node.ServerNO, UiClassID.MODBUSTCPDEVPOINTGROUP, -1,
+                        node.ObjectInfo.ObjectClassId, node.ObjectInfo.Id, Containers.CascadeServer);
+                    dialog.ShowDialog();
+                }
+            }
+        }
         public void SetMap()
         {
             DeviceManagerTabWindow currentTabWindow = TabForm as DeviceManagerTabWindow;
