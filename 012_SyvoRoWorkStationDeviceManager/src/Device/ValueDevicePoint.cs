@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using VCom.Windows;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
 
@@ -9,7 +13,7 @@ namespace SyvoRo.WorkStation.DeviceManager
 {
     /// <summary>
     /// Wizard page of a numeric point: the common fields, conversion expression, units, value
-    /// descriptions (one "value=text" a line), thresholds, saving and display format.
+    /// descriptions (edited in IntValueDescriptionDialog), thresholds, saving and display format.
     /// </summary>
     public class ValueDevicePoint : DevicePointEditControl
     {
@@ -22,7 +26,8 @@ namespace SyvoRo.WorkStation.DeviceManager
         private readonly CheckBox m_chkPointSaveToDB = new CheckBox();
         private readonly TextBox m_txtSaveThreshold = new TextBox { Text = "0" };
         private readonly TextBox m_txtPointIntervalTime = new TextBox { Text = "0" };
-        private readonly TextBox m_txtValues = new TextBox { AcceptsReturn = true, Height = 60, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+        private readonly ObservableCollection<ValueDecriptionRecord> m_Values = new ObservableCollection<ValueDecriptionRecord>();
+        private readonly ListView m_lstValues = new ListView { Height = 90 };
         private readonly UiDevicePointConvertContainer m_Conversion;
 
         public event Action<bool> Finished;
@@ -50,7 +55,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             AddRow("按阈值保存:", m_chkPointSaveToDB);
             AddRow("保存阈值:", m_txtSaveThreshold);
             AddRow("保存时间间隔:", m_txtPointIntervalTime);
-            AddRow("数值描述:", m_txtValues);
+            AddRow("数值描述:", CreateValuesEditor());
             m_Conversion = new UiDevicePointConvertContainer(comm, nameObject, deviceId) { Height = 160 };
             AddRow("转换表达式:", m_Conversion);
             if (nameObject != null)
@@ -67,7 +72,10 @@ namespace SyvoRo.WorkStation.DeviceManager
                 m_txtPointIntervalTime.Text = nameObject.PointIntervalTime.ToString();
                 if (nameObject.Values != null)
                 {
-                    m_txtValues.Text = string.Join(Environment.NewLine, nameObject.Values.Select(v => v.Key + "=" + v.Value));
+                    foreach (KeyValuePair<int, string> value in nameObject.Values)
+                    {
+                        m_Values.Add(new ValueDecriptionRecord { IntValue = value.Key, ValueDescription = value.Value });
+                    }
                 }
                 m_Conversion.Convert(nameObject.Conversion);
             }
@@ -131,24 +139,85 @@ namespace SyvoRo.WorkStation.DeviceManager
         }
 
         /// <summary>
-        /// The value descriptions, from lines "value=text"; lines without a whole number before '=' are skipped.
+        /// The value descriptions as listed.
         /// </summary>
         public Dictionary<int, string> DicValueDescription
         {
-            get
+            get { return m_Values.ToDictionary(v => v.IntValue, v => v.ValueDescription); }
+        }
+
+        /// <summary>
+        /// The list of value descriptions with Add (a new value, or a new text for a listed one),
+        /// Edit (the text of the selected value) and Delete.
+        /// </summary>
+        private FrameworkElement CreateValuesEditor()
+        {
+            GridView columns = new GridView();
+            columns.Columns.Add(new GridViewColumn { Header = "数值", Width = 80, DisplayMemberBinding = new Binding("IntValue") });
+            columns.Columns.Add(new GridViewColumn { Header = "描述", Width = 200, DisplayMemberBinding = new Binding("ValueDescription") });
+            m_lstValues.View = columns;
+            m_lstValues.ItemsSource = m_Values;
+
+            Button add = new Button { Content = "添加", MinWidth = 60, Margin = new Thickness(0, 0, 5, 0) };
+            Button edit = new Button { Content = "编辑", MinWidth = 60, Margin = new Thickness(0, 0, 5, 0) };
+            Button delete = new Button { Content = "删除", MinWidth = 60 };
+            add.Click += (s, e) => EditValue(null);
+            edit.Click += (s, e) =>
             {
-                Dictionary<int, string> values = new Dictionary<int, string>();
-                foreach (string line in m_txtValues.Text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                ValueDecriptionRecord record = m_lstValues.SelectedItem as ValueDecriptionRecord;
+                if (record != null)
                 {
-                    int split = line.IndexOf('=');
-                    int value;
-                    if (split > 0 && int.TryParse(line.Substring(0, split).Trim(), out value))
-                    {
-                        values[value] = line.Substring(split + 1).Trim();
-                    }
+                    EditValue(record);
                 }
-                return values;
+            };
+            delete.Click += (s, e) =>
+            {
+                ValueDecriptionRecord record = m_lstValues.SelectedItem as ValueDecriptionRecord;
+                if (record != null)
+                {
+                    m_Values.Remove(record);
+                }
+            };
+            StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 3, 0, 0) };
+            buttons.Children.Add(add);
+            buttons.Children.Add(edit);
+            buttons.Children.Add(delete);
+            DockPanel panel = new DockPanel();
+            DockPanel.SetDock(buttons, Dock.Bottom);
+            panel.Children.Add(buttons);
+            panel.Children.Add(m_lstValues);
+            return panel;
+        }
+
+        private void EditValue(ValueDecriptionRecord record)
+        {
+            IntValueDescriptionDialog dialog = new IntValueDescriptionDialog();
+            dialog.Header = "数值描述";
+            dialog.Width = 300;
+            dialog.Height = 180;
+            if (record != null)
+            {
+                dialog.IntValue = record.IntValue;
+                dialog.ValueDescription = record.ValueDescription;
+                dialog.IsValueEditable = false;
             }
+            dialog.ShowDialog((sender, args) =>
+            {
+                if (dialog.DialogResult != VCom.Windows.DialogResult.OK)
+                {
+                    return;
+                }
+                ValueDecriptionRecord listed = m_Values.FirstOrDefault(v => v.IntValue == dialog.IntValue);
+                ValueDecriptionRecord changed = new ValueDecriptionRecord { IntValue = dialog.IntValue, ValueDescription = dialog.ValueDescription };
+                if (listed != null)
+                {
+                    m_Values[m_Values.IndexOf(listed)] = changed;
+                }
+                else
+                {
+                    m_Values.Add(changed);
+                }
+            });
         }
     }
 }
