@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using VCom.Windows;
 using VCom.Windows.Common;
 using WelneTro.Common;
 using WelneTro.MessageCommonStruct;
+using WelneTro.Tree;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
 using WelneTro.Utility.MultiLanguage;
@@ -16,7 +19,8 @@ namespace SyvoRo.WorkStation.DeviceManager
     /// <summary>
     /// Applies a list of point rows to several devices, one device after the other: as new points
     /// (GeneralLoadPointControl's import), or, for batch edit, onto the devices' points of the same
-    /// index (BatchEditDevicePointControl's batch edit). One line of result a device.
+    /// index (BatchEditDevicePointControl's batch edit). One BathImportObject row a device, with
+    /// its tree path and progress; failures are listed below.
     /// </summary>
     public class BatchImprotPointWin : BasePopupDialog
     {
@@ -24,8 +28,8 @@ namespace SyvoRo.WorkStation.DeviceManager
         private readonly UiServerTcpCommunication m_Communication;
         private readonly ObservableCollection<GeneralDevicePoint> m_Points;
         private readonly bool m_IsBatchEdit;
-        private readonly ListBox m_lstResult = new ListBox();
-        private readonly ProgressBar m_Progress = new ProgressBar { Height = 16, Margin = new Thickness(0, 5, 0, 5) };
+        private readonly ObservableCollection<BathImportObject> m_Rows = new ObservableCollection<BathImportObject>();
+        private readonly ListBox m_lstResult = new ListBox { Height = 80, Margin = new Thickness(0, 5, 0, 5) };
         private readonly Button m_btnStart = new Button { MinWidth = 75, Margin = new Thickness(0, 0, 8, 0) };
         private readonly Button m_btnClose = new Button { MinWidth = 75 };
 
@@ -38,18 +42,40 @@ namespace SyvoRo.WorkStation.DeviceManager
             m_btnStart.Content = MultiLanguageHelper.GetMultiLanguage("BatchImprotPointWin.Button.Import", this);
             m_btnClose.Content = MultiLanguageHelper.GetMultiLanguage("BatchImprotPointWin.Button.Close", this);
 
+            foreach (UiObjectIdentity target in m_Targets)
+            {
+                UiTreeDataNode node = FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetNode(communication.TopLevelServerNodeID, target.ClassId, target.Id);
+                m_Rows.Add(new BathImportObject
+                {
+                    DataNode = node,
+                    ObjectPath = node != null ? node.FullPath : target.ToString(),
+                    MinNum = 0,
+                    MaxNum = points.Count,
+                });
+            }
+
+            FrameworkElementFactory bar = new FrameworkElementFactory(typeof(ProgressBar));
+            bar.SetBinding(RangeBase.MinimumProperty, new Binding("MinNum"));
+            bar.SetBinding(RangeBase.MaximumProperty, new Binding("MaxNum"));
+            bar.SetBinding(RangeBase.ValueProperty, new Binding("Plan"));
+            bar.SetValue(FrameworkElement.WidthProperty, 200.0);
+            bar.SetValue(FrameworkElement.HeightProperty, 14.0);
+            GridView columns = new GridView();
+            columns.Columns.Add(new GridViewColumn { Header = "设备", Width = 380, DisplayMemberBinding = new Binding("ObjectPath") });
+            columns.Columns.Add(new GridViewColumn { Header = "进度", CellTemplate = new DataTemplate { VisualTree = bar } });
+            ListView rows = new ListView { View = columns, ItemsSource = m_Rows };
+
             StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
             buttons.Children.Add(m_btnStart);
             buttons.Children.Add(m_btnClose);
             DockPanel root = new DockPanel { Margin = new Thickness(10) };
             DockPanel.SetDock(buttons, Dock.Bottom);
-            DockPanel.SetDock(m_Progress, Dock.Bottom);
+            DockPanel.SetDock(m_lstResult, Dock.Bottom);
             root.Children.Add(buttons);
-            root.Children.Add(m_Progress);
             root.Children.Add(m_lstResult);
+            root.Children.Add(rows);
             this.Content = root;
 
-            m_Progress.Maximum = m_Targets.Count;
             m_btnStart.Click += (s, e) =>
             {
                 m_btnStart.IsEnabled = false;
@@ -65,39 +91,46 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// </summary>
         private void ApplyTo(int index)
         {
-            m_Progress.Value = index;
             if (index >= m_Targets.Count)
             {
-                m_lstResult.Items.Add("完成");
                 m_btnClose.IsEnabled = true;
                 return;
             }
             UiObjectIdentity target = m_Targets[index];
+            BathImportObject row = m_Rows[index];
+            row.Plan = 0;
             UiNameObjectManager.Single.GetNameObject(m_Communication, target.Id, target.ClassId, nameObject =>
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     if (nameObject == null)
                     {
-                        m_lstResult.Items.Add(target.ToString() + ": 失败");
+                        m_lstResult.Items.Add(row.ObjectPath);
                         ApplyTo(index + 1);
                     }
                     else if (m_IsBatchEdit)
                     {
                         BatchEditDevicePointControl batchEdit = new BatchEditDevicePointControl(ItemDisplayerBuilder.CreateItemDisplayer(nameObject), m_Communication);
+                        batchEdit.PlanValueChanage += plan => row.Plan = plan;
                         batchEdit.AllDevicePointLoadEnd += () => batchEdit.batchEditAllDevicePoint(m_Points);
                         batchEdit.ImportEnd += () =>
                         {
-                            m_lstResult.Items.Add(nameObject.FullName + ": 完成");
+                            row.Plan = row.MaxNum;
                             ApplyTo(index + 1);
                         };
                     }
                     else
                     {
+                        // Failed points are reported as they come; the last call (true) ends the device.
                         GeneralLoadPointControl load = new GeneralLoadPointControl();
                         load.addNewDevicePoint(m_Points, nameObject, m_Communication, (result, error, count) =>
                             Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                m_lstResult.Items.Add(nameObject.FullName + (result ? ": 成功" : ": 失败 " + error));
+                                if (!result)
+                                {
+                                    m_lstResult.Items.Add(row.ObjectPath + ": " + Services.GetText(error));
+                                    return;
+                                }
+                                row.Plan = row.MaxNum;
                                 ApplyTo(index + 1);
                             })));
                     }
