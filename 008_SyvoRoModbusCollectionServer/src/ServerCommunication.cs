@@ -1224,8 +1224,8 @@ namespace SyvoRo.ModbusCollectionServer
 
         /// <summary>
         /// The tray icon (on the App) and the UI dispatcher are reached in methods of their own, so
-        /// the message handler also runs where no UI is loaded; the balloon follows the loading it
-        /// announces.
+        /// the message handler also runs where no UI is loaded; the balloon is shown once the
+        /// loading it announces is under way.
         /// </summary>
         private static void ShowBalloonTip(string text)
         {

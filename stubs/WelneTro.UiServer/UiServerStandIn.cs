@@ -5,7 +5,8 @@
 // (8, 9), parents (11), all objects of a class (12) and point values (0x20021 upload, 0x2000F
 // read) from an in-memory store, forwards device actions (0x20003) to the collection server and
 // its action records (0x2F003) back, and pushes the
-// add/delete/modify notices (0xF001/0xF003/0xF004) to the other logged-in clients. It stamps
+// add/delete/modify notices (0xF001/0xF003/0xF004), ahead of the reply, to every logged-in
+// client, the one that made the change too (its tree and lists follow the notices). It stamps
 // the modify time of each object it saves, as the clients' caches compare it.
 // Like the platform server, the store always holds the server's own object (the top-level
 // server node the login reply names), under which the clients add their objects; a helper
@@ -285,11 +286,11 @@ namespace WelneTro.UiServer
                                 results.Add(Result(identity, ResponseError.ErrorCode_ObjectNotExist));
                             }
                         }
-                        Reply(client, bag, ResponseError.ErrorCode_OK, results, modified.Count > 0 ? modified[0] : null, modified);
                         foreach (UiNameObject nameObject in modified)
                         {
-                            Push(client, 0xF004, (int)nameObject.SaveMode, (int)nameObject.SaveMode, nameObject);
+                            Push(0xF004, (int)nameObject.SaveMode, (int)nameObject.SaveMode, nameObject);
                         }
+                        Reply(client, bag, ResponseError.ErrorCode_OK, results, modified.Count > 0 ? modified[0] : null, modified);
                     }
                     break;
                 case 0x00020021:
@@ -349,13 +350,13 @@ namespace WelneTro.UiServer
                 case 0x00020003:
                     // 设备动作: 转给采集服务执行(设备的设点动作即采集服务的设点动作), 动作数据与扩展参数原样带去
                     Reply(client, bag, ResponseError.ErrorCode_OK, 0, bag.MessageData[1], 1, new byte[0], new byte[0]);
-                    Push(client, 0x00020003, bag.MessageData[0], MapAction((int)bag.MessageData[1], false), bag.MessageData[2], bag.MessageData[4], bag.MessageData[6]);
+                    Push(0x00020003, bag.MessageData[0], MapAction((int)bag.MessageData[1], false), bag.MessageData[2], bag.MessageData[4], bag.MessageData[6]);
                     break;
                 case 0x0002F003:
-                    // 采集服务的动作执行记录: 转给发起动作的客户端
+                    // 采集服务的动作执行记录: 转给客户端(发起动作的客户端按事务号认领)
                     Reply(client, bag, ResponseError.ErrorCode_OK);
                     bag.MessageData[2] = MapAction((int)bag.MessageData[2], true);
-                    Push(client, 0x0002F003, bag.MessageData.ToArray());
+                    Push(0x0002F003, bag.MessageData.ToArray());
                     break;
                 default:
                     Reply(client, bag, ResponseError.ErrorCode_UnknownCommand);
@@ -427,10 +428,10 @@ namespace WelneTro.UiServer
             nameObject.ModifyTime = DateTime.Now;
             UiObjectIdentity identity = new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id);
             m_objects[identity] = new StoredObject() { NameObject = nameObject, Parent = parent };
+            Push(0xF001, parent, nameObject);
             Reply(client, bag, ResponseError.ErrorCode_OK,
                 new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) },
                 nameObject, new List<UiNameObject>() { nameObject });
-            Push(client, 0xF001, parent, nameObject);
         }
 
         private void DeleteObject(ClientInfo client, UiMessageBag bag, UiObjectIdentity identity)
@@ -453,12 +454,12 @@ namespace WelneTro.UiServer
                     }
                 }
             }
-            Reply(client, bag, ResponseError.ErrorCode_OK,
-                new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) }, null, new List<UiNameObject>());
             foreach (UiObjectIdentity deletedIdentity in deleted)
             {
-                Push(client, 0xF003, deletedIdentity);
+                Push(0xF003, deletedIdentity);
             }
+            Reply(client, bag, ResponseError.ErrorCode_OK,
+                new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) }, null, new List<UiNameObject>());
         }
 
         private static int MapAction(int actionID, bool back)
@@ -516,15 +517,15 @@ namespace WelneTro.UiServer
         }
 
         /// <summary>
-        /// 推送给其他已登录的客户端
+        /// 推送给所有已登录的客户端, 包括发起修改的客户端(它的对象树和列表也靠推送更新); 在应答之前发送
         /// </summary>
-        private void Push(ClientInfo sender, int commandID, params object[] data)
+        private void Push(int commandID, params object[] data)
         {
             UiMessageBag push = new UiMessageBag(commandID, m_serverNO);
             push.MessageData.AddRange(data);
             foreach (ClientInfo client in new List<ClientInfo>(m_clients.Values))
             {
-                if (client != sender && client.IsLogin)
+                if (client.IsLogin)
                 {
                     Send(client, push);
                 }
