@@ -16,6 +16,7 @@ using WelneTro.UiMessage;
 using WelneTro.UiObject;
 using WelneTro.Utility.MultiLanguage;
 using static WelneTro.Utility.MultiLanguage.Services;
+using Text = WelneTro.Utility.MultiLanguage.Services.Text;
 using VCom.Windows;
 
 namespace WelneTro.Reporting.Reports
