@@ -13,7 +13,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
     /// </summary>
     public class DeviceCom140SettingDialog : BaseSettingDialog
     {
-        private DeviceInfoSettingPage m_DeviceInfoPage = null;
+        private UserControl m_DeviceInfoPage = null;
 
         private DeviceSettingInfo m_DeviceSettingInfo = new DeviceSettingInfo();
 
@@ -39,8 +39,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
             this.Width = 650;
             this.Height = 590;
 
-            m_DeviceInfoPage = new DeviceInfoSettingPage(configInfo);
-            m_DeviceInfoPage.WizardContentTitle = "设备参数";
+            m_DeviceInfoPage = CreateDeviceInfoPage(configInfo);
             base.AddContentControl(m_DeviceInfoPage);
 
             Button btnSaveDefault = new Button();
@@ -48,6 +47,16 @@ namespace SyvoRo.Common.DeviceSettingAbout
             btnSaveDefault.Click += new RoutedEventHandler(btnSaveDefault_Click);
             btnSaveDefault.Margin = new Thickness(0, 0, 10, 0);
             base.AddOperateControl(btnSaveDefault);
+        }
+
+        /// <summary>
+        /// 设备参数页, LORA设备的向导换成LORA参数页
+        /// </summary>
+        protected virtual UserControl CreateDeviceInfoPage(DeviceSettingConfigInfo configInfo)
+        {
+            DeviceInfoSettingPage page = new DeviceInfoSettingPage(configInfo);
+            page.WizardContentTitle = "设备参数";
+            return page;
         }
 
         /// <summary>
@@ -66,7 +75,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
         void btnSaveDefault_Click(object sender, RoutedEventArgs e)
         {
             bool bRet = false;
-            if (m_DeviceInfoPage != null && m_DeviceInfoPage.ExitPage(GetWizardParameters(0)) && m_DeviceSettingInfo.NetWorkSettingReturnData != null && m_DeviceSettingInfo.NetWorkSettingReturnData.Count > 0)
+            if (m_DeviceInfoPage != null && ((IWizardContent)m_DeviceInfoPage).ExitPage(GetWizardParameters(0)) && m_DeviceSettingInfo.NetWorkSettingReturnData != null && m_DeviceSettingInfo.NetWorkSettingReturnData.Count > 0)
             {
                 try
                 {
