@@ -3,8 +3,10 @@
 // TCPServer, MessageHead, SerializerManager and the serializer DLLs) and answers what the
 // project sends: login (0x40001), insert/delete/get/modify objects (1, 2, 7, 13), sub objects
 // (8, 9), parents (11), all objects of a class (12) and point values (0x20021 upload, 0x2000F
-// read) from an in-memory store, forwards device actions (0x20003) to the collection server and
-// its action records (0x2F003) back, and pushes the
+// read) from an in-memory store, keeps the cells of each map object (0xA0007 list, 0xA0008 one cell,
+// 0xA0009 save; a save with no data deletes the cell), remembers per client the point classes it
+// subscribes to (0x20011) and pushes uploaded values of such points to it (0x2F001), forwards
+// device actions (0x20003) to the collection server and its action records (0x2F003) back, and pushes the
 // add/delete/modify notices (0xF001/0xF003/0xF004), ahead of the reply, to every logged-in
 // client, the one that made the change too (its tree and lists follow the notices). It stamps
 // the modify time of each object it saves, as the clients' caches compare it.
@@ -37,6 +39,18 @@ namespace WelneTro.UiServer
             public StateObject State;
             public bool IsLogin;
             public int OperatorId;
+            /// <summary>
+            /// 订阅了点值上报的类(0x20011)
+            /// </summary>
+            public List<GetSpecialSubObjectsType> ReportClasses = new List<GetSpecialSubObjectsType>();
+        }
+
+        private class StoredCell
+        {
+            public byte[] Key;
+            public long IndexID;
+            public byte[] Data;
+            public DateTime EditTime;
         }
 
         private class StoredObject
@@ -52,7 +66,9 @@ namespace WelneTro.UiServer
         private readonly Dictionary<UiObjectIdentity, StoredObject> m_objects = new Dictionary<UiObjectIdentity, StoredObject>();
         private readonly UiServerNO m_serverNO = new UiServerNO(1);
         private readonly byte[] m_machineCode;
+        private readonly Dictionary<UiObjectIdentity, List<StoredCell>> m_cells = new Dictionary<UiObjectIdentity, List<StoredCell>>();
         private int m_maxObjectId = 1000;
+        private long m_maxCellIndex = 0;
 
         public UiServerStandIn(int port, Dictionary<string, string> users)
         {
@@ -296,9 +312,10 @@ namespace WelneTro.UiServer
                 case 0x00020021:
                     {
                         // 上传设备点值: 设备类ID, 设备ID, 点数, (点类ID, 点ID, 点索引, 值长度, 值)
-                        body.ReadInt32(ref offset);
-                        body.ReadInt32(ref offset);
+                        int deviceClassID = body.ReadInt32(ref offset);
+                        int deviceID = body.ReadInt32(ref offset);
                         int count = body.ReadInt32(ref offset);
+                        List<KeyValuePair<UiDevicePoint, byte[]>> values = new List<KeyValuePair<UiDevicePoint, byte[]>>();
                         for (int i = 0; i < count; i++)
                         {
                             UiObjectIdentity identity = body.ReadUiObjectIdentity(ref offset);
@@ -306,11 +323,12 @@ namespace WelneTro.UiServer
                             byte[] value = body.ReadByteArray(ref offset, body.ReadInt32(ref offset));
                             StoredObject stored;
                             UiDevicePoint point = m_objects.TryGetValue(identity, out stored) ? stored.NameObject as UiDevicePoint : null;
-                            if (point != null)
+                            if (point != null && point.SetValue(value))
                             {
-                                point.SetValue(value);
+                                values.Add(new KeyValuePair<UiDevicePoint, byte[]>(point, value));
                             }
                         }
+                        PushPointValues(deviceClassID, deviceID, values);
                         Reply(client, bag, ResponseError.ErrorCode_OK);
                     }
                     break;
@@ -345,6 +363,90 @@ namespace WelneTro.UiServer
                         UiMessageBag replyBag = new UiMessageBag(ReplyHead(bag, ResponseError.ErrorCode_OK));
                         replyBag.SourceBodyData = reply.ToArray();
                         Send(client, replyBag);
+                    }
+                    break;
+                case 0x00020011:
+                    {
+                        // 订阅点值上报: 类数, 类ID; 之后这些类(及派生类)的点值上传时推送0x2F001
+                        int count = body.ReadInt32(ref offset);
+                        client.ReportClasses.Clear();
+                        for (int i = 0; i < count; i++)
+                        {
+                            client.ReportClasses.Add(new GetSpecialSubObjectsType() { ClassID = body.ReadUiClassID(ref offset), IsDerivedClass = true });
+                        }
+                        Reply(client, bag, ResponseError.ErrorCode_OK);
+                    }
+                    break;
+                case 0x000A0007:
+                    {
+                        // 取地图的图元列表: 地图类ID, 地图ID; 应答: 类ID, ID, 图元数, (图元键16字节, 图元编号, 修改时间)
+                        UiObjectIdentity map = body.ReadUiObjectIdentity(ref offset);
+                        List<StoredCell> cells = GetCells(map);
+                        MemoryStream reply = new MemoryStream();
+                        reply.WriteObject(map);
+                        reply.WriteObject(cells == null ? 0 : cells.Count);
+                        foreach (StoredCell cell in cells ?? new List<StoredCell>())
+                        {
+                            reply.WriteObject(cell.Key);
+                            reply.WriteObject(cell.IndexID);
+                            reply.WriteObject(cell.EditTime);
+                        }
+                        ReplyBody(client, bag, cells == null ? ResponseError.ErrorCode_ObjectNotExist : ResponseError.ErrorCode_OK, reply.ToArray());
+                    }
+                    break;
+                case 0x000A0008:
+                    {
+                        // 取一个图元: 地图类ID, 地图ID, 图元键16字节, 图元编号;
+                        // 应答: 类ID, ID, 图元键, 图元编号, 数据长度, 数据, 修改时间
+                        UiObjectIdentity map = body.ReadUiObjectIdentity(ref offset);
+                        body.ReadByteArray(ref offset, 16);
+                        long indexID = body.ReadInt64(ref offset);
+                        List<StoredCell> cells = GetCells(map);
+                        StoredCell cell = cells == null ? null : cells.Find(c => c.IndexID == indexID);
+                        MemoryStream reply = new MemoryStream();
+                        if (cell != null)
+                        {
+                            reply.WriteObject(map);
+                            reply.WriteObject(cell.Key);
+                            reply.WriteObject(cell.IndexID);
+                            reply.WriteObject(cell.Data.Length);
+                            reply.WriteObject(cell.Data);
+                            reply.WriteObject(cell.EditTime);
+                        }
+                        ReplyBody(client, bag, cell == null ? ResponseError.ErrorCode_ObjectNotExist : ResponseError.ErrorCode_OK, reply.ToArray());
+                    }
+                    break;
+                case 0x000A0009:
+                    {
+                        // 保存一个图元: 地图类ID, 地图ID, 图元键16字节, 图元编号(0为新图元), 数据长度, 数据; 没有数据即删除该图元
+                        UiObjectIdentity map = body.ReadUiObjectIdentity(ref offset);
+                        byte[] key = body.ReadByteArray(ref offset, 16);
+                        long indexID = body.ReadInt64(ref offset);
+                        int length = body.Length - offset >= 4 ? body.ReadInt32(ref offset) : 0;
+                        byte[] data = body.ReadByteArray(ref offset, Math.Min(Math.Max(length, 0), body.Length - offset));
+                        List<StoredCell> cells = GetCells(map);
+                        if (cells == null)
+                        {
+                            ReplyBody(client, bag, ResponseError.ErrorCode_ObjectNotExist, new byte[0]);
+                            break;
+                        }
+                        StoredCell cell = cells.Find(c => c.IndexID == indexID);
+                        if (data.Length == 0)
+                        {
+                            cells.Remove(cell);
+                        }
+                        else
+                        {
+                            if (cell == null)
+                            {
+                                cell = new StoredCell() { IndexID = ++m_maxCellIndex };
+                                cells.Add(cell);
+                            }
+                            cell.Key = key;
+                            cell.Data = data;
+                            cell.EditTime = DateTime.Now;
+                        }
+                        ReplyBody(client, bag, ResponseError.ErrorCode_OK, new byte[0]);
                     }
                     break;
                 case 0x00020003:
@@ -446,6 +548,7 @@ namespace WelneTro.UiServer
             for (int i = 0; i < deleted.Count; i++)
             {
                 m_objects.Remove(deleted[i]);
+                m_cells.Remove(deleted[i]);
                 foreach (KeyValuePair<UiObjectIdentity, StoredObject> pair in m_objects)
                 {
                     if (pair.Value.Parent.Equals(deleted[i]))
@@ -460,6 +563,24 @@ namespace WelneTro.UiServer
             }
             Reply(client, bag, ResponseError.ErrorCode_OK,
                 new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) }, null, new List<UiNameObject>());
+        }
+
+        /// <summary>
+        /// 地图对象的图元; 对象不存在时为null
+        /// </summary>
+        private List<StoredCell> GetCells(UiObjectIdentity map)
+        {
+            if (!m_objects.ContainsKey(map))
+            {
+                return null;
+            }
+            List<StoredCell> cells;
+            if (!m_cells.TryGetValue(map, out cells))
+            {
+                cells = new List<StoredCell>();
+                m_cells[map] = cells;
+            }
+            return cells;
         }
 
         private static int MapAction(int actionID, bool back)
@@ -529,6 +650,42 @@ namespace WelneTro.UiServer
                 {
                     Send(client, push);
                 }
+            }
+        }
+
+        private void ReplyBody(ClientInfo client, UiMessageBag request, ResponseError error, byte[] body)
+        {
+            UiMessageBag reply = new UiMessageBag(ReplyHead(request, error));
+            reply.SourceBodyData = body;
+            Send(client, reply);
+        }
+
+        /// <summary>
+        /// 把上传的点值推送给订阅了这些点的类的客户端(0x2F001): 设备类ID, 设备ID, 点数, (点索引, 点类ID, 点ID, 值)
+        /// </summary>
+        private void PushPointValues(int deviceClassID, int deviceID, List<KeyValuePair<UiDevicePoint, byte[]>> values)
+        {
+            foreach (ClientInfo client in new List<ClientInfo>(m_clients.Values))
+            {
+                List<KeyValuePair<UiDevicePoint, byte[]>> reported = values.FindAll(v => client.IsLogin && client.ReportClasses.Count > 0 && IsOfTypes(v.Key.ObjectClassId, client.ReportClasses));
+                if (reported.Count == 0)
+                {
+                    continue;
+                }
+                MemoryStream body = new MemoryStream();
+                body.WriteObject(deviceClassID);
+                body.WriteObject(deviceID);
+                body.WriteObject(reported.Count);
+                foreach (KeyValuePair<UiDevicePoint, byte[]> value in reported)
+                {
+                    body.WriteObject(value.Key.Index);
+                    body.WriteObject(value.Key.ObjectClassId);
+                    body.WriteObject(value.Key.Id);
+                    body.WriteObject(value.Value);
+                }
+                UiMessageBag push = new UiMessageBag(0x0002F001, m_serverNO);
+                push.SourceBodyData = body.ToArray();
+                Send(client, push);
             }
         }
 
