@@ -9,7 +9,7 @@ namespace WelneTro.UiMessage
         public const int InsertObject = UiMsgID.MSG_0x00000001;
         public const int GetObject = UiMsgID.MSG_0x00000007;
         public const int UpdateObject = UiMsgID.MSG_0x0000F004;
-        // A list of MoveObjectIdentityInfo (object, new parent, old parent); no serializer in 045 carries it.
+        // A list of MoveObjectIdentityInfo (object, new parent, old parent); answered with the same list and a result each.
         public const int MoveObject = UiMsgID.MSG_0x00000003;
     }
 
@@ -65,7 +65,7 @@ namespace WelneTro.UiMessage
         public const int UiMessageXType_SetObject = UiMsgID.MSG_0x0000000D;
         // Container id and save mode; answered with the names and the objects it holds.
         public const int UiMessageXType_GetObjectPara = UiMsgID.MSG_0x00020018;
-        // The devices (identities) and the alarm condition; no serializer in 046 carries them.
+        // The devices (identities) and the alarm condition; answered with the condition as the server stored it.
         public const int UiMessageXType_BuildAlarmCondition = UiMsgID.MSG_0x00020001;
         public const int UiMessageXType_SetAlarmCondition = UiMsgID.MSG_0x00020002;
     }

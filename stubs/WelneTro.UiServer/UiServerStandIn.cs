@@ -1,14 +1,16 @@
 // Stands in for the platform server that the workstation, the collection server and the
 // reports log in to. It speaks 042's protocol through the project's own classes (034's
 // TCPServer, MessageHead, SerializerManager and the serializer DLLs) and answers what the
-// project sends: login (0x40001), insert/delete/get/modify objects (1, 2, 7, 13), sub objects
-// (8, 9), parents (11), all objects of a class (12) and point values (0x20021 upload, 0x2000F
-// read) from an in-memory store, keeps the cells of each map object (0xA0007 list, 0xA0008 one cell,
+// project sends: login (0x40001), insert/delete/get/modify objects (1, 2, 7, 13), moves to
+// another parent (3), sub objects (8, 9), parents (11), all objects of a class (12), custom
+// alarm conditions of devices (0x20001 build, 0x20002 set) and point values (0x20021 upload,
+// 0x2000F read) from an in-memory store, keeps the cells of each map object (0xA0007 list, 0xA0008 one cell,
 // 0xA0009 save; a save with no data deletes the cell), remembers per client the point classes it
 // subscribes to (0x20011) and pushes uploaded values of such points to it (0x2F001), forwards
 // device actions (0x20003) to the collection server and its action records (0x2F003) back, and pushes the
-// add/delete/modify notices (0xF001/0xF003/0xF004), ahead of the reply, to every logged-in
-// client, the one that made the change too (its tree and lists follow the notices). It stamps
+// add/delete/modify notices (0xF001/0xF003/0xF004; a move is a delete and an add of the moved
+// objects), ahead of the reply, to every logged-in client, the one that made the change too (its
+// tree and lists follow the notices). It stamps
 // the modify time of each object it saves, as the clients' caches compare it.
 // Like the platform server, the store always holds the server's own object (the top-level
 // server node the login reply names), under which the clients add their objects; a helper
@@ -449,6 +451,13 @@ namespace WelneTro.UiServer
                         ReplyBody(client, bag, ResponseError.ErrorCode_OK, new byte[0]);
                     }
                     break;
+                case 3:
+                    MoveObjects(client, bag, (List<MoveObjectIdentityInfo>)bag.MessageData[0]);
+                    break;
+                case 0x00020001:
+                case 0x00020002:
+                    SaveAlarmCondition(client, bag, (List<UiObjectIdentity>)bag.MessageData[0], bag.MessageData[1] as UiAlarmCondition);
+                    break;
                 case 0x00020003:
                     // 设备动作: 转给采集服务执行(设备的设点动作即采集服务的设点动作), 动作数据与扩展参数原样带去
                     Reply(client, bag, ResponseError.ErrorCode_OK, 0, bag.MessageData[1], 1, new byte[0], new byte[0]);
@@ -544,18 +553,11 @@ namespace WelneTro.UiServer
                     new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_ObjectNotExist) }, null, new List<UiNameObject>());
                 return;
             }
-            List<UiObjectIdentity> deleted = new List<UiObjectIdentity>() { identity };
-            for (int i = 0; i < deleted.Count; i++)
+            List<UiObjectIdentity> deleted = SubTree(identity);
+            foreach (UiObjectIdentity deletedIdentity in deleted)
             {
-                m_objects.Remove(deleted[i]);
-                m_cells.Remove(deleted[i]);
-                foreach (KeyValuePair<UiObjectIdentity, StoredObject> pair in m_objects)
-                {
-                    if (pair.Value.Parent.Equals(deleted[i]))
-                    {
-                        deleted.Add(pair.Key);
-                    }
-                }
+                m_objects.Remove(deletedIdentity);
+                m_cells.Remove(deletedIdentity);
             }
             foreach (UiObjectIdentity deletedIdentity in deleted)
             {
@@ -563,6 +565,110 @@ namespace WelneTro.UiServer
             }
             Reply(client, bag, ResponseError.ErrorCode_OK,
                 new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) }, null, new List<UiNameObject>());
+        }
+
+        /// <summary>
+        /// 对象及其下所有对象, 上层在前
+        /// </summary>
+        private List<UiObjectIdentity> SubTree(UiObjectIdentity identity)
+        {
+            List<UiObjectIdentity> subTree = new List<UiObjectIdentity>() { identity };
+            for (int i = 0; i < subTree.Count; i++)
+            {
+                foreach (KeyValuePair<UiObjectIdentity, StoredObject> pair in m_objects)
+                {
+                    if (pair.Value.Parent.Equals(subTree[i]))
+                    {
+                        subTree.Add(pair.Key);
+                    }
+                }
+            }
+            return subTree;
+        }
+
+        /// <summary>
+        /// 把对象移到新的父对象下, 每项回答结果码; 对客户端来说移动即从旧父对象删除(0xF003)、在新父对象下添加(0xF001),
+        /// 对象下的对象随之重新添加
+        /// </summary>
+        private void MoveObjects(ClientInfo client, UiMessageBag bag, List<MoveObjectIdentityInfo> infos)
+        {
+            foreach (MoveObjectIdentityInfo info in infos)
+            {
+                UiObjectIdentity identity = info.DraggingObjectInfo.ObjectIdentity;
+                UiObjectIdentity parent = info.MoveToParentObjectInfo.ObjectIdentity;
+                StoredObject stored;
+                if (!m_objects.TryGetValue(identity, out stored) || !m_objects.ContainsKey(parent))
+                {
+                    info.ReturnError = ResponseError.ErrorCode_ObjectNotExist;
+                    continue;
+                }
+                List<UiObjectIdentity> moved = SubTree(identity);
+                if (moved.Contains(parent))
+                {
+                    // 不能移到自己或自己下面的对象下
+                    info.ReturnError = ResponseError.ErrorCode_UnknownCommand;
+                    continue;
+                }
+                stored.Parent = parent;
+                stored.NameObject.ModifyTime = DateTime.Now;
+                info.ReturnError = ResponseError.ErrorCode_OK;
+                Push(0xF003, identity);
+                foreach (UiObjectIdentity movedIdentity in moved)
+                {
+                    Push(0xF001, m_objects[movedIdentity].Parent, m_objects[movedIdentity].NameObject);
+                }
+            }
+            Reply(client, bag, ResponseError.ErrorCode_OK, infos);
+        }
+
+        /// <summary>
+        /// 创建(0x20001)或修改(0x20002)报警条件: 所列设备都要存在; 新条件存到它的区域(创建它的树节点)下,
+        /// 没有时存到第一个设备下; 应答服务器保存的条件
+        /// </summary>
+        private void SaveAlarmCondition(ClientInfo client, UiMessageBag bag, List<UiObjectIdentity> devices, UiAlarmCondition condition)
+        {
+            List<UiObjectIdentity> found = new List<UiObjectIdentity>();
+            foreach (UiObjectIdentity device in devices)
+            {
+                foreach (StoredObject stored in m_objects.Values)
+                {
+                    if (stored.NameObject.Id == device.Id && IsOfTypes(stored.NameObject.ObjectClassId, new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = device.ClassId, IsDerivedClass = true } }))
+                    {
+                        found.Add(new UiObjectIdentity(stored.NameObject.ObjectClassId, stored.NameObject.Id));
+                        break;
+                    }
+                }
+            }
+            UiObjectIdentity identity = condition == null ? new UiObjectIdentity() : new UiObjectIdentity(condition.ObjectClassId, condition.Id);
+            bool create = bag.Head.CommandID == 0x00020001;
+            if (condition == null || found.Count < devices.Count || (!create && !m_objects.ContainsKey(identity)))
+            {
+                Reply(client, bag, ResponseError.ErrorCode_ObjectNotExist);
+                return;
+            }
+            condition.ServerNO = m_serverNO;
+            condition.ModifyTime = DateTime.Now;
+            if (create)
+            {
+                UiObjectIdentity parent = found.Count > 0 ? found[0] : new UiObjectIdentity(UiClassID.Server, TOP_LEVEL_SERVER_NODE_ID);
+                foreach (StoredObject stored in m_objects.Values)
+                {
+                    if (condition.AreaIDs.Contains(stored.NameObject.Id))
+                    {
+                        parent = new UiObjectIdentity(stored.NameObject.ObjectClassId, stored.NameObject.Id);
+                        break;
+                    }
+                }
+                condition.Id = ++m_maxObjectId;
+                m_objects[new UiObjectIdentity(condition.ObjectClassId, condition.Id)] = new StoredObject() { NameObject = condition, Parent = parent };
+                Push(0xF001, parent, condition);
+            }
+            else
+            {
+                m_objects[identity].NameObject = condition;
+                Push(0xF004, (int)condition.SaveMode, (int)condition.SaveMode, condition);
+            }
+            Reply(client, bag, ResponseError.ErrorCode_OK, condition);
         }
 
         /// <summary>
