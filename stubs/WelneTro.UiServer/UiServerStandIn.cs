@@ -27,7 +27,7 @@ using WelneTro.UiObject;
 
 namespace WelneTro.UiServer
 {
-    public class UiServerStandIn
+    public partial class UiServerStandIn
     {
         public const int DEFAULT_PORT = 22110;
 
@@ -70,6 +70,11 @@ namespace WelneTro.UiServer
         private readonly byte[] m_machineCode;
         private readonly Dictionary<UiObjectIdentity, List<StoredCell>> m_cells = new Dictionary<UiObjectIdentity, List<StoredCell>>();
         private int m_maxObjectId = 1000;
+
+        /// <summary>
+        /// 报警产生、确认或结束之后调用(报警记录按它保存, 供SQL查询)
+        /// </summary>
+        partial void OnAlarmChanged(UiAlarm alarm);
         private long m_maxCellIndex = 0;
 
         public UiServerStandIn(int port, Dictionary<string, string> users)
