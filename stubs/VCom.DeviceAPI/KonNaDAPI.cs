@@ -3,7 +3,10 @@
 // stand-in keeps its devices in memory: handles for connections, listeners and devices; Modbus
 // reads and writes against each device's registers; setting blocks, passwords and logs per device;
 // searches that find the devices it was told of - those named in Config\DeviceAPI\Devices.xml
-// (<Device Model MAC IP Address Com Version1 Version2/>) and those created through it.
+// (<Device Model MAC IP Address Com Version1 Version2 ProtocolVersion/>, cascaded devices as child
+// <Device Model Address/> elements) and those created through it. A device's setting block starts
+// zeroed at its model's length (SettingInfoByteCount in Config\DeviceModel\DeviceModelConfig.xml,
+// the sub-device models for devices without a MAC); each setting written is logged.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,8 +54,10 @@ namespace VCom.DeviceAPI
             public ushort Version2;
             public readonly Dictionary<int, ushort> Registers = new Dictionary<int, ushort>();
             public readonly Dictionary<int, bool> Coils = new Dictionary<int, bool>();
-            public byte[] Setting = new byte[0];
+            public ushort ProtocolVersion;
+            public byte[] Setting;
             public byte[] Password = new byte[0];
+            /// <summary>Each setting written: the writing host's address (4 bytes), then the setting.</summary>
             public readonly List<byte[]> Logs = new List<byte[]>();
             public readonly List<Device> Cascade = new List<Device>();
         }
@@ -63,6 +68,8 @@ namespace VCom.DeviceAPI
         {
             public HandleKind Kind;
             public string Address = "";
+            /// <summary>The local address a UDP channel was opened on.</summary>
+            public string LocalAddress = "";
             public int Port;
             public Device Device;
             public Handle Connect;
@@ -115,6 +122,7 @@ namespace VCom.DeviceAPI
                 Com = (string)node.Attribute("Com") ?? "",
                 Version1 = ushort.TryParse((string)node.Attribute("Version1"), out u) ? u : (ushort)0,
                 Version2 = ushort.TryParse((string)node.Attribute("Version2"), out u) ? u : (ushort)0,
+                ProtocolVersion = ushort.TryParse((string)node.Attribute("ProtocolVersion"), out u) ? u : (ushort)0,
             };
         }
 
@@ -215,7 +223,7 @@ namespace VCom.DeviceAPI
         /// <summary>A UDP channel (to <paramref name="remoteIp"/>, or broadcast when it is empty).</summary>
         public static IntPtr CreateUdpConnectW(int localPort, int remotePort, string localIp, string remoteIp, int option)
         {
-            return NewHandle(new Handle { Kind = HandleKind.Connect, Address = remoteIp ?? "", Port = remotePort });
+            return NewHandle(new Handle { Kind = HandleKind.Connect, Address = remoteIp ?? "", LocalAddress = localIp ?? "", Port = remotePort });
         }
 
         /// <summary>A serial port ("COM1"...).</summary>
@@ -482,6 +490,10 @@ namespace VCom.DeviceAPI
             }
             lock (s_Lock)
             {
+                if (device.Setting == null)
+                {
+                    device.Setting = new byte[ModelSettingLength(device)];
+                }
                 if (data == null || data.Length < device.Setting.Length)
                 {
                     length = device.Setting.Length;
@@ -504,11 +516,35 @@ namespace VCom.DeviceAPI
             {
                 return KND_ERR_PARAM;
             }
+            Handle connect = GetHandle(hConnect);
+            IPAddress host;
+            byte[] log = new byte[4 + length];
+            if (connect != null && IPAddress.TryParse(connect.LocalAddress, out host) && host.GetAddressBytes().Length == 4)
+            {
+                Array.Copy(host.GetAddressBytes(), log, 4);
+            }
+            Array.Copy(data, 0, log, 4, length);
             lock (s_Lock)
             {
                 device.Setting = data.Take(length).ToArray();
+                device.Logs.Add(log);
             }
             return KND_OK;
+        }
+
+        /// <summary>The setting length of the device's model in the model config; 0 when it is not there.</summary>
+        static int ModelSettingLength(Device device)
+        {
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "DeviceModel", "DeviceModelConfig.xml");
+            if (!File.Exists(file))
+            {
+                return 0;
+            }
+            bool isSubDevice = device.MAC.Length == 0;
+            int length;
+            XElement model = XDocument.Load(file).Descendants("Model").FirstOrDefault(m => (string)m.Attribute("Id") == device.Model.ToString()
+                && ((string)m.Attribute("IsSubDevice") ?? "false").Equals(isSubDevice.ToString(), StringComparison.OrdinalIgnoreCase));
+            return model != null && int.TryParse((string)model.Attribute("SettingInfoByteCount"), out length) ? length : 0;
         }
 
         public static int C2000_SetDevicePassword(IntPtr hConnect, IntPtr hDevice, uint oldPassword, uint newPassword)
@@ -565,7 +601,14 @@ namespace VCom.DeviceAPI
             return KND_OK;
         }
 
-        /// <summary>The device's log record at <paramref name="index"/>, which moves on; 1 when there are no more.</summary>
+        /// <summary>Bytes of the setting field in a log record.</summary>
+        const int LogSettingLength = 276;
+
+        /// <summary>
+        /// The device's log record at <paramref name="index"/>: status 0, the count of records, the
+        /// record's index (2 bytes each), the writing host's address (4 bytes) and the setting in a
+        /// 276-byte field; 1 when there are no more.
+        /// </summary>
         public static int C2000_ReadLog(IntPtr hConnect, IntPtr hDevice, int index, byte[] data, ref int length)
         {
             Device device = DeviceOf(hDevice);
@@ -580,7 +623,11 @@ namespace VCom.DeviceAPI
                     length = 0;
                     return 1;
                 }
-                byte[] record = device.Logs[index];
+                byte[] log = device.Logs[index];
+                byte[] record = new byte[6 + 4 + LogSettingLength];
+                BitConverter.GetBytes((short)device.Logs.Count).CopyTo(record, 2);
+                BitConverter.GetBytes((short)index).CopyTo(record, 4);
+                Array.Copy(log, 0, record, 6, Math.Min(log.Length, record.Length - 6));
                 int n = Math.Min(record.Length, data == null ? 0 : Math.Min(data.Length, length));
                 Array.Copy(record, data, n);
                 length = n;
@@ -589,8 +636,8 @@ namespace VCom.DeviceAPI
         }
 
         /// <summary>
-        /// One request of the device protocol: the data of a request the device takes is kept as
-        /// its setting (config data) and answered with the reply command and a zero status byte.
+        /// One request of the device protocol: the MQTT commands (0xFF21/0xFF23) and the
+        /// converter's config download (0xFF07/0xFF09), each answered with its reply command.
         /// </summary>
         public static int DoC2000ProtocolFunction(IntPtr hConnect, IntPtr hDevice, int sendCmd, byte[] sendData, int sendLength, int receiveCmd,
             byte[] receiveData, ref int receiveLength, int timeout)
@@ -605,27 +652,26 @@ namespace VCom.DeviceAPI
             {
                 return mqttResult;
             }
-            if (!Enum.IsDefined(typeof(DeviceProtocolCommandType), sendCmd) || receiveCmd != sendCmd + 1)
+            if ((sendCmd != (int)DeviceProtocolCommandType.c_SetProtocolConfigData && sendCmd != (int)DeviceProtocolCommandType.c_PenetrateWriteParamData)
+                || receiveCmd != sendCmd + 1)
             {
                 return KND_ERR_CMD;
             }
-            if (sendData == null || sendLength < 0 || sendLength > sendData.Length)
+            if (sendLength < 0 || sendLength > (sendData == null ? 0 : sendData.Length) || receiveData == null)
             {
                 return KND_ERR_PARAM;
             }
+            byte[] reply;
             lock (s_Lock)
             {
-                device.Setting = sendData.Take(sendLength).ToArray();
+                reply = DoConverterCommand(device, sendCmd, sendData, sendLength);
             }
-            if (receiveData != null && receiveData.Length > 0)
+            if (reply.Length > receiveData.Length)
             {
-                receiveData[0] = 0;
-                receiveLength = 1;
+                return KND_ERR_PARAM;
             }
-            else
-            {
-                receiveLength = 0;
-            }
+            Array.Copy(reply, receiveData, reply.Length);
+            receiveLength = reply.Length;
             return KND_OK;
         }
 
