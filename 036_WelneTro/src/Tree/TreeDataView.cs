@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using WelneTro.TreeView.Tree;
 using WelneTro.TypeConverterLib;
+using WelneTro.UiObject;
 
 namespace WelneTro.Tree
 {
@@ -222,7 +223,8 @@ namespace WelneTro.Tree
 
         private UiTreeNode CreateBranch(UiTreeDataNode dataNode, bool isRoot)
         {
-            bool isStructural = isRoot || dataNode is UiTreeRootDataNode || dataNode is UiTreeServerDataNode;
+            bool isStructural = isRoot || dataNode is UiTreeRootDataNode || dataNode is UiTreeServerDataNode
+                || (dataNode.ObjectInfo != null && UiNameObject.IsDerivedFrom(dataNode.ObjectInfo.ObjectClassId, UiClassID.Server));
             bool isLeaf = false;
             if (m_isLeafNodeFilter)
             {
