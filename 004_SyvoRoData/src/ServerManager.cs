@@ -177,6 +177,12 @@ namespace SyvoRo.Data
                         RemoveNameObjectNodes(e.Communication, (UiObjectIdentity)e.MessageBag.MessageData[0]);
                     }
                     break;
+                case 0xF004: // 修改对象的通知: 保存方式, 保存方式, 修改后的对象
+                    if (m_isTreeDataCreated && e.MessageBag.MessageData.Count > 2 && e.MessageBag.MessageData[2] is UiNameObject)
+                    {
+                        ModifyNameObjectNodes(e.Communication, (UiNameObject)e.MessageBag.MessageData[2]);
+                    }
+                    break;
             }
         }
 
@@ -306,6 +312,20 @@ namespace SyvoRo.Data
                 foreach (UiTreeDataNode parentNode in parentNodes)
                 {
                     TreeData.AddNodeChildLast(parentNode, new UiTreeDataNode(nameObject, serverNode));
+                }
+            }
+        }
+
+        private void ModifyNameObjectNodes(UiServerTcpCommunication communication, UiNameObject nameObject)
+        {
+            UiTreeDataNode[] nodes = TreeData.GetNodes(communication.TopLevelServerNodeID, nameObject.ObjectClassId, nameObject.Id);
+            if (nodes != null)
+            {
+                foreach (UiTreeDataNode node in nodes)
+                {
+                    node.ObjectInfo.FullName = nameObject.FullName;
+                    node.OnPropertyChanged("DisplayText");
+                    TreeData.OnNodeChanged(new DataNodeEventArgs(node));
                 }
             }
         }

@@ -72,9 +72,9 @@ namespace SyvoRo.WorkStation.DeviceManager
                 {
                     if (action != null)
                     {
-                        // BeginInvoke runs the caller's callback on a thread-pool thread, so the
+                        // The callback runs on a thread-pool thread, so the
                         // caller must marshal any UI work itself.
-                        action.BeginInvoke(false, null, null, null);
+                        System.Threading.Tasks.Task.Run(() => action(false, null));
                     }
                     return;
                 }
@@ -657,7 +657,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                             {
                                 // The edited point is passed back even on failure, so the caller
                                 // can see what was attempted.
-                                action.BeginInvoke(false, devicePoint, null, null);
+                                System.Threading.Tasks.Task.Run(() => action(false, devicePoint));
                             }
                         }
                     }
@@ -667,7 +667,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         {
                             if (action != null)
                             {
-                                action.BeginInvoke(true, devicePoint, null, null);
+                                System.Threading.Tasks.Task.Run(() => action(true, devicePoint));
                             }
                         }
                     }

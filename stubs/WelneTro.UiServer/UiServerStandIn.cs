@@ -288,6 +288,7 @@ namespace WelneTro.UiServer
                     break;
                 case 13:
                     {
+                        // 修改对象: 结果表只列出修改失败的对象(空表即全部成功)
                         int count = body.ReadInt32(ref offset);
                         List<OperatingResultsStruct> results = new List<OperatingResultsStruct>();
                         List<UiNameObject> modified = new List<UiNameObject>();
@@ -302,7 +303,6 @@ namespace WelneTro.UiServer
                                 nameObject.ModifyTime = DateTime.Now;
                                 stored.NameObject = nameObject;
                                 modified.Add(nameObject);
-                                results.Add(Result(identity, ResponseError.ErrorCode_OK));
                             }
                             else
                             {
@@ -350,16 +350,7 @@ namespace WelneTro.UiServer
                             int deviceID = body.ReadInt32(ref offset);
                             int pointIndex = body.ReadInt32(ref offset);
                             body.ReadInt32(ref offset);
-                            UiDevicePoint found = null;
-                            foreach (StoredObject stored in m_objects.Values)
-                            {
-                                UiDevicePoint point = stored.NameObject as UiDevicePoint;
-                                if (point != null && point.ParentDeviceID == deviceID && point.Index == pointIndex)
-                                {
-                                    found = point;
-                                    break;
-                                }
-                            }
+                            UiDevicePoint found = FindPoint(deviceID, pointIndex);
                             reply.WriteObject((int)(found == null ? ResponseError.ErrorCode_ObjectNotExist : ResponseError.ErrorCode_OK));
                             if (found != null)
                             {
@@ -473,6 +464,15 @@ namespace WelneTro.UiServer
                     Reply(client, bag, ResponseError.ErrorCode_OK);
                     bag.MessageData[2] = MapAction((int)bag.MessageData[2], true);
                     Push(0x0002F003, bag.MessageData.ToArray());
+                    break;
+                case 0x0002000A:
+                    GetSinglePoint(client, bag, body);
+                    break;
+                case 0x0002001B:
+                    GetClassObjectKeys(client, bag, body);
+                    break;
+                case 0x00020018:
+                    GetContainerObjects(client, bag, body);
                     break;
                 default:
                     Reply(client, bag, ResponseError.ErrorCode_UnknownCommand);

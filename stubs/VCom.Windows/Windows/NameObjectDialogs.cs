@@ -38,9 +38,9 @@ namespace VCom.Windows
         UiClassID m_ContainerClassId;
         int m_ContainerId;
 
-        /// <summary>Edits the displayed object.</summary>
+        /// <summary>Edits the displayed object (a tree node's item holds no object: it is fetched by class and id).</summary>
         public BaseNameObjectWizardWindow(UiServerTcpCommunication communicator, UiServerNO serverNO, ItemNameObjectDisplayer nameObject)
-            : this(communicator, serverNO, nameObject == null ? null : nameObject.NameObject)
+            : this(communicator, serverNO, nameObject == null ? UiClassID.UiUnknown : nameObject.ObjectClassId, nameObject == null ? -1 : nameObject.Id)
         {
         }
 
