@@ -301,6 +301,7 @@ namespace WelneTro.UiServer
                             if (m_objects.TryGetValue(identity, out stored))
                             {
                                 nameObject.ModifyTime = DateTime.Now;
+                                GrantRights(nameObject);
                                 stored.NameObject = nameObject;
                                 modified.Add(nameObject);
                             }
@@ -336,6 +337,7 @@ namespace WelneTro.UiServer
                             }
                         }
                         PushPointValues(deviceClassID, deviceID, values);
+                        PushValueReport(deviceClassID, deviceID, values);
                         Reply(client, bag, ResponseError.ErrorCode_OK);
                     }
                     break;
@@ -474,6 +476,12 @@ namespace WelneTro.UiServer
                 case 0x00020018:
                     GetContainerObjects(client, bag, body);
                     break;
+                case 0x0002001D:
+                    SetDeviceOnlineStatus(client, bag, body);
+                    break;
+                case 0x0002001E:
+                    SetDeviceVersion(client, bag, body);
+                    break;
                 default:
                     Reply(client, bag, ResponseError.ErrorCode_UnknownCommand);
                     break;
@@ -542,6 +550,7 @@ namespace WelneTro.UiServer
             }
             nameObject.ServerNO = m_serverNO;
             nameObject.ModifyTime = DateTime.Now;
+            GrantRights(nameObject);
             UiObjectIdentity identity = new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id);
             m_objects[identity] = new StoredObject() { NameObject = nameObject, Parent = parent };
             Push(0xF001, parent, nameObject);
@@ -783,19 +792,8 @@ namespace WelneTro.UiServer
                 {
                     continue;
                 }
-                MemoryStream body = new MemoryStream();
-                body.WriteObject(deviceClassID);
-                body.WriteObject(deviceID);
-                body.WriteObject(reported.Count);
-                foreach (KeyValuePair<UiDevicePoint, byte[]> value in reported)
-                {
-                    body.WriteObject(value.Key.Index);
-                    body.WriteObject(value.Key.ObjectClassId);
-                    body.WriteObject(value.Key.Id);
-                    body.WriteObject(value.Value);
-                }
                 UiMessageBag push = new UiMessageBag(0x0002F001, m_serverNO);
-                push.SourceBodyData = body.ToArray();
+                push.SourceBodyData = PointValuesBody(deviceClassID, deviceID, reported);
                 Send(client, push);
             }
         }

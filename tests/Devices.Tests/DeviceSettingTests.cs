@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection.Metadata;
 using System.Reflection.PortableExecutable;
+using System.Runtime.InteropServices;
 using SyvoRo.Common.DeviceSettingAbout;
 using VCom.DeviceAPI;
+using VCom.Windows.Common;
 using Xunit;
 
 namespace Devices.Tests
@@ -85,6 +87,27 @@ namespace Devices.Tests
             Assert.Equal(1, read.SSL);
             Assert.Equal(1, read.CA);
             Assert.Equal(0, read.CERT);
+        }
+
+        /// <summary>
+        /// 012's sync reads a stand-in device's settings (model N5001 in the shipped data files) and
+        /// picks the layout by their length, then writes the platform's values back.
+        /// </summary>
+        [Fact]
+        public void DeviceSettingsAreReadInTheirModelsLayoutAndWrittenBack()
+        {
+            byte[] data = DeviceSettingManager.Single.GetNetWorkDeviceSettingData(5001, "00-11-22-33-44-01", "127.0.0.1");
+            Assert.Equal(Marshal.SizeOf(typeof(NewDeviceSettingStruct)), data.Length);
+            NewDeviceSettingStruct setting = (NewDeviceSettingStruct)DeviceDataParse.BytesToStruct(data, typeof(NewDeviceSettingStruct));
+            setting.ServerName = "127.0.0.1";
+            setting.ServerPort = 22110;
+
+            Assert.True(DeviceSettingManager.Single.SetNetWorkDeviceData(5001, "00-11-22-33-44-01", "127.0.0.1", DeviceDataParse.StructToBytes(setting)));
+
+            data = DeviceSettingManager.Single.GetNetWorkDeviceSettingData(5001, "00-11-22-33-44-01", "127.0.0.1");
+            setting = (NewDeviceSettingStruct)DeviceDataParse.BytesToStruct(data, typeof(NewDeviceSettingStruct));
+            Assert.Equal("127.0.0.1", setting.ServerName);
+            Assert.Equal(22110u, setting.ServerPort);
         }
     }
 }

@@ -7,9 +7,9 @@ using WelneTro.UiObject;
 namespace Modbus.Tests
 {
     /// <summary>
-    /// A door controller the device stand-in knows (Config\DeviceAPI\Devices.xml), on 127.0.0.1 by
-    /// its MAC, whose model has one writable point (index 1, a 32-bit value at registers 10 and 11) in the point
-    /// config the collection server reads.
+    /// A door controller the device stand-in knows (its shipped Config\DeviceAPI\Devices.xml), on 127.0.0.1 by
+    /// its MAC, whose model has one writable point (index 1, a 32-bit value at registers 10 and 11) and its
+    /// version at point 2 in the point config the collection server reads.
     /// </summary>
     static class DoorDevice
     {
@@ -22,14 +22,11 @@ namespace Modbus.Tests
             UiDeviceInitClass.InitDllAllClass();
             UiWorkStationInitClass.InitDllAllClass();
             string baseDir = AppDomain.CurrentDomain.BaseDirectory;
-            Directory.CreateDirectory(Path.Combine(baseDir, "Config", "DeviceAPI"));
-            File.WriteAllText(Path.Combine(baseDir, "Config", "DeviceAPI", "Devices.xml"),
-                "<Devices><Device Model=\"5001\" MAC=\"00-11-22-33-44-01\" IP=\"127.0.0.1\" /><Device Model=\"5001\" MAC=\"00-11-22-33-44-02\" IP=\"127.0.0.1\" /></Devices>");
             Directory.CreateDirectory(DevicePointConfigManager.Single.ConfigFolder);
             File.WriteAllText(Path.Combine(DevicePointConfigManager.Single.ConfigFolder, "Door.xml"),
                 "<DevicePoints><DevicePoint Index=\"1\" Name=\"Lock\" Address=\"10\" Count=\"2\" ReadCommand=\"3\" WriteSingleCommand=\"6\" WriteMultipleCommand=\"16\" Type=\"FourSignedChar\" /></DevicePoints>");
             File.WriteAllText(Path.GetDirectoryName(baseDir) + "\\Config\\DevicePoint\\DevicePointConfig.xml",
-                "<Devices><Device Model=\"5001\" Name=\"Door\" RelationFile=\"Door.xml\" VersionPoint=\"-1\" /></Devices>");
+                "<Devices><Device Model=\"5001\" Name=\"Door\" RelationFile=\"Door.xml\" VersionPoint=\"2\" /></Devices>");
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Modbus.Tests
 {
     public class ServerCommunicationTests
     {
-        private static UiNameObject Insert(UiServerTcpCommunication communication, UiObjectIdentity parent, UiNameObject nameObject)
+        internal static UiNameObject Insert(UiServerTcpCommunication communication, UiObjectIdentity parent, UiNameObject nameObject)
         {
             UiMessageBag insert = new UiMessageBag(1, communication.TopLevelServerNO);
             insert.MessageData.Add(parent);
@@ -24,27 +24,37 @@ namespace Modbus.Tests
             return (UiNameObject)communication.SendMessageBagWait(insert).MessageData[1];
         }
 
-        [Fact]
-        public void LogsInLoadsItsDevicesAndCarriesOutASetPointAction()
+        /// <summary>
+        /// 启动服务器替身并以操作员登录
+        /// </summary>
+        internal static UiServerTcpCommunication StartServerAndLogin(out UiServerStandIn server, out int port)
         {
-            UiModbusTcpDeviceBase door = DoorDevice.NewDevice(2);
             UiMessageBag.ApplicationPath = AppContext.BaseDirectory;
             SerializerManager.Manager = new SerializerManager();
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            UiServerStandIn server = new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } });
+            server = new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } });
             server.Start();
-
-            // the workstation's device manager adds the collection server, its device and the device's point
             UiServerInfo info = new UiServerInfo();
             info.ServerAddress = "127.0.0.1";
             info.ServerPort = port;
             info.m_strOperatorName = "admin";
             info.m_strPassword = "secret";
-            UiServerTcpCommunication workStation = new UiServerTcpCommunication(info);
-            Assert.True(workStation.OpenWait());
+            UiServerTcpCommunication communication = new UiServerTcpCommunication(info);
+            Assert.True(communication.OpenWait());
+            return communication;
+        }
+
+        [Fact]
+        public void LogsInLoadsItsDevicesAndCarriesOutASetPointAction()
+        {
+            UiModbusTcpDeviceBase door = DoorDevice.NewDevice(2);
+            UiServerStandIn server;
+            int port;
+            // the workstation's device manager adds the collection server, its device and the device's point
+            UiServerTcpCommunication workStation = StartServerAndLogin(out server, out port);
             UiNameObject collectServer = UiNameObject.CreateObject(UiClassID.ModbusCollectServer);
             collectServer.FullName = "Modbus";
             collectServer = Insert(workStation, new UiObjectIdentity(UiClassID.Server, UiServerStandIn.TOP_LEVEL_SERVER_NODE_ID), collectServer);

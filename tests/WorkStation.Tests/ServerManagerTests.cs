@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using SyvoRo.Data;
+using WelneTro.Common;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
@@ -141,6 +142,32 @@ namespace WorkStation.Tests
             UiServer renamed = GetNameObject<UiServer>(comm, UiClassID.Server, comm.TopLevelServerNodeID);
             Assert.Equal("renamed", renamed.FullName);
             Assert.True(fetches >= 2);
+        }
+
+        /// <summary>
+        /// The tree's device nodes carry the logged-in operator's rights as the server sends them;
+        /// setting a point's value (005) tests the device node for STA_DEVICE 117452801.
+        /// </summary>
+        [Fact]
+        public void DevicesTheTreeLoadsGrantTheRightToSetTheirPointValues()
+        {
+            int port = StartServer();
+            UiServerTcpCommunication comm = Login(new ServerManager("WorkStation"), port);
+            UiNameObject device = UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
+            device.FullName = "door";
+            UiMessageBag insert = new UiMessageBag(1, comm.TopLevelServerNO);
+            insert.MessageData.Add(new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID));
+            insert.MessageData.Add(device);
+            Assert.True(ResultCodeEnumJudgeHelper.IsSucceeded(comm.SendMessageBagWait(insert).Head.ErrorCode));
+
+            // as ServerManager loads the server node's children into the tree
+            UiMessageBag load = new UiMessageBag(8, comm.TopLevelServerNO);
+            load.MessageData.Add(UiObjectSaveMode.Header);
+            load.MessageData.Add(new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID));
+            load.MessageData.Add(new List<GetSpecialSubObjectsType>());
+            UiNameObject node = ((List<UiNameObject>)comm.SendMessageBagWait(load).MessageData[2]).Find(o => o.FullName == "door");
+
+            Assert.True(new ItemDisplayerAttribute(node.NameObjectAttribute).TestAttribute(UiClassID.STA_DEVICE, 117452801));
         }
     }
 }
