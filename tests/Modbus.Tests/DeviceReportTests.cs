@@ -54,13 +54,7 @@ namespace Modbus.Tests
                 for (int i = 0; i < 50 && (online != 1 || version != 0x0203); i++)
                 {
                     Thread.Sleep(100);
-                    ManualResetEvent got = new ManualResetEvent(false);
-                    ServerCommunication.Single.GetDevicePointValue(door.Id, 9999, value =>
-                    {
-                        online = value;
-                        got.Set();
-                    });
-                    got.WaitOne(5000);
+                    online = ServerCommunicationTests.GetPointValue(door.Id, 9999);
                     UiMessageBag get = new UiMessageBag(7, communication.TopLevelServerNO);
                     get.MessageData.Add(UiObjectSaveMode.All);
                     get.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(door.ObjectClassId, door.Id) });

@@ -47,6 +47,22 @@ namespace Modbus.Tests
             return communication;
         }
 
+        /// <summary>
+        /// 点在服务器上的值, 由采集服务的会话读取
+        /// </summary>
+        internal static int? GetPointValue(int deviceId, int index)
+        {
+            int? result = null;
+            ManualResetEvent got = new ManualResetEvent(false);
+            ServerCommunication.Single.GetDevicePointValue(deviceId, index, value =>
+            {
+                result = value;
+                got.Set();
+            });
+            got.WaitOne(5000);
+            return result;
+        }
+
         [Fact]
         public void LogsInLoadsItsDevicesAndCarriesOutASetPointAction()
         {
@@ -78,13 +94,7 @@ namespace Modbus.Tests
                 for (int i = 0; i < 100 && uploaded != 3; i++)
                 {
                     Thread.Sleep(100);
-                    ManualResetEvent got = new ManualResetEvent(false);
-                    ServerCommunication.Single.GetDevicePointValue(door.Id, 1, value =>
-                    {
-                        uploaded = value;
-                        got.Set();
-                    });
-                    got.WaitOne(5000);
+                    uploaded = GetPointValue(door.Id, 1);
                 }
                 Assert.Equal(3, uploaded);
 
