@@ -22,9 +22,9 @@ namespace WelneTro
         /// </summary>
         public const int ID_MSG_EDIT_GET_BD_PROPERTY_BAG = 0x000A0007;
         /// <summary>
-        /// 删除对象的一条小区数据: 类ID, 对象ID, 数据
+        /// 删除对象的一条小区数据: 类ID, 对象ID, 数据(图元键与图元编号); 应答为 0x000B000A
         /// </summary>
-        public const int ID_MSG_EDIT_DELETE_BD_PROPERTY_BAG = 0x000A0008;
+        public const int ID_MSG_EDIT_DELETE_BD_PROPERTY_BAG = 0x000A000A;
         /// <summary>
         /// 添加对象的小区数据: 类ID, 对象ID, 两段数据
         /// </summary>

@@ -186,6 +186,6 @@ namespace WelneTro
         public const int ID_MSG_DEVICE_BAG = UiMsgID.MSG_0x0002000F;
         public const int ID_MSG_EDIT_GET_BD_PROPERTY_BAG = UiMsgID.MSG_0x000A0007;
         public const int ID_MSG_EDIT_ADD_BD_PROPERTY_BAG = UiMsgID.MSG_0x000A0009;
-        public const int ID_MSG_EDIT_DELETE_BD_PROPERTY_BAG = UiMsgID.MSG_0x000A0009;
+        public const int ID_MSG_EDIT_DELETE_BD_PROPERTY_BAG = UiMsgID.MSG_0x000A000A;
     }
 }

@@ -456,6 +456,9 @@ namespace WelneTro.UiServer
                         ReplyBody(client, bag, ResponseError.ErrorCode_OK, new byte[0]);
                     }
                     break;
+                case 0x000A000A:
+                    DeleteCell(client, bag, body);
+                    break;
                 case 3:
                     MoveObjects(client, bag, (List<MoveObjectIdentityInfo>)bag.MessageData[0]);
                     break;

@@ -23,7 +23,7 @@ namespace Maps.Tests
     /// </summary>
     public class MapTemplateExportTests
     {
-        private static UiServerTcpCommunication Connect()
+        internal static UiServerTcpCommunication Connect()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
