@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using SyvoRo.Common.NameObjectViewAbout;
+using SyvoRo.MapControl;
 using WelneTro.MapCtrl;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
@@ -13,8 +15,9 @@ using Xunit;
 namespace Maps.Tests
 {
     /// <summary>
-    /// Applying a template (003 MapTemplateManager) first removes the map's cells on the server,
-    /// one delete message per cell, and goes on to load the template once all are answered.
+    /// SetMap lists the templates of Config\MapTemplate\MapTemplateConfig.xml; applying one (003
+    /// MapTemplateManager) first removes the map's cells on the server, one delete message per
+    /// cell, and goes on to load the template once all are answered.
     /// </summary>
     public class MapTemplateManagerTests
     {
@@ -51,6 +54,17 @@ namespace Maps.Tests
             Assert.True(done.WaitOne(5000));
             Assert.Empty(GetCells(com, areaId));
             com.Close();
+        }
+
+        [Fact]
+        public void TheShippedTemplateIsListedForModbusDevices()
+        {
+            List<MapTemplateConfigInfo> templates = MapTemplateManager.Single.GetMapTemplateConfig(0);
+            Assert.NotEmpty(templates);
+            Assert.True(File.Exists(templates[0].MapImageFile));
+            byte[] template = File.ReadAllBytes(templates[0].MapTemplateFile);
+            Assert.Equal((int)MapTemeplateType.DeviceType, BitConverter.ToInt32(template, 0));
+            Assert.Equal((int)UiClassID.UiModbusTcpDevice, BitConverter.ToInt32(template, 4));
         }
     }
 }
