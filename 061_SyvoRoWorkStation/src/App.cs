@@ -39,6 +39,7 @@ namespace SyvoRo.WorkStation
 
             XElement config = XDocument.Load(Path.Combine(UiServices.Path.ConfigPath, "WorkStationConfig.xml")).Root.Element(WorkStationId);
             ServerManager serverManager = new ServerManager(UiServices.Path.WorkStationInfo.m_strName);
+            UiServices.TreeIcons.RegisterEvent(serverManager.TreeData);
 
             // 登录完成(对象树已加载)后显示主窗口, 登录失败时提示后退出
             serverManager.LoginCompleted += (sender, args) =>
