@@ -288,13 +288,17 @@ namespace WelneTro.UiMessage
                 m_pendingRequests.Remove(bag.Head.SerialNumber);
             }
             request.WaitEvent.Dispose();
-            if (request.WaitResult == null)
-            {
-                MessageHead head = new MessageHead(bag.Head.Property, true) { CommandID = bag.Head.CommandID + RESPONSE_MASK, ServerNO = bag.Head.ServerNO, SerialNumber = bag.Head.SerialNumber };
-                head.ErrorCode = ResponseError.ErrorCode_UnknownCommand;
-                request.WaitResult = new UiMessageBag(head);
-            }
-            return request.WaitResult;
+            return request.WaitResult ?? FailedReply(bag);
+        }
+
+        /// <summary>
+        /// 没有发出或没有收到应答的请求的应答: 只带错误码
+        /// </summary>
+        private static UiMessageBag FailedReply(UiMessageBag bag)
+        {
+            MessageHead head = new MessageHead(bag.Head.Property, true) { CommandID = bag.Head.CommandID + RESPONSE_MASK, ServerNO = bag.Head.ServerNO, SerialNumber = bag.Head.SerialNumber };
+            head.ErrorCode = ResponseError.ErrorCode_UnknownCommand;
+            return new UiMessageBag(head);
         }
 
         /// <summary>
@@ -319,7 +323,7 @@ namespace WelneTro.UiMessage
                 }
                 return;
             }
-            bool sended = -1 != SendMessageBag(bags[index], (comm, rndMsg, sndMsg) =>
+            SendBagCallback replied = (comm, rndMsg, sndMsg) =>
             {
                 if (callback != null)
                 {
@@ -336,10 +340,11 @@ namespace WelneTro.UiMessage
                         completedAction();
                     }
                 }
-            });
-            if (!sended && completedAction != null)
+            };
+            // 没有发出的包按失败的应答处理
+            if (-1 == SendMessageBag(bags[index], replied))
             {
-                completedAction();
+                replied(this, FailedReply(bags[index]), bags[index]);
             }
         }
 

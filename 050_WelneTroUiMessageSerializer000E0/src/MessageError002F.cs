@@ -205,7 +205,14 @@ namespace WelneTro.UiMessageSerializer000E_000F
 
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-
+            List<UiAlarm> alarms = (List<UiAlarm>)bag.MessageData[0];
+            ParseUtility.WriteObject(stream, alarms.Count);
+            foreach (UiAlarm alarm in alarms)
+            {
+                byte[] alarmBytes = alarm.ToBytes();
+                ParseUtility.WriteObject(stream, alarmBytes.Length);
+                ParseUtility.WriteObject(stream, alarmBytes);
+            }
         }
     }
 }
