@@ -114,6 +114,7 @@ namespace WelneTro.UiServer
                 server.MachineCode = m_machineCode;
                 server.ModifyTime = DateTime.Now;
                 m_objects[new UiObjectIdentity(server.ObjectClassId, server.Id)] = new StoredObject() { NameObject = server };
+                LoadAlarmTemplates();
             }
             m_server.StartListern();
         }
@@ -266,6 +267,7 @@ namespace WelneTro.UiServer
                         Reply(client, bag, ResponseError.ErrorCode_OK, saveMode, identity, parents);
                     }
                     break;
+                case 0x0000A002:
                 case 12:
                     {
                         int saveMode = body.ReadInt32(ref offset);
@@ -336,6 +338,7 @@ namespace WelneTro.UiServer
                             }
                         }
                         PushPointValues(deviceClassID, deviceID, values);
+                        RaiseAlarms(values);
                         Reply(client, bag, ResponseError.ErrorCode_OK);
                     }
                     break;
@@ -473,6 +476,20 @@ namespace WelneTro.UiServer
                     Reply(client, bag, ResponseError.ErrorCode_OK);
                     bag.MessageData[2] = MapAction((int)bag.MessageData[2], true);
                     Push(0x0002F003, bag.MessageData.ToArray());
+                    break;
+                case 0x000EF00D:
+                    SetAlarmReceiver(client, bag);
+                    break;
+                case 0x000EF00A:
+                case 0x000EF00B:
+                    Reply(client, bag, ResponseError.ErrorCode_OK);
+                    break;
+                case 0x000EF0E1:
+                case 0x000EF0E2:
+                    ConfirmOrEndAlarm(client, bag);
+                    break;
+                case 0x000EF0E3:
+                    SendHistoryAlarms(client, bag);
                     break;
                 default:
                     Reply(client, bag, ResponseError.ErrorCode_UnknownCommand);
