@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Reports.Tests
 {
+    [Collection("AlarmEventConfig")]
     public class AlarmEventConfigTests
     {
         [Fact]
