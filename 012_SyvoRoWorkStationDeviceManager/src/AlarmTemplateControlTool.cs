@@ -15,6 +15,11 @@ namespace SyvoRo.WorkStation.DeviceManager
             control.AlarmConditionID = alarmConditionId;
             control.IsShowDevicePanel = isShowDevicePanel;
             control.AlarmTemplateArgs = alarmTemplateArgs;
+            if (!isShowDevicePanel && dataNode != null)
+            {
+                // Without the device panel the alarm comes from the device of the tree node.
+                control.DeviceID.Add(dataNode.ObjectInfo.Id);
+            }
             return control;
         }
     }
