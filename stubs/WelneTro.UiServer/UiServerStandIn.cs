@@ -311,6 +311,7 @@ namespace WelneTro.UiServer
                         }
                         foreach (UiNameObject nameObject in modified)
                         {
+                            LogOperation(client, nameObject, "修改");
                             Push(0xF004, (int)nameObject.SaveMode, (int)nameObject.SaveMode, nameObject);
                         }
                         Reply(client, bag, ResponseError.ErrorCode_OK, results, modified.Count > 0 ? modified[0] : null, modified);
@@ -336,6 +337,7 @@ namespace WelneTro.UiServer
                             }
                         }
                         PushPointValues(deviceClassID, deviceID, values);
+                        SavePointValues(values);
                         Reply(client, bag, ResponseError.ErrorCode_OK);
                     }
                     break;
@@ -456,6 +458,12 @@ namespace WelneTro.UiServer
                         ReplyBody(client, bag, ResponseError.ErrorCode_OK, new byte[0]);
                     }
                     break;
+                case 0x00080001:
+                    AnswerSql(client, bag, body.ReadString(ref offset));
+                    break;
+                case 0x00020013:
+                    AnswerPointDegrees(client, bag, body);
+                    break;
                 case 3:
                     MoveObjects(client, bag, (List<MoveObjectIdentityInfo>)bag.MessageData[0]);
                     break;
@@ -491,6 +499,7 @@ namespace WelneTro.UiServer
             string expected;
             client.IsLogin = userName != null && m_users.TryGetValue(userName, out expected) && expected == password;
             client.OperatorId = client.IsLogin ? new List<string>(m_users.Keys).IndexOf(userName) + 1 : 0;
+            if (client.IsLogin) LogOperation(client, null, "登录");
 
             // 辅助服务器(如Modbus采集服务)登录时, 节点为它所服务的采集服务对象(存储中第一个), 没有时与工作站一样为服务器自己
             int nodeID = TOP_LEVEL_SERVER_NODE_ID;
@@ -544,6 +553,7 @@ namespace WelneTro.UiServer
             nameObject.ModifyTime = DateTime.Now;
             UiObjectIdentity identity = new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id);
             m_objects[identity] = new StoredObject() { NameObject = nameObject, Parent = parent };
+            LogOperation(client, nameObject, "添加");
             Push(0xF001, parent, nameObject);
             Reply(client, bag, ResponseError.ErrorCode_OK,
                 new List<OperatingResultsStruct>() { Result(identity, ResponseError.ErrorCode_OK) },
@@ -559,6 +569,7 @@ namespace WelneTro.UiServer
                 return;
             }
             List<UiObjectIdentity> deleted = SubTree(identity);
+            LogOperation(client, m_objects[identity].NameObject, "删除");
             foreach (UiObjectIdentity deletedIdentity in deleted)
             {
                 m_objects.Remove(deletedIdentity);
