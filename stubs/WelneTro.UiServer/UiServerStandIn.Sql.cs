@@ -251,7 +251,7 @@ namespace WelneTro.UiServer
             }
             sql = Regex.Replace(sql, @"getdate\s*\(\s*\)", "datetime('now', 'localtime')", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bdbo\.", "", RegexOptions.IgnoreCase);
-            sql = Regex.Replace(sql, @"'(\d[\d/.\-]*\d[ T]\d{1,2}:\d{2}(:\d{2})?( ?[AaPp][Mm])?)'", delegate(Match literal)
+            sql = Regex.Replace(sql, @"'(\d[\d/.\-]*\d[ T]\d{1,2}:\d{2}(:\d{2})?(\s?[^'\s\d]{1,4})?)'", delegate(Match literal)
             {
                 DateTime time;
                 return DateTime.TryParse(literal.Groups[1].Value, out time) ? "'" + DbTime(time) + "'" : literal.Value;
