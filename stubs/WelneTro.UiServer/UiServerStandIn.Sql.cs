@@ -260,7 +260,7 @@ namespace WelneTro.UiServer
         }
 
         /// <summary>
-        /// 取点值的小数位数(0x20013): 点数, (设备ID, 点索引, 掩码); 应答每个点: 错误码, 小数位数(按点的值文字, 没有小数为-1)
+        /// 取点值的小数位数(0x20013): 点数, (设备ID, 点索引, 掩码); 应答每个点: 错误码, 小数位数(点的格式所写的位数, 模拟量默认2位, 其他点没有时为-1, 按原值显示)
         /// </summary>
         private void AnswerPointDegrees(ClientInfo client, UiMessageBag bag, byte[] body)
         {
@@ -276,11 +276,10 @@ namespace WelneTro.UiServer
                 UiDevicePoint found = (UiDevicePoint)new List<StoredObject>(m_objects.Values).Find(s => s.NameObject is UiDevicePoint
                     && ((UiDevicePoint)s.NameObject).ParentDeviceID == deviceID && ((UiDevicePoint)s.NameObject).Index == pointIndex)?.NameObject;
                 reply.WriteObject((int)(found == null ? ResponseError.ErrorCode_ObjectNotExist : ResponseError.ErrorCode_OK));
+                int degree;
                 if (found != null)
                 {
-                    string text = found.ValueString;
-                    int separator = text.IndexOf(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, StringComparison.Ordinal);
-                    reply.WriteObject(separator < 0 ? -1 : text.Length - separator - NumberFormatInfo.CurrentInfo.NumberDecimalSeparator.Length);
+                    reply.WriteObject(int.TryParse(found.Format, out degree) && degree >= 0 ? degree : found is UiAnalogPoint ? 2 : -1);
                 }
             }
             ReplyBody(client, bag, ResponseError.ErrorCode_OK, reply.ToArray());

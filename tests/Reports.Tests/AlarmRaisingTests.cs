@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -21,7 +22,7 @@ namespace Reports.Tests
     [Collection("AlarmEventConfig")]
     public class AlarmRaisingTests
     {
-        private static UiServerTcpCommunication Connect()
+        internal static UiServerTcpCommunication Connect()
         {
             UiAccessInitClass.InitDllAllClass();
             UiDeviceInitClass.InitDllAllClass();
@@ -45,7 +46,7 @@ namespace Reports.Tests
             return comm;
         }
 
-        private static UiNameObject Insert(UiServerTcpCommunication comm, UiObjectIdentity parent, UiNameObject nameObject)
+        internal static UiNameObject Insert(UiServerTcpCommunication comm, UiObjectIdentity parent, UiNameObject nameObject)
         {
             UiMessageBag insert = new UiMessageBag(1, comm.TopLevelServerNO);
             insert.MessageData.Add(parent);
@@ -157,6 +158,17 @@ namespace Reports.Tests
             Assert.False(confirmed.IsCleared());
             center.SendConfirmOrEndAlarmMsg(comm, new List<AlarmRecord>() { record }, "admin", "secret", "", false, failures.Add);
             Assert.True(WaitForAlarm(received, a => a.ID == raised.ID && a.IsConfirmed() && a.IsCleared()) != null);
+            // the ended alarm in 018's handled alarms (GetDoneAlarm's query) and in 031's alarm report (AlarmSearch's query)
+            string from = DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss"), to = DateTime.Now.AddMinutes(1).ToString("yyyy-MM-dd HH:mm:ss");
+            DataRow done = Assert.Single(ReportDataTests.Query(comm, string.Format(@"select top {2} nActuator,nAlarmClass,nAlarmCondition,nAlarmConfirmType,nAlarmSource,nAlarmSourceClass,
+                nAlarmTemplate,nAreaID,dtClearTime,dtConfirm,strConfirmDes,strAlarmDesc,nID,nAlarmLevel,nDevice,dtOccurTime,strOperator,nOperator,nServerNO,nStatus from Alarm
+                where dtOccurTime >= '{0}' and dtOccurTime <= '{1}' and bConfirm = 1 and bClear = 1 and nAlarmLevel > 0
+                and exists (select 1 from NameObject n where n.nID = nDevice ) order by dtOccurTime", from, to, 10)).Rows.Cast<DataRow>());
+            Assert.Equal(new object[] { condition.Id, "seen", (int)raised.ID, device.Id, "admin" }, new[] { done[2], done[10], done[12], done[14], done[16] });
+            DataRow reported = Assert.Single(ReportDataTests.Query(comm, "select top 10 a.nID,a.nAlarmLevel,a.nAlarmClass,a.strAlarmDesc,a.strDeviceName,a.strOperator,a.strConfirmDes,a.nDevice,a.nAlarmSource,nAlarmSourceClass,"
+                + "a.nServerNo,a.dtOccurTime,a.dtConfirm,a.dtClearTime,a.bConfirm,a.bClear from alarm a  where dtOccurTime >= '" + from + "' AND dtOccurTime <= '" + to + "' and a.nDevice in (" + device.Id + ") and ( bConfirm<>0 )").Rows.Cast<DataRow>());
+            Assert.Equal("meter", reported[4]);
+            Assert.IsType<DateTime>(reported[13]);
             Assert.Equal(new[] { ResponseError.ErrorCode_LoginFailed }, failures);
 
             // the alarm classes as 018's GetAllAlarmType asks for them and reads them (index 6)
