@@ -260,23 +260,37 @@ namespace WelneTro.UiServer
         }
 
         /// <summary>
-        /// 取点值的小数位数(0x20013): 点数, (设备ID, 点索引, 掩码); 应答每个点: 错误码, 小数位数(点的格式所写的位数, 模拟量默认2位, 其他点没有时为-1, 按原值显示)
+        /// 请求中的点: 点数, (设备ID, 点索引, 掩码); 找不到的点为null (0x2000F, 0x20013)
         /// </summary>
-        private void AnswerPointDegrees(ClientInfo client, UiMessageBag bag, byte[] body)
+        private List<UiDevicePoint> ReadRequestedPoints(byte[] body)
         {
             int offset = 0;
             int count = body.ReadInt32(ref offset);
-            MemoryStream reply = new MemoryStream();
-            reply.WriteObject(count);
+            List<UiDevicePoint> points = new List<UiDevicePoint>();
             for (int i = 0; i < count; i++)
             {
                 int deviceID = body.ReadInt32(ref offset);
                 int pointIndex = body.ReadInt32(ref offset);
                 body.ReadInt32(ref offset);
-                UiDevicePoint found = (UiDevicePoint)new List<StoredObject>(m_objects.Values).Find(s => s.NameObject is UiDevicePoint
-                    && ((UiDevicePoint)s.NameObject).ParentDeviceID == deviceID && ((UiDevicePoint)s.NameObject).Index == pointIndex)?.NameObject;
-                reply.WriteObject((int)(found == null ? ResponseError.ErrorCode_ObjectNotExist : ResponseError.ErrorCode_OK));
+                StoredObject found = new List<StoredObject>(m_objects.Values).Find(s => s.NameObject is UiDevicePoint
+                    && ((UiDevicePoint)s.NameObject).ParentDeviceID == deviceID && ((UiDevicePoint)s.NameObject).Index == pointIndex);
+                points.Add(found == null ? null : (UiDevicePoint)found.NameObject);
+            }
+            return points;
+        }
+
+        /// <summary>
+        /// 取点值的小数位数(0x20013): 应答每个点: 错误码, 小数位数(点的格式所写的位数, 模拟量默认2位, 其他点没有时为-1, 按原值显示)
+        /// </summary>
+        private void AnswerPointDegrees(ClientInfo client, UiMessageBag bag, byte[] body)
+        {
+            List<UiDevicePoint> points = ReadRequestedPoints(body);
+            MemoryStream reply = new MemoryStream();
+            reply.WriteObject(points.Count);
+            foreach (UiDevicePoint found in points)
+            {
                 int degree;
+                reply.WriteObject((int)(found == null ? ResponseError.ErrorCode_ObjectNotExist : ResponseError.ErrorCode_OK));
                 if (found != null)
                 {
                     reply.WriteObject(int.TryParse(found.Format, out degree) && degree >= 0 ? degree : found is UiAnalogPoint ? 2 : -1);

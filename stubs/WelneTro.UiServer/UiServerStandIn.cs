@@ -347,24 +347,11 @@ namespace WelneTro.UiServer
                 case 0x0002000F:
                     {
                         // 取设备点值: 点数, (设备ID, 点索引, 掩码); 应答每个点: 错误码, 点对象长度, 点对象, 最新报警数
-                        int count = body.ReadInt32(ref offset);
+                        List<UiDevicePoint> points = ReadRequestedPoints(body);
                         MemoryStream reply = new MemoryStream();
-                        reply.WriteObject(count);
-                        for (int i = 0; i < count; i++)
+                        reply.WriteObject(points.Count);
+                        foreach (UiDevicePoint found in points)
                         {
-                            int deviceID = body.ReadInt32(ref offset);
-                            int pointIndex = body.ReadInt32(ref offset);
-                            body.ReadInt32(ref offset);
-                            UiDevicePoint found = null;
-                            foreach (StoredObject stored in m_objects.Values)
-                            {
-                                UiDevicePoint point = stored.NameObject as UiDevicePoint;
-                                if (point != null && point.ParentDeviceID == deviceID && point.Index == pointIndex)
-                                {
-                                    found = point;
-                                    break;
-                                }
-                            }
                             reply.WriteObject((int)(found == null ? ResponseError.ErrorCode_ObjectNotExist : ResponseError.ErrorCode_OK));
                             if (found != null)
                             {
