@@ -63,7 +63,8 @@ namespace VCom.Windows.Helper
             }
         }
 
-        /// <summary>Each table as a sheet, its column names in the first row. False when it can't be written.</summary>
+        /// <summary>Each table as a sheet, one sheet row a data row with no header row (as Import and the
+        /// point-table readers take it). False when it can't be written.</summary>
         public static bool Export(DataSet dataSet, string fileName)
         {
             if (dataSet == null)
@@ -76,14 +77,9 @@ namespace VCom.Windows.Helper
                 foreach (DataTable table in dataSet.Tables)
                 {
                     ISheet sheet = workbook.CreateSheet(string.IsNullOrEmpty(table.TableName) ? "Sheet" + (workbook.NumberOfSheets + 1) : table.TableName);
-                    IRow header = sheet.CreateRow(0);
-                    for (int i = 0; i < table.Columns.Count; i++)
-                    {
-                        header.CreateCell(i).SetCellValue(table.Columns[i].ColumnName);
-                    }
                     for (int r = 0; r < table.Rows.Count; r++)
                     {
-                        IRow row = sheet.CreateRow(r + 1);
+                        IRow row = sheet.CreateRow(r);
                         for (int i = 0; i < table.Columns.Count; i++)
                         {
                             object value = table.Rows[r][i];
