@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 
 namespace WelneTro.GenerateDatabase
 {

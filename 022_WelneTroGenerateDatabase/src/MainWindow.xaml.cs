@@ -8,7 +8,7 @@ using System.Windows.Documents;
 using System.Threading;
 using System.Diagnostics;
 using System.Windows.Media.TextFormatting;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 using WelneTro.Utility.MultiLanguage;
 using WelneTro.UiObject;
 using VCom.Windows;
