@@ -33,6 +33,7 @@ namespace WelneTro.Services
             WelneTro.HelpManager.HelpBrowse helpBrowse = new WelneTro.HelpManager.HelpBrowse();
             if (helpBrowse.LoadXML(helpFileName))
             {
+                helpBrowse.MouseDoubleHelpItemHandler += OpenHelpItemFile;
                 Window window = new Window
                 {
                     Title = helpBrowse.HelpTitle,
@@ -42,6 +43,23 @@ namespace WelneTro.Services
                     WindowStartupLocation = WindowStartupLocation.CenterScreen
                 };
                 window.Show();
+            }
+        }
+
+        /// <summary>
+        /// 双击帮助项时打开它的操作文件（相对路径按帮助文件所在目录）
+        /// </summary>
+        private static void OpenHelpItemFile(object sender, WelneTro.HelpManager.MouseHelpItemEventArgs e)
+        {
+            WelneTro.HelpManager.HelpBrowse helpBrowse = sender as WelneTro.HelpManager.HelpBrowse;
+            string operFile = e.Item == null ? null : e.Item.HelpInfo.m_strOpenFile;
+            if (helpBrowse != null && !string.IsNullOrEmpty(operFile))
+            {
+                string fileName = System.IO.Path.IsPathRooted(operFile) ? operFile : helpBrowse.LoadPath + operFile;
+                if (File.Exists(fileName))
+                {
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(fileName) { UseShellExecute = true });
+                }
             }
         }
 
