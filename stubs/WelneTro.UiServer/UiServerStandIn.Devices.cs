@@ -2,9 +2,10 @@
 // the devices it stores (STA_DEVICE 117452801, setting a point's value, as 005 tests it on the tree
 // node); the online status (0x2001D: device ID, online) and version (0x2001E: device ID, version)
 // the collection server reports - the online status is the value of the device's online point (its
-// OnlinePointIndex, else 9999, the point 012 adds), pushed as an uploaded value is; the version is
-// set on the device object and pushed as a modify notice (0xF004); and every uploaded value is
-// also pushed as 0x2F005 to every logged-in client (003's points view refreshes on it).
+// OnlinePointIndex, else 9999, the point 012 adds), kept, pushed and checked for alarms as an
+// uploaded value is; the version is set on the device object and pushed as a modify notice
+// (0xF004); and every uploaded value is also pushed as 0x2F005 to every logged-in client (003's
+// points view refreshes on it).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,6 +70,8 @@ namespace WelneTro.UiServer
             {
                 List<KeyValuePair<UiDevicePoint, byte[]>> values = new List<KeyValuePair<UiDevicePoint, byte[]>>() { new KeyValuePair<UiDevicePoint, byte[]>(point, value) };
                 PushPointValues((int)device.ObjectClassId, device.Id, values);
+                SavePointValues(values);
+                RaiseAlarms(values);
                 PushValueReport((int)device.ObjectClassId, device.Id, values);
             }
             Reply(client, bag, ResponseError.ErrorCode_OK);
