@@ -4,7 +4,7 @@ using System;
 
 namespace VCom.Windows
 {
-    /// <summary>How a dialog or message box was closed.</summary>
+    /// <summary>How a dialog or message box was closed; Yes is OK and No is Cancel (dialogs set one, callers test the other).</summary>
     public enum DialogResult
     {
         None = 0,
@@ -14,8 +14,8 @@ namespace VCom.Windows
         True = OK,
         Cancel = 2,
         False = Cancel,
-        Yes = 6,
-        No = 7,
+        Yes = OK,
+        No = Cancel,
     }
 
     public enum UiMessageButtons
@@ -29,7 +29,7 @@ namespace VCom.Windows
         OKANDCANCEL = OKCancel,
         YesNo = 4,
         YESNO = YesNo,
-        Cancel = 5,
+        Cancel = OKCancel, // a confirm box: its callers answer OK or Cancel
     }
 
     public enum UiMessageIcons

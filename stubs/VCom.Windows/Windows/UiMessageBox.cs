@@ -38,9 +38,6 @@ namespace VCom.Windows
                     AddButton(buttonPanel, "Yes", DialogResult.Yes, true, false);
                     AddButton(buttonPanel, "No", DialogResult.No, false, true);
                     break;
-                case UiMessageButtons.Cancel:
-                    AddButton(buttonPanel, "Cancel", DialogResult.Cancel, true, true);
-                    break;
                 default:
                     AddButton(buttonPanel, "OK", DialogResult.OK, true, true);
                     break;
