@@ -271,7 +271,7 @@ namespace WelneTro.UiObject
         UiNode_Device_Assistant_Server_VehicleIdentification = VehicleIdentificationServer,
         UiNode_Device_Door = GeneralDoor,
         UiNumericPoint = NumericPoint,
-        UiObject = NameObject,
+        UiObject = ModbusTcpDeviceBase,
         UiServer = Server,
         UiStation = WorkStation,
         UiStringPoint = StringPoint,
