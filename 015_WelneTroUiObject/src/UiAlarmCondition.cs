@@ -115,6 +115,10 @@ namespace WelneTro.UiObject
                 System.IO.BinaryReader reader = this.ReadBlob("ConditionParam");
                 return (reader == null) ? new UiParamInfo[0] : UiParamList.Read(reader);
             }
+            set
+            {
+                this.WriteBlob("ConditionParam", writer => UiParamList.Write(writer, value));
+            }
         }
 
         public void InsertConditionParam(UiParamInfo param)
