@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using WelneTro.UiMessage;
 
 namespace WelneTro.UiServer
 {
@@ -35,6 +36,8 @@ namespace WelneTro.UiServer
             UiServerStandIn server = new UiServerStandIn(port, users);
             server.Start();
             Console.WriteLine("WelneTro.UiServer stand-in listening on port {0}; press Ctrl+C to stop", port);
+            // 采集服务的机器码须与服务器的相同, 监听端口设置才能找到它
+            Console.WriteLine("machine code (give it to the collection server added in the device manager): {0}", server.MachineCode.ConvertMachineCodeToString());
             ManualResetEvent stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();

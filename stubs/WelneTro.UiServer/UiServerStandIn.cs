@@ -68,6 +68,7 @@ namespace WelneTro.UiServer
         private readonly Dictionary<UiObjectIdentity, StoredObject> m_objects = new Dictionary<UiObjectIdentity, StoredObject>();
         private readonly UiServerNO m_serverNO = new UiServerNO(1);
         private readonly byte[] m_machineCode;
+        public byte[] MachineCode { get { return m_machineCode; } }
         private readonly Dictionary<UiObjectIdentity, List<StoredCell>> m_cells = new Dictionary<UiObjectIdentity, List<StoredCell>>();
         private int m_maxObjectId = 1000;
 
