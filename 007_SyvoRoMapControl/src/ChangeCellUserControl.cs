@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using VCom.Windows;
+using WelneTro.Utility.MultiLanguage;
 
 namespace SyvoRo.MapControl
 {
@@ -17,9 +18,9 @@ namespace SyvoRo.MapControl
             m_lstFiles.Margin = new Thickness(10);
             m_lstFiles.MouseDoubleClick += (sender, e) => Finish(m_lstFiles.SelectedItem != null);
 
-            Button btnOk = new Button() { Content = "OK", Width = 75, Margin = new Thickness(5) };
+            Button btnOk = new Button() { Content = MultiLanguageHelper.GetMultiLanguage("Common.OK"), Width = 75, Margin = new Thickness(5) };
             btnOk.Click += (sender, e) => Finish(true);
-            Button btnCancel = new Button() { Content = "Cancel", Width = 75, Margin = new Thickness(5) };
+            Button btnCancel = new Button() { Content = MultiLanguageHelper.GetMultiLanguage("Common.Cancel"), Width = 75, Margin = new Thickness(5) };
             btnCancel.Click += (sender, e) => Finish(false);
             StackPanel buttons = new StackPanel() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
             buttons.Children.Add(btnOk);

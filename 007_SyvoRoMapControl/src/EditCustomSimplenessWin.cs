@@ -27,7 +27,7 @@ namespace SyvoRo.MapControl
         private Dictionary<UiMJobjectKey, List<string>> m_DicCellCorrespondence = new Dictionary<UiMJobjectKey, List<string>>();
 
         private ComboBox m_cmbTemplate = new ComboBox() { DisplayMemberPath = "FullName" };
-        private CheckBox m_chkFull = new CheckBox() { Content = "Full" };
+        private CheckBox m_chkFull = new CheckBox() { Content = MultiLanguageHelper.GetMultiLanguage("EditCustomSimplenessWin.Full") };
         private TextBox m_txtXRatio = new TextBox() { Text = "0" };
         private TextBox m_txtYRatio = new TextBox() { Text = "0" };
 
@@ -57,9 +57,9 @@ namespace SyvoRo.MapControl
             AddRow(grid, 2, "X:", m_txtXRatio);
             AddRow(grid, 3, "Y:", m_txtYRatio);
 
-            Button btnOk = new Button() { Content = "OK", Width = 75, Margin = new Thickness(5) };
+            Button btnOk = new Button() { Content = MultiLanguageHelper.GetMultiLanguage("Common.OK"), Width = 75, Margin = new Thickness(5) };
             btnOk.Click += btnOk_Click;
-            Button btnCancel = new Button() { Content = "Cancel", Width = 75, Margin = new Thickness(5) };
+            Button btnCancel = new Button() { Content = MultiLanguageHelper.GetMultiLanguage("Common.Cancel"), Width = 75, Margin = new Thickness(5) };
             btnCancel.Click += (sender, e) => { this.DialogResult = DialogResult.Cancel; };
             StackPanel buttons = new StackPanel() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
             buttons.Children.Add(btnOk);

@@ -15,8 +15,8 @@ namespace SyvoRo.MapControl
     {
         private ComboBox m_cmbFont = new ComboBox();
         private ComboBox m_cmbFontSize = new ComboBox();
-        private CheckBox m_chkFontThick = new CheckBox() { Content = "Bold", Margin = new Thickness(0, 0, 10, 0) };
-        private CheckBox m_chkFontItalic = new CheckBox() { Content = "Italic" };
+        private CheckBox m_chkFontThick = new CheckBox() { Content = MultiLanguageHelper.GetMultiLanguage("SimpleMapTextSetWin.Bold"), Margin = new Thickness(0, 0, 10, 0) };
+        private CheckBox m_chkFontItalic = new CheckBox() { Content = MultiLanguageHelper.GetMultiLanguage("SimpleMapTextSetWin.Italic") };
         private ColorPickerControlView m_colFont = new ColorPickerControlView();
 
         public SimpleMapTextSetWin()
@@ -47,17 +47,17 @@ namespace SyvoRo.MapControl
             }
             grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
             grid.ColumnDefinitions.Add(new ColumnDefinition());
-            AddRow(grid, 0, "Font:", m_cmbFont);
-            AddRow(grid, 1, "Font size:", m_cmbFontSize);
+            AddRow(grid, 0, MultiLanguageHelper.GetMultiLanguage("SimpleMapTextSetWin.Font"), m_cmbFont);
+            AddRow(grid, 1, MultiLanguageHelper.GetMultiLanguage("SimpleMapTextSetWin.FontSize"), m_cmbFontSize);
             StackPanel style = new StackPanel() { Orientation = Orientation.Horizontal };
             style.Children.Add(m_chkFontThick);
             style.Children.Add(m_chkFontItalic);
             AddRow(grid, 2, "", style);
-            AddRow(grid, 3, "Color:", m_colFont);
+            AddRow(grid, 3, MultiLanguageHelper.GetMultiLanguage("SimpleMapTextSetWin.Color"), m_colFont);
 
-            Button btnOk = new Button() { Content = "OK", Width = 75, Margin = new Thickness(5) };
+            Button btnOk = new Button() { Content = MultiLanguageHelper.GetMultiLanguage("Common.OK"), Width = 75, Margin = new Thickness(5) };
             btnOk.Click += (sender, e) => { this.DialogResult = DialogResult.OK; };
-            Button btnCancel = new Button() { Content = "Cancel", Width = 75, Margin = new Thickness(5) };
+            Button btnCancel = new Button() { Content = MultiLanguageHelper.GetMultiLanguage("Common.Cancel"), Width = 75, Margin = new Thickness(5) };
             btnCancel.Click += (sender, e) => { this.DialogResult = DialogResult.Cancel; };
             StackPanel buttons = new StackPanel() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
             buttons.Children.Add(btnOk);
