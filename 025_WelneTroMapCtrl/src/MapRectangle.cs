@@ -378,7 +378,7 @@ namespace WelneTro.MapCtrl
             //写入透明度
             memoryStream.WriteByte(m_FillTransparency);
 
-            // Fill, Stroke and LineBrush must all be SolidColorBrush or the casts throw.
+            // Fill, SelectFill and LineBrush must all be SolidColorBrush or the casts throw.
             memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.A);
             memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.R);
             memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.G);

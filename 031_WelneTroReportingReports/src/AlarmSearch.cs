@@ -884,8 +884,7 @@ namespace WelneTro.Reporting.Reports
 
         /// <summary>
         /// Writes the template: the state string, the common class list, then one Server element
-        /// per selected server with its DataNode children. CustomerAlarm elements are added under
-        /// the root, not under Server.
+        /// per selected server with its CustomerAlarm and DataNode children.
         /// </summary>
         protected override bool SaveAs(string filePath)
         {
