@@ -312,6 +312,11 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// <param name="valueType">要生成对象的类型</param>
         private object ObjectFromXmlNode(XmlNode xmlNode, Type valueType)
         {
+            // A simple item (such as a linkage id) is written as its text, with no child elements.
+            if (valueType.IsPrimitive || valueType == typeof(string))
+            {
+                return Convert.ChangeType(xmlNode.InnerText, valueType);
+            }
             // The type needs a public parameterless constructor, or Activator throws.
             object entity = Activator.CreateInstance(valueType);
             CopyXmlNodeToObject(xmlNode, entity);

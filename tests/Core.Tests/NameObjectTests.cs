@@ -153,5 +153,20 @@ namespace Core.Tests
             Assert.Equal(3, copy.GetAlarmInfo().Param[4]);
             Assert.False(new UiAlarm().LoadData(bytes[..^1]));
         }
+
+        /// <summary>
+        /// A .dcac import (012 DeviceCustomerAlarmConditionDialog) sets every writable property it
+        /// finds in the file by reflection, then sends the condition to the server as bytes.
+        /// </summary>
+        [Fact]
+        public void AlarmConditionParametersSetByReflectionTravelInTheBytes()
+        {
+            UiAlarmCondition condition = (UiAlarmCondition)UiNameObject.CreateObject(UiClassID.UiDevicePointAlarmCondition);
+            UiParamInfo[] parameters = { new UiParamInfo { Param = "905,1001,0,3", Dec = "point" }, new UiParamInfo { Param = ">", Dec = "30" } };
+            typeof(UiAlarmCondition).GetProperty("ConditionParamCollection").SetValue(condition, parameters, null);
+
+            UiAlarmCondition copy = Assert.IsType<UiDevicePointAlarmCondition>(UiNameObject.CreateObject(condition.ToBytes()));
+            Assert.Equal(parameters, copy.ConditionParamCollection);
+        }
     }
 }

@@ -40,5 +40,17 @@ namespace Reports.Tests
             Assert.Equal(10, read.CarEventCnfg.MaxEventCount);
             Assert.Contains(7, read.ShowListCnfg.ShowList);
         }
+
+        /// <summary>
+        /// The alarm list's columns and dialogs look their texts up by key: the zh-CN dictionary
+        /// shipped with 018 is found next to the program. (In this class, not beside it: the test
+        /// above builds UiServices.Path, whose folder ends in a backslash that only Windows reads.)
+        /// </summary>
+        [Fact]
+        public void AlarmListKeysReadChineseFromItsShippedDictionary()
+        {
+            new WelneTro.Utility.MultiLanguage.PathService(AppContext.BaseDirectory);
+            Assert.Equal("报警源", WelneTro.Utility.MultiLanguage.MultiLanguageHelper.GetMultiLanguage("AlarmLevelDetailGridView.AlarmSource"));
+        }
     }
 }
