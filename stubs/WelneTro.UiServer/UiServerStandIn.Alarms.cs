@@ -8,6 +8,7 @@
 // and no clearing by value.
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -113,7 +114,7 @@ namespace WelneTro.UiServer
         }
 
         /// <summary>
-        /// 条件的模板表达式(参数填入{n})是否成立: 形如 "Value &gt; 30", Value 为上传的值
+        /// 条件的模板表达式(参数填入{n})是否成立: 形如 "Value &gt; 30", Value 为上传的值, 比较式按DataTable的表达式计算
         /// </summary>
         private bool IsConditionMet(UiAlarmCondition condition, object pointValue)
         {
@@ -130,21 +131,15 @@ namespace WelneTro.UiServer
                 int index = int.Parse(m.Groups[1].Value);
                 return index < parameters.Length ? parameters[index].Param : m.Value;
             });
-            Match match = Regex.Match(expression, @"^\s*Value\s*(>=|<=|!=|<>|==|=|>|<)\s*(\S+)\s*$");
-            double limit;
-            if (!match.Success || !double.TryParse(match.Groups[2].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out limit))
+            // 比较交给DataTable的表达式计算(它写不等为<>)
+            expression = Regex.Replace(expression, @"\bValue\b", value.ToString("R", CultureInfo.InvariantCulture)).Replace("!=", "<>").Replace("==", "=");
+            try
+            {
+                return Convert.ToBoolean(new DataTable().Compute(expression, null));
+            }
+            catch (Exception)
             {
                 return false;
-            }
-            switch (match.Groups[1].Value)
-            {
-                case ">": return value > limit;
-                case "<": return value < limit;
-                case ">=": return value >= limit;
-                case "<=": return value <= limit;
-                case "!=":
-                case "<>": return value != limit;
-                default: return value == limit;
             }
         }
 

@@ -54,14 +54,7 @@ namespace WelneTro.UiServer
             body.ReadInt32(ref offset);
             UiClassID classID = body.ReadUiClassID(ref offset);
             bool isDerivedClass = body.ReadBoolean(ref offset);
-            List<UiNameObject> objects = new List<UiNameObject>();
-            foreach (StoredObject stored in m_objects.Values)
-            {
-                if (IsOfTypes(stored.NameObject.ObjectClassId, new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = classID, IsDerivedClass = isDerivedClass } }))
-                {
-                    objects.Add(stored.NameObject);
-                }
-            }
+            List<UiNameObject> objects = ObjectsOfClass(classID, isDerivedClass);
             MemoryStream reply = new MemoryStream();
             reply.WriteObject(objects.Count);
             foreach (UiNameObject nameObject in objects)

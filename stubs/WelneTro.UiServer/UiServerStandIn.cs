@@ -274,14 +274,7 @@ namespace WelneTro.UiServer
                         int saveMode = body.ReadInt32(ref offset);
                         UiClassID classID = body.ReadUiClassID(ref offset);
                         bool sort = body.ReadBoolean(ref offset);
-                        List<UiNameObject> objects = new List<UiNameObject>();
-                        foreach (StoredObject stored in m_objects.Values)
-                        {
-                            if (IsOfTypes(stored.NameObject.ObjectClassId, new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = classID, IsDerivedClass = true } }))
-                            {
-                                objects.Add(stored.NameObject);
-                            }
-                        }
+                        List<UiNameObject> objects = ObjectsOfClass(classID, true);
                         if (sort)
                         {
                             objects.Sort((a, b) => a.Id.CompareTo(b.Id));
@@ -740,6 +733,22 @@ namespace WelneTro.UiServer
                 return back ? deviceAction : collectAction;
             }
             return actionID;
+        }
+
+        /// <summary>
+        /// 某类(是否含派生类)的全部对象
+        /// </summary>
+        private List<UiNameObject> ObjectsOfClass(UiClassID classID, bool isDerivedClass)
+        {
+            List<UiNameObject> objects = new List<UiNameObject>();
+            foreach (StoredObject stored in m_objects.Values)
+            {
+                if (IsOfTypes(stored.NameObject.ObjectClassId, new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = classID, IsDerivedClass = isDerivedClass } }))
+                {
+                    objects.Add(stored.NameObject);
+                }
+            }
+            return objects;
         }
 
         private static bool IsOfTypes(UiClassID classID, List<GetSpecialSubObjectsType> types)
