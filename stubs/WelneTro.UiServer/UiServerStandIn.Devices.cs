@@ -6,6 +6,8 @@
 // uploaded value is; the version is set on the device object and pushed as a modify notice
 // (0xF004); and every uploaded value is also pushed as 0x2F005 to every logged-in client (003's
 // points view refreshes on it).
+// A point inserted under a device, or under anything below one, gets that device as its
+// ParentDeviceID (0x2000A, alarms, history and point values find it by it).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +37,23 @@ namespace WelneTro.UiServer
             if (nameObject != null && nameObject.NameObjectAttribute != null && UiNameObject.IsDerivedFrom(nameObject.ObjectClassId, UiClassID.STA_DEVICE))
             {
                 nameObject.NameObjectAttribute.AddAttribute(UiClassID.STA_DEVICE, RIGHT_SET_DEVICE_POINT_VALUE);
+            }
+        }
+
+        /// <summary>
+        /// 插入到设备(或设备之下的对象)之下的点记下它的设备ID
+        /// </summary>
+        private void SetParentDevice(UiDevicePoint point, UiObjectIdentity parent)
+        {
+            StoredObject stored;
+            while (point != null && m_objects.TryGetValue(parent, out stored))
+            {
+                if (stored.NameObject is UiDeviceBase)
+                {
+                    point.ParentDeviceID = stored.NameObject.Id;
+                    return;
+                }
+                parent = stored.Parent;
             }
         }
 

@@ -570,6 +570,7 @@ namespace WelneTro.UiServer
             nameObject.ServerNO = m_serverNO;
             nameObject.ModifyTime = DateTime.Now;
             GrantRights(nameObject);
+            SetParentDevice(nameObject as UiDevicePoint, parent);
             UiObjectIdentity identity = new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id);
             m_objects[identity] = new StoredObject() { NameObject = nameObject, Parent = parent };
             LogOperation(client, nameObject, "添加");

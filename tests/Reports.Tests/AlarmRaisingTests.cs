@@ -99,7 +99,6 @@ namespace Reports.Tests
             device.FullName = "meter";
             device = Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), device);
             UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(UiClassID.UD_TYPE_LONG);
-            point.ParentDeviceID = device.Id;
             point.Index = 1;
             point = (UiDevicePoint)Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
 

@@ -36,7 +36,6 @@ namespace Reports.Tests
             foreach (UiClassID pointClass in new[] { UiClassID.UD_TYPE_LONG, UiClassID.UD_TYPE_FLOAT })
             {
                 UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(pointClass);
-                point.ParentDeviceID = device.Id;
                 point.Index = values.Count + 1;
                 point.Format = pointClass == UiClassID.UD_TYPE_LONG ? "" : "3";
                 point = (UiDevicePoint)AlarmRaisingTests.Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);

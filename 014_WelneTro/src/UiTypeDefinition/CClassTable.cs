@@ -117,10 +117,7 @@ public static class CClassTable
         {
             Add(id, UiClassID.Device);
         }
-        foreach (UiClassID id in new UiClassID[] { UiClassID.PROSPECT_STATION_CONTROLLER, UiClassID.RFID_CONTROLLER, UiClassID.YOU_KU_OIL_CONTROLLER })
-        {
-            Add(id, UiClassID.DeviceController);
-        }
+        Add(UiClassID.RFID_CONTROLLER, UiClassID.DeviceController);
         Add(UiClassID.RFID_READER_WRITER, UiClassID.Device);
         Add(UiClassID.DvrChannel, UiClassID.DeviceChannel);
         Add(UiClassID.DevicePointFLOAT, UiClassID.DevicePointClass);

@@ -56,7 +56,7 @@ namespace WelneTro.Tree
         public UiTreeDataNode RootDataNode { get; private set; }
 
         /// <summary>
-        /// LoadData 时只显示这些类型的节点 (根和服务器节点总是显示); 为空时显示全部
+        /// LoadData 时只显示这些类型的节点及通向它们的路径 (根和服务器节点总是显示); 为空时显示全部
         /// </summary>
         public List<FilterItem> FilterItems { get; private set; }
 
@@ -226,13 +226,11 @@ namespace WelneTro.Tree
             bool isStructural = isRoot || dataNode is UiTreeRootDataNode || dataNode is UiTreeServerDataNode
                 || (dataNode.ObjectInfo != null && UiNameObject.IsDerivedFrom(dataNode.ObjectInfo.ObjectClassId, UiClassID.Server));
             bool isLeaf = false;
+            // 不符合过滤条件的节点只作为通向符合条件的子孙节点的路径显示
+            bool isPathOnly = !m_isLeafNodeFilter && !isStructural && FilterItems.Count > 0 && !IsMatch(FilterItems, dataNode);
             if (m_isLeafNodeFilter)
             {
                 isLeaf = !isStructural && IsMatch(LeafNodeFiterItems, dataNode);
-            }
-            else if (!isStructural && FilterItems.Count > 0 && !IsMatch(FilterItems, dataNode))
-            {
-                return null;
             }
 
             List<UiTreeNode> children = new List<UiTreeNode>();
@@ -247,7 +245,7 @@ namespace WelneTro.Tree
                     }
                 }
             }
-            if (m_isLeafNodeFilter && !isLeaf && !isRoot && children.Count == 0)
+            if ((m_isLeafNodeFilter || isPathOnly) && !isLeaf && !isRoot && children.Count == 0)
             {
                 return null;
             }
@@ -417,15 +415,10 @@ namespace WelneTro.Tree
             {
                 return;
             }
-            // 叶子过滤时, 补上尚未显示的祖先
+            // 补上尚未显示的祖先, 作为通向它的路径
             UiTreeNode parentViewNode;
             while (!m_viewNodes.TryGetValue(parentNode, out parentViewNode))
             {
-                if (!m_isLeafNodeFilter)
-                {
-                    RemoveViewNode(viewNode);
-                    return;
-                }
                 UiTreeNode branch = new UiTreeNode(new UiTreeDataHolder(parentNode, this));
                 m_viewNodes[parentNode] = branch;
                 branch.Nodes.Add(viewNode);

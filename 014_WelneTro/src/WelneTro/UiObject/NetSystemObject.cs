@@ -318,7 +318,7 @@ namespace WelneTro.UiObject
         MODBUSTCPDEVPOINTGROUP = ComDeviceBase,
         MainPicture = 20032,
         NetworkAlarmClass = 20033,
-        PROSPECT_STATION_CONTROLLER = 20034,
+        PROSPECT_STATION_CONTROLLER = ModbusTcpDeviceBase,
         RESOURCEGROUP = 20035,
         RFID_CONTROLLER = 20036,
         RFID_READER_WRITER = 20037,
@@ -346,7 +346,7 @@ namespace WelneTro.UiObject
         VirtualPoint = 20059,
         XControlCenter = 20060,
         XRoot = 20061,
-        YOU_KU_OIL_CONTROLLER = 20062,
+        YOU_KU_OIL_CONTROLLER = ComDeviceBase,
         _INPUTDEVICE = 20063,
     }
 
