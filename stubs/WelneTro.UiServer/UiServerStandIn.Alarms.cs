@@ -1,7 +1,8 @@
 // Stands in for the platform server's alarm service: the alarm classes and alarm templates the
 // server brings (read from AlarmTemplates.xml beside the program), alarms raised when an uploaded
-// point value (0x20021) makes an enabled alarm condition true (its template's expression with the
-// condition's parameters in the {n} placeholders, where Value is the uploaded value), pushed as
+// point value (0x20021) makes an enabled alarm condition of its device, or a device-point alarm
+// condition bound to the point, true (its template's expression with the condition's parameters in
+// the {n} placeholders, where Value is the uploaded value), at its alarm class's level, pushed as
 // 0xEF001 to the clients that receive alarms (0xEF00D), confirmed (0xEF0E1) and ended (0xEF0E2) by
 // a user with a valid password and pushed again, and the alarms not yet handled sent back for a
 // history query (0xEF0E3). An alarm is raised once while it is not ended; there is no escalation
@@ -64,7 +65,7 @@ namespace WelneTro.UiServer
         }
 
         /// <summary>
-        /// 上传的点值满足所在设备(或其上层)的报警条件时产生报警
+        /// 上传的点值满足所在设备(或其上层)的报警条件或点绑定的报警条件时产生报警, 报警等级为报警分类的等级
         /// </summary>
         private void RaiseAlarms(List<KeyValuePair<UiDevicePoint, byte[]>> values)
         {
@@ -74,7 +75,7 @@ namespace WelneTro.UiServer
                 foreach (StoredObject stored in new List<StoredObject>(m_objects.Values))
                 {
                     UiAlarmCondition condition = stored.NameObject as UiAlarmCondition;
-                    if (condition == null || !condition.IsEnable || !IsDeviceUnder(point.ParentDeviceID, stored.Parent)
+                    if (condition == null || !condition.IsEnable || !(IsDeviceUnder(point.ParentDeviceID, stored.Parent) || point.DevicePointAlarmCondition.Contains(condition.Id))
                         || m_alarms.Exists(a => a.AlarmCondition == condition.Id && a.AlarmSource == point.Id && !a.IsCleared())
                         || !IsConditionMet(condition, point.PointValue))
                     {
@@ -89,7 +90,8 @@ namespace WelneTro.UiServer
                     alarm.AlarmSource = point.Id;
                     alarm.AlarmSourceClass = (int)point.ObjectClassId;
                     alarm.nDeviceID = point.ParentDeviceID;
-                    alarm.Level = 1;
+                    StoredObject alarmClass;
+                    alarm.Level = m_objects.TryGetValue(new UiObjectIdentity(UiClassID.AlarmClass, condition.GeneratAlarmClass), out alarmClass) ? ((UiAlarmClass)alarmClass.NameObject).Level : 1;
                     alarm.OccurTime = DateTime.Now;
                     alarm.Desc = string.IsNullOrEmpty(condition.AlarmDesc) ? condition.FullName : condition.AlarmDesc;
                     m_alarms.Add(alarm);

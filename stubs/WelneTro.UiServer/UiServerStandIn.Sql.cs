@@ -5,7 +5,8 @@
 // login, insert, modify and delete a client does through the server), NameObject (the stored objects
 // and the operators, refreshed before each query) and dvrlinkageResult (no recorder here: empty).
 // A query is handed on to SQLite after the SQL Server forms these queries use are rewritten
-// ("select top N", "Convert(float, ...)", "getdate()", "dbo.", date literals in the client's culture);
+// ("select top N", "Convert(float, ...)", "getdate()", "dbo.", date literals in the client's culture,
+// the [%] and [_] escapes in LIKE patterns);
 // the answer table goes back in the layout 048's 0x90001 parser reads. It also answers 0x20013 (the
 // decimals each point shows its value with) from the stored points.
 using System;
@@ -227,7 +228,7 @@ namespace WelneTro.UiServer
 
         /// <summary>
         /// 把查询中的SQL Server写法改成SQLite的: select top N -> limit N, Convert(float, x) -> cast(x as real),
-        /// getdate() -> 当前时间, dbo. 前缀去掉, 按客户端区域格式写的时间文字改成库中的格式
+        /// getdate() -> 当前时间, dbo. 前缀去掉, 按客户端区域格式写的时间文字改成库中的格式, like 中的 [%] [_] -> \% \_ escape '\'
         /// </summary>
         private static string ToSqlite(string sql)
         {
@@ -251,6 +252,7 @@ namespace WelneTro.UiServer
             }
             sql = Regex.Replace(sql, @"getdate\s*\(\s*\)", "datetime('now', 'localtime')", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bdbo\.", "", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\blike\s*'((?:[^']|'')*)'", like => "like '" + Regex.Replace(like.Groups[1].Value.Replace("\\", "\\\\"), @"\[([%_])\]", @"\$1") + "' escape '\\'", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"'(\d[\d/.\-]*\d[ T]\d{1,2}:\d{2}(:\d{2})?(\s?[^'\s\d]{1,4})?)'", delegate(Match literal)
             {
                 DateTime time;

@@ -13,7 +13,7 @@ namespace Protocol.Tests
 {
     public class ServerCommunicationTests
     {
-        private static int StartServer()
+        internal static int StartServer()
         {
             SerializerManager manager = ProtocolSetup.Manager;
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -24,7 +24,7 @@ namespace Protocol.Tests
             return port;
         }
 
-        private static UiServerTcpCommunication Connect(int port, string password)
+        internal static UiServerTcpCommunication Connect(int port, string password)
         {
             UiServerInfo info = new UiServerInfo();
             info.ServerAddress = "127.0.0.1";

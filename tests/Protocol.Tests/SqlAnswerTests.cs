@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
@@ -46,6 +48,28 @@ namespace Protocol.Tests
             Assert.Equal(3, table.Rows.Count);
             Assert.Equal(3, table.Rows[2][0]);
             Assert.Equal("name2", table.Rows[1][1]);
+        }
+
+        [Fact]
+        public void OperationLogKeywordWithPercentFindsOnlyItsRows()
+        {
+            UiServerTcpCommunication comm = ServerCommunicationTests.Connect(ServerCommunicationTests.StartServer(), "secret");
+            Assert.True(comm.OpenWait());
+            foreach (string name in new[] { "Valve 50% open", "Valve 500 open" })
+            {
+                UiMessageBag insert = new UiMessageBag(1, comm.TopLevelServerNO);
+                insert.MessageData.Add(new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID));
+                insert.MessageData.Add(UiNameObject.CreateObject(UiClassID.Area));
+                ((UiNameObject)insert.MessageData[1]).FullName = name;
+                comm.SendMessageBagWait(insert);
+            }
+            // OperationLogUserControl's keyword clause, escaped for SQL Server as it does
+            string keyword = "50%".Replace("%", "[%]").Replace("'", "''");
+            UiMessageBag query = new UiMessageBag(0x80001, comm.TopLevelServerNO, MsgProperty.Reliable, false);
+            query.MessageData = new List<object> { "select top 10 L.Description From dbo.LOG as L where 1 = 1 and  (Description like '%" + keyword
+                + "%' or exists(select nID from NameObject where nID = L.ObjectID and strFullName like '%" + keyword + "%'))" };
+            DataTable log = (DataTable)comm.SendMessageBagWait(query).MessageData[3];
+            Assert.EndsWith("Valve 50% open", (string)Assert.Single(log.Rows.Cast<DataRow>())[0]);
         }
     }
 }

@@ -74,6 +74,36 @@ namespace Reports.Tests
             return center;
         }
 
+        /// <summary>
+        /// The center receiving the alarms of the connection, as after the workstation's login.
+        /// </summary>
+        private static AlarmEventManageCenter ReceivingCenter(UiServerTcpCommunication comm, out Dictionary<int, List<UiAlarm>> received)
+        {
+            AlarmEventManageCenter center = NewCenter(out received);
+            Call(center, "RegisterCommunicationEvent", comm);
+            AlarmEventConfig.SingleInstance.AlarmCnfg.IsReceiveAlarm = true;
+            Call(center, "IsLoginEventAndAlarm", comm);
+            // the settings are read anew, from the workstation's folder, by the next that asks
+            typeof(AlarmEventConfig).GetField("s_alarmEventConfig", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            return center;
+        }
+
+        /// <summary>
+        /// The collection server's upload (0x20021) of each value in turn to the point.
+        /// </summary>
+        private static void Upload(UiServerTcpCommunication comm, UiNameObject device, UiDevicePoint point, params int[] values)
+        {
+            foreach (int value in values)
+            {
+                UiMessageBag upload = new UiMessageBag(131105, comm.TopLevelServerNO);
+                upload.MessageData.Add(device.ObjectClassId);
+                upload.MessageData.Add(device.Id);
+                upload.MessageData.Add(new List<DevicePointValueUploadStruct>() { new DevicePointValueUploadStruct()
+                    { DevicePointClassID = point.ObjectClassId, DevicePointID = point.Id, DevicePointIndex = point.Index, DevicePointValue = BitConverter.GetBytes(value) } });
+                Assert.True(ResultCodeEnumJudgeHelper.IsSucceeded(comm.SendMessageBagWait(upload).Head.ErrorCode));
+            }
+        }
+
         private static UiAlarm WaitForAlarm(Dictionary<int, List<UiAlarm>> received, Func<UiAlarm, bool> match)
         {
             for (int i = 0; i < 100; i++)
@@ -125,22 +155,8 @@ namespace Reports.Tests
             condition = (UiAlarmCondition)comm.SendMessageBagWait(build).MessageData[0];
 
             Dictionary<int, List<UiAlarm>> received;
-            AlarmEventManageCenter center = NewCenter(out received);
-            Call(center, "RegisterCommunicationEvent", comm);
-            AlarmEventConfig.SingleInstance.AlarmCnfg.IsReceiveAlarm = true;
-            Call(center, "IsLoginEventAndAlarm", comm);
-            // the settings are read anew, from the workstation's folder, by the next that asks
-            typeof(AlarmEventConfig).GetField("s_alarmEventConfig", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-
-            foreach (int value in new[] { 20, 35 })
-            {
-                UiMessageBag upload = new UiMessageBag(131105, comm.TopLevelServerNO);
-                upload.MessageData.Add(device.ObjectClassId);
-                upload.MessageData.Add(device.Id);
-                upload.MessageData.Add(new List<DevicePointValueUploadStruct>() { new DevicePointValueUploadStruct()
-                    { DevicePointClassID = point.ObjectClassId, DevicePointID = point.Id, DevicePointIndex = point.Index, DevicePointValue = BitConverter.GetBytes(value) } });
-                Assert.True(ResultCodeEnumJudgeHelper.IsSucceeded(comm.SendMessageBagWait(upload).Head.ErrorCode));
-            }
+            AlarmEventManageCenter center = ReceivingCenter(comm, out received);
+            Upload(comm, device, point, 20, 35);
             UiAlarm raised = WaitForAlarm(received, a => a.AlarmCondition == condition.Id);
             Assert.NotNull(raised);
             Assert.Single(received.Values.SelectMany(list => list));
@@ -179,6 +195,36 @@ namespace Reports.Tests
             getClasses.MessageData.Add(-1);
             List<UiNameObject> alarmClasses = (List<UiNameObject>)comm.SendMessageBagWait(getClasses).MessageData[6];
             Assert.Contains(alarmClasses, c => c.Id == raised.AlarmClass && c.ObjectClassId == UiClassID.UiAlarmClass);
+        }
+
+        [Fact]
+        public void UploadedValueMeetingAPointsBoundConditionRaisesOneAlarmAtItsClassLevel()
+        {
+            UiServerTcpCommunication comm = Connect();
+            UiNameObject device = UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
+            device = Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), device);
+            // as 012's DeviceCustomerAlarmConditionDialog creates it: under no device, parameters as AddDeviceCustomAlarmCondition gives them
+            UiDevicePointAlarmCondition condition = (UiDevicePointAlarmCondition)UiNameObject.CreateObject(UiClassID.UiDevicePointAlarmCondition);
+            condition.AlarmTemplate = -1845493757;
+            condition.IsEnable = true;
+            condition.GeneratAlarmClass = 12;
+            condition.AlarmDesc = "valve too open";
+            condition.InsertConditionParam(new UiParamInfo() { Param = ">" });
+            condition.InsertConditionParam(new UiParamInfo() { Param = "50" });
+            condition = (UiDevicePointAlarmCondition)Insert(comm, new UiObjectIdentity(UiClassID.NullObject, -1), condition);
+            // a point the device manager saves under its device with the condition bound (BindDevicePointAlarmDialog)
+            UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(UiClassID.UD_TYPE_LONG);
+            point.ParentDeviceID = device.Id;
+            point.Index = 1;
+            point.DevicePointAlarmCondition = new HashSet<int>() { condition.Id };
+            point = (UiDevicePoint)Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
+
+            Dictionary<int, List<UiAlarm>> received;
+            ReceivingCenter(comm, out received);
+            Upload(comm, device, point, 20, 80, 90);
+            UiAlarm raised = WaitForAlarm(received, a => a.AlarmCondition == condition.Id);
+            Assert.Single(received.Values.SelectMany(list => list));
+            Assert.Equal(new object[] { point.Id, 12, 2, "valve too open" }, new object[] { raised.AlarmSource, raised.AlarmClass, raised.Level, raised.Desc });
         }
 
         [Fact]
