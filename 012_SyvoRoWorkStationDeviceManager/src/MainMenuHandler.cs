@@ -43,6 +43,22 @@ namespace SyvoRo.WorkStation.DeviceManager
             }
         }
         /// <summary>
+        /// 设备点类型管理
+        /// </summary>
+        public void DevicePointClassManager()
+        {
+            List<UiServerTcpCommunication> com = ServerManager.GlobalServerManager.Communications;
+            if (com != null && com.Count > 0)
+            {
+                UiServerTcpCommunication communicator = com[0];
+                if (communicator.IsOpen)
+                {
+                    DevicePointClassManageDiaolg dialog = new DevicePointClassManageDiaolg(communicator);
+                    dialog.ShowDialog();
+                }
+            }
+        }
+        /// <summary>
         /// 设备告警条件
         /// </summary>
         public void DeviceCustomerAlarm()

@@ -38,6 +38,25 @@ namespace WelneTro.ReportManage
         }
 
         /// <summary>
+        /// Reports saved with a template; the catalogue is reloaded once the dialog closes, and the
+        /// report area with it.
+        /// </summary>
+        public void ManageReportItem()
+        {
+            new ReportItemManageDialog().ShowDialog();
+            InformationCardHelper.GetReportTypes();
+            InformationCardHelper.GetReportModel();
+        }
+
+        /// <summary>
+        /// Exports saved reports to a *.data file.
+        /// </summary>
+        public void ExportCustomReport()
+        {
+            new CustomReportTemplates().ShowDialog();
+        }
+
+        /// <summary>
         /// This loads DLLName + ".dll" from the application base directory and creates ClassType
         /// through its public parameterless constructor. The type must derive from
         /// BasePEMReportCondition. Each failure is logged and the method returns without throwing.
