@@ -35,6 +35,8 @@ namespace SyvoRo.Common.DeviceSettingAbout
         public virtual bool SetDeviceData(byte[] data, string readFieldConfigFile)
         {
             this.OldSettingData = data;
+            // 页面进入时控件可能还未显示, 先生成模板中的控件
+            this.ApplyTemplate();
             return DeviceFieldValueParse.Single.SetDeviceData(this, data, readFieldConfigFile);
         }
 

@@ -68,7 +68,8 @@ namespace VCom.Windows.Common
         /// <paramref name="index"/> and moves the index past them. Numbers are little-endian when
         /// <paramref name="isLittleEndian"/> (device setting structs), else big-endian (Modbus
         /// registers); <paramref name="isReverse"/> reverses the bytes first. Numbers are multiplied
-        /// by <paramref name="ratio"/> when it is not 1. Returns null when the data is too short.
+        /// by <paramref name="ratio"/> when it is not 1; a Bool is true when any of its (up to 4) bytes
+        /// is set. Returns null when the data is too short.
         /// </summary>
         public static object BytesToObject(byte[] data, int length, ref int index, FieldType type, bool isReverse, double ratio, bool isLittleEndian = false)
         {
@@ -121,7 +122,7 @@ namespace VCom.Windows.Common
                 case FieldType.Quaternary: value = BitConverter.ToInt32(num, 0); break;
                 case FieldType.EightChar: value = BitConverter.ToUInt64(num, 0); break;
                 case FieldType.EightSignedChar: value = BitConverter.ToInt64(num, 0); break;
-                case FieldType.Bool: return BitConverter.ToInt32(num, 0) != 0;
+                case FieldType.Bool: return Array.Exists(num, b => b != 0);
                 case FieldType.Float: value = BitConverter.ToSingle(num, 0); break;
                 case FieldType.Double: value = BitConverter.ToDouble(num, 0); break;
                 default: return null;
@@ -287,8 +288,8 @@ namespace VCom.Windows.Common
                 case FieldType.FourChar:
                 case FieldType.FourSignedChar:
                 case FieldType.Quaternary:
-                case FieldType.Bool:
                 case FieldType.Float: return 4;
+                case FieldType.Bool: return Math.Min(length, 4);
                 case FieldType.EightChar:
                 case FieldType.EightSignedChar:
                 case FieldType.Double: return 8;
