@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using SyvoRo.Common.DeviceSettingAbout;
 using SyvoRo.Common.NameObjectViewAbout;
 using VCom.DeviceAPI;
 using VCom.Windows;
@@ -16,7 +17,8 @@ namespace SyvoRo.WorkStation.DeviceManager
 {
     /// <summary>
     /// Searches the network for devices (UDP 21677/21678) and lists them; rows are dragged onto the
-    /// device tree (one row as NetWorkDeviceInfo, several as List&lt;object&gt;) to add them.
+    /// device tree (one row as NetWorkDeviceInfo, several as List&lt;object&gt;) to add them. A row's
+    /// menu opens the device's settings and its setting log, and a converter's config download.
     /// </summary>
     public partial class SearchDeviceControl : UserControl
     {
@@ -86,6 +88,50 @@ namespace SyvoRo.WorkStation.DeviceManager
                     btnSearch.IsEnabled = true;
                 }));
             });
+        }
+
+        /// <summary>
+        /// 协议配置下载只用于转换器(设置数据192字节)
+        /// </summary>
+        private void ContextMenu_Opened(object sender, RoutedEventArgs e)
+        {
+            NetWorkDeviceInfo info = this.dgvNetWorkDeviceList.SelectedItem as NetWorkDeviceInfo;
+            DeviceModelInfo modelInfo = info == null ? null : DeviceModelManager.Single.GetDeviceModelInfo(info.ModelId);
+            this.miConverterDownload.Visibility = modelInfo != null && modelInfo.SetttingInfoByteCount == 192 ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// 读出设备的设置数据, 打开型号和数据长度对应的设置对话框
+        /// </summary>
+        private void miDeviceSetting_Click(object sender, RoutedEventArgs e)
+        {
+            NetWorkDeviceInfo info = this.dgvNetWorkDeviceList.SelectedItem as NetWorkDeviceInfo;
+            if (info == null)
+                return;
+            byte[] settingData = DeviceSettingManager.Single.GetNetWorkDeviceSettingData(info.ModelId, info.MAC, info.IP);
+            DeviceSettingConfigInfo configInfo = settingData == null ? null : DeviceSettingConfigManager.Single.GetDeviceSettingConfigInfo(info.ModelId, settingData.Length);
+            BaseSettingDialog dialog = DeviceSettingConfigManager.Single.GetDeviceSettingDialog(configInfo);
+            if (dialog == null)
+            {
+                UiMessageBox.ShowDialog("读取设备设置失败!", null);
+                return;
+            }
+            dialog.Init(configInfo, info.SearchDeviceInfo, settingData);
+            dialog.ShowDialog(null);
+        }
+
+        private void miDeviceLog_Click(object sender, RoutedEventArgs e)
+        {
+            NetWorkDeviceInfo info = this.dgvNetWorkDeviceList.SelectedItem as NetWorkDeviceInfo;
+            if (info != null)
+                new LogViewDialog(info).ShowDialog(null);
+        }
+
+        private void miConverterDownload_Click(object sender, RoutedEventArgs e)
+        {
+            NetWorkDeviceInfo info = this.dgvNetWorkDeviceList.SelectedItem as NetWorkDeviceInfo;
+            if (info != null)
+                new ConverterDeviceDownloadDialog(info.ModelId, info.MAC, info.IP).ShowDialog(null);
         }
     }
 }
