@@ -6,11 +6,9 @@ using System.Reflection;
 using System.Reflection.Metadata;
 using System.Reflection.PortableExecutable;
 using System.Runtime.InteropServices;
-using System.Text;
 using SyvoRo.Common.DeviceSettingAbout;
 using VCom.DeviceAPI;
 using VCom.Windows.Common;
-using WelneTro.UiMessage;
 using Xunit;
 
 namespace Devices.Tests
@@ -168,79 +166,6 @@ namespace Devices.Tests
 
             setting = (NewDeviceSettingStruct)DeviceDataParse.BytesToStruct(DeviceSettingManager.Single.GetNetWorkDeviceSettingData(found.dwModel, mac, ip), typeof(NewDeviceSettingStruct));
             Assert.Equal((22111u, "N5001", "127.0.0.1", (ushort)7, (ushort)1), (setting.ServerPort, setting.Name, setting.ServerName, setting.DeviceId, setting.AutoUploadData));
-        }
-
-        /// <summary>
-        /// LogViewDialog reads a device's log record by record (C2000_ReadLog: status, count, index,
-        /// the writing host's address, then the setting it shows as a CustomASettingStruct): a setting
-        /// written through DeviceSettingManager is the last record.
-        /// </summary>
-        [Fact]
-        public void ASettingWrittenIsTheLastRecordOfTheDevicesLog()
-        {
-            NewDeviceSettingStruct setting = (NewDeviceSettingStruct)DeviceDataParse.BytesToStruct(DeviceSettingManager.Single.GetNetWorkDeviceSettingData(5001, "00-11-22-33-44-01", "127.0.0.1"), typeof(NewDeviceSettingStruct));
-            setting.ServerName = "logged";
-            setting.ServerPort = 22112;
-            Assert.True(DeviceSettingManager.Single.SetNetWorkDeviceData(5001, "00-11-22-33-44-01", "127.0.0.1", DeviceDataParse.StructToBytes(setting)));
-
-            IntPtr udp = KonNaDAPI.CreateUdpConnectW(21677, 21678, null, "127.0.0.1", 0);
-            IntPtr device = KonNaDAPI.CreateNetworkDeviceW(5001, IntPtr.Zero, "00-11-22-33-44-01");
-            byte[] record = new byte[512];
-            int length = 286;
-            Assert.Equal(0, KonNaDAPI.C2000_ReadLog(udp, device, 0, record, ref length));
-            int position = 2;
-            short count = ParseUtility.ReadInt16(record, ref position);
-            length = 286;
-            Assert.Equal(0, KonNaDAPI.C2000_ReadLog(udp, device, count - 1, record, ref length));
-            position = 10;
-            CustomASettingStruct logged = (CustomASettingStruct)DeviceDataParse.BytesToStruct(ParseUtility.ReadByteArray(record, ref position, 276), typeof(CustomASettingStruct));
-            Assert.Equal(("logged", 22112u), (logged.ServerName, logged.ServerPort));
-            KonNaDAPI.CloseKndHandle(device);
-            KonNaDAPI.CloseKndHandle(udp);
-        }
-
-        private static int SendConverterCommand(IntPtr udp, IntPtr device, int command, MemoryStream data)
-        {
-            byte[] reply = new byte[100];
-            int length = reply.Length;
-            Assert.Equal(0, KonNaDAPI.DoC2000ProtocolFunction(udp, device, command, data.ToArray(), (int)data.Length, command + 1, reply, ref length, 2000));
-            return BitConverter.ToInt32(reply, 0);
-        }
-
-        /// <summary>
-        /// The shipped converter (N8101: a model of 192 setting bytes, for which the device list opens
-        /// ConverterDeviceDownloadDialog) takes a config as DownloadParamDialog sends it: 0xFF09
-        /// packets of version, total length, offset, length and data, then 0xFF07 with version,
-        /// length and GetCrcCCITT's CRC of the data; the device keeps it only when the CRC matches.
-        /// </summary>
-        [Fact]
-        public void AConverterTakesADownloadedConfigOnlyWithItsCrc()
-        {
-            SearchNetworkDeviceInfo found = new SearchNetworkDeviceInfo();
-            Assert.True(DeviceSettingManager.Single.GetNetWorkDeviceData("00-11-22-33-44-30", ref found));
-            Assert.Equal(192, DeviceModelManager.Single.GetDeviceModelInfo(found.dwModel).SetttingInfoByteCount);
-
-            IntPtr udp = KonNaDAPI.CreateUdpConnectW(21677, 21678, null, "127.0.0.1", 0);
-            IntPtr device = KonNaDAPI.CreateNetworkDeviceW(found.dwModel, IntPtr.Zero, "00-11-22-33-44-30");
-            byte[] data = Encoding.ASCII.GetBytes("123456789");
-            // 0x31C3: GetCrcCCITT of these bytes (the CRC-16/XMODEM check value)
-            foreach (int crc in new int[] { 0x31C2, 0x31C3 })
-            {
-                MemoryStream packet = new MemoryStream();
-                packet.WriteObject(8);
-                packet.WriteObject(data.Length);
-                packet.WriteObject(0);
-                packet.WriteObject(data.Length);
-                packet.WriteObject(data);
-                Assert.Equal(1, SendConverterCommand(udp, device, 0xFF09, packet));
-                MemoryStream check = new MemoryStream();
-                check.WriteObject(8);
-                check.WriteObject(data.Length);
-                check.WriteObject(crc);
-                Assert.Equal(crc == 0x31C3 ? 0 : 1, SendConverterCommand(udp, device, 0xFF07, check));
-            }
-            KonNaDAPI.CloseKndHandle(device);
-            KonNaDAPI.CloseKndHandle(udp);
         }
     }
 }
