@@ -4,7 +4,8 @@
 // reads and writes against each device's registers; setting blocks, passwords and logs per device;
 // searches that find the devices it was told of - those named in Config\DeviceAPI\Devices.xml
 // (<Device Model MAC IP Address Com Version1 Version2 ProtocolVersion/>, cascaded devices as child
-// <Device Model Address/> elements) and those created through it. A device's setting block starts
+// <Device Model Address/> elements, register values it starts with as child <Register Address Value/>
+// elements); a network device not named there does not answer. A device's setting block starts
 // zeroed at its model's length (SettingInfoByteCount in Config\DeviceModel\DeviceModelConfig.xml,
 // the sub-device models for devices without a MAC); each setting written is logged.
 using System;
@@ -104,6 +105,10 @@ namespace VCom.DeviceAPI
                 foreach (XElement child in node.Elements("Device"))
                 {
                     device.Cascade.Add(ReadDevice(child));
+                }
+                foreach (XElement register in node.Elements("Register"))
+                {
+                    device.Registers[(int)register.Attribute("Address")] = (ushort)(int)register.Attribute("Value");
                 }
                 s_Devices.Add(device);
             }
@@ -237,8 +242,8 @@ namespace VCom.DeviceAPI
         }
 
         /// <summary>
-        /// A network device of that model and MAC, bound to the connection when one is given. A
-        /// device the stand-in did not know is added to its devices.
+        /// A network device of that model and MAC, bound to the connection when one is given; zero
+        /// for a MAC the stand-in does not know, as for a device that does not answer.
         /// </summary>
         public static IntPtr CreateNetworkDeviceW(int model, IntPtr hConnect, string mac)
         {
@@ -247,20 +252,19 @@ namespace VCom.DeviceAPI
             {
                 LoadDevices();
                 string key = NormalizeMac(mac);
-                device = key.Length == 0 ? null : s_Devices.FirstOrDefault(d => d.MAC == key);
-                if (device == null)
-                {
-                    device = new Device { Model = model, MAC = key };
-                    if (key.Length > 0)
-                    {
-                        s_Devices.Add(device);
-                    }
-                }
+                device = key.Length == 0 ? new Device { Model = model } : s_Devices.FirstOrDefault(d => d.MAC == key);
+            }
+            if (device == null)
+            {
+                return IntPtr.Zero;
             }
             return NewHandle(new Handle { Kind = HandleKind.Device, Device = device, Connect = GetHandle(hConnect) });
         }
 
-        /// <summary>A serial (RS-485) device of that model at that address on the port's connection.</summary>
+        /// <summary>
+        /// A serial (RS-485) device of that model at that address on the port's connection (without
+        /// one, also a cascaded device of a known device).
+        /// </summary>
         public static IntPtr CreateSerialPortDevice(int model, int address, IntPtr hConnect)
         {
             Handle connect = GetHandle(hConnect);
@@ -269,7 +273,7 @@ namespace VCom.DeviceAPI
             lock (s_Lock)
             {
                 LoadDevices();
-                device = s_Devices.FirstOrDefault(d => d.Address == address && d.Com == com && d.Model == model);
+                device = s_Devices.Concat(s_Devices.SelectMany(d => d.Cascade)).FirstOrDefault(d => d.Address == address && d.Com == com && d.Model == model);
                 if (device == null)
                 {
                     device = new Device { Model = model, Address = address, Com = com };

@@ -19,6 +19,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using WelneTro.MessageCommonStruct;
 using WelneTro.TCPCommunication;
@@ -514,16 +515,17 @@ namespace WelneTro.UiServer
             string password = body.ReadString(ref offset);
             int loginType = body.ReadInt32(ref offset);
             int workStationType = body.ReadInt32(ref offset);
+            byte[] machineCode = offset + 16 <= body.Length ? body.ReadByteArray(ref offset, 16) : new byte[0];
             string expected;
             client.IsLogin = userName != null && m_users.TryGetValue(userName, out expected) && expected == password;
             client.OperatorId = client.IsLogin ? new List<string>(m_users.Keys).IndexOf(userName) + 1 : 0;
             if (client.IsLogin) LogOperation(client, null, "登录");
 
-            // 辅助服务器(如Modbus采集服务)登录时, 节点为它所服务的采集服务对象(存储中第一个), 没有时与工作站一样为服务器自己
+            // 辅助服务器(如Modbus采集服务)登录时, 节点为它所服务的采集服务对象(机器码为登录带来的机器码者, 没有时为存储中第一个), 没有时与工作站一样为服务器自己
             int nodeID = TOP_LEVEL_SERVER_NODE_ID;
             if (loginType == (int)LoginType.AssistServer)
             {
-                foreach (StoredObject stored in m_objects.Values)
+                foreach (StoredObject stored in m_objects.Values.OrderBy(candidate => candidate.NameObject is UiDeviceCollectServer collectServer && machineCode.SequenceEqual(collectServer.MachineCode ?? new byte[0]) ? 0 : 1))
                 {
                     if (IsOfTypes(stored.NameObject.ObjectClassId, new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = UiClassID.DeviceCollectServer, IsDerivedClass = true } }))
                     {

@@ -42,8 +42,8 @@ namespace DeviceManager.Tests
             Assert.NotNull(model);
             byte[] settings = new byte[model.SetttingInfoByteCount];
             settings[0] = 0x5A;
-            Assert.True(DeviceSettingManager.Single.SetNetWorkDeviceData(model.ModelId, "02-00-00-00-18-01", "127.0.0.1", settings));
-            Assert.Equal(settings, DeviceSettingManager.Single.GetNetWorkDeviceSettingData(model.ModelId, "02-00-00-00-18-01", "127.0.0.1"));
+            Assert.True(DeviceSettingManager.Single.SetNetWorkDeviceData(model.ModelId, "00-11-22-33-44-01", "127.0.0.1", settings));
+            Assert.Equal(settings, DeviceSettingManager.Single.GetNetWorkDeviceSettingData(model.ModelId, "00-11-22-33-44-01", "127.0.0.1"));
         }
     }
 }

@@ -77,16 +77,41 @@ namespace Devices.Tests
             mqtt.KEY = "";
             bool? setResult = null;
 
-            MQTTSettingHelper.Single.SetMQTTSetting("127.0.0.1", "02-00-00-00-21-01", (int)ConstValue.DeviceModelID.N7821, mqtt, result => setResult = result);
+            MQTTSettingHelper.Single.SetMQTTSetting("127.0.0.1", "00-11-22-33-44-03", (int)ConstValue.DeviceModelID.N7821, mqtt, result => setResult = result);
 
             Assert.True(setResult);
             MQTTGetStruct read = new MQTTGetStruct();
-            MQTTSettingHelper.Single.GetMQTTSetting("127.0.0.1", "02-00-00-00-21-01", (int)ConstValue.DeviceModelID.N7821, result => read = result);
+            MQTTSettingHelper.Single.GetMQTTSetting("127.0.0.1", "00-11-22-33-44-03", (int)ConstValue.DeviceModelID.N7821, result => read = result);
             Assert.Equal("127.0.0.1:1883", read.URL);
             Assert.Equal("device", read.User);
             Assert.Equal(1, read.SSL);
             Assert.Equal(1, read.CA);
             Assert.Equal(0, read.CERT);
+        }
+
+        /// <summary>
+        /// A mistyped MAC reaches no device: no settings are read (012 then says it can't get them).
+        /// </summary>
+        [Fact]
+        public void AMistypedMACGetsNoSettings()
+        {
+            Assert.Null(DeviceSettingManager.Single.GetNetWorkDeviceSettingData(5001, "00-11-22-33-44-09", "127.0.0.1"));
+        }
+
+        /// <summary>
+        /// A MAC typed in 012's device page as it is written gives, through the page's MAC editor, the
+        /// number the device is saved with; the menus turn it back (BitConverter.GetBytes) into that
+        /// MAC, which reaches the shipped N5001. A MAC missing a byte is refused.
+        /// </summary>
+        [Fact]
+        public void AMACTypedAsWrittenReachesTheShippedDevice()
+        {
+            long macAddress;
+            Assert.False(DeviceDataParse.MACStringToInt64("00-11-22-33-44", out macAddress));
+            Assert.True(DeviceDataParse.MACStringToInt64("00-11-22-33-44-01", out macAddress));
+            string mac = DeviceDataParse.BytesToMACString(System.BitConverter.GetBytes(macAddress));
+            Assert.Equal("00-11-22-33-44-01", mac);
+            Assert.NotNull(DeviceSettingManager.Single.GetNetWorkDeviceSettingData(5001, mac, "127.0.0.1"));
         }
 
         /// <summary>

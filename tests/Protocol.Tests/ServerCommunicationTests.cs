@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
@@ -142,6 +143,35 @@ namespace Protocol.Tests
             Assert.Equal(expectedReplies, replies.Count);
             Assert.Equal(ResponseError.ErrorCode_ObjectNotExist, replies[0].Head.ErrorCode);
             comm.Close();
+        }
+
+        /// <summary>
+        /// A collection server logs in as an assist server: its node is the collection server whose
+        /// machine code its login carries, not the first one stored.
+        /// </summary>
+        [Fact]
+        public void CollectionServerLoginGetsTheCollectionServerOfItsMachineCode()
+        {
+            int port = StartServer();
+            UiServerTcpCommunication workStation = Connect(port, "secret");
+            Assert.True(workStation.OpenWait());
+            byte[] localMachineCode = (byte[])typeof(UiServerTcpCommunication).GetMethod("GetLocalMachineCode", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            int id = 0;
+            foreach (byte[] machineCode in new[] { new byte[16], localMachineCode })
+            {
+                UiModbusCollectServer collectServer = (UiModbusCollectServer)UiNameObject.CreateObject(UiClassID.ModbusCollectServer);
+                collectServer.MachineCode = machineCode;
+                UiMessageBag insert = new UiMessageBag(1, workStation.TopLevelServerNO);
+                insert.MessageData.Add(new UiObjectIdentity(UiClassID.Server, UiServerStandIn.TOP_LEVEL_SERVER_NODE_ID));
+                insert.MessageData.Add(collectServer);
+                id = ((UiNameObject)workStation.SendMessageBagWait(insert).MessageData[1]).Id;
+            }
+
+            UiServerTcpCommunication collection = Connect(port, "secret");
+            Assert.True(collection.OpenWait(LoginType.LoginHighLevel, WorkStationType.TemporaryDevice));
+            Assert.Equal(id, collection.TopLevelServerNodeID);
+            workStation.Close();
+            collection.Close();
         }
 
         [Fact]

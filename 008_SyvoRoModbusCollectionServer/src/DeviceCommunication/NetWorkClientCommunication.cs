@@ -1609,7 +1609,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                     Array.Reverse(deviceBytes, i * 2, 2);
                                                 }
                                             }
-                                            else
+                                            else if (info.ConversionType == DataConversionType.ConversionMode_BWord)
                                             {
                                                 Array.Reverse(deviceBytes, 0, info.AddressCount * 2);
                                             }

@@ -785,7 +785,6 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                 TestHelper.OutputMsg(string.Format("设置后重新读取点值耗时：{0} 结果：{1}", tsp.TotalMilliseconds, returnValue.ToString("X")), true);
                                 if (returnValue == 0 && returnLen > 0)
                                 {
-                                    //C#对应从右往左解析，所以反转数据
                                     byte[] getData = new byte[returnLen];
                                     Array.Copy(sendData, 0, getData, 0, getData.Length);
                                     if (getData.Length > 1)
@@ -797,10 +796,8 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                 Array.Reverse(getData, readAdd * 2, 2);  //只反转按位
                                             }
                                         }
-                                        else
+                                        else if (devicePointRelationInfo.ConversionType == VCom.Windows.Common.DataConversionType.Float_NoChange_InvertWord)
                                         {
-                                            // Unlike polling, every conversion type other than
-                                            // InvertByte_InvertWord reverses the whole span here.
                                             Array.Reverse(getData, 0, devicePointRelationInfo.AddressCount * 2);   //反转按字节
                                         }
                                     }

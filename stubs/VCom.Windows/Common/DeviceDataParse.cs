@@ -377,6 +377,30 @@ namespace VCom.Windows.Common
             return sb.ToString();
         }
 
+        /// <summary>
+        /// "XX-XX-XX-XX-XX-XX" as the number whose bytes (BitConverter.GetBytes) are the MAC's in
+        /// order; false when the text is not six hexadecimal bytes.
+        /// </summary>
+        public static bool MACStringToInt64(string mac, out long value)
+        {
+            value = 0;
+            string[] parts = (mac ?? "").Trim().Split('-');
+            byte[] bytes = new byte[8];
+            if (parts.Length != 6)
+            {
+                return false;
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                if (parts[i].Length != 2 || !byte.TryParse(parts[i], System.Globalization.NumberStyles.HexNumber, null, out bytes[i]))
+                {
+                    return false;
+                }
+            }
+            value = BitConverter.ToInt64(bytes, 0);
+            return true;
+        }
+
         /// <summary>A version word as "major.minor" (high byte, low byte).</summary>
         public static string UShortToVersionString(ushort version)
         {

@@ -4,10 +4,12 @@
 using System;
 using System.Collections;
 using System.Globalization;
+using System.Linq;
 using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using VCom.Windows.Common;
 
 namespace VCom.Windows.Controls.Editor
 {
@@ -21,6 +23,8 @@ namespace VCom.Windows.Controls.Editor
         Singed,
         Double,
         Hex,
+        /// <summary>A MAC written as "00-11-22-33-44-01".</summary>
+        MAC,
     }
 
     /// <summary>A text box that only takes text of its CheckType.</summary>
@@ -54,9 +58,16 @@ namespace VCom.Windows.Controls.Editor
             set { Text = value; }
         }
 
-        /// <summary>The text as a number (hexadecimal for Hex); false when it is not one.</summary>
+        /// <summary>
+        /// The text as a number (hexadecimal for Hex; for MAC the number whose bytes are the MAC's in
+        /// order); false when it is not one.
+        /// </summary>
         public bool GetMaskValue(out long value)
         {
+            if (CheckType == ValueCheckType.MAC)
+            {
+                return DeviceDataParse.MACStringToInt64(Text, out value);
+            }
             if (CheckType == ValueCheckType.Hex)
             {
                 return long.TryParse(Text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value);
@@ -64,9 +75,14 @@ namespace VCom.Windows.Controls.Editor
             return long.TryParse(Text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
         }
 
-        /// <summary>Shows a number (hexadecimal for Hex).</summary>
+        /// <summary>Shows a number (hexadecimal for Hex, as a MAC for MAC).</summary>
         public void SetMaskValue(long value)
         {
+            if (CheckType == ValueCheckType.MAC)
+            {
+                Text = DeviceDataParse.BytesToMACString(BitConverter.GetBytes(value));
+                return;
+            }
             Text = CheckType == ValueCheckType.Hex ? value.ToString("X") : value.ToString(CultureInfo.InvariantCulture);
         }
 
@@ -87,6 +103,8 @@ namespace VCom.Windows.Controls.Editor
                     return ulong.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out _);
                 case ValueCheckType.Hex:
                     return ulong.TryParse(text, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out _);
+                case ValueCheckType.MAC:
+                    return text.Length <= 17 && text.All(c => c == '-' || Uri.IsHexDigit(c));
                 case ValueCheckType.Double:
                     if (text == "-" || text == "." || text == "-.")
                     {
