@@ -87,10 +87,9 @@ namespace WelneTro.UiServer
             m_server.NewConnected += server_NewConnected;
             m_server.DisConnected += server_DisConnected;
             m_server.ReceiveMessage += server_ReceiveMessage;
-            // 本机的机器码, 与本机上登录的采集服务所带的相同
             using (var md5 = System.Security.Cryptography.MD5.Create())
             {
-                m_machineCode = md5.ComputeHash(System.Text.Encoding.Unicode.GetBytes(Environment.MachineName));
+                m_machineCode = md5.ComputeHash(System.Text.Encoding.Unicode.GetBytes("WelneTro.UiServer:" + Environment.MachineName + ":" + port));
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
@@ -154,9 +155,9 @@ namespace Protocol.Tests
             int port = StartServer();
             UiServerTcpCommunication workStation = Connect(port, "secret");
             Assert.True(workStation.OpenWait());
+            byte[] localMachineCode = (byte[])typeof(UiServerTcpCommunication).GetMethod("GetLocalMachineCode", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             int id = 0;
-            // the second one gets the machine code the server gives, as the README tells the user
-            foreach (byte[] machineCode in new[] { new byte[16], workStation.MachineCode })
+            foreach (byte[] machineCode in new[] { new byte[16], localMachineCode })
             {
                 UiModbusCollectServer collectServer = (UiModbusCollectServer)UiNameObject.CreateObject(UiClassID.ModbusCollectServer);
                 collectServer.MachineCode = machineCode;
