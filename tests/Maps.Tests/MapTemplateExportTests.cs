@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using SyvoRo.MapControl;
@@ -10,7 +8,7 @@ using WelneTro.MapCtrl;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using WelneTro.UiServer;
+using TestSupport;
 using Xunit;
 
 namespace Maps.Tests
@@ -23,21 +21,6 @@ namespace Maps.Tests
     /// </summary>
     public class MapTemplateExportTests
     {
-        internal static UiServerTcpCommunication Connect()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } }).Start();
-            UiServerInfo info = new UiServerInfo();
-            info.ServerAddress = "127.0.0.1";
-            info.ServerPort = port;
-            info.m_strOperatorName = "admin";
-            info.m_strPassword = "secret";
-            return new UiServerTcpCommunication(info);
-        }
-
         private static void AddPair(List<byte[]> saveDatas, string key, byte[] data)
         {
             GraphicItem graItem = new GraphicItem();
@@ -49,7 +32,7 @@ namespace Maps.Tests
         [Fact]
         public void ItemsAndBindingMarksAreWrittenInTheImportLayout()
         {
-            UiServerTcpCommunication com = Connect();
+            UiServerTcpCommunication com = StandIn.Client(StandIn.Start());
             Assert.True(com.OpenWait());
 
             UiNumericPoint point = (UiNumericPoint)UiNameObject.CreateObject(UiClassID.NumericPoint);

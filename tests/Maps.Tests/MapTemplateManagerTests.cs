@@ -10,6 +10,7 @@ using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiObject;
+using TestSupport;
 using Xunit;
 
 namespace Maps.Tests
@@ -32,7 +33,7 @@ namespace Maps.Tests
         [Fact]
         public void OldCellsAreDeletedBeforeTheTemplateLoads()
         {
-            UiServerTcpCommunication com = MapTemplateExportTests.Connect();
+            UiServerTcpCommunication com = StandIn.Client(StandIn.Start());
             Assert.True(com.OpenWait());
             UiMessageBag insert = new UiMessageBag(1, com.TopLevelServerNO);
             insert.MessageData.Add(new UiObjectIdentity(UiClassID.Server, com.TopLevelServerNodeID));

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -12,7 +10,7 @@ using SyvoRo.ModbusCollectionServer.DeviceCommunication;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using WelneTro.UiServer;
+using TestSupport;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -21,15 +19,6 @@ namespace Modbus.Tests
 {
     public class DeviceStatusTests
     {
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public void ReadingIsUploadedToTheServerAndGetDeviceStatusReportsIt()
         {
@@ -37,14 +26,7 @@ namespace Modbus.Tests
             UiDeviceInitClass.InitDllAllClass();
             UiMessageBag.ApplicationPath = AppContext.BaseDirectory;
             SerializerManager.Manager = new SerializerManager();
-            int serverPort = FreePort();
-            new UiServerStandIn(serverPort, new Dictionary<string, string>() { { "admin", "secret" } }).Start();
-            UiServerInfo info = new UiServerInfo();
-            info.ServerAddress = "127.0.0.1";
-            info.ServerPort = serverPort;
-            info.m_strOperatorName = "admin";
-            info.m_strPassword = "secret";
-            UiServerTcpCommunication communication = new UiServerTcpCommunication(info);
+            UiServerTcpCommunication communication = StandIn.Client(StandIn.Start());
             Assert.True(communication.OpenWait());
 
             UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(UiClassID.UD_TYPE_LONG);
@@ -69,7 +51,7 @@ namespace Modbus.Tests
             reading.DevicePointValueList.Add(new KeyValuePair<int, object>(1, 1));
             typeof(ServerCommunication).GetMethod("Single_ReceivedDevicePointData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ServerCommunication.Single, new object[] { reading });
 
-            int httpPort = FreePort();
+            int httpPort = StandIn.FreePort();
             string configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config");
             Directory.CreateDirectory(configPath);
             File.WriteAllText(Path.Combine(configPath, "HttpServerConfig.xml"), string.Format(

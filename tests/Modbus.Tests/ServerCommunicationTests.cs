@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using SyvoRo.ModbusCollectionServer;
@@ -10,6 +8,7 @@ using WelneTro.UiMessage;
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiObject;
 using WelneTro.UiServer;
+using TestSupport;
 using Xunit;
 
 namespace Modbus.Tests
@@ -31,18 +30,8 @@ namespace Modbus.Tests
         {
             UiMessageBag.ApplicationPath = AppContext.BaseDirectory;
             SerializerManager.Manager = new SerializerManager();
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            server = new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } });
-            server.Start();
-            UiServerInfo info = new UiServerInfo();
-            info.ServerAddress = "127.0.0.1";
-            info.ServerPort = port;
-            info.m_strOperatorName = "admin";
-            info.m_strPassword = "secret";
-            UiServerTcpCommunication communication = new UiServerTcpCommunication(info);
+            port = StandIn.Start(out server);
+            UiServerTcpCommunication communication = StandIn.Client(port);
             Assert.True(communication.OpenWait());
             return communication;
         }

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using WelneTro.MessageCommonStruct;
@@ -8,6 +6,7 @@ using WelneTro.UiMessage;
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiObject;
 using WelneTro.UiServer;
+using TestSupport;
 using Xunit;
 
 namespace Protocol.Tests
@@ -17,22 +16,12 @@ namespace Protocol.Tests
         internal static int StartServer()
         {
             SerializerManager manager = ProtocolSetup.Manager;
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } }).Start();
-            return port;
+            return StandIn.Start();
         }
 
         internal static UiServerTcpCommunication Connect(int port, string password)
         {
-            UiServerInfo info = new UiServerInfo();
-            info.ServerAddress = "127.0.0.1";
-            info.ServerPort = port;
-            info.m_strOperatorName = "admin";
-            info.m_strPassword = password;
-            return new UiServerTcpCommunication(info);
+            return StandIn.Client(port, password);
         }
 
         [Fact]

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -14,7 +12,7 @@ using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiObject;
-using WelneTro.UiServer;
+using TestSupport;
 using Xunit;
 
 namespace Reports.Tests
@@ -31,17 +29,7 @@ namespace Reports.Tests
             {
                 SerializerManager.Manager = new SerializerManager();
             }
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } }).Start();
-            UiServerInfo info = new UiServerInfo();
-            info.ServerAddress = "127.0.0.1";
-            info.ServerPort = port;
-            info.m_strOperatorName = "admin";
-            info.m_strPassword = "secret";
-            UiServerTcpCommunication comm = new UiServerTcpCommunication(info);
+            UiServerTcpCommunication comm = StandIn.Client(StandIn.Start());
             Assert.True(comm.OpenWait());
             return comm;
         }

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using SyvoRo.Data;
 using WelneTro.Common;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
-using WelneTro.UiServer;
+using TestSupport;
 using Xunit;
 
 namespace WorkStation.Tests
@@ -27,16 +25,6 @@ namespace WorkStation.Tests
             UiWorkStationInitClass.InitDllAllClass();
             UiMessageBag.ApplicationPath = AppContext.BaseDirectory;
             SerializerManager.Manager = new SerializerManager();
-        }
-
-        private static int StartServer()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            new UiServerStandIn(port, new Dictionary<string, string>() { { "admin", "secret" } }).Start();
-            return port;
         }
 
         /// <summary>
@@ -80,7 +68,7 @@ namespace WorkStation.Tests
         [Fact]
         public void DeviceSearchFetchesOnlyModbusDevicesAndFindsTheOneWithTheIp()
         {
-            int port = StartServer();
+            int port = StandIn.Start();
             UiServerTcpCommunication comm = Login(new ServerManager("WorkStation"), port);
             UiNameObject group = Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), UiNameObject.CreateObject(UiClassID.UiDeviceGroup));
             UiModbusTcpDeviceBase device = (UiModbusTcpDeviceBase)UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
@@ -106,7 +94,7 @@ namespace WorkStation.Tests
         [Fact]
         public void WrongPasswordFailsTheLoginAndDropsTheCommunication()
         {
-            int port = StartServer();
+            int port = StandIn.Start();
             ServerManager serverManager = new ServerManager("WorkStation");
             LoginOutEventArgs result = null;
             ManualResetEvent completed = new ManualResetEvent(false);
@@ -127,7 +115,7 @@ namespace WorkStation.Tests
         [Fact]
         public void GoodLoginKeepsTheCommunicationAndNamesTheTopLevelServerObject()
         {
-            int port = StartServer();
+            int port = StandIn.Start();
             ServerManager serverManager = new ServerManager("WorkStation");
 
             UiServerTcpCommunication comm = Login(serverManager, port);
@@ -142,7 +130,7 @@ namespace WorkStation.Tests
         [Fact]
         public void GetNameObjectFetchesOnceThenServesTheCacheUntilAModifyPush()
         {
-            int port = StartServer();
+            int port = StandIn.Start();
             UiServerTcpCommunication comm = Login(new ServerManager("WorkStation"), port);
             UiNameObjectInfoManager.GetNameObjectInfoManager().RegisterCommunicator(comm);
             int fetches = 0;
@@ -190,7 +178,7 @@ namespace WorkStation.Tests
         [Fact]
         public void DevicesTheTreeLoadsGrantTheRightToSetTheirPointValues()
         {
-            int port = StartServer();
+            int port = StandIn.Start();
             UiServerTcpCommunication comm = Login(new ServerManager("WorkStation"), port);
             UiNameObject device = UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
             device.FullName = "door";
