@@ -29,9 +29,9 @@ namespace WelneTro.ReportManage
         public static bool ReloadRecentAndListReport { get; set; }
 
         //全部集合
-        internal static ObservableCollection<InformationCard> m_AllReportInfoList = null;
+        internal static ObservableCollection<InformationCard> m_AllReportInfoList;
         //报表类型集合
-        internal static ObservableCollection<ReportType> m_ReportTypeList = null;
+        internal static ObservableCollection<ReportType> m_ReportTypeList;
 
         //recent报表xml存放文件夹全路径
         public static string FILEPATH = string.Format(@"{0}\{1}\Report\", UiServices.Path.CachePath, UiServices.Path.WorkStationName);
@@ -422,23 +422,27 @@ namespace WelneTro.ReportManage
         /// <param name="templateFilePath">模板文件路径</param>
         public static void DeleteReportTemplate(string typeKey, string templateFilePath)
         {
-            var filePath = InformationCardHelper.CUSTOMER_FILENAME;
-            if (File.Exists(filePath))
+            // The add writes a report to AllReport.xml, or to CustomReport.xml when that fails, so
+            // the report is removed from both.
+            foreach (var filePath in new[] { UiServices.Path.WorkStationConfigPath + "\\" + ReportManage.FolderName + "\\AllReport.xml", InformationCardHelper.CUSTOMER_FILENAME })
             {
-                var doc = new XmlDocument();
-                doc.XmlResolver = null;
-                doc.Load(filePath);
-
-                // ToXPathLiteral quotes the key so apostrophes or quotes in it cannot break the
-                // XPath expression.
-                XmlNode btnNode = doc.SelectSingleNode("/ReportButtons/Button[ReportKey=" + ToXPathLiteral(typeKey) + "]");
-
-                if (btnNode != null)
+                if (File.Exists(filePath))
                 {
-                    // Only the first matching button is removed; the file is written only if
-                    // something changed.
-                    btnNode.ParentNode.RemoveChild(btnNode);
-                    doc.Save(filePath);
+                    var doc = new XmlDocument();
+                    doc.XmlResolver = null;
+                    doc.Load(filePath);
+
+                    // ToXPathLiteral quotes the key so apostrophes or quotes in it cannot break the
+                    // XPath expression.
+                    XmlNode btnNode = doc.SelectSingleNode("/ReportButtons/Button[ReportKey=" + ToXPathLiteral(typeKey) + "]");
+
+                    if (btnNode != null)
+                    {
+                        // Only the first matching button is removed; the file is written only if
+                        // something changed.
+                        btnNode.ParentNode.RemoveChild(btnNode);
+                        doc.Save(filePath);
+                    }
                 }
             }
 
