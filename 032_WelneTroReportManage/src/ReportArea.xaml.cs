@@ -45,6 +45,7 @@ namespace WelneTro.ReportManage
         {
             InitializeComponent();
             ReportManage.ReportViewChanged += ShowView;
+            ReportManage.ImportReportList += ImportReportList;
             InformationCardHelper.GetReportTypes();
             InformationCardHelper.GetReportModel();
             InitRecentReport();

@@ -57,6 +57,17 @@ namespace WelneTro.ReportManage
         }
 
         /// <summary>
+        /// Imports the reports of a *.data export into the report area's catalogue.
+        /// </summary>
+        public void ImportCustomReport()
+        {
+            if (ReportManage.ImportReportList != null)
+            {
+                ReportManage.ImportReportList();
+            }
+        }
+
+        /// <summary>
         /// This loads DLLName + ".dll" from the application base directory and creates ClassType
         /// through its public parameterless constructor. The type must derive from
         /// BasePEMReportCondition. Each failure is logged and the method returns without throwing.

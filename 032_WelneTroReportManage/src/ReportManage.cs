@@ -17,6 +17,11 @@ namespace WelneTro.ReportManage
         /// </summary>
         public static Action<int> ReportViewChanged = status => s_currentViewStatus = status;
 
+        /// <summary>
+        /// Imports a *.data export; the report area adds its handler.
+        /// </summary>
+        public static Action ImportReportList;
+
         public static int GetCurrentViewStatus()
         {
             return s_currentViewStatus;
