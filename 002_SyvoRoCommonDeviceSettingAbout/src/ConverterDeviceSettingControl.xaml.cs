@@ -60,6 +60,8 @@ namespace SyvoRo.Common.DeviceSettingAbout
             // The raw block is kept so that GetDeviceData can build its output on top of the bytes
             // the device sent.
             OldSettingData = data;
+            // 页面进入时控件可能还未显示, 先生成模板中的控件
+            ApplyTemplate();
             return DeviceFieldValueParse.Single.SetDeviceData(this, data, readFieldConfigFile);
         }
 

@@ -332,11 +332,11 @@ namespace VCom.DeviceAPI
         public byte FlowControl;
         public int IntervalTimeOut;
         public int SerialPortWorkType;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 68)]
-        public byte[] SubDeviceData;
-        /// <summary>Up to the block's length (192 bytes).</summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public byte[] ReservedData;
+        /// <summary>The cascaded-device block at 124 (ConverterDeviceSettingDialog), up to the block's length (192 bytes).</summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 68)]
+        public byte[] SubDeviceData;
     }
 
     /// <summary>A Modbus gateway.</summary>

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Reflection.Metadata;
 using System.Reflection.PortableExecutable;
 using System.Runtime.InteropServices;
+using System.Xml.Linq;
 using SyvoRo.Common.DeviceSettingAbout;
 using VCom.DeviceAPI;
 using VCom.Windows.Common;
@@ -146,6 +147,64 @@ namespace Devices.Tests
         }
 
         /// <summary>
+        /// The page's fields read from the search record and the settings in the order of the read
+        /// field file, as DeviceFieldValueParse.SetDeviceData does.
+        /// </summary>
+        private static Dictionary<string, object> ReadFields(string readFieldConfigFile, SearchNetworkDeviceInfo found, byte[] settingData)
+        {
+            byte[] pageData = DeviceDataParse.StructToBytes(found).Concat(settingData).ToArray();
+            Dictionary<string, object> values = new Dictionary<string, object>();
+            int offset = 0;
+            foreach (DeviceFieldInfo field in Fields(readFieldConfigFile))
+            {
+                values[field.FieldKey] = DeviceDataParse.BytesToObject(pageData, field.FieldByteLength, ref offset, field.DeviceFieldType, field.IsReverse, 1, true);
+            }
+            return values;
+        }
+
+        /// <summary>
+        /// Writes to the device the write field file's fields with these values, each fitted to its
+        /// length (DeviceFieldValueParse.GetDeviceData), then the cascaded-device block from 124 as
+        /// it was read (Finished).
+        /// </summary>
+        private static void WriteBack(SearchNetworkDeviceInfo found, string mac, string writeFieldConfigFile, Dictionary<string, object> values, byte[] settingData)
+        {
+            List<byte> written = new List<byte>();
+            foreach (DeviceFieldInfo field in Fields(writeFieldConfigFile))
+            {
+                byte[] fieldData = new byte[field.FieldByteLength];
+                byte[] value = DeviceDataParse.ObjectToBytes(values[field.FieldKey], field.DeviceFieldType, field.IsReverse);
+                Array.Copy(value, fieldData, Math.Min(value.Length, fieldData.Length));
+                written.AddRange(fieldData);
+            }
+            written.AddRange(settingData.Skip(124));
+            Assert.Equal(settingData.Length, written.Count);
+            Assert.True(DeviceSettingManager.Single.SetNetWorkDeviceData(found.dwModel, mac, DeviceDataParse.UIntToIPString(found.dwIP), written.ToArray()));
+        }
+
+        /// <summary>The device of this MAC as a search finds it.</summary>
+        private static SearchNetworkDeviceInfo Found(string mac)
+        {
+            SearchNetworkDeviceInfo found = new SearchNetworkDeviceInfo();
+            Assert.True(DeviceSettingManager.Single.GetNetWorkDeviceData(mac, ref found));
+            return found;
+        }
+
+        /// <summary>The settings the found device holds, in its layout.</summary>
+        private static T Settings<T>(SearchNetworkDeviceInfo found, string mac)
+        {
+            return (T)DeviceDataParse.BytesToStruct(DeviceSettingManager.Single.GetNetWorkDeviceSettingData(found.dwModel, mac, DeviceDataParse.UIntToIPString(found.dwIP)), typeof(T));
+        }
+
+        /// <summary>Changes the settings the found device holds and returns them as it then holds them.</summary>
+        private static byte[] Changed<T>(SearchNetworkDeviceInfo found, string mac, Func<T, T> change)
+        {
+            string ip = DeviceDataParse.UIntToIPString(found.dwIP);
+            Assert.True(DeviceSettingManager.Single.SetNetWorkDeviceData(found.dwModel, mac, ip, DeviceDataParse.StructToBytes(change(Settings<T>(found, mac)))));
+            return DeviceSettingManager.Single.GetNetWorkDeviceSettingData(found.dwModel, mac, ip);
+        }
+
+        /// <summary>
         /// The settings dialog of a found N5001 (DeviceSettingDialog, 704 bytes) without its WPF
         /// controls: its page reads the search record and the settings in the order of the read
         /// field file, as DeviceFieldValueParse.SetDeviceData does; the write field file's fields,
@@ -155,42 +214,59 @@ namespace Devices.Tests
         public void AFoundDevicesSettingsAreReadIntoTheDialogsFieldsAndAChangedOneWrittenBack()
         {
             const string mac = "00-11-22-33-44-01";
-            SearchNetworkDeviceInfo found = new SearchNetworkDeviceInfo();
-            Assert.True(DeviceSettingManager.Single.GetNetWorkDeviceData(mac, ref found));
-            string ip = DeviceDataParse.UIntToIPString(found.dwIP);
-            NewDeviceSettingStruct setting = (NewDeviceSettingStruct)DeviceDataParse.BytesToStruct(DeviceSettingManager.Single.GetNetWorkDeviceSettingData(found.dwModel, mac, ip), typeof(NewDeviceSettingStruct));
-            setting.Name = "N5001";
-            setting.ServerName = "127.0.0.1";
-            setting.DeviceId = 7;
-            setting.AutoUploadData = 1;
-            Assert.True(DeviceSettingManager.Single.SetNetWorkDeviceData(found.dwModel, mac, ip, DeviceDataParse.StructToBytes(setting)));
-
-            byte[] settingData = DeviceSettingManager.Single.GetNetWorkDeviceSettingData(found.dwModel, mac, ip);
-            DeviceSettingConfigInfo configInfo = DeviceSettingConfigManager.Single.GetDeviceSettingConfigInfo(found.dwModel, settingData.Length);
-            byte[] pageData = DeviceDataParse.StructToBytes(found).Concat(settingData).ToArray();
-            Dictionary<string, object> values = new Dictionary<string, object>();
-            int offset = 0;
-            foreach (DeviceFieldInfo field in Fields(configInfo.NetWorkConfigInfo.ReadFieldConfigFile))
+            SearchNetworkDeviceInfo found = Found(mac);
+            byte[] settingData = Changed<NewDeviceSettingStruct>(found, mac, setting =>
             {
-                values[field.FieldKey] = DeviceDataParse.BytesToObject(pageData, field.FieldByteLength, ref offset, field.DeviceFieldType, field.IsReverse, 1, true);
-            }
+                setting.Name = "N5001";
+                setting.ServerName = "127.0.0.1";
+                setting.DeviceId = 7;
+                setting.AutoUploadData = 1;
+                return setting;
+            });
+            DeviceSettingConfigInfo configInfo = DeviceSettingConfigManager.Single.GetDeviceSettingConfigInfo(found.dwModel, settingData.Length);
+            Dictionary<string, object> values = ReadFields(configInfo.NetWorkConfigInfo.ReadFieldConfigFile, found, settingData);
             Assert.Equal(("N5001", "127.0.0.1", "7", true), (values["Name"], values["ServerName"], values["DeviceId"].ToString(), values["AutoUploadData"]));
 
             values["ServerPort"] = "22111";
-            List<byte> written = new List<byte>();
-            foreach (DeviceFieldInfo field in Fields(configInfo.NetWorkConfigInfo.WriteFieldConfigFile))
-            {
-                byte[] fieldData = new byte[field.FieldByteLength];
-                byte[] value = DeviceDataParse.ObjectToBytes(values[field.FieldKey], field.DeviceFieldType, field.IsReverse);
-                Array.Copy(value, fieldData, Math.Min(value.Length, fieldData.Length));
-                written.AddRange(fieldData);
-            }
-            written.AddRange(settingData.Skip(124));
-            Assert.Equal(settingData.Length, written.Count);
-            Assert.True(DeviceSettingManager.Single.SetNetWorkDeviceData(found.dwModel, mac, ip, written.ToArray()));
+            WriteBack(found, mac, configInfo.NetWorkConfigInfo.WriteFieldConfigFile, values, settingData);
 
-            setting = (NewDeviceSettingStruct)DeviceDataParse.BytesToStruct(DeviceSettingManager.Single.GetNetWorkDeviceSettingData(found.dwModel, mac, ip), typeof(NewDeviceSettingStruct));
+            NewDeviceSettingStruct setting = Settings<NewDeviceSettingStruct>(found, mac);
             Assert.Equal((22111u, "N5001", "127.0.0.1", (ushort)7, (ushort)1), (setting.ServerPort, setting.Name, setting.ServerName, setting.DeviceId, setting.AutoUploadData));
+        }
+
+        /// <summary>
+        /// The settings dialog of the shipped converter N8101 (ConverterDeviceSettingDialog, 192 bytes)
+        /// without its WPF controls: every control its field files name, and the page's local-IP button
+        /// and server address, stand in its style; its page reads the fields before the cascaded-device
+        /// block, and a changed one goes back before that block (bytes 124 to 191, as Finished joins them).
+        /// </summary>
+        [Fact]
+        public void AFoundConvertersSettingsAreReadIntoTheDialogsFieldsAndAChangedOneWrittenBack()
+        {
+            const string mac = "00-11-22-33-44-30";
+            SearchNetworkDeviceInfo found = Found(mac);
+            byte[] settingData = Changed<ConverterSettingStruct>(found, mac, setting =>
+            {
+                setting.Name = "N8101";
+                setting.Baudrate = 9600;
+                setting.SerialPortWorkType = 2;
+                setting.SubDeviceData[0] = 1;
+                return setting;
+            });
+            DeviceSettingConfigInfo configInfo = DeviceSettingConfigManager.Single.GetDeviceSettingConfigInfo(found.dwModel, settingData.Length);
+            XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
+            HashSet<string> controls = XDocument.Load(configInfo.NetWorkConfigInfo.StyleFile.Replace('\\', Path.DirectorySeparatorChar)).Descendants().Select(e => (string)e.Attribute(x + "Name")).ToHashSet();
+            IEnumerable<string> named = Fields(configInfo.NetWorkConfigInfo.ReadFieldConfigFile).Concat(Fields(configInfo.NetWorkConfigInfo.WriteFieldConfigFile)).Select(f => f.ControlName).Where(n => !string.IsNullOrEmpty(n));
+            Assert.All(named.Concat(new[] { "btnLocalIP", "txtServerAddress" }), n => Assert.Contains(n, controls));
+
+            Dictionary<string, object> values = ReadFields(configInfo.NetWorkConfigInfo.ReadFieldConfigFile, found, settingData);
+            Assert.Equal(("N8101", 9600u), (values["Name"], values["Baudrate"]));
+
+            values["ServerName"] = "127.0.0.1";
+            WriteBack(found, mac, configInfo.NetWorkConfigInfo.WriteFieldConfigFile, values, settingData);
+
+            ConverterSettingStruct setting = Settings<ConverterSettingStruct>(found, mac);
+            Assert.Equal(("127.0.0.1", "N8101", 9600u, 2, (byte)1), (setting.ServerName, setting.Name, setting.Baudrate, setting.SerialPortWorkType, setting.SubDeviceData[0]));
         }
     }
 }
