@@ -837,7 +837,6 @@ namespace SyvoRo.WorkStation.DeviceManager
         {
             if (!string.IsNullOrEmpty(strExpression))
             {
-                int iDeviceId = m_FocuseTreeNode.ObjectInfo.Id;
                 strExpression = strExpression.Replace("(^,", ("(" + deviceid + ","));
             }
             return strExpression;

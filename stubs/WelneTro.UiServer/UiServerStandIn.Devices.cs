@@ -6,8 +6,8 @@
 // uploaded value is; the version is set on the device object and pushed as a modify notice
 // (0xF004); and every uploaded value is also pushed as 0x2F005 to every logged-in client (003's
 // points view refreshes on it).
-// A point inserted under a device, or under anything below one, gets that device as its
-// ParentDeviceID (0x2000A, alarms, history and point values find it by it).
+// A point inserted or modified under a device, or under anything below one, gets that device as
+// its ParentDeviceID (0x2000A, alarms, history and point values find it by it).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,7 +41,7 @@ namespace WelneTro.UiServer
         }
 
         /// <summary>
-        /// 插入到设备(或设备之下的对象)之下的点记下它的设备ID
+        /// 设备(或设备之下的对象)之下插入或修改的点记下它的设备ID
         /// </summary>
         private void SetParentDevice(UiDevicePoint point, UiObjectIdentity parent)
         {

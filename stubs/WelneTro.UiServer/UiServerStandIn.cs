@@ -299,6 +299,7 @@ namespace WelneTro.UiServer
                             {
                                 nameObject.ModifyTime = DateTime.Now;
                                 GrantRights(nameObject);
+                                SetParentDevice(nameObject as UiDevicePoint, stored.Parent);
                                 stored.NameObject = nameObject;
                                 modified.Add(nameObject);
                             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using SyvoRo.WorkStation.DeviceManager;
@@ -80,6 +81,19 @@ namespace DeviceManager.Tests
             Assert.Equal("℃", second.Unit);
             Assert.Equal("(^,1)*10", second.Formula);
             Assert.Equal("x", second.SavePointExpression);
+        }
+
+        [Fact]
+        public void SaveThresholdOfARowIsKeptAndAnEmptyOneStaysUnset()
+        {
+            // GeneralLoadPointControl parses a set threshold (float for analog, int for numeric
+            // points) and skips an unset one; a table saved by 021 leaves it empty.
+            string file = WriteSheet(
+                new[] { "300", "1", "21", "温度", "2", "0", "0", "0", "℃", "(^,1)*10", "", "0", "1", "1", "0", "0", "0", "0.5", "0", "", "0" },
+                new[] { "300", "2", "22", "状态", "2", "0", "0", "0", "", "", "0,关;1,开", "0", "0", "1", "0", "0", "0", "", "0", "", "0" });
+
+            string error;
+            Assert.Equal(new[] { "0.5", null }, Load(file, out error).Select(p => p.SaveThreshold));
         }
 
         [Fact]

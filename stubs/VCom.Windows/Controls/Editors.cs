@@ -16,7 +16,6 @@ namespace VCom.Windows.Controls.Editor
     /// <summary>What a ValueEditor accepts.</summary>
     public enum ValueCheckType
     {
-        String = 0,
         Int,
         UInt,
         Integer_Plus,
@@ -25,6 +24,8 @@ namespace VCom.Windows.Controls.Editor
         Hex,
         /// <summary>A MAC written as "00-11-22-33-44-01".</summary>
         MAC,
+        /// <summary>Any text; a ValueEditor's default, but not the zero value (GeneralDevicePoint's unset check type).</summary>
+        String,
     }
 
     /// <summary>A text box that only takes text of its CheckType.</summary>
