@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
+using WelneTro.UiObject;
 using WelneTro.UiServer;
 
 namespace TestSupport
@@ -46,6 +48,17 @@ namespace TestSupport
             info.m_strOperatorName = "admin";
             info.m_strPassword = password;
             return new UiServerTcpCommunication(info);
+        }
+    
+        /// <summary>
+        /// Inserts the object under its parent (1) and returns it as the stand-in stored it
+        /// </summary>
+        internal static UiNameObject Insert(UiServerTcpCommunication comm, UiObjectIdentity parent, UiNameObject nameObject)
+        {
+            UiMessageBag insert = new UiMessageBag(1, comm.TopLevelServerNO);
+            insert.MessageData.Add(parent);
+            insert.MessageData.Add(nameObject);
+            return (UiNameObject)comm.SendMessageBagWait(insert).MessageData[1];
         }
     }
 }

@@ -8,6 +8,7 @@ using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
 using WelneTro.UiServer;
+using TestSupport;
 using Xunit;
 
 namespace Modbus.Tests
@@ -32,9 +33,9 @@ namespace Modbus.Tests
             try
             {
                 // the device, its online point (as 012 adds it) and its version point
-                door = (UiModbusTcpDeviceBase)ServerCommunicationTests.Insert(communication, new UiObjectIdentity(UiClassID.Server, UiServerStandIn.TOP_LEVEL_SERVER_NODE_ID), door);
-                ServerCommunicationTests.Insert(communication, new UiObjectIdentity(door.ObjectClassId, door.Id), NewPoint(UiClassID.UiNumericPoint, door.Id, 9999));
-                UiDevicePoint versionPoint = (UiDevicePoint)ServerCommunicationTests.Insert(communication, new UiObjectIdentity(door.ObjectClassId, door.Id), NewPoint(UiClassID.UD_TYPE_LONG, door.Id, 2));
+                door = (UiModbusTcpDeviceBase)StandIn.Insert(communication, new UiObjectIdentity(UiClassID.Server, UiServerStandIn.TOP_LEVEL_SERVER_NODE_ID), door);
+                StandIn.Insert(communication, new UiObjectIdentity(door.ObjectClassId, door.Id), NewPoint(UiClassID.UiNumericPoint, door.Id, 9999));
+                UiDevicePoint versionPoint = (UiDevicePoint)StandIn.Insert(communication, new UiObjectIdentity(door.ObjectClassId, door.Id), NewPoint(UiClassID.UD_TYPE_LONG, door.Id, 2));
 
                 // what the login answer sets up: the session and the device's points
                 typeof(ServerCommunication).GetField("m_communication", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ServerCommunication.Single, communication);

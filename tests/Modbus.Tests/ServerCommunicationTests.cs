@@ -15,14 +15,6 @@ namespace Modbus.Tests
 {
     public class ServerCommunicationTests
     {
-        internal static UiNameObject Insert(UiServerTcpCommunication communication, UiObjectIdentity parent, UiNameObject nameObject)
-        {
-            UiMessageBag insert = new UiMessageBag(1, communication.TopLevelServerNO);
-            insert.MessageData.Add(parent);
-            insert.MessageData.Add(nameObject);
-            return (UiNameObject)communication.SendMessageBagWait(insert).MessageData[1];
-        }
-
         /// <summary>
         /// 启动服务器替身并以操作员登录
         /// </summary>
@@ -62,12 +54,12 @@ namespace Modbus.Tests
             UiServerTcpCommunication workStation = StartServerAndLogin(out server, out port);
             UiNameObject collectServer = UiNameObject.CreateObject(UiClassID.ModbusCollectServer);
             collectServer.FullName = "Modbus";
-            collectServer = Insert(workStation, new UiObjectIdentity(UiClassID.Server, UiServerStandIn.TOP_LEVEL_SERVER_NODE_ID), collectServer);
-            door = (UiModbusTcpDeviceBase)Insert(workStation, new UiObjectIdentity(collectServer.ObjectClassId, collectServer.Id), door);
+            collectServer = StandIn.Insert(workStation, new UiObjectIdentity(UiClassID.Server, UiServerStandIn.TOP_LEVEL_SERVER_NODE_ID), collectServer);
+            door = (UiModbusTcpDeviceBase)StandIn.Insert(workStation, new UiObjectIdentity(collectServer.ObjectClassId, collectServer.Id), door);
             UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(UiClassID.UD_TYPE_LONG);
             point.ParentDeviceID = door.Id;
             point.Index = 1;
-            Insert(workStation, new UiObjectIdentity(door.ObjectClassId, door.Id), point);
+            StandIn.Insert(workStation, new UiObjectIdentity(door.ObjectClassId, door.Id), point);
 
             DoorDevice.WriteValue(2, 3);
             ServerInfo serverInfo = ServerInfo.GetInstance();

@@ -34,14 +34,6 @@ namespace Reports.Tests
             return comm;
         }
 
-        internal static UiNameObject Insert(UiServerTcpCommunication comm, UiObjectIdentity parent, UiNameObject nameObject)
-        {
-            UiMessageBag insert = new UiMessageBag(1, comm.TopLevelServerNO);
-            insert.MessageData.Add(parent);
-            insert.MessageData.Add(nameObject);
-            return (UiNameObject)comm.SendMessageBagWait(insert).MessageData[1];
-        }
-
         private static object Call(object target, string name, params object[] args)
         {
             return typeof(AlarmEventManageCenter).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
@@ -115,10 +107,10 @@ namespace Reports.Tests
             UiServerTcpCommunication comm = Connect();
             UiNameObject device = UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
             device.FullName = "meter";
-            device = Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), device);
+            device = StandIn.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), device);
             UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(UiClassID.UD_TYPE_LONG);
             point.Index = 1;
-            point = (UiDevicePoint)Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
+            point = (UiDevicePoint)StandIn.Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
 
             // a template the server brings, and a condition over it as 012's custom alarm condition list builds it
             UiMessageBag getTemplates = new UiMessageBag(12, comm.TopLevelServerNO);
@@ -189,7 +181,7 @@ namespace Reports.Tests
         {
             UiServerTcpCommunication comm = Connect();
             UiNameObject device = UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
-            device = Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), device);
+            device = StandIn.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), device);
             // as 012's DeviceCustomerAlarmConditionDialog creates it: under no device, parameters as AddDeviceCustomAlarmCondition gives them
             UiDevicePointAlarmCondition condition = (UiDevicePointAlarmCondition)UiNameObject.CreateObject(UiClassID.UiDevicePointAlarmCondition);
             condition.AlarmTemplate = -1845493757;
@@ -198,13 +190,13 @@ namespace Reports.Tests
             condition.AlarmDesc = "valve too open";
             condition.InsertConditionParam(new UiParamInfo() { Param = ">" });
             condition.InsertConditionParam(new UiParamInfo() { Param = "50" });
-            condition = (UiDevicePointAlarmCondition)Insert(comm, new UiObjectIdentity(UiClassID.NullObject, -1), condition);
+            condition = (UiDevicePointAlarmCondition)StandIn.Insert(comm, new UiObjectIdentity(UiClassID.NullObject, -1), condition);
             // a point the device manager saves under its device with the condition bound (BindDevicePointAlarmDialog)
             UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(UiClassID.UD_TYPE_LONG);
             point.ParentDeviceID = device.Id;
             point.Index = 1;
             point.DevicePointAlarmCondition = new HashSet<int>() { condition.Id };
-            point = (UiDevicePoint)Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
+            point = (UiDevicePoint)StandIn.Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
 
             Dictionary<int, List<UiAlarm>> received;
             ReceivingCenter(comm, out received);

@@ -7,6 +7,7 @@ using WelneTro.MessageCommonStruct;
 using WelneTro.Tree;
 using WelneTro.UiMessage;
 using WelneTro.UiObject;
+using TestSupport;
 using Xunit;
 
 namespace Reports.Tests
@@ -31,13 +32,13 @@ namespace Reports.Tests
         /// </summary>
         static UiNameObject AddDevice(UiServerTcpCommunication comm)
         {
-            UiNameObject group = AlarmRaisingTests.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), UiNameObject.CreateObject(UiClassID.UiDeviceLinkGroup));
-            UiNameObject device = AlarmRaisingTests.Insert(comm, new UiObjectIdentity(group.ObjectClassId, group.Id), UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice));
+            UiNameObject group = StandIn.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), UiNameObject.CreateObject(UiClassID.UiDeviceLinkGroup));
+            UiNameObject device = StandIn.Insert(comm, new UiObjectIdentity(group.ObjectClassId, group.Id), UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice));
             foreach (UiClassID pointClass in new[] { UiClassID.UiAnalogPoint, UiClassID.UiDigitalPoint })
             {
                 UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(pointClass);
                 point.Index = pointClass == UiClassID.UiAnalogPoint ? 1 : 2;
-                AlarmRaisingTests.Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
+                StandIn.Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
             }
             return device;
         }

@@ -7,6 +7,7 @@ using WelneTro.Reporting.Reports;
 using WelneTro.UiMessage;
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiObject;
+using TestSupport;
 using Xunit;
 
 namespace Reports.Tests
@@ -31,14 +32,14 @@ namespace Reports.Tests
             UiServerTcpCommunication comm = AlarmRaisingTests.Connect();
             UiNameObject device = UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
             device.FullName = "meter";
-            device = AlarmRaisingTests.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), device);
+            device = StandIn.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), device);
             List<DevicePointValueUploadStruct> values = new List<DevicePointValueUploadStruct>();
             foreach (UiClassID pointClass in new[] { UiClassID.UD_TYPE_LONG, UiClassID.UD_TYPE_FLOAT })
             {
                 UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(pointClass);
                 point.Index = values.Count + 1;
                 point.Format = pointClass == UiClassID.UD_TYPE_LONG ? "" : "3";
-                point = (UiDevicePoint)AlarmRaisingTests.Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
+                point = (UiDevicePoint)StandIn.Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), point);
                 values.Add(new DevicePointValueUploadStruct() { DevicePointClassID = point.ObjectClassId, DevicePointID = point.Id, DevicePointIndex = point.Index,
                     DevicePointValue = pointClass == UiClassID.UD_TYPE_LONG ? BitConverter.GetBytes(7) : BitConverter.GetBytes(2.5f) });
             }
@@ -73,7 +74,7 @@ namespace Reports.Tests
             UiServerTcpCommunication comm = AlarmRaisingTests.Connect();
             UiNameObject area = UiNameObject.CreateObject(UiClassID.Area);
             area.FullName = "hall";
-            AlarmRaisingTests.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), area);
+            StandIn.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), area);
 
             // OperationLogUserControl: "select top N" before its clause, classes checked, a keyword
             DataTable log = Query(comm, "select top 10 " + @" Row_Number() over(order by getdate()) as row_index, L.logTime, O.strFullName, L.Description,L.ClassID From dbo.LOG as L left join nameobject as O "

@@ -52,14 +52,6 @@ namespace WorkStation.Tests
             return result;
         }
 
-        private static UiNameObject Insert(UiServerTcpCommunication comm, UiObjectIdentity parent, UiNameObject nameObject)
-        {
-            UiMessageBag insert = new UiMessageBag(1, comm.TopLevelServerNO);
-            insert.MessageData.Add(parent);
-            insert.MessageData.Add(nameObject);
-            return (UiNameObject)comm.SendMessageBagWait(insert).MessageData[1];
-        }
-
         /// <summary>
         /// Server > SearchDevice by IP (012 ServerShowObjectType): the nodes whose class derives from
         /// UiClassID.UiObject are fetched as UiModbusTcpDeviceBase; a group or a sub-device in that
@@ -70,11 +62,11 @@ namespace WorkStation.Tests
         {
             int port = StandIn.Start();
             UiServerTcpCommunication comm = Login(new ServerManager("WorkStation"), port);
-            UiNameObject group = Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), UiNameObject.CreateObject(UiClassID.UiDeviceGroup));
+            UiNameObject group = StandIn.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), UiNameObject.CreateObject(UiClassID.UiDeviceGroup));
             UiModbusTcpDeviceBase device = (UiModbusTcpDeviceBase)UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice);
             device.NetAddress = "127.0.0.15";
-            device = (UiModbusTcpDeviceBase)Insert(comm, new UiObjectIdentity(group.ObjectClassId, group.Id), device);
-            UiNameObject subDevice = Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), UiNameObject.CreateObject(UiClassID.SubDevice));
+            device = (UiModbusTcpDeviceBase)StandIn.Insert(comm, new UiObjectIdentity(group.ObjectClassId, group.Id), device);
+            UiNameObject subDevice = StandIn.Insert(comm, new UiObjectIdentity(device.ObjectClassId, device.Id), UiNameObject.CreateObject(UiClassID.SubDevice));
 
             List<UiModbusTcpDeviceBase> found = new List<UiModbusTcpDeviceBase>();
             foreach (UiNameObject node in new UiNameObject[] { group, device, subDevice })
