@@ -315,8 +315,8 @@ namespace SyvoRo.Common.DeviceSettingAbout
                         {
                             CustomASettingStruct temp = (CustomASettingStruct)VCom.Windows.Common.DeviceDataParse.BytesToStruct(bArray, typeof(CustomASettingStruct));
                             // Password, Time and MAC are written before the copy loop, and
-                            // Password is then overwritten from the stored defaults, so here the
-                            // caller's encryptPassowrd only survives in the fallback branch below.
+                            // Password is then overwritten from the stored defaults, so the
+                            // caller's encryptPassowrd is applied again after both branches.
                             device.Password = encryptPassowrd;
                             // Seconds since 1970-01-01 measured from local time, not UTC,
                             // truncated to uint; for example 1.7 billion seconds fits well within
@@ -384,8 +384,8 @@ namespace SyvoRo.Common.DeviceSettingAbout
                             device.ComSetting.BytesIntervalTimeOut = 50;
                             device.ComSetting.MaxFrameLength = 0;
                         }
-                        // Unlike most other branches, no passowrd override follows here, so the
-                        // password comes from the stored defaults or the value set above.
+                        // In this layout the override uses encryptPassowrd rather than passowrd.
+                        device.Password = encryptPassowrd;
                         needToSet = VCom.Windows.Common.DeviceDataParse.StructToBytes(device);
                     }
                     else if (settingData.Length == Marshal.SizeOf(typeof(ConverterSettingStruct)))
@@ -495,7 +495,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
                             device.HeaderTimeout = 0;
                             device.SpanTimeout = 0;
                         }
-                        // No passowrd override in this branch either: the Modbus gateway keeps the
+                        // No passowrd override in this branch: the Modbus gateway keeps the
                         // stored password or the fallback 0.
                         needToSet = VCom.Windows.Common.DeviceDataParse.StructToBytes(device);
                     }
