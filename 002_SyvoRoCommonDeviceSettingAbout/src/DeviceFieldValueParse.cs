@@ -250,6 +250,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
                     }
                     catch
                     {
+                        return false;
                     }
                 }
                 // Bytes left after the last Quaternary split form the final array. If the template
