@@ -228,7 +228,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
                                 }
                             }
                         }
-                        if (!rndMsg.Head.HasFollowMsg)
+                        if (rndMsg == null || !rndMsg.Head.HasFollowMsg)
                         {
                             if (action != null)
                             {
