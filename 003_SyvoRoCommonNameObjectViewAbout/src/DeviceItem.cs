@@ -187,6 +187,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
             set
             {
                 m_Name = value;
+                OnPropertyChanged("Name");
             }
         }
         /// <summary>
@@ -198,6 +199,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
             set
             {
                 m_Model = value;
+                OnPropertyChanged("Model");
             }
         }
 
@@ -207,6 +209,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
             set
             {
                 m_type = value;
+                OnPropertyChanged("Type");
             }
         }
 
@@ -216,6 +219,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
             set
             {
                 m_address = value;
+                OnPropertyChanged("Address");
             }
         }
 
@@ -225,6 +229,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
             set
             {
                 m_version = value;
+                OnPropertyChanged("Version");
             }
         }
 
@@ -234,6 +239,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
             set
             {
                 m_isOnline = value;
+                OnPropertyChanged("IsOnline");
             }
         }
 
@@ -246,6 +252,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
             set
             {
                 m_uiTreeNode = value;
+                OnPropertyChanged("DeviceUiTreeNode");
             }
         }
 
