@@ -253,7 +253,10 @@ namespace SyvoRo.Common.NameObjectViewAbout
             {
                 // A closed connection clears everything shown, because the values can no longer be
                 // refreshed.
-                this.DevicePoints.Clear();
+                if (this.DevicePoints != null)
+                {
+                    this.DevicePoints.Clear();
+                }
             }
             if (m_MapCtrl != null)
             {
@@ -529,14 +532,10 @@ namespace SyvoRo.Common.NameObjectViewAbout
                     {
                     int deviceType = 0;
                     // The reply arrives after a round trip. If the user has moved to another node
-                    // meanwhile, the device fields are not overwritten, but the callback still
-                    // runs with type 0 so the caller always gets a result.
+                    // meanwhile, the device fields are not overwritten and the callback is not
+                    // run, so the newer node's type and panel are kept.
                     if (m_CurrentTreeNode!=treeNode )
                     {
-                        if (action != null)
-                        {
-                            action(deviceType);
-                        }
                         return;
                     }
                     if (responseMsg == null || responseMsg.MessageData.Count < 2)
@@ -547,10 +546,10 @@ namespace SyvoRo.Common.NameObjectViewAbout
                         }
                         return;
                     }                  
-                        // This assumes the reply list holds at least one element. An empty list at
-                        // index 1 throws here, because only the outer MessageData count is
-                        // checked.
-                        UiNameObject nameObj=((List<UiNameObject>)responseMsg.MessageData[1])[0];
+                        // An empty or missing reply list at index 1 gives no object, and the
+                        // callback then runs with type 0.
+                        List<UiNameObject> rstObjLst = responseMsg.MessageData[1] as List<UiNameObject>;
+                        UiNameObject nameObj = (rstObjLst != null && rstObjLst.Count > 0) ? rstObjLst[0] : null;
                         if (nameObj != null)
                         {
                             if (UiNameObject.IsDerivedFrom(nameObj.ObjectClassId, UiClassID.UiClassID_DevicePoint_ModbusTcpDevice))
