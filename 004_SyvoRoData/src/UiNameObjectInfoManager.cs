@@ -140,7 +140,10 @@ namespace SyvoRo.Data
             if (communicator != null && !string.IsNullOrEmpty(communicator.RemoteStringMachineCode))
             {
                 // 后台线程即将清除与服务器组通讯的所有资源.
-                m_dicServerNameObject.Remove(communicator.RemoteStringMachineCode);
+                lock (m_saveLock)
+                {
+                    m_dicServerNameObject.Remove(communicator.RemoteStringMachineCode);
+                }
             }
         }
 
@@ -500,7 +503,7 @@ namespace SyvoRo.Data
                                              if (uiEvent != null && uiEvent.Count > 0)
                                              {
                                                  UiNameObject uiNameObject = uiEvent[0];
-                                                 SaveNameObject(machineCode, uiNameObject, saveMode);
+                                                 SaveNameObject(machineCode, uiNameObject, saveMode, true);
                                              }
                                          }
                                      });
@@ -792,6 +795,13 @@ namespace SyvoRo.Data
                                 // The cast to T throws if the server returns an object of a
                                 // different type than T.
                                 GotNameObjectAction((T)uiNameObject);
+                            }
+                        }
+                        else
+                        {
+                            if (GotNameObjectAction != null)
+                            {
+                                GotNameObjectAction(null);
                             }
                         }
                     }
