@@ -26,6 +26,7 @@ namespace SyvoRo.DevicePointControl
 
         private long m_MinValue=0;
         private long m_MaxValue=0;
+        private bool m_IsRangeLength = false;
 
         /// <summary>
         /// 获取当前设备点的输入值
@@ -167,6 +168,10 @@ namespace SyvoRo.DevicePointControl
                     txtDevicePointValue.CheckType = ValueCheckType.Hex;
                     break;
             }
+            if (m_IsRangeLength && txtDevicePointValue.Precision > 0)
+            {
+                txtDevicePointValue.MaxLength += txtDevicePointValue.Precision + 1;
+            }
 
             txtDevicePointValue.Value = value.ToString();
             // Selecting the whole value lets the first keystroke replace it.
@@ -181,9 +186,11 @@ namespace SyvoRo.DevicePointControl
             }
             else
             {
-                // Without an explicit length, the limit is the character count of maxValue: 9999
-                // gives 4, and -5 gives 2.
-                txtDevicePointValue.MaxLength = maxValue.ToString().Length;
+                // Without an explicit length, the limit is the longer character count of minValue
+                // and maxValue; SetDevicePointControlParam, called later, adds the decimal point
+                // and digits allowed by the precision.
+                txtDevicePointValue.MaxLength = Math.Max(minValue.ToString().Length, maxValue.ToString().Length);
+                m_IsRangeLength = true;
             }
             m_MinValue = minValue; m_MaxValue = maxValue;
         }
