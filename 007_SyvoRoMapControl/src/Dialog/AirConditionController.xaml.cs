@@ -77,6 +77,11 @@ namespace SyvoRo.MapControl.Dialog
 
         private void AirConditionController_Closed(object sender, EventArgs e)
         {
+            if (this.m_TreeNode != null)
+            {
+                this.m_TreeNode.GetMainCommunicator<UiServerTcpCommunication>().MessageBagReceived -= this.AirConditionController_MessageBagReceived;
+            }
+
             this.WriteConfig();
         }
 
