@@ -197,6 +197,7 @@ namespace SyvoRo.MapControl
             // Only the PersonArea reference is handed back to the map's object. The rest of the
             // copy is discarded with the dialog.
             this.m_oldMapMainPersonArea.PersonArea = this.m_newMapMainPersonArea.PersonArea;
+            this.m_oldMapMainPersonArea.PersonArea.MainParent = this.m_oldMapMainPersonArea;
             this.DialogResult = VCom.Windows.DialogResult.OK;
         }
 
