@@ -182,7 +182,9 @@ namespace SyvoRo.MapControl
             {
                 if (openFileDialog.FileName != null && openFileDialog.FileName != "" && openFileDialog.DialogResult == DialogResult.OK)
                 {
-                    // The file is read whole. An I/O error here is not caught.
+                    // The file is read whole. An error while reading or loading it is shown in a message box.
+                    try
+                    {
                     byte[] datas = File.ReadAllBytes(openFileDialog.FileName);
                     if (datas != null)
                     {
@@ -194,6 +196,11 @@ namespace SyvoRo.MapControl
                         this.txtCellName.Text = openFileDialog.ShortFileName.Replace(".cell", "");
                         m_FileName = openFileDialog.ShortFileName;
                         m_DataBytes = datas;
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        UiMessageBox.ShowDialog(ex.Message);
                     }
                 }
             });
