@@ -239,6 +239,7 @@ namespace SyvoRo.MapControl
                         panelControl.MapControl.UiMapCanvas.Children.RemoveAt(0);//移除上一个背景图片
                     }
                     panelControl.MapControl.UiMapCanvas.Children.Insert(0, m_personitem);
+                    m_personitem.ReDraw();
                     panelControl.MapControl.UiMapCanvas.Width = m_personitem.Width;
                     panelControl.MapControl.UiMapCanvas.Height = m_personitem.Height;
                     // Canvas size and bounds follow the new picture so labels are placed within
