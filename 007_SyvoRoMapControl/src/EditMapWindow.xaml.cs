@@ -159,10 +159,8 @@ namespace SyvoRo.MapControl
                         List<UiObjectIdentity> objlist = new List<UiObjectIdentity>();
                         objlist.Add(new UiObjectIdentity(treeNode.DataNode.ObjectInfo.ObjectClassId, treeNode.DataNode.ObjectInfo.Id));
                         ((List<object>)responseMsg.MessageData).Add(objlist);
-                        // This callback reads uitree.TreeView.FocusedNode again rather than the
-                        // captured treeNode. If focus has moved by the time the first reply
-                        // arrives, the second request goes to the newly focused node's server,
-                        // while the message still names the old device.
+                        // The callback sends the second request through the captured treeNode's
+                        // server, so it reaches the device's own server even if focus has moved.
                         UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>((UiTreeDataNode)uitree.TreeView.FocusedNode.DataNode.ServerNode).SendMessageBag(responseMsg,
                             delegate(UiServerTcpCommunication com, UiMessageBag responseObjectInfo, UiMessageBag requestMsg)
                               {
@@ -196,7 +194,7 @@ namespace SyvoRo.MapControl
                                   // The second reply can arrive after the user has moved to
                                   // another node, and its rows still replace the grid, so the last
                                   // reply to come back wins.
-                                  UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>((UiTreeDataNode)uitree.TreeView.FocusedNode.DataNode.ServerNode).SendMessageBag(msg, delegate(UiServerTcpCommunication subcom, UiMessageBag responseDevicePoint, UiMessageBag subrequestMsg)
+                                  UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>((UiTreeDataNode)treeNode.DataNode.ServerNode).SendMessageBag(msg, delegate(UiServerTcpCommunication subcom, UiMessageBag responseDevicePoint, UiMessageBag subrequestMsg)
                                       {
                                           if (responseDevicePoint == null)
                                           {
