@@ -32,8 +32,8 @@ namespace SyvoRo.MapControl
                 return false;
             }
             // This returns the chain's start result. The file is created only in the completion
-            // callback, which may run after this method returns, so a file write failure is never
-            // reported.
+            // callback, which may run after this method returns, so a file write failure is
+            // reported there by a message box rather than by this result.
             return writeMapTemeplateData(saveDatas,com,memory,streamresault=> 
                     {
                       if (streamresault != null)
@@ -44,8 +44,9 @@ namespace SyvoRo.MapControl
                               memory.WriteTo(fileStream);
                               fileStream.Close();
                             }
-                            catch
+                            catch (Exception ex)
                             { 
+                              UiMessageBox.ShowDialog(ex.Message);
                             }
                           }
                     }
@@ -270,8 +271,9 @@ namespace SyvoRo.MapControl
             //发送消息给服务器
             com.SendMessageBag(msgbag, (subcom, msgResponse, msgrequest) =>
             {
-                // A failed or malformed reply writes no mark for this item, but writeEnd is still
-                // called so the chain goes on. That item's record then has no mark bytes.
+                // A failed or malformed reply writes a device-point mark with -1 for both class and
+                // index, and writeEnd is still called so the chain goes on.
+                bool markWritten = false;
                 if (ResultCodeEnumJudgeHelper.IsSucceeded(msgResponse.Head.ErrorCode) && msgResponse.MessageData.Count >= 2)
                 {
                     var nameobjList = msgResponse.MessageData[1] as List<UiNameObject>;
@@ -286,8 +288,18 @@ namespace SyvoRo.MapControl
                             memStream.Write(tem, 0, tem.Length);
                             tem = BitConverter.GetBytes(devPoint.Index);
                             memStream.Write(tem, 0, tem.Length);
+                            markWritten = true;
                         }
                     }
+                }
+                if (!markWritten)
+                {
+                    byte[] tem = BitConverter.GetBytes((int)(BindingMarkEnum.DevicePoint));
+                    memStream.Write(tem, 0, tem.Length);
+                    tem = BitConverter.GetBytes(-1);
+                    memStream.Write(tem, 0, tem.Length);
+                    tem = BitConverter.GetBytes(-1);
+                    memStream.Write(tem, 0, tem.Length);
                 }
 
                 //此处用来循环，不写会假死
