@@ -287,9 +287,13 @@ namespace SyvoRo.MapControl
 		/// </summary>
 		private void RefreshGridRectStatus()
 		{
-			for (int i = 0; i < MaxRow; i++)
+			if (BorderArray == null)
 			{
-				for (int j = 0; j < MaxColumn; j++)
+				return;
+			}
+			for (int i = 0; i < BorderArray.GetLength(0); i++)
+			{
+				for (int j = 0; j < BorderArray.GetLength(1); j++)
 				{
 					// Equivalent to i < SelectRowCount and j < SelectColumnCount. Counts of zero
 					// therefore leave every cell unmarked.
