@@ -226,7 +226,7 @@ namespace SyvoRo.MapControl
                 mapItemArea.Width = 380;
                 mapItemArea.MinHeight = 180;
                 mapItemArea.MaxHeight = 180;
-                mapArea.Height = 180;
+                mapItemArea.Height = 180;
 
 
                 // The dialog starts from the area's current values. They are copied back only when
