@@ -321,6 +321,7 @@ namespace SyvoRo.MapControl
 
             // The cache is cleared before the request because replies only append to it.
             m_dicAlarmData.Clear();
+            cmbAlarmLevel.Items.Clear();
 
             if (tempNode != null && UiNameObject.IsDerivedFrom(((TreeDataViewNode)tempNode).DataNode.ObjectInfo.ObjectClassId, UiClassID.Controller) && ((TreeDataViewNode)tempNode).DataNode.ObjectInfo.ObjectClassId != UiClassID.None)//控制器下的点位
             {
@@ -338,7 +339,7 @@ namespace SyvoRo.MapControl
                         #region MessageData 接收到的消息体
                         // A reply may be one of several follow-up messages. Each one adds its
                         // alarms to the cache and the table.
-                        if (rndMsg.MessageData != null && rndMsg.MessageData.Count > 0)
+                        if (rndMsg != null && rndMsg.MessageData != null && rndMsg.MessageData.Count > 0)
                         {
                             // The alarm list is expected in slot 6 of the reply. Any other content
                             // there is skipped.
