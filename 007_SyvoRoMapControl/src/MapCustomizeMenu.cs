@@ -111,8 +111,8 @@ namespace SyvoRo.MapControl
                         {
                             int graphLength = Marshal.SizeOf(typeof(GraphicItem));
                             byte[] graphDataSize = new byte[graphLength];
-                            // Each header is taken at position + i2 * 20 plus the data length of
-                            // the previous graphic. The header is therefore assumed to fill 20
+                            // Each header is taken at position + i2 * 20 plus the data lengths of
+                            // all previous graphics. The header is therefore assumed to fill 20
                             // bytes, which must agree with Marshal.SizeOf(GraphicItem). If the two
                             // differ, the offsets drift and Array.Copy can run past the end of the
                             // buffer and throw.
@@ -120,8 +120,8 @@ namespace SyvoRo.MapControl
                             GraphicItem graph = new GraphicItem(graphDataSize);
                             byte[] dataS = new byte[graph.DateLength];
                             // The data block of graphic i2 starts 20 bytes after its own header.
-                            // It is also shifted by the previous graphic's data length, which is
-                            // carried in structLength.
+                            // It is also shifted by the data lengths of all previous graphics,
+                            // which are carried in structLength.
                             Array.Copy(alldata, position + (i2 + 1) * 20 + structLength, dataS, 0, graph.DateLength);
                             BitmapSource bmpSource = null;
                             UiTreeDataNode node = null;
@@ -173,16 +173,15 @@ namespace SyvoRo.MapControl
                                     cellTempItem = (MapCustomizeBaseCell)item;
                                 }
                             }
-                            // structLength keeps only the data length of the graphic just read,
-                            // not a running total. The next offset therefore accounts for one
-                            // preceding data block only.
-                            structLength = graph.DateLength;
+                            // structLength keeps a running total of the data lengths read so far.
+                            // The next offset therefore accounts for every preceding data block.
+                            structLength += graph.DateLength;
                         }
                         // The old item is removed from the canvas first. It is still referenced
                         // through SelectItem, which supplies its key, point and size below.
-                        mapControl.mMapCtrl.UiMapCanvas.RemoveItem(mapControl.SelectItem);
                         if (cellTempItem != null)
                         {
+                            mapControl.mMapCtrl.UiMapCanvas.RemoveItem(mapControl.SelectItem);
                             string kzl = mapControl.SelectItem.Key;
                             cellTempItem.Key = kzl;
                             cellTempItem.SetPoint(mapControl.SelectItem.GetPoint());
@@ -211,7 +210,7 @@ namespace SyvoRo.MapControl
                             }
                             if (cellTempItem.DefaultCell != null)
                             {
-                                if (UiNameObject.IsDerivedFrom((UiClassID)g.ChildClassID, UiClassID.NetworkAlarmClass))
+                                if (UiNameObject.IsDerivedFrom((UiClassID)g.AttributeClassID, UiClassID.NetworkAlarmClass))
                                 {
                                     cellTempItem.DefaultCell.SetBingdingPropertyName("AlarmClass");
                                 }
@@ -226,7 +225,7 @@ namespace SyvoRo.MapControl
                             }
                             if (cellTempItem is MapCurveView)
                             {
-                                if (UiNameObject.IsDerivedFrom((UiClassID)g.ChildClassID, UiClassID.NetworkAlarmClass))
+                                if (UiNameObject.IsDerivedFrom((UiClassID)g.AttributeClassID, UiClassID.NetworkAlarmClass))
                                 {
                                     ((MapCurveView)cellTempItem).PropertyNames = "AlarmClass";
                                 }
