@@ -213,7 +213,7 @@ namespace SyvoRo.MapControl
                         var pNode = child.ParentNode;
                         if (pNode != null)
                         {
-                            if (dicSecond == null && !alarmflag)
+                            if (!alarmflag)
                             {
                                 Dictionary<int, int> tempdic = null;
                                 getParentAlarm(dicFirst, ref tempdic, ref pNode);
