@@ -58,7 +58,6 @@ namespace SyvoRo.MapControl
                 {
                     MapBindingWin bindingWin = new MapBindingWin();
                     bindingWin.TabTreeData = mapControl.TabTreeData;
-                    bindingWin.ShowDialog(null, false, false);
                     bindingWin.Finish += delegate(bool isok)
                     {
                         if (isok)
