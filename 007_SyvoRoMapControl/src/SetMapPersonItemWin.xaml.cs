@@ -26,8 +26,8 @@ namespace SyvoRo.MapControl
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // Empty text or a literal "0" is refused before parsing. Any other text goes straight
-            // to int.Parse below.
+            // Empty text or a literal "0" is refused before parsing. Any other text that is not a
+            // whole number is refused by int.TryParse below.
             if (txtRowCount.Text == "" || txtRowCount.Text == "0")
             {
                 UiMessageBox.ShowDialog(WelneTro.Utility.MultiLanguage.MultiLanguageHelper.GetMultiLanguage("SysMsgBox.RowCountError", this) , null);
@@ -43,9 +43,22 @@ namespace SyvoRo.MapControl
                 UiMessageBox.ShowDialog("请输入显示的总数", null);
                 return;
             }
-            int maxcount = int.Parse(txtMaxCount.Text);
-            int rowcount = int.Parse(txtRowCount.Text);
-            int columncount = int.Parse(txtColumnCount.Text);
+            int maxcount, rowcount, columncount;
+            if (!int.TryParse(txtRowCount.Text, out rowcount))
+            {
+                UiMessageBox.ShowDialog(WelneTro.Utility.MultiLanguage.MultiLanguageHelper.GetMultiLanguage("SysMsgBox.RowCountError", this), null);
+                return;
+            }
+            if (!int.TryParse(txtColumnCount.Text, out columncount))
+            {
+                UiMessageBox.ShowDialog(WelneTro.Utility.MultiLanguage.MultiLanguageHelper.GetMultiLanguage("SysMsgBox.ColumnCountError", this), null);
+                return;
+            }
+            if (!int.TryParse(txtMaxCount.Text, out maxcount))
+            {
+                UiMessageBox.ShowDialog("请输入显示的总数", null);
+                return;
+            }
             // The grid must hold every shown item. For example, 3 rows by 4 columns allows a
             // maximum count of at most 12.
             if (maxcount > rowcount*columncount)
