@@ -595,7 +595,7 @@ namespace SyvoRo.MapControl
                 {
                     baseCell = (MapCustomizeBaseCell)itemMap;
                 }
-                iCurrnetLocation = item.DateLength;
+                iCurrnetLocation += item.DateLength;
             }
             baseCell.SetPoint(new Point(0, 0), true);
             return baseCell;
@@ -617,7 +617,7 @@ namespace SyvoRo.MapControl
             index += 8;
             panelControl.MapControl.UiMapCanvas.SelectItem = baseCell;
             baseCell.SetPoint(new Point(pointX, pointY), false);
-            baseCell.SetSize(new Size(height, width), true);
+            baseCell.SetSize(new Size(width, height), true);
             bool isCustomCell = BitConverter.ToBoolean(bytes, index);
             index++;
             MapCustomizeBaseCell custommapCell = baseCell as MapCustomizeBaseCell;
