@@ -633,8 +633,11 @@ namespace SyvoRo.MapControl
                     m_ParentContentControl.Content = null;
                     m_FullScreenDialog.Content = this;
                     m_FullScreenDialog.ShowDialog();
-                    m_FullScreenDialog.Focus();
-                    m_FullScreenDialog.Activate();
+                    if (m_FullScreenDialog != null)
+                    {
+                        m_FullScreenDialog.Focus();
+                        m_FullScreenDialog.Activate();
+                    }
                 }
                 else
                 {
