@@ -202,6 +202,11 @@ namespace SyvoRo.MapControl
                     msg.MessageData.Add(new UiObjectIdentity(fileobject.ObjectClassId, fileobject.Id));
                     m_TcpCom.SendMessageBag(msg, (m_com, responseMsg, requestMsg) =>
                     {
+                        if (responseMsg == null)
+                        {
+                            LoadAllSimpleMapTemeplateData();
+                            return;
+                        }
                         // On the first failure the error is shown and the chain stops. Items
                         // already deleted stay deleted, and the list is not reloaded.
                         if (ResultCodeEnumJudgeHelper.IsFailed(responseMsg.Head.ErrorCode))
