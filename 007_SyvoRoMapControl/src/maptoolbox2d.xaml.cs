@@ -206,6 +206,7 @@ namespace SyvoRo.MapControl
                 tempUpRectangle2 = new Rectangle(0, tempBitmap.Height - 1, tempBitmap.Width, 1);
                 graphics.DrawImage(tempBitmap, tempUpRectangle, tempUpRectangle2, GraphicsUnit.Pixel);
                 tempBitmap2.Save(tempStream, System.Drawing.Imaging.ImageFormat.Png);
+                tempStream.Position = 0;
                 Bitmap tempBitmap3 = new Bitmap(new MemoryStream(tempStream.ToArray()));
                 Bitmap tempBitmap4 = new Bitmap(tempBitmap3.Width, tempBitmap3.Height);
                 Graphics graphics2 = Graphics.FromImage(tempBitmap4);
@@ -249,6 +250,7 @@ namespace SyvoRo.MapControl
                 tempUpRectangle = new Rectangle(diifBehind + tempBitmap.Width, 0, diifBehind + tempBitmap.Width + diifBehind, tempBitmap.Height);
                 graphics.DrawImage(tempBitmap, tempUpRectangle, tempBitmap.Width - 1, 1, 2, tempBitmap.Height, GraphicsUnit.Pixel);
                 tempBitmap2.Save(tempStream, System.Drawing.Imaging.ImageFormat.Png);
+                tempStream.Position = 0;
                 Bitmap tempBitmap3 = new Bitmap(new MemoryStream(tempStream.ToArray()));
                 Bitmap tempBitmap4 = new Bitmap(tempBitmap3.Width, tempBitmap3.Height);
                 Graphics graphics2 = Graphics.FromImage(tempBitmap4);
@@ -273,7 +275,10 @@ namespace SyvoRo.MapControl
         private void MapToolbox2D_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             this.mMapCtrl = this.DataContext as MapCtrlEx;
-            mZoomBar.ZommPanCon = this.mMapCtrl.ZoomPanel;
+            if (this.mMapCtrl != null)
+            {
+                mZoomBar.ZommPanCon = this.mMapCtrl.ZoomPanel;
+            }
         }
 
         /// <summary>
