@@ -90,21 +90,25 @@ namespace SyvoRo.MapControl
                 {
                     XmlAttribute typenameAtt = keyValue.Value.Attributes["ObjectType"];             //通过反射得到类型字符串
                     string typename = null;
+                    Type clickType = type;
                     if (typenameAtt != null)
                     {
                         typename = typenameAtt.Value;
-                        // An ObjectType attribute on an item overrides the type for that click,
-                        // and the captured type is changed for later clicks too.
-                        type = Type.GetType(typename);
+                        // An ObjectType attribute on an item overrides the type for that click only.
+                        clickType = Type.GetType(typename);
+                        if (clickType == null)
+                        {
+                            return;
+                        }
                     }
 
                     Assembly mapCtrlAssem = null;
-                    mapCtrlAssem = Assembly.GetAssembly(type);
+                    mapCtrlAssem = Assembly.GetAssembly(clickType);
                     
                     // The item Tag holds the text key, so this finds the node the item was built
                     // from.
                     string methodName = dicXmlNode[(sender as MenuItem).Tag.ToString()].Attributes["invokeMethod"].Value;
-                    System.Reflection.MethodInfo getMethod = type.GetMethod(methodName);
+                    System.Reflection.MethodInfo getMethod = clickType.GetMethod(methodName);
 
                     if (getMethod == null)
                     {
@@ -113,7 +117,7 @@ namespace SyvoRo.MapControl
 
                     // Builds a fresh instance of the type on every click, passing Data as
                     // constructor arguments; the named method is then called with no parameters.
-                    object instance = mapCtrlAssem.CreateInstance(type.ToString(), true, System.Reflection.BindingFlags.Default, null, this.Data.ToArray(), null, null);
+                    object instance = mapCtrlAssem.CreateInstance(clickType.ToString(), true, System.Reflection.BindingFlags.Default, null, this.Data.ToArray(), null, null);
                     getMethod.Invoke(instance, null);
                 };
             }
