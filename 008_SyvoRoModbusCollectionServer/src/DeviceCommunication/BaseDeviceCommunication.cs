@@ -128,11 +128,10 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                 {
                     if (!isAuto || !curRelationInfo.IsAutoUploadData)
                     {
-                        conversionType = pointPair.Value.ConversionType;
                         curStartAddress = curRelationInfo.StartAddress;
-                        if ((bFirstInit
-                            && (curRelationInfo.StartAddress != nextStartAddress || readCommand != curRelationInfo.ReadCommand || addressCount + curRelationInfo.AddressCount > 120))
-                            || isAuto != curRelationInfo.IsAutoUploadData)
+                        if (bFirstInit
+                            && ((curRelationInfo.StartAddress != nextStartAddress || readCommand != curRelationInfo.ReadCommand || addressCount + curRelationInfo.AddressCount > 120)
+                            || isAuto != curRelationInfo.IsAutoUploadData))
                         {
                             CommandBlockInfo block = new CommandBlockInfo();
                             block.StartAddress = startAddress;
@@ -151,6 +150,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                             isAuto = false;
                         }
 
+                        conversionType = pointPair.Value.ConversionType;
                         if (!bFirstInit)
                         {
                             bFirstInit = true;
