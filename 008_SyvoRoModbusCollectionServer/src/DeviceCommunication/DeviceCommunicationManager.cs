@@ -136,6 +136,15 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                 {
                                     TestHelper.OutputMsg("初始化通讯对象返回，结果：" + initResult, true);
 
+                                    if (!initResult)
+                                    {
+                                        if (action != null)
+                                        {
+                                            action(result);
+                                        }
+                                        return;
+                                    }
+
                                     result = DeviceConnectedResult.Success;
                                     communication.ReceivedDevicePointData += communication_ReceivedDevicePointData;
                                     communication.DeviceDisconnected += comm_DeviceDisconnected;
