@@ -61,7 +61,12 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                         TestHelper.OutputMsg(string.Format("串口:{0}创建通讯句柄失败，返回码：{1}", com, retHandle.ToInt32()),true);
                         if (m_LastHandle != IntPtr.Zero)
                         {
-                            VCom.DeviceAPI.KonNaDAPI.CloseKndHandle(m_LastHandle);
+                            var lastEntry = m_SerialPortConnectHandleList.FirstOrDefault(p => p.Value.Handle == m_LastHandle);
+                            if (lastEntry.Value != null)
+                            {
+                                m_SerialPortConnectHandleList.Remove(lastEntry.Key);
+                                lastEntry.Value.CloseHandle();
+                            }
                             TestHelper.OutputMsg("关闭上一次串口句柄:" + m_LastHandle.ToString(), true);
                             m_LastHandle = IntPtr.Zero;
                         }
@@ -192,7 +197,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
 
         public int SendMessage(int nCmd, IntPtr deviceHandle, int nRegStart, int nRegCount, byte[] lpBuffer, int nBufferCount, ref int pnGetDataBytes, uint dwTimeout = 3600000)
         {
-            int retCode = 0;
+            int retCode = 65543;
             lock (m_HandleLock)
             {
                 if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_Handle)
