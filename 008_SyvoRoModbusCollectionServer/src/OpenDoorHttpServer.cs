@@ -250,8 +250,18 @@ namespace SyvoRo.ModbusCollectionServer
             catch (Exception ex3)
             {
                 TestHelper.OutputMsg("接收http请求异常 , msg：" + ex3.Message + " ;stack:" + ex3.StackTrace, true);
-                if (m_httpListener != null)
-                    Stop();
+                try
+                {
+                    HttpListener listener = ar.AsyncState as HttpListener;
+                    if (listener != null && listener.IsListening)
+                        listener.BeginGetContext(new AsyncCallback(GetContextCallBack), listener);
+                }
+                catch (Exception ex4)
+                {
+                    TestHelper.OutputMsg("接收http请求异常 , msg：" + ex4.Message + " ;stack:" + ex4.StackTrace, true);
+                    if (m_httpListener != null)
+                        Stop();
+                }
             }
         }
 
