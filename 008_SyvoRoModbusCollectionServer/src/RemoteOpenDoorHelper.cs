@@ -172,12 +172,12 @@ namespace SyvoRo.ModbusCollectionServer
                             foreach (XElement innerElement in e.Elements("StatusPoint"))
                             {
                                 StatusPointInfo point1 = new StatusPointInfo();
-                                // Unit and ValueDesc are also required here, although SaveConfig
-                                // omits an attribute whose value is null.
+                                // Unit and ValueDesc are optional and stay null when absent, since
+                                // SaveConfig omits an attribute whose value is null.
                                 point1.Name = innerElement.Attribute("Name").Value;
                                 point1.StatusPoint = innerElement.Attribute("StatusPoint").Value;
-                                point1.Unit = innerElement.Attribute("Unit").Value;
-                                point1.ValueDesc = innerElement.Attribute("ValueDesc").Value;
+                                point1.Unit = (string)innerElement.Attribute("Unit");
+                                point1.ValueDesc = (string)innerElement.Attribute("ValueDesc");
                                 info.StatusPointList.Add(point1);
                             }
 
