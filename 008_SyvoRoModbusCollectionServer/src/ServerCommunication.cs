@@ -118,7 +118,8 @@ namespace SyvoRo.ModbusCollectionServer
                 int sendStartTime = Environment.TickCount;
                 while (true)
                 {
-                    if (m_communication != null && m_communication.IsOpen)
+                    var communication = m_communication;
+                    if (communication != null && communication.IsOpen)
                     {
                         if (isReturn)
                         {
@@ -153,17 +154,17 @@ namespace SyvoRo.ModbusCollectionServer
                                 // Bags are sent in sequence. The per-bag callback only handles
                                 // failures, and the final action marks the batch as done so the
                                 // next one may start.
-                                m_communication.SendMessageBagInSequence(sendBagList, (comm, rndMsg, sndMsg) =>
+                                communication.SendMessageBagInSequence(sendBagList, (comm, rndMsg, sndMsg) =>
                                 {
-                                    if (rndMsg != null)
+                                    if (rndMsg == null || ResultCodeEnumJudgeHelper.IsFailed(rndMsg.Head.ErrorCode))
                                     {
-                                        if (ResultCodeEnumJudgeHelper.IsFailed(rndMsg.Head.ErrorCode))
+                                        if (sndMsg != null)
                                         {
-                                            TestHelper.OutputMsg("设备点上传失败，原因：" + rndMsg.Head.ErrorCode.GetText(), true);
+                                            TestHelper.OutputMsg("设备点上传失败，原因：" + (rndMsg == null ? "超时" : rndMsg.Head.ErrorCode.GetText()), true);
                                             try
                                             {
-                                                // Only bags that carry a MessageState are handled
-                                                // here. Those are the bags built by
+                                                // Bags that carry a MessageState are handled
+                                                // first. Those are the bags built by
                                                 // UploadDevicePoint, whose state is a KeyValuePair
                                                 // of point and byte text. Any other state type
                                                 // throws on the cast, and the catch below logs it.
@@ -188,6 +189,21 @@ namespace SyvoRo.ModbusCollectionServer
                                                         if (result1)
                                                         {
                                                             Monitor.Exit(m_DevicePointValueListLock);
+                                                        }
+                                                    }
+                                                }
+                                                else
+                                                {
+                                                    // Batched 131105 bags hold the upload structs at index 2.
+                                                    var failedList = sndMsg.MessageData.Count > 2 ? sndMsg.MessageData[2] as List<DevicePointValueUploadStruct> : null;
+                                                    if (failedList != null)
+                                                    {
+                                                        lock (m_DevicePointValueListLock)
+                                                        {
+                                                            foreach (var failedItem in failedList)
+                                                            {
+                                                                m_DevicePointValueList.Remove(failedItem.DevicePointID);
+                                                            }
                                                         }
                                                     }
                                                 }
@@ -255,9 +271,9 @@ namespace SyvoRo.ModbusCollectionServer
                         try
                         {
                             Monitor.Enter(m_DevicePointListLock, ref result);
-                            // The point dictionary for the device is fetched under the lock but
-                            // used outside it. GetDevicePointList and the add/change notices may
-                            // modify the same inner dictionary concurrently.
+                            // The point dictionary for the device is fetched under the lock, and
+                            // lookups into it below take the same lock, because GetDevicePointList
+                            // and the add/change notices modify the same inner dictionary.
                             if (!m_DevicePointList.TryGetValue(obj.DeviceNameObject.Id, out devicePointList))
                             {
                                 devicePointList = null;
@@ -277,7 +293,12 @@ namespace SyvoRo.ModbusCollectionServer
                             foreach (var item in obj.DevicePointValueList)
                             {
                                 UiDevicePoint devicePoint = null;
-                                if (devicePointList.TryGetValue(item.Key, out devicePoint))
+                                bool pointFound;
+                                lock (m_DevicePointListLock)
+                                {
+                                    pointFound = devicePointList.TryGetValue(item.Key, out devicePoint);
+                                }
+                                if (pointFound)
                                 {
                                     // A null result means the value was unchanged within the hour,
                                     // could not be converted, or an argument was null.
@@ -1318,9 +1339,9 @@ namespace SyvoRo.ModbusCollectionServer
             List<UiNameObject> nameObjectList = new List<UiNameObject>();
             m_communication.SendMessageBag(sndBag, (comm, rndMsg, sndMsg) =>
             {
-                if (ResultCodeEnumJudgeHelper.IsFailed(rndMsg.Head.ErrorCode))
+                if (rndMsg == null || ResultCodeEnumJudgeHelper.IsFailed(rndMsg.Head.ErrorCode))
                 {
-                    TestHelper.OutputErrorMsg(rndMsg.Head.ErrorCode.GetText(), true);
+                    TestHelper.OutputErrorMsg(rndMsg == null ? "超时" : rndMsg.Head.ErrorCode.GetText(), true);
                 }
                 else
                 {
@@ -1334,7 +1355,7 @@ namespace SyvoRo.ModbusCollectionServer
                     }
                 }
 
-                if (!rndMsg.Head.HasFollowMsg)
+                if (rndMsg == null || !rndMsg.Head.HasFollowMsg)
                 {
                     if (action != null)
                     {
@@ -1370,7 +1391,7 @@ namespace SyvoRo.ModbusCollectionServer
             m_communication.SendMessageBag(sndBag, (comm, msgRnd, rstMsg) =>
             {
                 UiNameObject resultNameObject = null;
-                if (ResultCodeEnumJudgeHelper.IsSucceeded(msgRnd.Head.ErrorCode))
+                if (msgRnd != null && ResultCodeEnumJudgeHelper.IsSucceeded(msgRnd.Head.ErrorCode))
                 {
                     List<UiNameObject> nameObjectList = msgRnd.MessageData[1] as List<UiNameObject>;
                     if (nameObjectList != null && nameObjectList.Count > 0)
@@ -1543,7 +1564,10 @@ namespace SyvoRo.ModbusCollectionServer
                     Monitor.Exit(m_DevicePointListLock);
                 }
             }
-            devicePointList.Clear();
+            lock (m_DevicePointListLock)
+            {
+                devicePointList.Clear();
+            }
             m_communication.SendMessageBag(sndBag, (comm, rndMsg, sndMsg) =>
             {
                 if (rndMsg != null && ResultCodeEnumJudgeHelper.IsSucceeded(rndMsg.Head.ErrorCode) && rndMsg.MessageData.Count > 2)
@@ -1556,9 +1580,15 @@ namespace SyvoRo.ModbusCollectionServer
                             foreach (var nameObject in nameObjectList)
                             {
                                 var devicePoint = nameObject as UiDevicePoint;
-                                if (devicePoint != null && !devicePointList.ContainsKey(devicePoint.Index))
+                                if (devicePoint != null)
                                 {
-                                    devicePointList.Add(devicePoint.Index, devicePoint);
+                                    lock (m_DevicePointListLock)
+                                    {
+                                        if (!devicePointList.ContainsKey(devicePoint.Index))
+                                        {
+                                            devicePointList.Add(devicePoint.Index, devicePoint);
+                                        }
+                                    }
                                 }
                             }
                         }
