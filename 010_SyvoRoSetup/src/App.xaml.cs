@@ -128,13 +128,13 @@ namespace SyvoRo.Setup
             try
             {
                 string path1 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
-                // Opening with write access needs elevation; without it this throws, the catch
-                // returns an empty string, and an existing installation is treated as absent.
-                RegistryKey regKey = Registry.LocalMachine.OpenSubKey(path1, true);
+                // The keys are opened read-only, so no elevation is needed to find an
+                // existing installation.
+                RegistryKey regKey = Registry.LocalMachine.OpenSubKey(path1, false);
 
-                if (regKey.OpenSubKey("SyvoRo", true) != null)
+                if (regKey.OpenSubKey("SyvoRo", false) != null)
                 {
-                    regKey = regKey.OpenSubKey("SyvoRo", true);
+                    regKey = regKey.OpenSubKey("SyvoRo", false);
                     path = regKey.GetValue("UninstallString", "").ToString();
                     regKey.Close();
                 }
