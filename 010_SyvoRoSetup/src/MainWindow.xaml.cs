@@ -122,7 +122,7 @@ namespace SyvoRo.Setup
 
                     // One buffer is reused for every key; GetPrivateProfileString overwrites its
                     // content each call. A missing key yields the default "1".
-                    StringBuilder val = new StringBuilder();
+                    StringBuilder val = new StringBuilder(256);
                     GetPrivateProfileString("DataBaseConfig", "DBConnectType", "1", val, 256, configFilePath);
                     databaseConfigInfo.DBConnectType = val.ToString();
 
@@ -499,8 +499,9 @@ namespace SyvoRo.Setup
                 }
                 catch
                 {
+                    throw;
                 }
-                // Progress advances per source file whether it was copied, skipped or failed,
+                // Progress advances per source file whether it was copied or skipped,
                 // matching GetFileCount's total.
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
