@@ -132,8 +132,8 @@ namespace SyvoRo.Windows.Controls
         {
             if (BackGround != null)
             {
-                 BackGround.Width = constraint.Width;
-                BackGround.Height = constraint.Height;               
+                 BackGround.Width = double.IsInfinity(constraint.Width) ? double.NaN : constraint.Width;
+                BackGround.Height = double.IsInfinity(constraint.Height) ? double.NaN : constraint.Height;               
             }
            
             return base.MeasureOverride(constraint); 
