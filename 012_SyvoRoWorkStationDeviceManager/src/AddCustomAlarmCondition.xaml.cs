@@ -340,8 +340,11 @@ namespace SyvoRo.WorkStation.DeviceManager
             this.FullName = txtName.Text;
             this.Desc = txtDesc.Text;
             this.ParamInfo = GetParamConditionInfo();
-            // Throws when no alarm class is selected, because the null SelectedValue cannot be
-            // cast to int.
+            // When no alarm class is selected, SelectedValue is null and the dialog stays open.
+            if (combAlarmTypes.SelectedValue == null)
+            {
+                return;
+            }
             this.nAlarmTypeID = (int)combAlarmTypes.SelectedValue;
             try
             {
