@@ -106,6 +106,11 @@ namespace SyvoRo.WorkStation.DeviceManager
             {
                 return;
             }
+            TreeDataViewNode focusedDataViewNode = TabForm.TreeView.FocusedNode as TreeDataViewNode;
+            if (focusedDataViewNode == null || focusedDataViewNode.DataNode == null)
+            {
+                return;
+            }
             BasePopupDialog dialog = new BasePopupDialog();
             // The communicator is not checked for null here, and the node is read through
             // TabForm.TreeView rather than TreeView, so both must point at the same focused node.
