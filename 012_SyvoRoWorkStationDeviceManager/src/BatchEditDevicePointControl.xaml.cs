@@ -924,6 +924,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     if (m_Index < m_GeneralDevicePointData.Count)
                     {
                         UiDevicePoint devicePoint = m_GeneralDevicePointData[m_Index].DevicePoint;
+                        Int32 loadedIndex = devicePoint.Index;
                         String errorDesc = null;
 
                         try
@@ -947,10 +948,18 @@ namespace SyvoRo.WorkStation.DeviceManager
                             return;
                         }
 
+                        if (errorDesc != null)
+                        {
+                            this.prbEditDevicePoint.Value = m_Index;
+                            m_Index++;
+                            batchEditAllDevicePoint(gens);
+                            return;
+                        }
+
                         UiDevicePoint belongsDevicePoint = null;
                         // Only points found by index in the loaded table, with the same class, are
                         // sent. Any other row advances without a request.
-                        if (this.m_DicDevicePointData.TryGetValue(devicePoint.Index, out belongsDevicePoint))
+                        if (this.m_DicDevicePointData.TryGetValue(loadedIndex, out belongsDevicePoint))
                         {
                             if (belongsDevicePoint.ObjectClassId == devicePoint.ObjectClassId)
                             {
@@ -966,10 +975,10 @@ namespace SyvoRo.WorkStation.DeviceManager
                                 {
                                     if (requestMsgBag != null)
                                     {
-                                        m_GeneralDevicePointData[m_Index].MessageError = Services.GetText(requestMsgBag.Head.ErrorCode);
+                                        m_GeneralDevicePointData[m_Index].MessageError = Services.GetText(responseMSG.Head.ErrorCode);
 
                                         GeneralDevicePoint gd = m_GeneralDevicePointData[m_Index];
-                                        gd.MessageError = Services.GetText(requestMsgBag.Head.ErrorCode);
+                                        gd.MessageError = Services.GetText(responseMSG.Head.ErrorCode);
                                         m_GeneralDevicePointData[m_Index] = gd;
 
                                         // Progress shows how many rows are finished before the
