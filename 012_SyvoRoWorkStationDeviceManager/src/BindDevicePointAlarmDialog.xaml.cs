@@ -23,7 +23,7 @@ namespace SyvoRo.WorkStation.DeviceManager
     public partial class BindDevicePointAlarmDialog : BaseUserControl, IWizardContent
     {
         /// <summary>
-        /// Never read or written in the code shown.
+        /// True once the server reply has filled the alarm-condition list for the current page.
         /// </summary>
         private bool m_isInitialized = false;
 
@@ -69,6 +69,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// </summary>
         private void InitData(UiDevicePoint devicePoint = null)
         {
+            m_isInitialized = false;
             if (Communicator != null)
             {
                 // The list is cleared before the request, so entering the page again does not
@@ -90,6 +91,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                        // entries. Entry 6 holds the list of alarm-condition objects.
                        if (ResultCodeEnumJudgeHelper.IsSucceeded(msgRnd.Head.ErrorCode) && msgRnd.MessageData.Count >= 7 )
                        {
+                           m_isInitialized = true;
                            List<UiNameObject> dataItems = msgRnd.MessageData[6] as List<UiNameObject>;
                            if (dataItems != null)
                            {
@@ -294,9 +296,12 @@ namespace SyvoRo.WorkStation.DeviceManager
                 UiDevicePoint uiDevicePoint = dataAccepter as UiDevicePoint;
                 if (uiDevicePoint != null)
                 {
-                    // The set is recomputed from the rows currently shown, so adds, deletes and
-                    // manage-dialog removals all end up on the point.
-                    CalcPointAlarm();
+                    // Once the list has loaded, the set is recomputed from the rows currently shown,
+                    // so adds, deletes and manage-dialog removals all end up on the point.
+                    if (m_isInitialized)
+                    {
+                        CalcPointAlarm();
+                    }
                     uiDevicePoint.DevicePointAlarmCondition = this.DevicePointAlarmCondition;
                     return true;
                 }
