@@ -299,9 +299,9 @@ namespace SyvoRo.WorkStation.DeviceManager.Control
             deviceStruct = new OldDeviceSettingStruct();
             deviceStruct.Name = deviceBase.FullName;
             deviceStruct.IPAddr = DeviceDataParse.IPStringToBytes(deviceBase.NetAddress);
-            // The station's DeviceType goes to the work type here, matching how the read method
-            // fills DeviceType.
-            serverDeviceStruct.WorkType = deviceBase.DeviceType;
+            // The station's WorkMode goes to the work type here, matching how the read method
+            // fills WorkMode.
+            serverDeviceStruct.WorkType = deviceBase.WorkMode;
             List<OldSubDeviceSettingStruct> oldSubStructs = new List<OldSubDeviceSettingStruct>();
             UiNameObjectManager.Single.GetChildNameObject(communication, deviceBase.ObjectClassId, deviceBase.Id, UiClassID.ClassIDUiComDevice, (uiNameObjects) =>
             {
