@@ -377,6 +377,10 @@ namespace SyvoRo.WorkStation.DeviceManager
                                     }
                                 }
                             }
+                            else
+                            {
+                                UiMessageBox.ShowDialog(Services.GetText(rndMsg.Head.ErrorCode), null);
+                            }
                         });
                     }
                 });
