@@ -344,6 +344,8 @@ namespace SyvoRo.WorkStation.DeviceManager
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
+            if (null == m_Communication)
+                return;
             AddCustomAlarmCondition alarmCondition = new AddCustomAlarmCondition(m_SelectDataNode);
             alarmCondition.MachineCode = m_MachinceCode;
 
@@ -510,9 +512,9 @@ namespace SyvoRo.WorkStation.DeviceManager
                                     if (rndMsg.MessageData.Count > 0)
                                     {
                                         UiNameObject nameObject = rndMsg.MessageData[0] as UiNameObject;
-                                        // The reply's object is reloaded so the row shows the
-                                        // server's saved values.
-                                        GetObjectFromServer(nameObject);
+                                        // The reply's object is linked to the chosen alarm class
+                                        // and reloaded so the row shows the server's saved values.
+                                        AddCaptureConditionToObject(alarmCondition, nameObject);
                                     }
                                 }
                                 else if (!WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(rndMsg.Head.ErrorCode))
