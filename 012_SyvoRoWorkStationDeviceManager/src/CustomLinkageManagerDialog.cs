@@ -75,13 +75,25 @@ namespace SyvoRo.WorkStation.DeviceManager
                                             if (newObj != null)
                                             {
                                                 UiLinkage uiLinkage = newObj as UiLinkage;
-                                                if (uiLinkage != null)
+                                                uint templateID = 0x80000201;
+                                                if (UiNameObject.IsDerivedFrom(m_DeviceDataNode.ObjectInfo.ObjectClassId, UiClassID.UCLSID_DDC_BLOCK_BASE))
                                                 {
-                                                    LinkageInfo linkageInfo = new LinkageInfo();
-                                                    linkageInfo.Name = uiLinkage.FullName;
-                                                    linkageInfo.Description = uiLinkage.Description;
-                                                    linkageInfo.CurrentLinkage = uiLinkage;
-                                                    customLinkageListBox.SetItem(linkageInfo);
+                                                    templateID = 0x80000200;
+                                                }
+                                                if (uiLinkage != null && uiLinkage.LinkageTemplateID == templateID)
+                                                {
+                                                    UiNameObjectManager.Single.GetChildNameObject(m_Communication, m_DeviceDataNode.ObjectInfo.ObjectClassId, m_DeviceDataNode.ObjectInfo.Id, UiClassID.UCLSID_LINKAGE,
+                                                        (List<UiNameObject> linkageList) =>
+                                                        {
+                                                            if (linkageList != null && linkageList.Any(child => child != null && child.Id == uiLinkage.Id))
+                                                            {
+                                                                LinkageInfo linkageInfo = new LinkageInfo();
+                                                                linkageInfo.Name = uiLinkage.FullName;
+                                                                linkageInfo.Description = uiLinkage.Description;
+                                                                linkageInfo.CurrentLinkage = uiLinkage;
+                                                                customLinkageListBox.SetItem(linkageInfo);
+                                                            }
+                                                        });
                                                 }
                                             }
                                         });
