@@ -343,7 +343,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     Type fieldType = fieldIf.FieldType;
                     if (fieldType.IsPrimitive || fieldType.IsEnum || fieldType == typeof(string) || fieldType == typeof(DateTime))
                     {//基本数据类型  
-                        fieldIf.SetValue(value, Convert.ChangeType(elementNode.InnerText, fieldType));
+                        fieldIf.SetValue(value, fieldType.IsEnum ? Enum.Parse(fieldType, elementNode.InnerText) : Convert.ChangeType(elementNode.InnerText, fieldType));
                     }
                     else if (fieldType.IsArray || fieldType.IsGenericType)
                     {//数组或有泛型  
@@ -367,7 +367,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     Type propertyType = propertyIf.PropertyType;
                     if (propertyType.IsPrimitive || propertyType.IsEnum || propertyType == typeof(string) || propertyType == typeof(DateTime))
                     {//基本数据类型  
-                        propertyIf.SetValue(value, Convert.ChangeType(elementNode.InnerText, propertyType), null);
+                        propertyIf.SetValue(value, propertyType.IsEnum ? Enum.Parse(propertyType, elementNode.InnerText) : Convert.ChangeType(elementNode.InnerText, propertyType), null);
                     }
                     else if (propertyType.IsArray)
                     {//数组  
@@ -480,6 +480,8 @@ namespace SyvoRo.WorkStation.DeviceManager
                 {
                     if (openFileDlg.DialogResult == VCom.Windows.DialogResult.OK)
                     {
+                        try
+                        {
                         XmlDocument rootDoc = new XmlDocument();
                         // With no resolver, external DTDs and entities referenced by the file are
                         // not fetched.
@@ -574,6 +576,11 @@ namespace SyvoRo.WorkStation.DeviceManager
                         {
                             // Nothing new to add: the import still reports completion.
                             UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("DeviceCustomerAlarmConditionDialog.ImportEnd", this));
+                        }
+                        }
+                        catch (Exception eX)
+                        {
+                            UiMessageBox.ShowDialog(eX.Message);
                         }
                     }
                 });
