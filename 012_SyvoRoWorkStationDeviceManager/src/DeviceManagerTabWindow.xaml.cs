@@ -1232,6 +1232,46 @@ namespace SyvoRo.WorkStation.DeviceManager
                                         netWorkDevice.Port = (int)setting.ListenPort;
                                         netWorkDevice.InitiativeUpload = Convert.ToBoolean(setting.AutoUploadData);
                                     }
+                                    else if (settingData.Length == Marshal.SizeOf(typeof(DeviceMultiComSettingStruct)))
+                                    {
+                                        DeviceMultiComSettingStruct setting = (DeviceMultiComSettingStruct)VCom.Windows.Common.DeviceDataParse.BytesToStruct(settingData, typeof(DeviceMultiComSettingStruct));
+                                        netWorkDevice.WorkMode = setting.WorkType;
+                                        netWorkDevice.Port = (int)setting.ListenPort;
+                                        netWorkDevice.InitiativeUpload = Convert.ToBoolean(setting.AutoUploadData);
+                                    }
+                                    else if (settingData.Length == Marshal.SizeOf(typeof(DeviceWIFISettingStruct)))
+                                    {
+                                        DeviceWIFISettingStruct setting = (DeviceWIFISettingStruct)VCom.Windows.Common.DeviceDataParse.BytesToStruct(settingData, typeof(DeviceWIFISettingStruct));
+                                        netWorkDevice.WorkMode = setting.BaseSettingStruct.WorkType;
+                                        netWorkDevice.Port = (int)setting.BaseSettingStruct.ListenPort;
+                                        netWorkDevice.InitiativeUpload = Convert.ToBoolean(setting.BaseSettingStruct.AutoUploadData);
+                                    }
+                                    else if (settingData.Length == Marshal.SizeOf(typeof(Device4GIOSettingStruct)))
+                                    {
+                                        Device4GIOSettingStruct setting = (Device4GIOSettingStruct)VCom.Windows.Common.DeviceDataParse.BytesToStruct(settingData, typeof(Device4GIOSettingStruct));
+                                        netWorkDevice.WorkMode = setting.BaseSettingStruct.WorkType;
+                                        netWorkDevice.Port = (int)setting.BaseSettingStruct.ListenPort;
+                                        netWorkDevice.InitiativeUpload = Convert.ToBoolean(setting.BaseSettingStruct.AutoUploadData);
+                                    }
+                                    else if (settingData.Length == Marshal.SizeOf(typeof(OldDeviceSettingStruct)))
+                                    {
+                                        netWorkDevice.WorkMode = 0;
+                                        netWorkDevice.Port = 502;
+                                    }
+                                    else if (settingData.Length == Marshal.SizeOf(typeof(LoraSettingStruct)))
+                                    {
+                                        LoraSettingStruct setting = (LoraSettingStruct)VCom.Windows.Common.DeviceDataParse.BytesToStruct(settingData, typeof(LoraSettingStruct));
+                                        netWorkDevice.WorkMode = setting.WorkType;
+                                        netWorkDevice.Port = (int)setting.ListenPort;
+                                        netWorkDevice.InitiativeUpload = Convert.ToBoolean(setting.AutoUploadData);
+                                    }
+                                    else if (settingData.Length == Marshal.SizeOf(typeof(DeviceCom140SettingStruct)))
+                                    {
+                                        DeviceCom140SettingStruct setting = (DeviceCom140SettingStruct)VCom.Windows.Common.DeviceDataParse.BytesToStruct(settingData, typeof(DeviceCom140SettingStruct));
+                                        netWorkDevice.WorkMode = setting.WorkType;
+                                        netWorkDevice.Port = (int)setting.ListenPort;
+                                        netWorkDevice.InitiativeUpload = Convert.ToBoolean(setting.AutoUploadData);
+                                    }
                                     else
                                     {
                                         TestHelper.OutputMsg("处理树拖放添加设备数据长度不正确，长度为：" + settingData.Length);
