@@ -197,6 +197,10 @@ namespace SyvoRo.WorkStation.DeviceManager
             // the target is on that same device and shares its point index. When neither point is
             // chosen, both indexes are -1 but the device ids differ (0 versus a real id), so this
             // check does not fire.
+            if (m_DeviceDataNode == null)
+            {
+                return;
+            }
             if (m_DescDeviceId == m_DeviceDataNode.ObjectInfo.Id &&
                 m_SourceDevicePointIndex == m_DescDevicePointIndex)
             {
