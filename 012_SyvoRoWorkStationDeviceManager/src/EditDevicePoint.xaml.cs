@@ -161,8 +161,8 @@ namespace SyvoRo.WorkStation.DeviceManager
 
         /// <summary>
         /// Handles server-wide indications and keeps only device points. A creation is applied only
-        /// when the new point's parent device is the focused node. A modification is applied for
-        /// any device point; devicePointEditOrCreate then either updates a matching Id or appends a
+        /// when the new point's parent device is the focused node. A modification is applied under
+        /// the same parent check; devicePointEditOrCreate then either updates a matching Id or appends a
         /// row.
         /// </summary>
         void communication_MessageBagReceived(Object sender, MessageBagEventArgs e)
@@ -200,7 +200,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                             if (UiNameObject.IsDerivedFrom(defNameObject.ObjectClassId, UiClassID.UiDevicePointClass))
                             {
                                 UiDevicePoint tmpNameObject2;
-                                if ((tmpNameObject2 = defNameObject as UiDevicePoint) != null)
+                                if ((tmpNameObject2 = defNameObject as UiDevicePoint) != null && this.m_FocusedNode != null && this.m_FocusedNode.DataNode != null && this.m_FocusedNode.DataNode.ObjectInfo.Id == tmpNameObject2.ParentDeviceID)
                                 {
                                     devicePointEditOrCreate(tmpNameObject2);
                                 }
@@ -324,6 +324,8 @@ namespace SyvoRo.WorkStation.DeviceManager
                 List<UiMessageBag> uiMsg_0x000Dlist = new List<UiMessageBag>();
                 communication.SendMessageBagInSequence(msgs, (comm, rndMsg, rstMsg) =>
                 {
+                    if (rndMsg == null || rndMsg.MessageData == null || rndMsg.MessageData.Count < 2)
+                        return;
                     List<UiNameObject> objs = rndMsg.MessageData[1] as List<UiNameObject>;
                     if (objs != null && objs.Count > 0)
                     {
@@ -545,6 +547,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                                     return;
                                 var row = deletingDic[key];
                                 PointDataSourse.Table.Rows.Remove(row);
+                                m_NameObjectData.RemoveAll(o => o.Id == msgObj.Id);
                             } 
                         }, false);
                     }
@@ -573,6 +576,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     {
                         m_Communication.SendMessageBagInSequence(msgs, null, false);
                         PointDataSourse.Table.Clear();
+                        m_NameObjectData.Clear();
                     }
                 }
             });
@@ -616,10 +620,13 @@ namespace SyvoRo.WorkStation.DeviceManager
                     // Row index = list position minus the hidden points before it. For example,
                     // with the list [A, hidden, B], editing B gives pos 2 and deviceCount 1, which
                     // is table row 1.
-                    DataRow row = PointDataSourse.Table.Rows[pos - deviceCount];//修改未考虑服务端排序
-                    row["PointName"] = ((UiDevicePoint)nameObject).FullName;
-                    row["PointType"] = ((UiNameObject)nameObject).ObjectClassId.GetText();
-                    row["DevicePointObject"] = nameObject;
+                    if (!m_NameObjectData[pos].ObjectAttribute.TestAttribute(UiClassID.UiDevicePointClass, 0x0700A001))
+                    {
+                        DataRow row = PointDataSourse.Table.Rows[pos - deviceCount];//修改未考虑服务端排序
+                        row["PointName"] = ((UiDevicePoint)nameObject).FullName;
+                        row["PointType"] = ((UiNameObject)nameObject).ObjectClassId.GetText();
+                        row["DevicePointObject"] = nameObject;
+                    }
                     m_NameObjectData.RemoveAt(pos);
                     m_NameObjectData.Insert(pos, nameObject);
                 }
@@ -840,6 +847,8 @@ namespace SyvoRo.WorkStation.DeviceManager
         {
             DevicePopupDialog messageBox = null;
             DeviceOptionWizardWindow window = null;
+            if (m_Communication == null)
+                return;
             // The point-type choices come from the remote machine and are handed to every editor.
             List<UiDevicePointClass> devicePointClassList = DevicePointClassUtility.Singleton.GetDevicePointClassList(m_Communication.RemoteStringMachineCode);
             switch ((UiClassID)classID)
