@@ -478,9 +478,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(m_FocuseTreeNode)
                         .SendMessageBag(listMsg[MsgIndex], (com, responseMsg, requestMsg) =>
                             {
-                                if (responseMsg != null)//校验 处理
-                                {
-                                    if (ResultCodeEnumJudgeHelper.IsSucceeded(responseMsg.Head.ErrorCode))
+                                if (responseMsg != null && ResultCodeEnumJudgeHelper.IsSucceeded(responseMsg.Head.ErrorCode))//校验 处理
                                     {
                                         // Going through the MsgIndex setter raises
                                         // PlanValueChanage, so outside listeners follow the same
@@ -494,7 +492,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                                     {
                                         if (action != null)
                                         {
-                                            action(false, responseMsg.Head.ErrorCode);
+                                            action(false, responseMsg != null ? responseMsg.Head.ErrorCode : ResponseError.None);
                                         }
                                         listMsg.Clear();
                                         MsgIndex = 0;
@@ -514,7 +512,6 @@ namespace SyvoRo.WorkStation.DeviceManager
                                         }
                                         return;
                                     }
-                                }
 
                             });
                 }
