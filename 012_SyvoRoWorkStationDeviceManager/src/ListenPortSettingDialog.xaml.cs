@@ -227,7 +227,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         {
             UiMessageBox.ShowDialog("是否删除选中的端口号?", "提示", UiMessageButtons.OKAndCanel, (dialogResult) =>
                 {
-                    if (dialogResult == DialogResult.Yes)
+                    if (dialogResult == DialogResult.OK)
                     {
                         lbPort.DeleteSelectedItem();
                     }
