@@ -374,12 +374,16 @@ namespace SyvoRo.WorkStation.DeviceManager
         }
 
         /// <summary>
-        /// True when any dot-separated part is blank, e.g. "1..0.0" or "1.0.0." is rejected. Part
-        /// count and range are not checked here.
+        /// True when the ID does not have four dot-separated parts or any part is blank, e.g.
+        /// "1..0.0" or "1.0.0." is rejected. Range is not checked here.
         /// </summary>
         private bool CheckServerCodeInvalid()
         {
             string[] strs = this.StrServerID.Split('.');
+            if (strs.Length != 4)
+            {
+                return true;
+            }
             foreach (string str in strs)
             {
                 if (string.IsNullOrWhiteSpace(str))
