@@ -47,8 +47,8 @@ namespace SyvoRo.WorkStation.DeviceManager
             {
                 case UiClassID.SubDevice:
                     {
-                        // With no parent the defaults are DeviceController and -1, but the branch
-                        // tests below still read ParentNode and would throw on null.
+                        // With no parent the defaults are DeviceController and -1, and the branch
+                        // tests below read these values.
                         UiTreeDataNode SubNode = currentNode.ParentNode;
 
                         UiClassID parentID = UiClassID.DeviceController;
@@ -63,12 +63,12 @@ namespace SyvoRo.WorkStation.DeviceManager
 
                         // Under a controller the sub-device is Comprise, under a detached device
                         // it is Detach, and under any other parent it is MoreDetach.
-                        if (currentNode.ParentNode.ObjectInfo.ObjectClassId == UiClassID.DeviceController)
+                        if (parentID == UiClassID.DeviceController)
                         {
                             dialog = new SubDeviceManagerDialog(com, currentNode.ServerNO, currentNode.ObjectInfo as ItemNameObjectDisplayer,
                             parentID, parentNum, Containers.Comprise, true);
                         }
-                        else if (currentNode.ParentNode.ObjectInfo.ObjectClassId == UiClassID.DetachDevice)
+                        else if (parentID == UiClassID.DetachDevice)
                         {
                             dialog = new SubDeviceManagerDialog(com, currentNode.ServerNO, currentNode.ObjectInfo as ItemNameObjectDisplayer,
                             parentID, parentNum, Containers.Detach, true);
