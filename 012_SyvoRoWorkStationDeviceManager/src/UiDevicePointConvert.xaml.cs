@@ -122,7 +122,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             // Pulls numbers and operators from text in the DevicePointFormat shape; the number
             // after "Attribute" is absent, so the tokens are device ID, point index, operator,
             // value and then an optional relation.
-            string BaseScriptRegex = @"\d+(\.[0-9]{1,})?|[+\-*/]|[|&]{2}|(>=)|(<=)|(==)|(!=)|[><=]";
+            string BaseScriptRegex = @"-?\d+(\.[0-9]{1,})?|[+\-*/]|[|&]{2}|(>=)|(<=)|(==)|(!=)|[><=]";
             var regBase = new Regex(BaseScriptRegex);
             var vals = regBase.Matches(conversion);
             try
