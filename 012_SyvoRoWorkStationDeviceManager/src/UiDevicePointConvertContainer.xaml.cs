@@ -125,9 +125,9 @@ namespace SyvoRo.WorkStation.DeviceManager
                              {
                                  return;
                              }
-                             // The response is read at position 2 below, so a count of 1 or 2
-                             // still reaches that index.
-                             if (responMsg.MessageData.Count < 1)
+                             // The response is read at position 2 below, so a count below 3
+                             // returns here.
+                             if (responMsg.MessageData.Count < 3)
                              {
                                  return;
                              }
