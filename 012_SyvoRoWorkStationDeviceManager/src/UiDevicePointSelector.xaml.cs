@@ -36,6 +36,7 @@ namespace SyvoRo.WorkStation.DeviceManager {
         private UiClassID m_OutputPointClassId = (UiClassID)(-1);
 
         private List<UiNameObject> m_DevicePointList = new List<UiNameObject>();
+        private int m_RequestVersion = 0;
 
         #endregion
 
@@ -185,6 +186,8 @@ namespace SyvoRo.WorkStation.DeviceManager {
                 // Cleared together with the new table so the list and the grid describe the same
                 // device.
                 m_DevicePointList.Clear();
+                // Replies to earlier requests are ignored once a newer request has been sent.
+                int requestVersion = ++m_RequestVersion;
                 UiMessageBag getDevicePointsBag = new UiMessageBag((UInt16)UiWorkStationMsg.GET_OBJECTS, dataNode.ServerNO, MsgProperty.MSG_PROPERTY_SEND_WORKSTATION);
                 getDevicePointsBag.MessageData.Add(UiObjectSaveMode.All);
                 getDevicePointsBag.MessageData.Add(new UiObjectIdentity(dataNode.ObjectInfo.ObjectClassId, dataNode.ObjectInfo.Id));
@@ -193,7 +196,7 @@ namespace SyvoRo.WorkStation.DeviceManager {
                 });
 
                 communication.SendMessageBag(getDevicePointsBag, (UiServerTcpCommunication comm, UiMessageBag rndMsg, UiMessageBag sndMsg) => {
-                    if (rndMsg != null) {
+                    if (rndMsg != null && requestVersion == m_RequestVersion && dataNode == m_SelectDataNode) {
                         // The point list is expected at position 2 of the reply data.
                         List<WelneTro.UiObject.UiNameObject> devicePoints = rndMsg.MessageData[2] as List<UiNameObject>;
                         if (devicePoints != null) {
