@@ -196,6 +196,10 @@ namespace SyvoRo.WorkStation.DeviceManager
 
                 UiTreeDataNode treeNode = ((TreeDataViewNode)TreeView.FocusedNode).DataNode;
                 UiServerTcpCommunication commu = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(treeNode);
+                if (commu == null)
+                {
+                    return;
+                }
                 // Requests the focused object from its own server number, with display,
                 // communication and point-view data, so that its class and subclass are available
                 // for the template.
