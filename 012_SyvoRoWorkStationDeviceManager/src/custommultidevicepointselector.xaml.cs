@@ -268,7 +268,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 dataCommunicator.SendMessageBag(bag,
                     (comm, rndMsg, sndMsg) =>
                     {
-                        if (rndMsg == null)
+                        if (rndMsg == null || dataNode != this.m_SelectDataNode)
                             return;
 
                         // The point list is expected at index 2 of the reply. Shorter or null
@@ -589,7 +589,10 @@ namespace SyvoRo.WorkStation.DeviceManager
             List<int> listNameobj = new List<int>();
             // TryGetValue overwrites the new list with null when the device has no stored choice.
             // ReFreshDevicePointGrid treats a null list as "nothing ticked".
-            this.DicSelectedDevicePointList.TryGetValue(this.m_SelectDataNode.ObjectInfo.Id, out listNameobj);
+            if (this.DicSelectedDevicePointList != null)
+            {
+                this.DicSelectedDevicePointList.TryGetValue(this.m_SelectDataNode.ObjectInfo.Id, out listNameobj);
+            }
 
             if (UiNameObject.IsDerivedFrom(this.m_SelectDataNode.ObjectInfo.ObjectClassId, UiClassID.Device) == false)
             {
@@ -601,10 +604,9 @@ namespace SyvoRo.WorkStation.DeviceManager
                 this.m_DispatcherTimer.Stop();
             }
             this.m_DispatcherTimer = new DispatcherTimer();
-            // The TimeSpan(long) constructor counts 100-nanosecond ticks, so 500 gives 50
-            // microseconds, not 500 ms. Each focus change stops the previous timer first, so only
+            // The interval is 500 ms. Each focus change stops the previous timer first, so only
             // the last node focused in a quick run reaches ReFreshDevicePointGrid.
-            this.m_DispatcherTimer.Interval = new TimeSpan(500);
+            this.m_DispatcherTimer.Interval = TimeSpan.FromMilliseconds(500);
             this.m_DispatcherTimer.Tick += (obj, args) =>
             {
                 (obj as DispatcherTimer).Stop();
