@@ -103,19 +103,27 @@ namespace SyvoRo.WorkStation.DeviceMonitor
                     {
                         if (result == VCom.Windows.DialogResult.Yes)
                         {
+                            var indexes = new List<int>();
                             foreach (var temp in this.m_AlarmFilterType.SelectedDataItem)
                             {
                                 if (temp is UiFilterTypeData)
                                 {
-                                    // The index is read from the list as it stands now, so each
-                                    // deletion moves later rows down; DelFilterType and the list
-                                    // removal have to stay in step.
-                                    var index = this.m_AlarmFilterType.DataItems.IndexOf(temp);
-                                    m_alarmFilerWay.DelFilterType(index);
-                                    // This removes every selected row at once, while DelFilterType
-                                    // removes a single index per loop pass.
-                                    m_AlarmFilterType.DeleteSelectedItem();
+                                    // The indexes are read from the list before anything is
+                                    // removed, and are deleted from the highest down so each
+                                    // deletion leaves the remaining indexes valid.
+                                    indexes.Add(this.m_AlarmFilterType.DataItems.IndexOf(temp));
                                 }
+                            }
+                            if (indexes.Count > 0)
+                            {
+                                indexes.Sort();
+                                indexes.Reverse();
+                                foreach (var index in indexes)
+                                {
+                                    m_alarmFilerWay.DelFilterType(index);
+                                }
+                                // This removes every selected row at once.
+                                m_AlarmFilterType.DeleteSelectedItem();
                             }
                         }
                     }));
@@ -208,7 +216,7 @@ namespace SyvoRo.WorkStation.DeviceMonitor
             m_com.SendMessageBag(sendBag, (WelneTro.UiMessage.UiServerTcpCommunication com, WelneTro.UiMessage.UiMessageBag responBag,
                 WelneTro.UiMessage.UiMessageBag requestMsg) =>
                 {
-                    if (responBag.MessageData.Count > 0)
+                    if (responBag != null && responBag.MessageData.Count > 0)
                     {
                         var listRst = responBag.MessageData[0]
                             as List<OperatingResultsStruct>;
