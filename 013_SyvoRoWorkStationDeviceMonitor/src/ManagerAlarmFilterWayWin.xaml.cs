@@ -45,7 +45,7 @@ namespace SyvoRo.WorkStation.DeviceMonitor
             m_Communication.SendMessageBag(messbag, (WelneTro.UiMessage.UiServerTcpCommunication com, WelneTro.UiMessage.UiMessageBag responMsg,
                      WelneTro.UiMessage.UiMessageBag requestMsg) =>
                      {
-                         if (messbag != null && ResultCodeEnumJudgeHelper.IsSucceeded(responMsg.Head.ErrorCode))
+                         if (responMsg != null && ResultCodeEnumJudgeHelper.IsSucceeded(responMsg.Head.ErrorCode))
                          {
                              // The scheme list is read from payload slot 6; a shorter reply leaves
                              // the list empty.
