@@ -487,13 +487,20 @@ namespace WelneTro.UiObject
             get
             {
                 UiServerNO nO;
+                if (this.m_pObject == null)
+                {
+                    return new UiServerNO(0);
+                }
                 UiServerNO nO2 = new UiServerNO((int) Module1.dgd(this.m_pObject));
                 nO = nO2;
                 return nO;
             }
             set
             {
-                Module1.dgc(this.m_pObject, (uint) value.Value);
+                if (this.m_pObject != null)
+                {
+                    Module1.dgc(this.m_pObject, (uint) value.Value);
+                }
             }
         }
 
