@@ -96,6 +96,7 @@ namespace WelneTro
                             if (ZipResultCode.OK != rstCode)
                             {
                                 TestHelper.OutputMsg(String.Format("调用{0}方法失败,结果:{1},值:{2}", action.Method.Name, rstCode, (int)rstCode), true);
+                                return null;
                             }
                         }
                     }
