@@ -14,8 +14,8 @@ namespace WelneTro.MessagePackaging
         public byte[] MessageWhole;
 
         /// <summary>
-        /// MessageBody is the body without the check code; MessageWhole is head, stored body, then
-        /// check code again.
+        /// MessageBody is the body without the check code; MessageWhole is head and body as
+        /// received, check code in its place.
         /// </summary>
         public MessagePackagSuceededEventArgs(TMessageHead head, byte[] body, byte[] checkCode, byte[] wholeMessageArray)
         {

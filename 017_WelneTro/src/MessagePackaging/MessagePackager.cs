@@ -357,9 +357,9 @@ namespace WelneTro.MessagePackaging
 
                         if (messageChecked)
                         {
-                            // BodyArray still holds the check code, so MessageWhole contains it
-                            // twice when CheckCodeLength > 0.
-                            byte[] MessageWhole = new byte[HeadArray.Length + BodyArray.Length + checkCode.Length];
+                            // BodyArray still holds the check code in its place, so MessageWhole
+                            // is head plus body as received.
+                            byte[] MessageWhole = new byte[HeadArray.Length + BodyArray.Length];
                             int i = 0;
                             // 头
                             Buffer.BlockCopy(HeadArray, 0, MessageWhole, i, HeadArray.Length);
@@ -367,12 +367,6 @@ namespace WelneTro.MessagePackaging
                             // 体
                             Buffer.BlockCopy(BodyArray, 0, MessageWhole, i, BodyArray.Length);
                             i += BodyArray.Length;
-                            // 校验
-                            if (checkCode.Length > 0)
-                            {
-                                Buffer.BlockCopy(checkCode, 0, MessageWhole, i, checkCode.Length);
-                                i += checkCode.Length;
-                            }
 
                             // 抛出完整消息
                             MessagePackagSuceededEventArgs<TMessageHead> args = new MessagePackagSuceededEventArgs<TMessageHead>(
