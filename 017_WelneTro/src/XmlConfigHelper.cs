@@ -103,17 +103,19 @@ namespace WelneTro
         {
             try
             {
+                XDocument xDoc = m_xDoc;
+                FillRoot(xDoc.Root);
+                string tmpFileName = m_fileName + ".tmp";
+                using (FileStream fileStream = new FileStream(tmpFileName, FileMode.Create, FileAccess.Write, FileShare.Write))
+                {
+                    xDoc.Save(fileStream);
+                }
                 if (File.Exists(m_fileName))
                 {
                     File.SetAttributes(m_fileName, FileAttributes.Normal);
                     File.Delete(m_fileName);
                 }
-                XDocument xDoc = m_xDoc;
-                FillRoot(xDoc.Root);
-                using (FileStream fileStream = new FileStream(m_fileName, FileMode.Create, FileAccess.Write, FileShare.Write))
-                {
-                    xDoc.Save(fileStream);
-                }
+                File.Move(tmpFileName, m_fileName);
             }
             catch (Exception ex)
             {
@@ -181,6 +183,7 @@ namespace WelneTro
             if ((null != Root) && (null != value) && (!String.IsNullOrEmpty(elementName)))
             {
                 Root.SetElementValue(elementName, value.ToString());
+                result = true;
             }
             return result;
         }
