@@ -269,6 +269,10 @@ namespace WelneTro.Alarm.AlarmEventsList
                         // ContainerFromItem gives no row for an item whose row has not been
                         // generated, and cell 1 is the Color column.
                         DataGridRow row = xdgCustomType.ItemContainerGenerator.ContainerFromItem(item) as DataGridRow;
+                        if (row == null)
+                        {
+                            continue;
+                        }
                         img = DataGridRowHelper.GetDataGridCells(row)[1].Template.FindName("img", DataGridRowHelper.GetDataGridCells(row)[1]) as ColorPickerControlView;
                         if (img != null)
                         {
@@ -310,7 +314,8 @@ namespace WelneTro.Alarm.AlarmEventsList
 
         /// <summary>
         /// Rebuilds the grid rows from the scheme's filter types. Saved settings are merged only
-        /// when this scheme is the saved one for its machine; any other scheme shows defaults.
+        /// when this scheme is the one saved under the machine code given to the constructor;
+        /// any other scheme shows defaults.
         /// </summary>
         private void cmbType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -321,11 +326,11 @@ namespace WelneTro.Alarm.AlarmEventsList
                 var way = AlarmFilterWayUtility.Singleton.GetAlarmFilterWay(filterInfo.MachineCode, filterInfo.Id);
                 if (way != null)
                 {
-                    int filterWayId = AlarmShowManager.s_Single.GetSelectAlarmFilterWayId(filterInfo.MachineCode);
+                    int filterWayId = AlarmShowManager.s_Single.GetSelectAlarmFilterWayId(m_CurrentMachineCode);
                     List<CustomTypeInfo> infoList = null;
                     if (way.Id == filterWayId)
                     {
-                        infoList = AlarmShowManager.s_Single.GetAlarmShowInfoList(filterInfo.MachineCode);
+                        infoList = AlarmShowManager.s_Single.GetAlarmShowInfoList(m_CurrentMachineCode);
                     }
                     foreach (var ft in way.FilterTypeList)
                     {
