@@ -290,9 +290,8 @@ namespace WelneTro.Alarm.AlarmEventsList
             }
             else
             {
-                // Convert.ToInt32 throws on text that is not a valid int, and the click handler
-                // has no catch.
-                MaxHistoryAlarm = Convert.ToInt32(txtReviceAlarmCount.Text);
+                // Text that is not a valid int reads as 0 and is rejected below.
+                MaxHistoryAlarm = ParseCount(txtReviceAlarmCount.Text);
             }
 
             // An empty box reads as 0 and is rejected here. A rejected count returns before
@@ -305,7 +304,7 @@ namespace WelneTro.Alarm.AlarmEventsList
 
             if (txtSaveReviceAlarm.Text != "")
             {
-                MaxReceiveAlarmCount = Convert.ToInt32(txtSaveReviceAlarm.Text);
+                MaxReceiveAlarmCount = ParseCount(txtSaveReviceAlarm.Text);
             }
             else
             {
@@ -315,7 +314,7 @@ namespace WelneTro.Alarm.AlarmEventsList
             if (txtSaveReviceDoneAlarm.Text != "")
             {
 
-                this.MaxReceiveDoneAlarmCount=Convert.ToInt32(txtSaveReviceDoneAlarm.Text);
+                this.MaxReceiveDoneAlarmCount=ParseCount(txtSaveReviceDoneAlarm.Text);
 
             }
             else
@@ -353,7 +352,7 @@ namespace WelneTro.Alarm.AlarmEventsList
 
             if (txtLen.Text != "")
             {
-                MaxReceiveEventCount = Convert.ToInt32(txtLen.Text);
+                MaxReceiveEventCount = ParseCount(txtLen.Text);
             }
             else
             {
@@ -401,6 +400,12 @@ namespace WelneTro.Alarm.AlarmEventsList
             // Reached only after the save and the change event, so a True result means the new
             // config was stored and announced.
             this.DialogResult = VCom.Windows.DialogResult.True;
+        }
+
+        private static int ParseCount(string text)
+        {
+            int value;
+            return int.TryParse(text, out value) ? value : 0;
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
