@@ -98,7 +98,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                         // Cell index 1 is the colour column; the picker is looked up by its
                         // template name "img". A row that has not been generated returns a null
                         // container.
-                        img = DataGridRowHelper.GetDataGridCells(dr)[1].Template.FindName("img", DataGridRowHelper.GetDataGridCells(dr)[1]) as ColorPickerControlView;
+                        img = dr == null ? null : DataGridRowHelper.GetDataGridCells(dr)[1].Template.FindName("img", DataGridRowHelper.GetDataGridCells(dr)[1]) as ColorPickerControlView;
 
                         if (img != null)
                             img.CurrentColor = brush;
