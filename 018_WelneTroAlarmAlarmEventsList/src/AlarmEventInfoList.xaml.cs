@@ -776,10 +776,18 @@ namespace WelneTro.Alarm.AlarmEventsList
                     {
                         if (m_objectGridViewDic.TryGetValue(typeOfGridView, out objectGridView))
                         {
-                            // A released grid is removed from the dictionary only. It stays in
-                            // m_alarmGridViewList or m_eventGridViewList and still gets record
-                            // updates.
+                            // A released grid is removed from the dictionary and from
+                            // m_alarmGridViewList or m_eventGridViewList, so it gets no more
+                            // record updates.
                             m_objectGridViewDic.Remove(typeOfGridView);
+                            if (objectGridView is AlarmGridView)
+                            {
+                                m_alarmGridViewList.Remove(objectGridView as AlarmGridView);
+                            }
+                            if (objectGridView is EventGridView)
+                            {
+                                m_eventGridViewList.Remove(objectGridView as EventGridView);
+                            }
                             objectGridView.ClearResource();
                             if (objectGridView is AlarmEventGridView)
                             {
