@@ -107,7 +107,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                     DataGridRow dgr = xdgAllCardInfo.ItemContainerGenerator.ContainerFromItem(row) as DataGridRow;
                     // Cell index 1 is the colour column; reordering the columns changes which cell
                     // is searched.
-                    img = DataGridRowHelper.GetDataGridCells(dgr)[1].Template.FindName("img", DataGridRowHelper.GetDataGridCells(dgr)[1])as ColorPickerControlView;
+                    img = dgr == null ? null : DataGridRowHelper.GetDataGridCells(dgr)[1].Template.FindName("img", DataGridRowHelper.GetDataGridCells(dgr)[1])as ColorPickerControlView;
                     if (img != null)
                     {
                         // Sets both the picker shown in the row and the bound data, so rows that
@@ -130,8 +130,8 @@ namespace WelneTro.Alarm.AlarmEventsList
             String SoundFileName = "";
             System.Collections.IList SelectedItems;
             fileDialog.Filter = "Wave Files(*.wav)|*.wav";
-            // The callback runs when the dialog window's state changes; an empty FileName is not
-            // rejected.
+            // The callback runs when the dialog window's state changes; an empty FileName is
+            // ignored.
             fileDialog.ShowDialog(new EventHandler<UiWindowStateChangedEventArgs>((object senderX, UiWindowStateChangedEventArgs eX) =>
             {
                 SoundFileName = fileDialog.FileName;
@@ -144,7 +144,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                     foreach (object objData in SelectedItems)
                     {
                         AlarmTypeInfo objDataL = objData as AlarmTypeInfo;
-                        if (SoundFileName != null)
+                        if (!string.IsNullOrEmpty(SoundFileName))
                         {
                             objDataL.SoundFile = SoundFileName;
                         }
@@ -158,7 +158,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                         AlarmTypeInfo objData = buttton.Tag as AlarmTypeInfo;
                         if (objData != null)
                         {
-                            if (SoundFileName != null)
+                            if (!string.IsNullOrEmpty(SoundFileName))
                             {
                                 objData.SoundFile = SoundFileName;
                             }
