@@ -350,9 +350,9 @@ namespace WelneTro.Alarm.AlarmEventsList.ObjectGridViews
         /// <param name="e">参数</param>
         private void btnQuery_Click(object sender, RoutedEventArgs e)
         {
-            // The upper bound comes from DateTime.Now, not ToDateTime, so timeMax > DateTime.Now
-            // is normally false and the range always ends now.
-            DateTime timeMax = DateTime.Now;
+            // The upper bound is the end of the day chosen in ToDateTime, or now for today; a
+            // later day or one before the start time is refused.
+            DateTime timeMax = ToDateTime.Date == DateTime.Now.Date ? DateTime.Now : ToDateTime.Date.AddDays(1);
             if (FromDateTime >= DateTime.Now || timeMax > DateTime.Now || FromDateTime >= timeMax)
             {
                 UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("AlarmEventListCommon.QueryTimeError"), null);
