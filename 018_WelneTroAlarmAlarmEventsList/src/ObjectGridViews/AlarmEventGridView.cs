@@ -58,6 +58,7 @@ namespace WelneTro.Alarm.AlarmEventsList.ObjectGridViews
         {
             if (null != this.DataGridView)
             {
+                this.DataGridView.PreviewMouseDoubleClick -= DataGridView_PreviewMouseDoubleClick;
                 this.DataGridView.PreviewMouseDoubleClick += DataGridView_PreviewMouseDoubleClick;
             }
         }
@@ -825,6 +826,12 @@ namespace WelneTro.Alarm.AlarmEventsList.ObjectGridViews
                         if (null != AlarmRecordCombiner)
                         {
                             alarmRecordGroupCombiner.InitFrom(AlarmRecordCombiner);
+                        }
+                        else if (null != AlarmRecordGroupCombiner)
+                        {
+                            AlarmRecordCombiner transferCombiner = new AlarmRecordCombiner();
+                            transferCombiner.InitFrom(AlarmRecordGroupCombiner);
+                            alarmRecordGroupCombiner.InitFrom(transferCombiner);
                         }
                     }
                     else
