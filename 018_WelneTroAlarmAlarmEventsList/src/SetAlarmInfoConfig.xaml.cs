@@ -52,9 +52,9 @@ namespace WelneTro.Alarm.AlarmEventsList
             }
             else
             {
-                // Non-numeric text throws FormatException here; an empty box becomes 0 and fails
+                // Non-numeric or out-of-range text becomes 0, as does an empty box, and fails
                 // the check below.
-                MaxHistoryAlarm = Convert.ToInt32(txtReviceAlarmCount.Text);
+                int.TryParse(txtReviceAlarmCount.Text, out MaxHistoryAlarm);
             }
             // Both counts must be positive even when receiving is off, since the config keeps them
             // either way.
@@ -65,7 +65,7 @@ namespace WelneTro.Alarm.AlarmEventsList
             }
             if (txtSaveReviceAlarm.Text != "")
             {
-                MaxReceiveAlarmCount = Convert.ToInt32(txtSaveReviceAlarm.Text);
+                int.TryParse(txtSaveReviceAlarm.Text, out MaxReceiveAlarmCount);
             }
             else
             {
