@@ -28,14 +28,15 @@ namespace WelneTro.Alarm.AlarmEventsList
             set
             {
                 // Null is ignored, so once an alarm is set the wrapper never goes back to null.
-                // Assigning the same reference raises no notice. Only "Alarm" is raised, so
-                // bindings to forwarded properties such as ID or Desc get no notice of the swap.
+                // Assigning the same reference raises no notice. "Alarm" is raised, then an empty
+                // name so bindings to forwarded properties such as ID or Desc refresh as well.
                 if (value != null && value != m_alarm)
 
                 {
                     m_alarm = value;
 
                     OnPropertyChanged("Alarm");
+                    OnPropertyChanged(string.Empty);
                 }
             }
         }
