@@ -1143,6 +1143,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
             {
                 foreach (long key in dicAlarmConfirm.Keys)
                 {
+                    communicator = null;
                     foreach (UiServerTcpCommunication item in lstCommunications)
                     {
                         // Same decoding as above: key >> 32 gives back the top-level server id
@@ -1156,6 +1157,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
 
                     // Alarms that need no verification are sent directly with the communicator's
                     // stored credentials and an empty description.
+                    if (communicator != null)
                     SendConfirmOrEndAlarmMsg(communicator,
                                              dicAlarmConfirm[key].Values.ToList<AlarmRecord>(),
                                              communicator.UserName,
