@@ -197,14 +197,14 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
                     if (unDoneAlarmRecordDic.TryGetValue(alarmRecord.ID, out record))
                     {
                         // When the incoming object is the very instance stored as pending, nothing
-                        // is copied or removed here, and the else branch below still adds it to
-                        // the finished side.
+                        // is copied here, but it is still taken off the pending side before the
+                        // else branch below adds it to the finished side.
                         if (record != alarmRecord)
                         {
                             record.Alarm = alarmRecord.Alarm;
-                            unDoneAlarmRecordDic.Remove(alarmRecord.ID);
-                            m_unDoneAlarmRecordList.Remove(record);
                         }
+                        unDoneAlarmRecordDic.Remove(alarmRecord.ID);
+                        m_unDoneAlarmRecordList.Remove(record);
                     }
                     //和缓存库中的数据进行比较，相同则不进行缓存
                     if (!m_doneAlarmRecordDic.TryGetValue(alarmRecord.TopLevelServerID, out processServerDic))
@@ -456,10 +456,14 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
                 else
                 {
                     // Walks head to tail in list order. With remainingCount 7 and count 12,
-                    // indexes 7 to 11 are returned.
-                    for (int index = remainingCount; index < count; index++)
+                    // indexes 7 to 11 are returned. A negative remainingCount here collects
+                    // nothing.
+                    if (remainingCount >= 0)
                     {
-                        removinglist.Add(sourceList[index]);
+                        for (int index = remainingCount; index < count; index++)
+                        {
+                            removinglist.Add(sourceList[index]);
+                        }
                     }
                 }
             }
