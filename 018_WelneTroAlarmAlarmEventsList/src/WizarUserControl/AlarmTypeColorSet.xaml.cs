@@ -156,11 +156,11 @@ namespace WelneTro.Alarm.AlarmEventsList
                 if (it != null)
                 {
                     // Rows scrolled out of view may have no container because of virtualization;
-                    // dgr can then be null, and the cell lookup depends on it.
+                    // dgr can then be null, and the cell lookup is skipped for such rows.
                     DataGridRow dgr = xdgAllCardInfo.ItemContainerGenerator.ContainerFromItem(it) as DataGridRow;
                     // Cell index 1 is the Color column, and "img" is the picker's name inside that
                     // cell's ControlTemplate.
-                    imgControl = DataGridRowHelper.GetDataGridCells(dgr)[1].Template.FindName("img", DataGridRowHelper.GetDataGridCells(dgr)[1]) as ColorPickerControlView;
+                    imgControl = dgr == null ? null : (DataGridRowHelper.GetDataGridCells(dgr)[1].Template.FindName("img", DataGridRowHelper.GetDataGridCells(dgr)[1]) as ColorPickerControlView);
                     if (imgControl != null)
                     {
                         imgControl.CurrentColor = color;
