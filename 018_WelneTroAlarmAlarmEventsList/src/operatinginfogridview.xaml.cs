@@ -111,13 +111,14 @@ namespace WelneTro.Alarm.AlarmEventsList
                 foreach (UiServerTcpCommunication communication in communicationList)
                 {
                     InitClientCommunication(communication);
+                    communication.Opened -= new EventHandler<WelneTro.UiMessage.CommunicationEventArgs>(Communication_Opened);
+                    communication.Opened += new EventHandler<WelneTro.UiMessage.CommunicationEventArgs>(Communication_Opened);
                 }
             }
 
             //注册服务器通信创建与删除事件
             ServerManager.GlobalServerManager.CommunicationCreated += new EventHandler<WelneTro.UiMessage.CommunicationEventArgs>(GlobalServerManager_CommunicationCreated);
-            // These subscriptions on the global manager are not removed in ClearResource, which
-            // only detaches per-communication events.
+            // These subscriptions on the global manager are removed in ClearResource.
             ServerManager.GlobalServerManager.CommunicationRemoved += new EventHandler<WelneTro.UiMessage.CommunicationEventArgs>(GlobalServerManager_CommunicationRemoved);
         }
 
@@ -604,6 +605,9 @@ namespace WelneTro.Alarm.AlarmEventsList
                 UnregisterCommunicationEvent(communication);
                 communication.Opened -= new EventHandler<WelneTro.UiMessage.CommunicationEventArgs>(Communication_Opened);
             }
+
+            ServerManager.GlobalServerManager.CommunicationCreated -= new EventHandler<WelneTro.UiMessage.CommunicationEventArgs>(GlobalServerManager_CommunicationCreated);
+            ServerManager.GlobalServerManager.CommunicationRemoved -= new EventHandler<WelneTro.UiMessage.CommunicationEventArgs>(GlobalServerManager_CommunicationRemoved);
 
             ClearInfomationCue();//清除已产生的提示信息
             // Entries are cleared before the base class releases its own resources.
