@@ -30,7 +30,20 @@ namespace WelneTro.Alarm.AlarmEventsList
         /// <summary>
         /// 是否是一般事件
         /// </summary>
-        public bool IsNormalEvent { get; set; }
+        public bool IsNormalEvent
+        {
+            get { return m_IsNormalEvent; }
+            set
+            {
+                m_IsNormalEvent = value;
+                this.MaxReceiveEventCount = value
+                    ? AlarmEventConfig.SingleInstance.EventCnfg.MaxEventCount
+                    : AlarmEventConfig.SingleInstance.CarEventCnfg.MaxEventCount;
+                this.IsReceiveEvent = value
+                    ? AlarmEventConfig.SingleInstance.EventCnfg.IsReceiveEvent
+                    : AlarmEventConfig.SingleInstance.CarEventCnfg.IsReceiveEvent;
+            }
+        }
 
         #endregion Properties
 
@@ -40,8 +53,8 @@ namespace WelneTro.Alarm.AlarmEventsList
         {
             InitializeComponent();
 
-            // IsNormalEvent is read here, during construction, so the settings loaded below come
-            // from whichever branch matches its value at this point.
+            // IsNormalEvent is still false here, so the vehicle settings load first; setting it
+            // afterwards loads the settings of that kind again.
             if (IsNormalEvent)
             {
                 this.MaxReceiveEventCount = 
@@ -95,11 +108,12 @@ namespace WelneTro.Alarm.AlarmEventsList
 
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
-            // An empty box falls back to 3000. Non-empty text goes through Convert.ToInt32, which
-            // throws for non-numeric input.
+            // An empty box falls back to 3000. Non-empty text that is not a valid number counts
+            // as 0 and is rejected below.
             if (this.txtLen.Text!="")
             {
-                this.MaxReceiveEventCount =Convert.ToInt32(this.txtLen.Text);
+                int count;
+                this.MaxReceiveEventCount = int.TryParse(this.txtLen.Text, out count) ? count : 0;
             }
             else
             {
