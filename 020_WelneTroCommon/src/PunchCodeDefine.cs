@@ -47,7 +47,7 @@ namespace WelneTro.Common
         /// <summary>
         /// 解除阻塞
         /// </summary>
-        CancelForceClose = 0x80000010,  //解除阻塞
+        CancelForceClose = 0x8000000A,  //解除阻塞
         /// <summary>
         /// 开门速度超时
         /// </summary>
