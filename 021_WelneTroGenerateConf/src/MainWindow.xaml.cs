@@ -499,10 +499,10 @@ namespace WelneTro.GenerateConf
                         if (cell is not null)
                         {
                             var clock = GetVisualChild<TextBlock>(cell);
-                            if (clock is not null)
+                            if (clock is not null && e.EditAction == DataGridEditAction.Commit)
                             {
-                                // Only the displayed TextBlock of each selected row is set here.
-                                clock.Text = newText;
+                                // A committed value is written to each selected point through the column's binding.
+                                e.Column.OnPastingCellClipboardContent(row, newText);
                             }
                         }
                     }
@@ -700,6 +700,8 @@ namespace WelneTro.GenerateConf
                                 conf.XMLFile = tempName + ".xml";
                                 conf.XLSFile = tempName + ".xls";
 
+                                CacheItem();
+                                selectedConf = null;
                                 //暂缓添加，缓存到 ConfName、Mode 属性
                                 ConfName = tempName;
                                 Mode = Convert.ToInt32(tempMode);
@@ -745,11 +747,16 @@ namespace WelneTro.GenerateConf
                                     string tempName = con.ConfName;
                                     int tempMode = Convert.ToInt32(win.Mode);
 
-                                    // The copy takes the source name plus "-副本" and the mode
+                                    // The copy takes the source name plus "-副本", repeated until
+                                    // the name is unused, and the mode
                                     // entered in the dialog. Its points are cloned field by field,
                                     // so editing the copy leaves the source's Point objects
                                     // untouched.
                                     string newName = tempName + "-副本";
+                                    while (DeviceConfs.Any(q => q.ConfName == newName))
+                                    {
+                                        newName += "-副本";
+                                    }
                                     int newMode = tempMode;
 
                                     Conf conf = new Conf();
@@ -764,7 +771,9 @@ namespace WelneTro.GenerateConf
                                     conf.WriteProtectionCommand = con.WriteProtectionCommand;
                                     conf.WriteProtectionData = con.WriteProtectionData;
                                     conf.CanRestart = con.CanRestart;
+                                    conf.RestartAddress = con.RestartAddress;
                                     conf.CanRestore = con.CanRestore;
+                                    conf.RestoreAddress = con.RestoreAddress;
 
                                     VersionPoint = conf.VersionPoint;
                                     SubAddressOffset = conf.SubAddressOffset;
@@ -1114,23 +1123,23 @@ namespace WelneTro.GenerateConf
                 //遍历后续需要往后移
                 bool flag = false;
                 int curIndex = ret_index;
-                // Walks DevicePoints in stored order, not the sorted view order. The shift stops
-                // at the first point after the match whose index is not the next in sequence, so
-                // it covers only a block that is also contiguous in storage.
-                for (int i = 0; i < DevicePoints.Count; i++)
+                // Walks the points in index order. The shift stops
+                // at the first point after the match whose index is not the next in sequence.
+                var ordered = DevicePoints.OrderBy(p => p.Index).ToList();
+                for (int i = 0; i < ordered.Count; i++)
                 {
-                    if (!flag && DevicePoints[i].Index == ret_index)
+                    if (!flag && ordered[i].Index == ret_index)
                     {
                         flag = true;
                     }
 
                     if (flag)
                     {
-                        if (DevicePoints[i].Index != curIndex)
+                        if (ordered[i].Index != curIndex)
                         {
                             break;
                         }
-                        DevicePoints[i].Index += 1;
+                        ordered[i].Index += 1;
                         curIndex++;
                     }
                 }
