@@ -154,11 +154,13 @@ namespace WelneTro.GenerateDatabase
                             {
                                 isQuaction = sqlData.FileName.Contains(item);
                             }
-                            // Transactional table files are neither removed from the list nor
-                            // reported, so the second pass runs them again.
+                            // Transactional table files run as one transaction, then are removed
+                            // from the list and reported like the others.
                             if (isQuaction)
                             {
                                 ExecuteTranscation(sqlConn, sqlData.CommandTextList);
+                                sqlDataList.Remove(sqlData);
+                                action(sqlData.FileName);
                             }
                             else
                             {
