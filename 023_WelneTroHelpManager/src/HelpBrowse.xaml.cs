@@ -63,6 +63,7 @@ namespace WelneTro.HelpManager
                     {
                         if (Obj is HelpItem)
                         {
+                            m_HelpItemList.Add((HelpItem)Obj);
                             iCount++;
                         }
                     }
@@ -372,9 +373,9 @@ namespace WelneTro.HelpManager
         }
         protected override Size ArrangeOverride(Size arrangeBounds)
         {
-            // Each arrange cancels a pending relayout so repeated resizing does not rebuild on
-            // every step.
-            if (m_Timer != null)
+            // Each arrange at a new size cancels a pending relayout so repeated resizing does not
+            // rebuild on every step.
+            if (m_Timer != null && m_size != new Size(mStackPanel.ActualWidth, mStackPanel.ActualHeight))
             {
                 m_Timer.Stop();
             }
