@@ -858,7 +858,10 @@ namespace WelneTro.MapCtrl
 			if (m_BackImage != null)
 			{
 				m_Bounds = new Rect(0, 0, m_BackImage.ActualWidth, m_BackImage.ActualHeight);
-				m_MapCtrl.mZoomPanControl.AnimatedZoomTo(m_Bounds);
+				if (m_MapCtrl != null && m_MapCtrl.mZoomPanControl != null)
+				{
+					m_MapCtrl.mZoomPanControl.AnimatedZoomTo(m_Bounds);
+				}
 			}
 		}
 
@@ -2328,8 +2331,8 @@ namespace WelneTro.MapCtrl
 					// A newly drawn item gets the placeholder key "-1;-1;-1;-1" before DrawOver is
 					// raised.
 					item.Key = "-1;-1;-1;-1";
+					item.ReDraw();
 				}
-				item.ReDraw();
 				DrawOver(mouseAction);
 			}
 		}
@@ -2408,7 +2411,10 @@ namespace WelneTro.MapCtrl
 			}
 			else if (item is MapItemPie)
 			{
-				this.RemoveItem(((MapItemPie)item).ContentItem);
+				if (((MapItemPie)item).ContentItem != null)
+				{
+					this.RemoveItem(((MapItemPie)item).ContentItem);
+				}
 			}
 			else if (item is MapItemArea)
 			{
@@ -2639,7 +2645,7 @@ namespace WelneTro.MapCtrl
 			changeItem.IsChange = true;
 			changeItem.IndexID = 0;
 			// An old key whose list is now empty, or that had no list, is dropped from the lookup.
-			if (itemlist == null || itemlist.Count == 0)
+			if (oldKey != null && (itemlist == null || itemlist.Count == 0))
 			{
 				DicUiClassMapItem.Remove(oldKey);
 			}
