@@ -31,7 +31,7 @@ namespace WelneTro.MapCtrl
         public event Action<bool> ExtChanage;
         
         /// <summary>
-        /// Holds the Scale.Length of the previous pinch delta. Null means no pinch is in progress,
+        /// Holds the cumulative Scale.Length seen at the previous pinch delta. Null means no pinch is in progress,
         /// so the next delta only records a baseline.
         /// </summary>
         private double? tmeplength =null; //缩放 用来记录上次触发的值
@@ -88,7 +88,7 @@ namespace WelneTro.MapCtrl
                     // stored.
                     if (!tmeplength.HasValue)
                     {
-                      tmeplength = delta.Scale.Length;
+                      tmeplength = e.CumulativeManipulation.Scale.Length;
                      return; //此处reurn是为等待下次触发，为获得两次触发间的差值
                     }
 
@@ -100,7 +100,7 @@ namespace WelneTro.MapCtrl
                       // The change in scale length is added straight to ContentScale. For example,
                       // a length going from 1.414 to 1.484 gives a diff of 0.07, so a scale of 1.0
                       // becomes 1.07.
-                      double diff = delta.Scale.Length - tmeplength.Value;
+                      double diff = e.CumulativeManipulation.Scale.Length - tmeplength.Value;
 
                     double value = mZoomPanControl.ContentScale;
                
@@ -123,7 +123,7 @@ namespace WelneTro.MapCtrl
 
                        // The next delta is compared with this one, not with the start of the
                        // pinch.
-                       tmeplength = delta.Scale.Length;
+                       tmeplength = e.CumulativeManipulation.Scale.Length;
                      }
                
                     catch
