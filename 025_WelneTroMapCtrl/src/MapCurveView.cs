@@ -624,7 +624,7 @@ using SyvoRo.Windows.Controls;
         public Dictionary<string, CurvePointInfo> m_dicStartPoint = new Dictionary<string, CurvePointInfo>();
         /// <summary>
         /// Draws a horizontal line from the given point to the area's right edge. Keys other than
-        /// the main one must exist in m_ValuesAndColor, or the indexer throws.
+        /// the main one are drawn only when they exist in m_ValuesAndColor.
         /// </summary>
         private void drawStartLocus(string key, DrawingContext drawingContext, Point point)
         {
@@ -634,7 +634,7 @@ using SyvoRo.Windows.Controls;
                 drawingContext.DrawLine(new System.Windows.Media.Pen(new System.Windows.Media.SolidColorBrush(this.m_LineColor), this.m_LineThickness), point,
                     new Point(this.m_CurrentParseGifFrame.m_dShowLeft + rect.Left + rect.Width, point.Y));
             }
-            else
+            else if (this.m_ValuesAndColor.ContainsKey(key))
             {
                 drawingContext.DrawLine(new System.Windows.Media.Pen(new System.Windows.Media.SolidColorBrush(this.m_ValuesAndColor[key]), this.m_LineThickness), point,
                     new Point(this.m_CurrentParseGifFrame.m_dShowLeft + rect.Left + rect.Width, point.Y));
@@ -653,7 +653,7 @@ using SyvoRo.Windows.Controls;
                 drawingContext.DrawLine(new System.Windows.Media.Pen(new System.Windows.Media.SolidColorBrush(this.m_LineColor), this.m_LineThickness), point,
                     new Point(this.m_CurrentParseGifFrame.m_dShowLeft + rect.X, point.Y));
             }
-            else
+            else if (this.m_ValuesAndColor.ContainsKey(key))
             {
                 drawingContext.DrawLine(new System.Windows.Media.Pen(new System.Windows.Media.SolidColorBrush(this.m_ValuesAndColor[key]), this.m_LineThickness), point,
                     new Point(this.m_CurrentParseGifFrame.m_dShowLeft + rect.X, point.Y));
