@@ -137,8 +137,8 @@ namespace WelneTro.MapCtrl
         {
             m_BackMapImage = this;
             m_CurrentParseGifFrame = new FrameInfo();
-            m_Canvas.Width = m_CurrentParseGifFrame.m_dOriginalHeight = this.m_CurrentParseGifFrame.m_dShowHeight = height; 
-            m_Canvas.Height = m_CurrentParseGifFrame.m_dOriginalWidth = this.m_CurrentParseGifFrame.m_dShowWidth = width; 
+            m_Canvas.Height = m_CurrentParseGifFrame.m_dOriginalHeight = this.m_CurrentParseGifFrame.m_dShowHeight = height; 
+            m_Canvas.Width = m_CurrentParseGifFrame.m_dOriginalWidth = this.m_CurrentParseGifFrame.m_dShowWidth = width; 
             m_Canvas.Children.Add(this);
             ReDraw();
         }
@@ -164,7 +164,7 @@ namespace WelneTro.MapCtrl
         /// </summary>
         public void CreateToolBack(double height, double width, bool isDigitalType)
         {
-            CreateToolBack(height, width);
+            CreateToolBack(width, height);
             if (isDigitalType)
             {
 
