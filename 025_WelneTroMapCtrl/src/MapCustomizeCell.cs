@@ -237,7 +237,7 @@ namespace WelneTro.MapCtrl
                     customizeBaseCell = (MapCustomizeBaseCell)item;
                 }
 
-                dataLength = graphicItem.DateLength;
+                dataLength += graphicItem.DateLength;
             }
 
             Dictionary<string, byte[]> customirzation = new Dictionary<string, byte[]>();
@@ -605,9 +605,10 @@ namespace WelneTro.MapCtrl
             set
             {
                 base.DataContent = value;
-                // The bound member is read by reflection using `m_BindingPropertyName`. The
-                // value's type must have a public property with that name.
-                m_PropertyValue = value.GetType().GetProperty( m_BindingPropertyName ).GetValue( value, null );
+                // The bound member is read by reflection using `m_BindingPropertyName` when a
+                // name is set. The value's type must have a public property with that name.
+                if( m_BindingPropertyName != null )
+                    m_PropertyValue = value.GetType().GetProperty( m_BindingPropertyName ).GetValue( value, null );
                 ReDraw();
             }
         }
@@ -951,7 +952,8 @@ namespace WelneTro.MapCtrl
                 {
                     fs.Close();
                     mapItem.m_GifSourse = bytes;
-                    return mapItem.LoadGif( bytes );
+                    if( !mapItem.LoadGif( bytes ) )
+                        return false;
                 }
                 else
                 {
@@ -1607,7 +1609,7 @@ namespace WelneTro.MapCtrl
                 // fields still load.
                 var isJF = System.BitConverter.ToInt32( bytes, indexTemp );
                 indexTemp += 4;
-                if( isJF <= 12 )
+                if( isJF <= 12 && IsRangeInside( bytes, indexTemp, 4 * 8 ) )
                 {
                     //上下偏移
                     var parentOffsetX = System.BitConverter.ToDouble( bytes, indexTemp );
