@@ -93,7 +93,10 @@ namespace WelneTro.MapCtrl
                 formatterText.SetFontStyle(FontStyles.Normal);
             }
             formatterText.SetForegroundBrush(this.FontColor);
-            formatterText.SetFontFamily(m_FontFamily);
+            if (m_FontFamily != null)
+            {
+                formatterText.SetFontFamily(m_FontFamily);
+            }
             // The image is drawn before the scale is pushed, so only the text is stretched.
             DrawImage(drawingContext);
             // Scale factors that stretch the text to the stored box; e.g. a box 100 wide and text
