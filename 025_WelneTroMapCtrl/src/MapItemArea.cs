@@ -1014,7 +1014,7 @@ namespace WelneTro.MapCtrl
                     }
                 }
             }
-            if (m_Canvas.MoveItem != null
+            if (m_Canvas.MoveItem != null && m_Canvas.MoveItem is MapItemArea
                 && ((MapItemArea)m_Canvas.MoveItem).OnMouseButtonMove != null)
             {
                 ((MapItemArea)m_Canvas.MoveItem).OnMouseButtonMove(m_Canvas.MoveItem, e);
@@ -1052,7 +1052,7 @@ namespace WelneTro.MapCtrl
             m_Canvas.DragAreaPoint = null;
             m_Canvas.ChangePointInfo = null;
             m_Canvas.ChangeArea = null;
-            if (m_Canvas.MoveItem != null
+            if (m_Canvas.MoveItem != null && m_Canvas.MoveItem is MapItemArea
                 && ((MapItemArea)m_Canvas.MoveItem).OnMouseButtonUp != null)
             {
                 ((MapItemArea)m_Canvas.MoveItem).OnMouseButtonUp(m_Canvas.MoveItem, e);
