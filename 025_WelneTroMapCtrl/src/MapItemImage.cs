@@ -205,13 +205,18 @@ namespace WelneTro.MapCtrl
             // This needs at least 3 bytes of data, or GetString throws.
             String strHeaderString = System.Text.Encoding.ASCII.GetString(fileData, 0, 3);
             // Unlike BytesToImage, this method clears the old frames first and then resizes the
-            // new image back to the item's current size with proportions kept.
+            // new image back to the item's current size with proportions kept; an item that had
+            // no size yet keeps the new image's size.
+            double oldWidth = m_dMaxGifWidth;
+            double oldHeight = m_dMaxGifHeight;
             m_FrameList.Clear();
             if (strHeaderString == "GIF")
             {
                 // Gif 
                 m_GifSourse = (byte[])fileData.Clone();
                 bRet = this.LoadGif(fileData);
+                oldWidth = this.ActualWidth;
+                oldHeight = this.ActualHeight;
             }
             else
             {
@@ -225,8 +230,8 @@ namespace WelneTro.MapCtrl
                 bRet = true;
 
             }
-            double widthScale = this.ActualWidth - m_dMaxGifWidth;
-            double tightScale = this.ActualHeight - m_dMaxGifHeight;
+            double widthScale = oldWidth > 0 ? oldWidth - m_dMaxGifWidth : 0;
+            double tightScale = oldHeight > 0 ? oldHeight - m_dMaxGifHeight : 0;
             this.SetSize(widthScale, tightScale, true, false);
             return bRet;
         }
@@ -1176,6 +1181,7 @@ namespace WelneTro.MapCtrl
             if (scanWidth > m_Canvas.ActualWidth || scanHeight > m_Canvas.ActualHeight)
                 return;
 
+            SetSize(new Size(scanWidth, scanHeight));
             m_Size.Width = scanWidth;
             m_Size.Height = scanHeight;
             double xScale = 0.0;
