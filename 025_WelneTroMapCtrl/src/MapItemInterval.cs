@@ -255,17 +255,17 @@ namespace WelneTro.MapCtrl
             byte[] bcontent = BitConverter.GetBytes((int)m_Canvas.CanvasMapItemManage.GetShowModel(GetType()) | 0x8000000);
             bodyStream.Write(bcontent, 0, bcontent.Length);
 
-            // Each interval takes two entries, so half the count is the number of intervals
-            // written.
-            bcontent = BitConverter.GetBytes((m_DicSortImage.Count / 2));
+            // Each interval takes up to two entries, so the count is the number of records
+            // written, one per interval.
+            bcontent = BitConverter.GetBytes(m_DicSortImage.Count(e => IsSavedEntry(e)));
             bodyStream.Write(bcontent, 0, bcontent.Length);
 
             int ik = 0;
             foreach (KeyValuePair<double, ValueCorresponding> kvp in m_DicSortImage)
             {
-                // Only every second entry in sorted order is written, one record per interval.
+                // Only one entry per interval is written, one record per interval.
                 // LoadData rebuilds the mirrored entry.
-                if (ik % 2 == 0)
+                if (IsSavedEntry(kvp))
                 {
                     // The record layout is key (8) + other end (8) + image length (4) + image
                     // bytes. This 20-byte fixed part is what LoadData checks against.
@@ -286,7 +286,10 @@ namespace WelneTro.MapCtrl
                         BitmapImage bmg = (BitmapImage)kvp.Value.MapImage.m_CurrentParseGifFrame.m_Source;
 
                         if (bmg == null)
+                        {
                             bw = new StreamReader(Stream.Null);
+                            bcontent = new byte[0];
+                        }
                         else
                         {
                             if (bmg.UriSource != null)
@@ -322,6 +325,14 @@ namespace WelneTro.MapCtrl
                 stream.Write(bodyStream.ToArray(), 0, (Int32)bodyStream.Length);
             }
 
+        }
+
+        private bool IsSavedEntry(KeyValuePair<double, ValueCorresponding> kvp)
+        {
+            ValueCorresponding mirror;
+            return kvp.Key <= kvp.Value.Value
+                || !m_DicSortImage.TryGetValue(kvp.Value.Value, out mirror)
+                || mirror.Value != kvp.Key;
         }
 
         public override bool LoadData(byte[] bytes, bool isVersion = false)
