@@ -51,8 +51,8 @@ namespace WelneTro.MapCtrl
                 pt7.Y = pt7.Y + curveview.GetShowRect().Y;
             }
             //判断这个鼠标按下的点，是否在图元的上面
-            double differece_x = canvaspoint.X - (pt7.X + curveview.GetShowRect().Width);
-            double difference_y = canvaspoint.Y - (pt7.Y + curveview.GetShowRect().Height);
+            double differece_x = canvaspoint.X - (pt7.X + (curveview != null ? curveview.GetShowRect().Width : 0));
+            double difference_y = canvaspoint.Y - (pt7.Y + (curveview != null ? curveview.GetShowRect().Height : 0));
             // If the click lies past either far edge, the result is (0,0). Otherwise both values
             // are zero or negative.
             if (differece_x > 0 || difference_y > 0)
