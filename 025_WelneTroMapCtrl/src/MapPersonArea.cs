@@ -34,6 +34,7 @@ namespace WelneTro.MapCtrl
         private MapPersonItem m_defaultPersonItem;
         private MapMainPersonArea m_MainParent;
         private byte[] m_OriginalData;
+        private List<MapPersonItem> m_drawnItems = new List<MapPersonItem>();
         public MapMainPersonArea MainParent
         {
             get { return m_MainParent; }
@@ -121,6 +122,8 @@ namespace WelneTro.MapCtrl
             
             // 清除所有的单个区域
             ClearAreaAll(m_listMapPersonItem);
+            ClearAreaAll(m_drawnItems);
+            m_drawnItems.Clear();
             if (e.Action == NotifyCollectionChangedAction.Remove)
             {
                 // Removed entries are no longer in the list, so their visuals and text cells must
@@ -143,6 +146,7 @@ namespace WelneTro.MapCtrl
         public MapPersonArea(MapCanvas canvas)
             : base(canvas)
         {
+            m_listMapPersonItem.CollectionChanged += new NotifyCollectionChangedEventHandler(m_listMapPersonItem_CollectionChanged);
             m_ReferWidth = canvas.ActualWidth;
             m_ReferHeight = canvas.ActualHeight;
         }
@@ -208,6 +212,7 @@ namespace WelneTro.MapCtrl
             personitem.ShowItem(personitem.ObjectData);
             
             m_Canvas.Children.Add(personitem);
+            m_drawnItems.Add(personitem);
             foreach (KeyValuePair<string, MapCustomizeText> itemtext in personitem.DicPropTextCell)
             {
                 m_Canvas.Children.Add(itemtext.Value);
