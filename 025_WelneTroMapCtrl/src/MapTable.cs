@@ -177,7 +177,7 @@ namespace WelneTro.MapCtrl
         {
             m_dicCell.Remove(rowandcolumn);
             cell.RowIndex = rowandcolumn.Item1;
-            cell.RowIndex = rowandcolumn.Item2;
+            cell.ColumnIndex = rowandcolumn.Item2;
             m_dicCell.Add(rowandcolumn, cell);
             ReDraw();
         }
