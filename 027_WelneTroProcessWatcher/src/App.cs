@@ -76,7 +76,9 @@ namespace WelneTro.ProcessWatcher
                 {
                     try
                     {
-                        Semaphore semaphore = new Semaphore(1, 1, Guid.NewGuid().ToString("N"), out bool created);
+                        // The host's shared memory already bears the name s, and named kernel
+                        // objects share one namespace, so the semaphore takes a name of its own.
+                        Semaphore semaphore = new Semaphore(1, 1, "PWatcher_" + s, out bool created);
                         if (created)
                         {
                             // Startup is hooked in the constructor, so the properties must all be
@@ -88,6 +90,7 @@ namespace WelneTro.ProcessWatcher
                             app.Arguments = arguments;
                             app.ProcessData = p;
                             app.Run();
+                            GC.KeepAlive(semaphore);
                         }
                         else
                         {
