@@ -65,10 +65,12 @@ namespace WelneTro.ProcessWatcher.Communication
                 if (m_clientRead != null)
                 {
                     m_clientRead.Dispose();
+                    m_clientRead = null;
                 }
                 if (m_clientMap != null)
                 {
                     m_clientMap.Dispose();
+                    m_clientMap = null;
                 }
             }
             catch (Exception ex)
