@@ -45,8 +45,8 @@ namespace WelneTro.ProcessWatcher.Communication
                 try
                 {
                     // CreateOrOpen lets either process start first.
-                    m_serverMap = MemoryMappedFile.CreateOrOpen(m_filename, 19, MemoryMappedFileAccess.ReadWrite);
-                    m_servreWrite = m_serverMap.CreateViewAccessor(0, 19);
+                    m_serverMap = MemoryMappedFile.CreateOrOpen(m_filename, m_datalenth, MemoryMappedFileAccess.ReadWrite);
+                    m_servreWrite = m_serverMap.CreateViewAccessor(0, m_datalenth);
                     return;
                 }
                 catch (Exception ex)
