@@ -170,6 +170,11 @@ namespace WelneTro.ProcessWatcher.Communication
                     catch (Exception msg)
                     {
                         TestHelper.OutputMsg(msg.ToString(), true);
+                        if (m_NamedPipeServerStream != null)
+                        {
+                            m_NamedPipeServerStream.Close();
+                            m_NamedPipeServerStream = null;
+                        }
                         Thread.Sleep(1000);
                     }
                 }
