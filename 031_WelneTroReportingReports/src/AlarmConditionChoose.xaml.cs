@@ -148,7 +148,9 @@ namespace WelneTro.Reporting.Reports
             XmlElement documentElement = doc.DocumentElement;
             StackPanel sp = new StackPanel();
             sp.Margin = new System.Windows.Thickness(5,10,5,2);
-            expander.Content = sp;
+            StackPanel rows = new StackPanel();
+            expander.Content = rows;
+            rows.Children.Add(sp);
             sp.Orientation = Orientation.Horizontal;
             CheckBox cb;
             string id = ReadAlarmInfoCustomInfo();
@@ -168,7 +170,7 @@ namespace WelneTro.Reporting.Reports
                 // box starts unchecked.
                 if (CustomCheckID != null)
                 {
-                    if (CustomCheckID.Contains(xmlNode.Attributes["value"].Value))
+                    if (ContainsAlarmValue(CustomCheckID, xmlNode.Attributes["value"].Value))
                     {
                         cb.IsChecked = true;
                     }
@@ -184,6 +186,9 @@ namespace WelneTro.Reporting.Reports
                 if (xmlNode["Tag"].InnerText == "BR")
                 {
                     sp = new StackPanel();
+                    sp.Margin = new System.Windows.Thickness(5,10,5,2);
+                    sp.Orientation = Orientation.Horizontal;
+                    rows.Children.Add(sp);
                }
             }
         }
@@ -198,7 +203,7 @@ namespace WelneTro.Reporting.Reports
             string cbvalue = cb.Tag.ToString();
             if (cb.IsChecked == true)
             {
-                if (!CustomCheckID.Contains(cbvalue))
+                if (!ContainsAlarmValue(CustomCheckID, cbvalue))
                 {
                     // CustomCheckID is a comma-separated list with a trailing comma, e.g. "1,3,".
                     // A value is appended only when it is not already present.
@@ -209,15 +214,21 @@ namespace WelneTro.Reporting.Reports
             {
                 if (cb.IsChecked == false)
                 {
-                    if (CustomCheckID.Contains(cbvalue))
+                    if (ContainsAlarmValue(CustomCheckID, cbvalue))
                     {
 
                         // Removes the value together with its trailing comma, so "1,3," becomes
                         // "1," when 3 is unchecked.
-                        CustomCheckID = CustomCheckID.Replace(cbvalue + ",", "");
+                        CustomCheckID = string.Join("", CustomCheckID.Split(',')
+                            .Where(s => s != "" && s != cbvalue).Select(s => s + ",").ToArray());
                     }
                 }
             }
+        }
+
+        private static bool ContainsAlarmValue(string list, string value)
+        {
+            return list.Split(',').Contains(value);
         }
 
         private void LoadCustomXmlInfo(string xmlName)
