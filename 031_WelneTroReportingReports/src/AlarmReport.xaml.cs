@@ -57,8 +57,8 @@ namespace WelneTro.Reporting.Reports
 
         private void rptAlamrReport_MouseDoubleClick(object sender, EventArgs e)
         {
-            // The flag blocks a second double-click from starting another lookup, and the catch
-            // block below clears it again.
+            // The flag blocks a second double-click from starting another lookup, and it is
+            // cleared again when the handler ends.
             if (m_bDbMouse)
             {
                 return;
@@ -70,6 +70,7 @@ namespace WelneTro.Reporting.Reports
             DataRow[] queryRows = ReportDataSet.Tables[0].Select("RowHandle = '" + alarmID + "'");
             if (queryRows.Length == 0)
             {
+                m_bDbMouse = false;
                 return;
             }
             int nAlarmID = Convert.ToInt32(queryRows[0]["nAlarmId"]);
@@ -99,6 +100,7 @@ namespace WelneTro.Reporting.Reports
                     UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("AlarmReport.OpenFileFalse", this));
                 }
             }
+            m_bDbMouse = false;
         }
 
         /// <summary>
