@@ -168,9 +168,11 @@ namespace WelneTro.Reporting.Reports
             UiDevicePointClass defaultDPClass = (UiDevicePointClass)UiNameObject.CreateObject(UiClassID.DevicePointFLOAT);
             defaultDPClass.Id = -1;
             defaultDPClass.FullName = "所有类型";
-            // Add throws on an existing key, so with a second server this line throws because -1
-            // was already added for the first one.
-            m_DevicePointType.Add(-1, defaultDPClass);
+            // The placeholder is added once, for the first server; later servers keep it.
+            if (!m_DevicePointType.ContainsKey(-1))
+            {
+                m_DevicePointType.Add(-1, defaultDPClass);
+            }
             if (deviceClasses != null && deviceClasses.Count > 0)
             {
 
@@ -307,9 +309,13 @@ namespace WelneTro.Reporting.Reports
                         foreach (KeyValuePair<int, UiDevicePoint> devicePointIndex in devicePointIndexs)
                         {
                             // One value column per selected device and point pair; a duplicate
-                            // pair would throw because column names must be unique.
-                            AlarmInfoTable.Columns.Add(string.Format("p{0}_{1}", treeDataNode.ObjectInfo.Id, devicePointIndex.Value.Index));
-                            m_ColumnsNameList.Add(string.Format("{0}-{1}", treeDataNode.ObjectInfo.FullName, devicePointIndex.Value.FullName));
+                            // pair reuses the column already added, because column names must be unique.
+                            string valueColumnName = string.Format("p{0}_{1}", treeDataNode.ObjectInfo.Id, devicePointIndex.Value.Index);
+                            if (!AlarmInfoTable.Columns.Contains(valueColumnName))
+                            {
+                                AlarmInfoTable.Columns.Add(valueColumnName);
+                                m_ColumnsNameList.Add(string.Format("{0}-{1}", treeDataNode.ObjectInfo.FullName, devicePointIndex.Value.FullName));
+                            }
                         }
                     }
                 }
