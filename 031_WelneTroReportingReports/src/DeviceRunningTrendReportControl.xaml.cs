@@ -453,7 +453,7 @@ namespace WelneTro.Reporting.Reports
                             dic.Add(dataNode.ServerNode, ls);
                         }
                     }
-                    firstServerNode = firstServerNode.NextSiblingNode;
+                    break;
                 }
                 while (firstServerNode != null);
             }
