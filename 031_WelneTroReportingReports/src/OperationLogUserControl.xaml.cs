@@ -449,6 +449,11 @@ namespace WelneTro.Reporting.Reports
                 UiServerInfo serverInfo = this.lwcheckBoxServer.SelectedItems[i].DataItem as UiServerInfo;
                 UiServerTcpCommunication aSqlComm = serverInfo.MainCommunication;
                 UiTreeServerDataNode serverNode = FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetServerNodeByCommunication(aSqlComm);
+                if (serverNode == null)
+                {
+                    continue;
+                }
+
                 // Each server gets its own TOP limit from its RecordMaxCount, since the shared
                 // clause leaves out "select top".
                 string discripSql = "select top " + serverNode.UiServer.RecordMaxCount + " " + sql;
