@@ -402,6 +402,7 @@ namespace WelneTro.Reporting.Reports
                 xdoc.Load(filePath);
 
                 m_currentDicDevicePointTemp = new Dictionary<int, DevicePointTempEntity>();
+                m_dicDevicePointDegree = new Dictionary<long, int>();
 
                 XmlNodeList deviceNodeList = xdoc.SelectNodes("/PointValueInfo/DataNode");
                 XmlNodeList pointNodeList = xdoc.SelectNodes("/PointValueInfo/PointValue");
@@ -419,10 +420,10 @@ namespace WelneTro.Reporting.Reports
                     // The server is found by the machine code that was saved. If it is not found,
                     // the selected tree node keeps its earlier value.
                     UiTreeDataNode treeNode = ServerManager.GlobalServerManager.TreeData.GetServerNodeByMachineCode(mecinecode);
+                    int objectid = Convert.ToInt32(deviceNode.Attributes["ObjectId"].Value.Trim());
 
                     if (treeNode != null)
                     {
-                        int objectid = Convert.ToInt32(deviceNode.Attributes["ObjectId"].Value.Trim());
                         UiTreeDataNode currentTreeNode = ServerManager.GlobalServerManager.TreeData.GetNode(treeNode.TopLevelServerNodeID, classid, objectid);
 
                         this.m_currentSelectedTreeNode = currentTreeNode;
@@ -451,6 +452,7 @@ namespace WelneTro.Reporting.Reports
                             if (!m_currentDicDevicePointTemp.ContainsKey(m_pointIndex))
                             {
                                 m_currentDicDevicePointTemp.Add(m_pointIndex, entity);
+                                m_dicDevicePointDegree[(Convert.ToInt64(objectid) << 32) + m_pointIndex] = m_accuracy;
                             }
                         }
                     }
