@@ -266,19 +266,12 @@ namespace WelneTro.ReportManage
                                 CreateXmlElement("LibraryName", keyDoc, entity.LibraryName, button);
                                 CreateXmlElement("ParentLibraryName", keyDoc, entity.ParentLibraryName, button);
 
-                                // Only the file name after the last backslash is kept and appended
-                                // to FILEPATH. For example, "D:\x\R1.xml" becomes FILEPATH +
+                                // Only the file name after the last directory separator is kept and
+                                // appended to FILEPATH. For example, "D:\x\R1.xml" becomes FILEPATH +
                                 // "R1.xml". Two entities with the same file name therefore write
                                 // to the same path.
-                                string templatePath = InformationCardHelper.FILEPATH + entity.TemplatePath.Substring(entity.TemplatePath.LastIndexOf('\\') + 1);
+                                string templatePath = InformationCardHelper.FILEPATH + System.IO.Path.GetFileName(entity.TemplatePath);
                                 CreateXmlElement("TemplatePath", keyDoc, templatePath, button);
-
-                                // An existing template with the same name is replaced by the
-                                // imported content.
-                                if (File.Exists(templatePath))
-                                {
-                                    File.Delete(templatePath);
-                                }
 
                                 XmlDocument templateDoc = new XmlDocument();
                                 // With no resolver, DTDs and external entities referenced by the
@@ -295,6 +288,12 @@ namespace WelneTro.ReportManage
                                     // Returning here skips the saves below, so buttons added
                                     // earlier in this run are not written to disk.
                                     return;
+                                }
+                                // An existing template with the same name is replaced by the
+                                // imported content.
+                                if (File.Exists(templatePath))
+                                {
+                                    File.Delete(templatePath);
                                 }
                                 templateDoc.Save(templatePath);
                                 #endregion
