@@ -703,7 +703,7 @@ namespace WelneTro.Services
         void treeData_NodeStateChanged(object sender, DataNodeEventArgs e)
         {
             UiTreeDataNode dataNode = e.DataNode;
-            if (dataNode != null)
+            if (dataNode != null && dataNode.ObjectInfo != null)
             {
                 dataNode.ObjectInfo.Icon = GetImageIndex(dataNode, TreeDataNodeIconSize);
             }
@@ -712,7 +712,7 @@ namespace WelneTro.Services
         void treeData_NodeAdded(object sender, AddDataNodeEventArgs e)
         {
             UiTreeDataNode tdn = e.DataNode;
-            if (tdn != null)
+            if (tdn != null && tdn.ObjectInfo != null)
             {
                 tdn.ObjectInfo.Icon = GetImageIndex(tdn, TreeDataNodeIconSize);
             }
