@@ -133,9 +133,20 @@ namespace WelneTro.TCPCommunication
                 Socket serverSocket = (Socket)iAResult.AsyncState;      
                 // The next BeginAccept is posted right after EndAccept, so new clients are
                 // accepted while this one is still being set up.
-                Socket handler = serverSocket.EndAccept(iAResult);
+                Socket handler = null;
+                try
+                {
+                    handler = serverSocket.EndAccept(iAResult);
+                }
+                catch (SocketException)
+                {
+                }
                 //重新开启异步监听线程
                 serverSocket.BeginAccept(new AsyncCallback(AcceptSocket), serverSocket); 
+                if (handler == null)
+                {
+                    return;
+                }
                 StateObject stateObject = new StateObject(m_BufferSize);
                 stateObject.WorkSocket = handler;
                 // NewConnected fires before the socket is added to m_SocketList, so a send from
@@ -245,11 +256,18 @@ namespace WelneTro.TCPCommunication
         /// <param name="bytes">待发送的消息</param>
         public Boolean BeginSendMessage(Socket socket,byte[] bytes)
         {
-            // The dictionary is read without the lock while accept and disconnect callbacks may
+            // The dictionary is read under the lock, as accept and disconnect callbacks may
             // change it concurrently.
-            if (m_SocketList.ContainsKey(socket))
+            StateObject state = null;
+            lock (m_LockObject)
             {
-                StateObject state = m_SocketList[socket];
+                if (m_SocketList.ContainsKey(socket))
+                {
+                    state = m_SocketList[socket];
+                }
+            }
+            if (state != null)
+            {
                 if (state.WorkSocket.Connected)
                 {
                     try
@@ -282,9 +300,16 @@ namespace WelneTro.TCPCommunication
         /// <returns>成功发送到客户端返回True，否则返回False</returns>
         public bool SendMessage(Socket socket,byte[] bytes)
         {
-            if (m_SocketList.ContainsKey(socket))
+            StateObject state = null;
+            lock (m_LockObject)
             {
-                StateObject state = m_SocketList[socket];
+                if (m_SocketList.ContainsKey(socket))
+                {
+                    state = m_SocketList[socket];
+                }
+            }
+            if (state != null)
+            {
                 if (state.WorkSocket.Connected)
                 {
                     try
