@@ -1636,7 +1636,7 @@ namespace WelneTro.Theme.Helper
             {
                 HsvColor hsvColor = HsvColor;
                 // Shifts the hue back by the effective level and keeps the other components.
-                HsvColor hsvColor2 = new HsvColor(hsvColor.Alpha, (hsvColor.Hue - BlendingLevel) % 1f, hsvColor.Saturation, hsvColor.Value);
+                HsvColor hsvColor2 = new HsvColor(hsvColor.Alpha, ((hsvColor.Hue - BlendingLevel) % 1f + 1f) % 1f, hsvColor.Saturation, hsvColor.Value);
                 return new BindableColor(hsvColor2.ToColor(), BlendingLevel);
             }
         }
