@@ -30,14 +30,14 @@ namespace WelneTro.Theme.Helper
 				value = booleanValueNull.HasValue ? booleanValueNull.Value : false;
 			}
 
-			// A parameter that parses as a number replaces the inactive opacity, but the original
-			// parameter object, often a string, is returned rather than the parsed double.
+			// A parameter that parses as a number replaces the inactive opacity, and the parsed
+			// double is returned.
 			if (value is bool && parameter != null && double.TryParse(parameter.ToString(), out paramVal))
 			{
 				if ((bool)value)
-					return Reverse ? parameter : 1;
+					return Reverse ? paramVal : 1.0;
 				else
-					return Reverse ? 1 : parameter;
+					return Reverse ? 1.0 : paramVal;
 			}
 			else if (!(value is bool))
 				return inactiveOpacity;
