@@ -221,11 +221,11 @@ namespace WelneTro.Theme.Helper
 		/// <returns>The output channel value.</returns>
 		public static double LinearLight(double b, double f)
 		{
-			// Unlike hard light, the foreground is not rescaled by 2 before the burn or dodge.
+			// Like hard light, the foreground halves are rescaled to [0, 1] before the burn or dodge.
 			if (f <= 0.5)
-				return ColorChannelBlendingAlgorithms.LinearBurn(b, f);
+				return ColorChannelBlendingAlgorithms.LinearBurn(b, 2 * f);
 
-			return ColorChannelBlendingAlgorithms.LinearDodge(b, f);
+			return ColorChannelBlendingAlgorithms.LinearDodge(b, (2 * f) - 1);
 		}
 
 		/// <summary>
@@ -284,9 +284,9 @@ namespace WelneTro.Theme.Helper
 		public static double PinLight(double b, double f)
 		{
 			if (f <= 0.5)
-				return ColorChannelBlendingAlgorithms.Darken(b, f);
+				return ColorChannelBlendingAlgorithms.Darken(b, 2 * f);
 
-			return ColorChannelBlendingAlgorithms.Lighten(b, f);
+			return ColorChannelBlendingAlgorithms.Lighten(b, (2 * f) - 1);
 		}
 
 		/// <summary>
