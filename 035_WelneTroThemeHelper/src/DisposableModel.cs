@@ -57,6 +57,9 @@ namespace WelneTro.Theme.Helper
 		/// </summary>
 		public void Dispose()
 		{
+			if (this.IsDisposed)
+				return;
+
 			// Disposing is raised first so that subscribed children are disposed before this
 			// object's cleanup.
 			this.RaiseDisposing();
