@@ -49,6 +49,10 @@ namespace WelneTro.Theme.Helper
                 foreach (Rule rule in this.Invariants)
                 {
                     this.Message = rule.Message;
+                    if (!rule.Function())
+                    {
+                        throw new InvalidOperationException(rule.Message);
+                    }
                 }
                 this.Message = null;
             }
