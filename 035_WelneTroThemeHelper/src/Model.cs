@@ -131,7 +131,7 @@ namespace WelneTro.Theme.Helper
                 else
                 {
                     // If we swallow the error notify again.
-                    this.NotifyErrorsChanged(null);
+                    this.RaisePropertyChanged(ExpressionHelper.DeriveMemberName(() => this.Error));
                 }
             }
         }
