@@ -44,6 +44,7 @@ namespace WelneTro.Theme.Helper
             // A null timer is allowed and simply skipped.
             if (existingToStop != null)
                 existingToStop.Stop();
+            RunningTimers.Remove(existingToStop);
 
             return this.DelayUntil(() => true, duration, action);
         }
