@@ -75,23 +75,44 @@ namespace WelneTro.Theme
             };
 
             // Enabled and focus have no overridable change hooks here, so value-changed handlers
-            // re-evaluate the chrome. These descriptor handlers hold a reference to this button.
+            // re-evaluate the chrome. These descriptor handlers hold a reference to this button,
+            // so they are detached while it is unloaded and attached again when it loads, when the
+            // chrome catches up with changes missed meanwhile.
+            chromeStateChanged = (s, e) =>
+            {
+                this.DetermineChromeVisibility(400);
+            };
+
             var property = DependencyPropertyDescriptor.FromProperty(IsEnabledProperty, typeof(UiButtonExtend));
             if (property != null)
             {
-                property.AddValueChanged(this, (s, e) =>
-                {
-                    this.DetermineChromeVisibility(400);
-                });
+                property.AddValueChanged(this, chromeStateChanged);
             }
 
             property = DependencyPropertyDescriptor.FromProperty(IsFocusedProperty, typeof(UiButtonExtend));
             if (property != null)
             {
-                property.AddValueChanged(this, (s, e) =>
-                {
-                    this.DetermineChromeVisibility(400);
-                });
+                property.AddValueChanged(this, chromeStateChanged);
+            }
+
+            Loaded += (s, e) =>
+            {
+                SetChromeStateTracking(true);
+                this.DetermineChromeVisibility(0);
+            };
+            Unloaded += (s, e) => SetChromeStateTracking(false);
+        }
+
+        private readonly EventHandler chromeStateChanged;
+
+        private void SetChromeStateTracking(bool track)
+        {
+            foreach (DependencyProperty dp in new[] { IsEnabledProperty, IsFocusedProperty })
+            {
+                var property = DependencyPropertyDescriptor.FromProperty(dp, typeof(UiButtonExtend));
+                if (property == null) continue;
+                property.RemoveValueChanged(this, chromeStateChanged);
+                if (track) property.AddValueChanged(this, chromeStateChanged);
             }
         }
 
