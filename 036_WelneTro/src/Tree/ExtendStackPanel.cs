@@ -82,7 +82,10 @@ namespace WelneTro.Tree
 							m_uiTreeView = treeNode.TreeView;
 						}
 						// treeNode may be null here when the item's node is not a UiTreeNode.
-						UpdateTreeCheckState( treeNode, treeNode.IsChecked );
+						if ( treeNode != null )
+						{
+							UpdateTreeCheckState( treeNode, treeNode.IsChecked );
+						}
 						break;
 					}
 				}
