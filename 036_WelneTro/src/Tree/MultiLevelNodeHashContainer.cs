@@ -521,18 +521,26 @@ namespace WelneTro.Tree
                 && dicClassId.TryGetValue(classId, out dicId)
                 && dicId.ContainsKey(id))
             {
-                // The whole id slot is removed, including every node that shared the key, before
-                // the new node is added.
-                dicId.Remove(id);
-                if (dicId.Count == 0)
+                // Only this node is taken out of a shared slot; other nodes sharing the key stay.
+                // A bare slot or an emptied list removes the whole id slot before the node is added.
+                List<UiTreeDataNode> lstNode = dicId[id] as List<UiTreeDataNode>;
+                if (lstNode != null)
                 {
-                    dicClassId.Remove(classId);
-                    if (dicClassId.Count == 0)
+                    lstNode.RemoveAll(n => object.ReferenceEquals(n, node));
+                }
+                if (lstNode == null || lstNode.Count == 0)
+                {
+                    dicId.Remove(id);
+                    if (dicId.Count == 0)
                     {
-                        dicServerNo.Remove(serverNO);
-                        if (dicServerNo.Count == 0)
+                        dicClassId.Remove(classId);
+                        if (dicClassId.Count == 0)
                         {
-                            m_dicMain.Remove(topLevelServerId);
+                            dicServerNo.Remove(serverNO);
+                            if (dicServerNo.Count == 0)
+                            {
+                                m_dicMain.Remove(topLevelServerId);
+                            }
                         }
                     }
                 }
