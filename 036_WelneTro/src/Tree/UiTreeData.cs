@@ -250,7 +250,7 @@ namespace WelneTro.Tree
               
                 {
                     {
-                        if (newNode.ObjectInfo.IsNameObjectDisplayer)
+                        if (newNode.ObjectInfo != null && newNode.ObjectInfo.IsNameObjectDisplayer)
                         {
 
                             if (newNode.ObjectInfo == null)
@@ -372,7 +372,7 @@ namespace WelneTro.Tree
                 // that contains it changes, and emptied lists and dictionaries are kept.
                 if (this.m_deviceDataNodes != null && this.m_deviceDataNodes.TryGetValue(serverId, out dic))
                 {
-                    if (dic.TryGetValue(node.ObjectInfo.Id, out list))
+                    if (node.ObjectInfo != null && dic.TryGetValue(node.ObjectInfo.Id, out list))
                     {
                         if (list.Contains(node))
                         {
@@ -384,7 +384,7 @@ namespace WelneTro.Tree
                 List<UiTreeDataNode> list2 = null;
                 if (this.m_AreaDataNodes != null && this.m_AreaDataNodes.TryGetValue(serverId, out dic2))
                 {
-                    if (dic2.TryGetValue(node.ObjectInfo.Id, out list2))
+                    if (node.ObjectInfo != null && dic2.TryGetValue(node.ObjectInfo.Id, out list2))
                     {
                         if (list2.Contains(node))
                         {
