@@ -99,7 +99,7 @@ namespace WelneTro.Tree
                             bool flag = false;
                             // Once a newer keystroke has replaced the timer, every remaining node
                             // is rejected.
-                            if (timer == m_seacherTimer)
+                            if (timer == m_seacherTimer && !String.IsNullOrEmpty(SearchArea.Text))
                             {
                                 if (uiTreeDataNode != null
                                     && !(uiTreeDataNode is UiTreeRootDataNode)
