@@ -247,12 +247,17 @@ namespace WelneTro.TreeView.Tree
                 {
 
                     UiTreeListNode originalActiveNode = ActiveNode;
+                    // The ActiveNode callback raises the event itself when it brings IsActive in step.
+                    bool raisedByCallback = m_shouldDoActiveNodeChangedEvent && (!selectedNode.IsActive || (originalActiveNode != null && originalActiveNode.IsActive));
                     ActiveNode = selectedNode;
                     ActiveNodeChangedEventArgs ee = new ActiveNodeChangedEventArgs();
                     ee.NewActiveTreeNode = selectedNode;
                     ee.OriginalActiveTreeNode = originalActiveNode;
 
-                    OnActiveNodeChanged(ee);
+                    if (!raisedByCallback)
+                    {
+                        OnActiveNodeChanged(ee);
+                    }
                 }
 
             }
@@ -270,6 +275,16 @@ namespace WelneTro.TreeView.Tree
                 m_expandedChangedTreelistNodeTimer.Tick -= m_expandedChangedTreelistNodeTimer_Tick;
                 m_expandedChangedTreelistNodeTimer = null;
             }
+        }
+
+        private static bool IsNodeOrAncestorOf(UiTreeListNode node, UiTreeListNode descendant)
+        {
+            for (UiTreeListNode n = descendant; n != null; n = n.ParentListNode)
+            {
+                if (n == node)
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>
@@ -915,13 +930,13 @@ namespace WelneTro.TreeView.Tree
                     {
                         RemoveTreeListNodeByBatch(nodesRemoved2);
 
-                        // A removed active node is cleared. The ActiveNode callback then resets
+                        // An active node that was removed, or lies under a removed node, is cleared. The ActiveNode callback then resets
                         // its IsActive and, if that flag was still set, raises ActiveNodeChanged.
                         if (this.ActiveNode != null)
                         {
                             foreach (UiTreeListNode node in nodesRemoved2)
                             {
-                                if (this.ActiveNode == node)
+                                if (IsNodeOrAncestorOf(node, this.ActiveNode))
                                 {
                                     this.ActiveNode = null;
                                     break;
@@ -950,13 +965,12 @@ namespace WelneTro.TreeView.Tree
                                     UiTreeListNode parentNode = nodes.Owner as UiTreeListNode;
                                     if (parentNode.IsExpanded)
                                     {
-                                        UiTreeListItem parentTreeListItem = this.ItemContainerGenerator.ContainerFromItem(parentNode) as UiTreeListItem;
-                                        if (parentTreeListItem != null)
+                                        int indexInItems;
+                                        if (m_dicTreeListNodeIndex.TryGetValue(parentNode, out indexInItems))
                                         {
-                                            // The parent's row position is read from its
-                                            // container, so this branch acts only when that
-                                            // container is generated.
-                                            int indexInItems = this.ItemContainerGenerator.IndexFromContainer(parentTreeListItem);
+                                            // The parent's row position is read from the index
+                                            // map, so this branch acts whenever the parent has a
+                                            // row.
                                             // i-- and i++ cancel out. i stays put, and each
                                             // RemoveAt pulls the next row into position i.
                                             for (int i = indexInItems + 1; i < this.Items.Count; i--, i++)
