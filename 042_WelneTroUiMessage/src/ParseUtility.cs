@@ -511,7 +511,7 @@ namespace WelneTro.UiMessage
         public static object ReadVar(this byte[] bodyBytes, VARENUM varenum, int dataLength, ref int position)
         {
             object value = bodyBytes.ReadVar(varenum, ref position);
-            if (Enum.IsDefined(typeof(VARENUM), varenum) && (varenum & VARENUM.VT_ARRAY) != 0)
+            if ((varenum & VARENUM.VT_ARRAY) != 0)
             {
                 byte[] arrayValue = bodyBytes.ReadByteArray(ref position, dataLength);
                 value = arrayValue;
@@ -706,9 +706,9 @@ namespace WelneTro.UiMessage
         {
             if (checkZero)
             {
-                for (int i = index; i < index + length; i++)
+                for (int i = index; i + 1 < index + length; i += 2)
                 {
-                    if (buffer[i] == 0)
+                    if (buffer[i] == 0 && buffer[i + 1] == 0)
                     {
                         length = i - index;
                         break;
@@ -732,16 +732,16 @@ namespace WelneTro.UiMessage
             }
             finally
             {
-                position += length + 1;
+                position += length + 2;
             }
         }
 
         public static int GetLengthForStringEnd(byte[] buffer, int position)
         {
             int length = buffer.Length - position;
-            for (int i = position; i < buffer.Length; i++)
+            for (int i = position; i + 1 < buffer.Length; i += 2)
             {
-                if (buffer[i] == 0)
+                if (buffer[i] == 0 && buffer[i + 1] == 0)
                 {
                     length = i - position;
                     break;
