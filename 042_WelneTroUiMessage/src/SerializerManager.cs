@@ -71,9 +71,8 @@ namespace WelneTro.UiMessage
                             foreach (Type type in assembly.GetTypes())
                             {
                                 // IsAssignableFrom also matches Serializer itself and abstract
-                                // subclasses; CreateInstance then throws and ends registration for
-                                // that file.
-                                if (typeof(Serializer).IsAssignableFrom(type))
+                                // subclasses; those cannot be instantiated and are skipped.
+                                if (typeof(Serializer).IsAssignableFrom(type) && !type.IsAbstract)
                                 {
                                     Object serializer = Activator.CreateInstance(type);
                                     Register((Serializer)serializer);
