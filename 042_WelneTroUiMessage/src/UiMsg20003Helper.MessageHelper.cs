@@ -222,16 +222,26 @@ namespace WelneTro.UiMessage
             if (communication != null && rstBag != null && rstBag.Head.CommandID == (int)UiMsgCmd.UiMsgCmd_DeviceRemoteCtrlRecord)
             {
                 Dictionary<int, ActionNotifyInfo> actionNotifyInfoDicByActionOrderID;
-                // This lookup and the s_actionIDSet check run without s_actionLock, even though
-                // other threads change both collections under it.
-                if (s_actionNotifyInfoDic.TryGetValue(communication, out actionNotifyInfoDicByActionOrderID))
+                // This lookup and the s_actionIDSet check run under s_actionLock, since other
+                // threads change both collections under it.
+                bool isDicFound;
+                lock (s_actionLock)
+                {
+                    isDicFound = s_actionNotifyInfoDic.TryGetValue(communication, out actionNotifyInfoDicByActionOrderID);
+                }
+                if (isDicFound)
                 {
                     // Checks for at least 10 items, but items 10 and 11 are read below, so a list
                     // of exactly 10 or 11 items throws.
                     if (rstBag.MessageData.Count >= 10)
                     {
                         int actionID = (int)rstBag.MessageData[2];
-                        if (s_actionIDSet.Contains(actionID))
+                        bool isActionIDFound;
+                        lock (s_actionLock)
+                        {
+                            isActionIDFound = s_actionIDSet.Contains(actionID);
+                        }
+                        if (isActionIDFound)
                         {
                             var extendParam = rstBag.MessageData[7] as byte[]; // 该扩展参数包括用户自定义的信息和一个整数作为动作事务号
                             if (extendParam != null && extendParam.Length >= 4)
@@ -242,7 +252,12 @@ namespace WelneTro.UiMessage
                                 int actionOrderID = ParseUtility.ReadInt32(extendParam, ref numIndex);
 
                                 ActionNotifyInfo actionNotifyInfo;
-                                if (actionNotifyInfoDicByActionOrderID.TryGetValue(actionOrderID, out actionNotifyInfo))
+                                bool isInfoFound;
+                                lock (s_actionLock)
+                                {
+                                    isInfoFound = actionNotifyInfoDicByActionOrderID.TryGetValue(actionOrderID, out actionNotifyInfo);
+                                }
+                                if (isInfoFound)
                                 {
                                     var actionExtendParam = actionNotifyInfo.ExtendParam;
 
@@ -268,7 +283,10 @@ namespace WelneTro.UiMessage
 
                                             // The entry is removed before the callback runs, so a
                                             // repeated result is ignored.
-                                            actionNotifyInfoDicByActionOrderID.Remove(actionOrderID);
+                                            if (!actionNotifyInfoDicByActionOrderID.Remove(actionOrderID))
+                                            {
+                                                return;
+                                            }
                                             if (actionNotifyInfoDicByActionOrderID.Count == 0)
                                             {
                                                 s_actionNotifyInfoDic.Remove(communication);
