@@ -173,8 +173,8 @@ namespace WelneTro.UiMessageDeviceStruct {
                         break;
                     case WelneTro.UiObject.UiClassID.UD_TYPE_SLONG:
                         // Goes through double, so text such as "3.7" is accepted and the fraction
-                        // is dropped before the value is written as unsigned.
-                        uint nTemp = (uint)Convert.ToDouble(objectValue.ToString());
+                        // is dropped before the value is written as signed.
+                        int nTemp = (int)Convert.ToDouble(objectValue.ToString());
                         byteRet = ParseUtility.GetBytes(nTemp);
                         break;
                     case WelneTro.UiObject.UiClassID.UD_TYPE_STRING:
