@@ -77,7 +77,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
                 dirNameBytesLen = ParseUtility.ReadInt32(bodyBytes, ref offset);
                 ((List<object>)Bag.MessageData).Add(dirNameBytesLen);
                 // 三级目录名
-                ((List<object>)Bag.MessageData).Add(ParseUtility.ReadString(bodyBytes, ref offset));
+                ((List<object>)Bag.MessageData).Add(ParseUtility.ReadByteArray(bodyBytes, ref offset, dirNameBytesLen));
 
             }
             else
