@@ -38,6 +38,8 @@ namespace WelneTro.UiMessageSerializer0002_0003
             }
             else
             {
+               CheckLength(bodyBytes, byteIndex, nRawSize);
+               byteIndex += nRawSize;
                realtimeSnapShotBag.MessageData.Add("");
             }
             int nLastOne = UiMessage.ParseUtility.ReadInt32(bodyBytes, ref byteIndex);
@@ -110,7 +112,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
                }
                if (bag.MessageData.Count >= 5)
                {
-                  byte[] bytes = bag.MessageData[4] as byte[];
+                  byte[] bytes = bag.MessageData[4] as byte[] ?? (bag.MessageData.Count >= 6 ? bag.MessageData[5] as byte[] : null);
                   if (bytes != null)
                   {
                      UiMessage.ParseUtility.WriteObject(stream, bytes.Length);
