@@ -187,7 +187,7 @@ namespace SyvoRo.MapControl
                                     for (int index = 0; index < dpointMsgs.Count; ++index)
                                     {
                                         var selectitem = this.DataPresenter2.SelectedItems[index] as ItemData;
-                                        if (selectitem != null)
+                                        if (selectitem != null && dpointMsgs[index].NameObject != null)
                                         {
                                             GraphicItem graItem = new GraphicItem();
                                             graItem.ChildClassID = (int)dpointMsgs[index].NameObject.ObjectClassId;

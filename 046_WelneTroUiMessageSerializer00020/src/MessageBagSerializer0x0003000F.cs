@@ -73,6 +73,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
             {
 
                DevicePointMsgReturnItem.NameObject = null;
+               DevicePointMsgReturnList.Add(DevicePointMsgReturnItem);
 
 
             }
