@@ -260,7 +260,7 @@ namespace WelneTro.UiMessageSerializer000A_000B
 
                 UiMessageCommonStruct.GISMapItemChangedInfo mapItem3DChangedInfo;
                 byte[] bin;
-                int size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(UiMessageCommonStruct.MapItem3DChangedInfo));
+                int size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(UiMessageCommonStruct.GISMapItemChangedInfo));
                 bin = ParseUtility.ReadByteArray(bodyBytes, ref Top, size);
                 unsafe
                 {
