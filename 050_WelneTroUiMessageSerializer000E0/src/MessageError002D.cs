@@ -102,11 +102,11 @@ namespace WelneTro.UiMessageSerializer000E_000F
 		{
 			UiMessageBag bag = new UiMessageBag(head);
 			
-			// Reads at fixed offsets 0, 4 and 8, with 4 used as the step even though slot 0 is
-			// read as an Int64.
+			// Reads at fixed offsets 0, 8 and 12, with 4 used as the step and index starting at 1
+			// because slot 0 is read as an Int64.
 			int sizeofint16 = 4;
 			
-			int index = 0;
+			int index = 1;
 
 			
 			bag.MessageData.Add(ParseUtility.ToInt64(bodyBytes, 0));
@@ -209,7 +209,7 @@ namespace WelneTro.UiMessageSerializer000E_000F
 	}
 	
 	/// <summary>
-	/// Same fixed-offset layout as 0x000F0002: an Int64 read at 0, then Int32 values at 4 and 8.
+	/// Same fixed-offset layout as 0x000F0002: an Int64 read at 0, then Int32 values at 8 and 12.
 	/// </summary>
 	public class MessageBagSerializer0x000F0001 : Serializer
 	{
@@ -219,7 +219,7 @@ namespace WelneTro.UiMessageSerializer000E_000F
 			
 			int sizeofint16 = 4;
 			
-			int index = 0;
+			int index = 1;
 
 			
 			bag.MessageData.Add(ParseUtility.ToInt64(bodyBytes, 0));
