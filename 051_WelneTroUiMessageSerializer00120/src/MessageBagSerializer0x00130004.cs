@@ -45,13 +45,14 @@ namespace WelneTro.UiMessageSerializer0012_0013
                                 // num is the number of following UiNameObjects, each one carrying
                                 // its own Int32 count prefix.
                                 int num = UiMessage.ParseUtility.ReadInt32(bodyBytes, ref position);
+                                List<UiObject.UiNameObject> nexts = new List<UiObject.UiNameObject>();
+                                messageBag.MessageData.Add(nexts);
                                 for (int i = 0; i < num; i++)
                                 {
                                     count = UiMessage.ParseUtility.ReadInt32(bodyBytes, ref position); // 解析下一个发布单的UiNameObject
-                                    // The following objects are added flat, not as a list, so
-                                    // MessageData here differs in shape from what ToBytes expects
-                                    // at index 2.
-                                    messageBag.MessageData.Add(UiMessage.ParseUtility.ReadUiNameObject(bodyBytes, ref position, count));
+                                    // The following objects are collected in one list at index 2,
+                                    // matching the shape ToBytes expects.
+                                    nexts.Add((UiObject.UiNameObject)UiMessage.ParseUtility.ReadUiNameObject(bodyBytes, ref position, count));
                                 }
                             }
                         }
