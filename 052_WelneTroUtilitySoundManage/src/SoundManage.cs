@@ -221,10 +221,11 @@ namespace WelneTro.Utility.SoundManage
                     if (IsExistHigherSound(m_playingSound))
                     {
                         m_playingSound = GetHigherSound();
-                        // Uses Add rather than a ContainsKey guard. If the higher sound already
-                        // has a count entry, Add throws and the catch stops playback until the
-                        // next AddSound.
-                        m_soundPlayedCount.Add(m_playingSound.Key, 0);
+                        // A higher sound that already has a count entry keeps it.
+                        if (!m_soundPlayedCount.ContainsKey(m_playingSound.Key))
+                        {
+                            m_soundPlayedCount.Add(m_playingSound.Key, 0);
+                        }
                         PlaySound(m_playingSound.FilePath);
                     }
                     else
