@@ -158,7 +158,10 @@ namespace SyvoRo.Data
             if (communicator != null && !string.IsNullOrEmpty(communicator.RemoteStringMachineCode))
             {
                 // 后台线程即将清除与服务器组通讯的所有资源.
-                m_dicServerNameObject.Remove(communicator.RemoteStringMachineCode);
+                lock (m_saveLock)
+                {
+                    m_dicServerNameObject.Remove(communicator.RemoteStringMachineCode);
+                }
             }
 
         }
@@ -390,7 +393,10 @@ namespace SyvoRo.Data
              // 后台线程即将清除与服务器组通讯的所有资源.
              if (e.Communication != null && !string.IsNullOrEmpty(e.Communication.RemoteStringMachineCode))
              {
-                 m_dicServerNameObject.Remove(e.Communication.RemoteStringMachineCode);
+                 lock (m_saveLock)
+                 {
+                     m_dicServerNameObject.Remove(e.Communication.RemoteStringMachineCode);
+                 }
              }
          }
 
