@@ -164,6 +164,58 @@ namespace WorkStation.Tests
         }
 
         /// <summary>
+        /// A modify push for a cached device fetches it again into the cache, so the next
+        /// GetNameObject is served from the cache.
+        /// </summary>
+        [Fact]
+        public void AModifyPushFetchesTheObjectAgainIntoTheCache()
+        {
+            int port = StandIn.Start();
+            UiServerTcpCommunication comm = Login(new ServerManager("WorkStation"), port);
+            UiNameObjectInfoManager.GetNameObjectInfoManager().RegisterCommunicator(comm);
+            UiNameObject device = StandIn.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice));
+            UiModbusTcpDeviceBase first = GetNameObject<UiModbusTcpDeviceBase>(comm, device.ObjectClassId, device.Id);
+            int fetches = 0;
+            ManualResetEvent fetchedAgain = new ManualResetEvent(false);
+            comm.MessageBagReceived += (sender, e) =>
+            {
+                if (e.MessageBag.Head.CommandID == (7 | UiServerTcpCommunication.RESPONSE_MASK))
+                {
+                    Interlocked.Increment(ref fetches);
+                    fetchedAgain.Set();
+                }
+            };
+
+            first.FullName = "renamed";
+            UiMessageBag modify = new UiMessageBag(13, comm.TopLevelServerNO);
+            modify.MessageData.Add(new List<UiNameObject>() { first });
+            Assert.True(ResultCodeEnumJudgeHelper.IsSucceeded(comm.SendMessageBagWait(modify).Head.ErrorCode));
+            Assert.True(fetchedAgain.WaitOne(5000));
+            // replies are handled in order: once this one is, the fetch after the push is saved
+            GetNameObject<UiServer>(comm, UiClassID.Server, comm.TopLevelServerNodeID);
+            int before = fetches;
+
+            Assert.Equal("renamed", GetNameObject<UiModbusTcpDeviceBase>(comm, device.ObjectClassId, device.Id).FullName);
+            Assert.Equal(before, fetches);
+        }
+
+        /// <summary>
+        /// A device deleted meanwhile: the server answers with no object, and the caller gets null.
+        /// </summary>
+        [Fact]
+        public void GetNameObjectOfADeletedDeviceAnswersNull()
+        {
+            int port = StandIn.Start();
+            UiServerTcpCommunication comm = Login(new ServerManager("WorkStation"), port);
+            UiNameObject device = StandIn.Insert(comm, new UiObjectIdentity(UiClassID.Server, comm.TopLevelServerNodeID), UiNameObject.CreateObject(UiClassID.UiModbusTcpDevice));
+            UiMessageBag delete = new UiMessageBag(2, comm.TopLevelServerNO);
+            delete.MessageData.Add(new UiObjectIdentity(device.ObjectClassId, device.Id));
+            Assert.True(ResultCodeEnumJudgeHelper.IsSucceeded(comm.SendMessageBagWait(delete).Head.ErrorCode));
+
+            Assert.Null(GetNameObject<UiModbusTcpDeviceBase>(comm, device.ObjectClassId, device.Id));
+        }
+
+        /// <summary>
         /// The tree's device nodes carry the logged-in operator's rights as the server sends them;
         /// setting a point's value (005) tests the device node for STA_DEVICE 117452801.
         /// </summary>
