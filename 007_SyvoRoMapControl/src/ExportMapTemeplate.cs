@@ -138,8 +138,9 @@ namespace SyvoRo.MapControl
                                 memory.WriteTo(fileStream);
                                 fileStream.Close();
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                UiMessageBox.ShowDialog(ex.Message);
                             }
                         }
                     });
@@ -187,8 +188,9 @@ namespace SyvoRo.MapControl
                             memory.WriteTo(fileStream);
                             fileStream.Close();
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            UiMessageBox.ShowDialog(ex.Message);
                         }
                     }
                 });
@@ -215,8 +217,9 @@ namespace SyvoRo.MapControl
                             memory.WriteTo(fileStream);
                             fileStream.Close();
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            UiMessageBox.ShowDialog(ex.Message);
                         }
                     }
                 });
