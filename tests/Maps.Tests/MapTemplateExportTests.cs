@@ -80,5 +80,35 @@ namespace Maps.Tests
             Assert.Equal(new byte[] { 7, 8, 9, 10 }, reader.ReadBytes(4));
             Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
         }
+
+        [Fact]
+        public void APointTheServerDoesNotFindKeepsItsMark()
+        {
+            UiServerTcpCommunication com = StandIn.Client(StandIn.Start());
+            Assert.True(com.OpenWait());
+
+            List<byte[]> saveDatas = new List<byte[]>();
+            AddPair(saveDatas, (int)UiClassID.NumericPoint + ";999;0;0", new byte[] { 1 });
+            AddPair(saveDatas, (int)UiClassID.Area + ";2;0;0", new byte[] { 2, 3 });
+
+            MemoryStream written = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            MethodInfo write = typeof(ExportMapTemeplate).GetMethod("writeMapTemeplateData", BindingFlags.Instance | BindingFlags.NonPublic);
+            Action<MemoryStream> end = stream => { written = stream; done.Set(); };
+            Assert.True((bool)write.Invoke(new ExportMapTemeplate(), new object[] { saveDatas, com, new MemoryStream(), end }));
+            Assert.True(done.WaitOne(5000));
+            com.Close();
+
+            BinaryReader reader = new BinaryReader(new MemoryStream(written.ToArray()));
+            Assert.Equal(2, reader.ReadInt32());
+            Assert.Equal((int)MapBindingType.DevicePointBinding, reader.ReadInt32());
+            Assert.Equal(-1, reader.ReadInt32());
+            Assert.Equal(-1, reader.ReadInt32());
+            Assert.Equal(1, reader.ReadInt32());
+            Assert.Equal(new byte[] { 1 }, reader.ReadBytes(1));
+            Assert.Equal((int)MapBindingType.GeneralBinding, reader.ReadInt32());
+            Assert.Equal(2, reader.ReadInt32());
+            Assert.Equal(new byte[] { 2, 3 }, reader.ReadBytes(2));
+        }
     }
 }
