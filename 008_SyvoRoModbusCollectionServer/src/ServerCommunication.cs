@@ -1420,7 +1420,7 @@ namespace SyvoRo.ModbusCollectionServer
             m_communication.SendMessageBag(sndBag, (comm, msgRnd, rstMsg) =>
             {
                 List<UiNameObject> subNameObjectList = null;
-                if (ResultCodeEnumJudgeHelper.IsSucceeded(msgRnd.Head.ErrorCode))
+                if (msgRnd != null && ResultCodeEnumJudgeHelper.IsSucceeded(msgRnd.Head.ErrorCode))
                 {
                     subNameObjectList = msgRnd.MessageData[2] as List<UiNameObject>;
                 }
