@@ -78,7 +78,7 @@ namespace SyvoRo.Setup
             string versionFile = AppDomain.CurrentDomain.BaseDirectory + @"Resource\ApplicationFile\Config\Version.ini";
             if (File.Exists(versionFile))
             {
-                StringBuilder val = new StringBuilder();
+                StringBuilder val = new StringBuilder(100);
                 // Buffer size is 100 characters; an empty result keeps the built-in default
                 // version.
                 GetPrivateProfileString("VersionInfo", "Version", "10.0.0.0", val, 100, versionFile);
