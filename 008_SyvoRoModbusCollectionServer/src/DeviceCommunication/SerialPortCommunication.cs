@@ -295,7 +295,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                             }
                                             startAdd += m_AddressOffset;   //点表的地址加上偏移量
                                             byte[] data = new byte[addCount * 2]; ;
-                                            int result = 0;
+                                            int result = 65543;
                                             // The serial lock keeps polling reads, writes in
                                             // SetDevicePoint and handle teardown from running at
                                             // the same time on the same handle.
