@@ -41,5 +41,29 @@ namespace Modbus.Tests
             }
             Assert.Equal(new[] { "3:0+100", "3:100+32", "3:200+1", "4:201+1" }, result);
         }
+
+        private static IList Blocks(Dictionary<int, DevicePointRelationInfo> points)
+        {
+            MethodInfo method = typeof(BaseDeviceCommunication).GetMethod("GetCommandBlockInfoList", BindingFlags.Instance | BindingFlags.NonPublic);
+            return (IList)method.Invoke(new BaseDeviceCommunication(), new object[] { points });
+        }
+
+        [Fact]
+        public void EachBlockKeepsItsOwnConversionTypeAndALeadingAutoUploadPointMakesNoEmptyBlock()
+        {
+            DevicePointRelationInfo first = Point(0, 2, 3);
+            first.ConversionType = DataConversionType.Float_InvertByte_InvertWord;
+            DevicePointRelationInfo second = Point(10, 2, 3);
+            second.ConversionType = DataConversionType.Float_NoChange_InvertWord;
+            IList blocks = Blocks(new Dictionary<int, DevicePointRelationInfo>() { { 1, first }, { 2, second } });
+            Assert.Equal(DataConversionType.Float_InvertByte_InvertWord, Get(blocks[0], "ConversionType"));
+            Assert.Equal(DataConversionType.Float_NoChange_InvertWord, Get(blocks[1], "ConversionType"));
+
+            DevicePointRelationInfo auto = Point(0, 1, 3);
+            auto.IsAutoUploadData = true;
+            blocks = Blocks(new Dictionary<int, DevicePointRelationInfo>() { { 1, auto }, { 2, Point(5, 1, 3) } });
+            Assert.Equal(2, blocks.Count);
+            Assert.Equal(3, Get(blocks[0], "ReadCommand"));
+        }
     }
 }
