@@ -94,5 +94,18 @@ namespace Modbus.Tests
                 OpenDoorHttpServer.Single.Stop();
             }
         }
+
+        [Fact]
+        public void ConfigWithAStatusPointWithoutUnitOrValueDescLoadsEveryDoor()
+        {
+            string configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config");
+            Directory.CreateDirectory(configPath);
+            File.WriteAllText(Path.Combine(configPath, "HttpServerConfig.xml"), "<Config><Enabled>True</Enabled><Port>7850</Port><Doors>"
+                + "<Item Name=\"front\" Point=\"611_1\"><StatusPoint Name=\"lock\" StatusPoint=\"611_2\" /></Item>"
+                + "<Item Name=\"back\" Point=\"612_1\" /></Doors></Config>");
+            OpenDoorConfig config = RemoteOpenDoorHelper.Single.LoadConfig();
+            Assert.Equal(2, config.OpenDoorPointInfoList.Count);
+            Assert.Equal("611_2", config.OpenDoorPointInfoList[0].StatusPointList[0].StatusPoint);
+        }
     }
 }
