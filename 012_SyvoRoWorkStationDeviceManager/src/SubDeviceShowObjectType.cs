@@ -118,8 +118,11 @@ namespace SyvoRo.WorkStation.DeviceManager
                 }
 
                 UiTreeDataNode findedObj = (TreeView.FocusedNode as TreeDataViewNode).DataNode;
-                // The communicator is not null-checked here, so a node without one throws on send.
                 UiServerTcpCommunication commu = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(findedObj);
+                if (commu == null)
+                {
+                    return;
+                }
                 UiMessageBag msgBag = new UiMessageBag(7, findedObj.ServerNO,
                     default(MsgProperty), false);
                 msgBag.MessageData = new List<Object>();
