@@ -111,10 +111,15 @@ namespace SyvoRo.WorkStation.DeviceManager
             {
                 return;
             }
+            UiServerTcpCommunication com = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(TreeView.FocusedNode);
+            if (com == null)
+            {
+                return;
+            }
             BasePopupDialog dialog = new BasePopupDialog();
-            // The communicator is not checked for null here, and the node is read through
-            // TabForm.TreeView rather than TreeView, so both must point at the same focused node.
-            EditDevicePoint devicePointSetting = new EditDevicePoint(UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(TreeView.FocusedNode),
+            // The node is read through TabForm.TreeView rather than TreeView, so both must point
+            // at the same focused node.
+            EditDevicePoint devicePointSetting = new EditDevicePoint(com,
                 (TabForm.TreeView.FocusedNode as TreeDataViewNode).DataNode.ObjectInfo,
                 (TabForm.TreeView.FocusedNode as TreeDataViewNode).DataNode.ServerNO, TreeView.FocusedNode);
 
