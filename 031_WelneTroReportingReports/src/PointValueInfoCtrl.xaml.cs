@@ -196,9 +196,8 @@ namespace WelneTro.Reporting.Reports
                 }
 
                 this.m_DispatcherTimer = new DispatcherTimer();
-                // TimeSpan(long) counts ticks, so 500 ticks is 0.05 ms. The refresh runs on the
-                // next dispatcher pass after the check event, not half a second later.
-                this.m_DispatcherTimer.Interval = new TimeSpan(500);
+                // The interval is 500 ms, so only the last node checked in a quick run refreshes.
+                this.m_DispatcherTimer.Interval = TimeSpan.FromMilliseconds(500);
                 this.m_DispatcherTimer.Tick += (obj, args) =>
                 {
                     (obj as DispatcherTimer).Stop();
@@ -235,7 +234,7 @@ namespace WelneTro.Reporting.Reports
                 });
                 communicator.SendMessageBag(msgBag, (comm, rndMsg, sndMsg) =>
                     {
-                        if (ResultCodeEnumJudgeHelper.IsSucceeded(rndMsg.Head.ErrorCode))
+                        if (ResultCodeEnumJudgeHelper.IsSucceeded(rndMsg.Head.ErrorCode) && dataNode == this.SelectDataNode)
                         {
                             // The reply carries the list of sub-objects at MessageData position 2.
                             // Any other type there leaves the grid empty.
