@@ -104,5 +104,25 @@ namespace DeviceManager.Tests
             Assert.Equal(12, com.Address);
             Assert.Equal("门禁", com.FullName);
         }
+
+        [Fact]
+        public void OldServerLayoutWrittenBackKeepsItsWorkMode()
+        {
+            OldServerDeviceSettingStruct settings = new OldServerDeviceSettingStruct
+            {
+                DeviceSetting = new OldDeviceSettingStruct { Name = "控制器2", IPAddr = new byte[] { 127, 0, 0, 3 }, SubDevices = new OldSubDeviceSettingStruct[0] },
+                WorkType = 2,
+                AutoUploadData = 1,
+                ServerName = "127.0.0.1",
+                ServerPort = 22110,
+            };
+            UiModbusTcpDeviceBase device = DeviceSyncParseManager.Single.DeviceStructToWorkStationDevice(settings, NewDevice()).Key;
+
+            // Without a connection the sub-device list is not read, and the settings go back at once.
+            OldServerDeviceSettingStruct written = default(OldServerDeviceSettingStruct);
+            DeviceSyncParseManager.Single.WorkStationDeviceToOldServerDeviceStruct(device, null, settings, s => written = s);
+
+            Assert.Equal(2, written.WorkType);
+        }
     }
 }
