@@ -80,7 +80,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                         // The selected items are expected to be AlarmTypeInfo; any other item
                         // becomes null here, and the assignment below throws.
                         vInfo = it as AlarmTypeInfo;
-                        if (soundFileName != null)
+                        if (!string.IsNullOrEmpty(soundFileName))
                         {
                             vInfo.SoundFile = soundFileName;
                         }
@@ -94,7 +94,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                         vInfo = vBtn.Tag as AlarmTypeInfo;
                         if (vInfo != null)
                         {
-                            if (soundFileName != null)
+                            if (!string.IsNullOrEmpty(soundFileName))
                             {
                                 vInfo.SoundFile = soundFileName;                                
                             }
