@@ -148,7 +148,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                     foreach (var item in srcSelects)
                     {
                         var alarm = item as AlarmTypeInfo;
-                        if (soundFileName != null)
+                        if (!string.IsNullOrEmpty(soundFileName))
                             alarm.SoundFile = soundFileName;
                     }
                 }
@@ -158,7 +158,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                     if (btnPing != null)
                     {
                         var alarmInfo = btnPing.Tag as AlarmTypeInfo;
-                        if (alarmInfo != null && soundFileName != null)
+                        if (alarmInfo != null && !string.IsNullOrEmpty(soundFileName))
                             alarmInfo.SoundFile = soundFileName;
                     }
                 }           
