@@ -76,5 +76,11 @@ namespace Foundation.Tests
             Assert.True(zipped.Length < data.Length);
             Assert.Equal(data, zipped.Uncompress());
         }
+
+        [Fact]
+        public void UncompressOfBytesThatAreNotZippedGivesNull()
+        {
+            Assert.Null(Enumerable.Range(0, 64).Select(i => (byte)i).ToArray().Uncompress());
+        }
     }
 }
