@@ -1206,6 +1206,7 @@ namespace WelneTro.MapCtrl
             if (scanWidth < m_Canvas.ActualWidth / 50 || scanHeight < m_Canvas.ActualHeight / 50)
                 return;
 
+            SetSize(new Size(scanWidth, scanHeight));
             m_Size.Width = scanWidth;
             m_Size.Height = scanHeight;
             double xScale = 0.0;
