@@ -69,10 +69,12 @@ namespace WelneTro.ProcessWatcher.Communication
                 if (m_servreWrite != null)
                 {
                     m_servreWrite.Dispose();
+                    m_servreWrite = null;
                 }
                 if (m_serverMap != null)
                 {
                     m_serverMap.Dispose();
+                    m_serverMap = null;
                 }
 
             }
