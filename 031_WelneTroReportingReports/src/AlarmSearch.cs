@@ -294,8 +294,7 @@ namespace WelneTro.Reporting.Reports
                         };
 
                         // SelectionTreeDataNode covers the whole tree, not just the current root
-                        // child, so each checked root adds every selected node again and a list
-                        // can hold duplicates; GetAllSelectDeviceId removes repeated ids.
+                        // child, so it is read once, for the first checked root.
                         IEnumerable<UiTreeDataNode> selectionDataNode = m_tree.SelectionTreeDataNode;
                         foreach (UiTreeDataNode item in selectionDataNode)
                         {
@@ -312,7 +311,7 @@ namespace WelneTro.Reporting.Reports
                             }
                         }
 
-                        node = node.NextSiblingNode;
+                        break;
                     }
                     else
                     {
