@@ -60,5 +60,16 @@ namespace Protocol.Tests
             packet[MessageHead.HeadLength + 2] ^= 1;
             Assert.Null(UiServerTcpCommunication.ParseMessageBag(packet));
         }
+
+        [Fact]
+        public void ActionRecordOfParameterTypeTwoIsReadBackInPlace()
+        {
+            // as the collection server answers an action: each block is length and bytes, whatever the type
+            UiMessageBag record = new UiMessageBag(0x2F003, new UiServerNO(5));
+            record.MessageData.AddRange(new object[] { 0, 9, 3, 2, 0, new byte[0], 4, new byte[] { 1, 2, 3, 4 }, 4, new byte[4], System.DateTime.Now, System.DateTime.Now });
+            UiMessageBag bag = UiServerTcpCommunication.ParseMessageBag(ProtocolSetup.Manager.ToBytes(record));
+            Assert.Equal(12, bag.MessageData.Count);
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, bag.MessageData[7]);
+        }
     }
 }

@@ -110,6 +110,19 @@ namespace Protocol.Tests
             collector.Close();
         }
 
+        [Fact]
+        public void ReadOfMissingPointKeepsItsPlaceInTheAnswer()
+        {
+            int port = StartServer();
+            UiServerTcpCommunication comm = Connect(port, "secret");
+            Assert.True(comm.OpenWait());
+            UiMessageBag read = new UiMessageBag(0x0002000F, comm.TopLevelServerNO);
+            read.MessageData.Add(new List<DevicePointMsg>() { new DevicePointMsg() { DeviceID = 4711, PointIndex = 1, Mask = 0xFFFFFF } });
+            List<DevicePointMsgReturn> values = Assert.IsType<List<DevicePointMsgReturn>>(comm.SendMessageBagWait(read).MessageData[0]);
+            Assert.Equal(ResponseError.ErrorCode_ObjectNotExist, Assert.Single(values).ErrorCode);
+            comm.Close();
+        }
+
         [Theory]
         [InlineData(true, 2)]
         [InlineData(false, 1)]
