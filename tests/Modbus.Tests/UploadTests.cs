@@ -68,6 +68,16 @@ namespace Modbus.Tests
         }
 
         [Fact]
+        public void NegativeReadingOfSignedPointIsUploadedWithItsSign()
+        {
+            UiDevicePoint point = (UiDevicePoint)UiNameObject.CreateObject(UiClassID.UD_TYPE_SLONG);
+            point.Id = 5031;
+            DevicePointValueUploadStruct value = (DevicePointValueUploadStruct)Call("GetDevicePointValueUploadStruct", NewDevice(503), point, -5);
+            int offset = 0;
+            Assert.Equal(-5, DevicePoint.GetDevicePointValue(point.ObjectClassId, value.DevicePointValue, ref offset));
+        }
+
+        [Fact]
         public void ReadingsOfOneDeviceMergeIntoOnePendingBag131105()
         {
             UiNameObject device = NewDevice(502);
