@@ -48,15 +48,7 @@ namespace Maps.Tests
             AddPair(saveDatas, (int)UiClassID.Area + ";2;" + (int)UiClassID.Area + ";17", new byte[] { 6 });
             AddPair(saveDatas, (int)UiClassID.Area + ";2;0;0", new byte[] { 7, 8, 9, 10 });
 
-            MemoryStream written = null;
-            ManualResetEvent done = new ManualResetEvent(false);
-            MethodInfo write = typeof(ExportMapTemeplate).GetMethod("writeMapTemeplateData", BindingFlags.Instance | BindingFlags.NonPublic);
-            Action<MemoryStream> end = stream => { written = stream; done.Set(); };
-            Assert.True((bool)write.Invoke(new ExportMapTemeplate(), new object[] { saveDatas, com, new MemoryStream(), end }));
-            Assert.True(done.WaitOne(5000));
-            com.Close();
-
-            BinaryReader reader = new BinaryReader(new MemoryStream(written.ToArray()));
+            BinaryReader reader = Export(saveDatas, com);
             Assert.Equal(4, reader.ReadInt32());
 
             Assert.Equal((int)MapBindingType.DevicePointBinding, reader.ReadInt32());
@@ -91,15 +83,7 @@ namespace Maps.Tests
             AddPair(saveDatas, (int)UiClassID.NumericPoint + ";999;0;0", new byte[] { 1 });
             AddPair(saveDatas, (int)UiClassID.Area + ";2;0;0", new byte[] { 2, 3 });
 
-            MemoryStream written = null;
-            ManualResetEvent done = new ManualResetEvent(false);
-            MethodInfo write = typeof(ExportMapTemeplate).GetMethod("writeMapTemeplateData", BindingFlags.Instance | BindingFlags.NonPublic);
-            Action<MemoryStream> end = stream => { written = stream; done.Set(); };
-            Assert.True((bool)write.Invoke(new ExportMapTemeplate(), new object[] { saveDatas, com, new MemoryStream(), end }));
-            Assert.True(done.WaitOne(5000));
-            com.Close();
-
-            BinaryReader reader = new BinaryReader(new MemoryStream(written.ToArray()));
+            BinaryReader reader = Export(saveDatas, com);
             Assert.Equal(2, reader.ReadInt32());
             Assert.Equal((int)MapBindingType.DevicePointBinding, reader.ReadInt32());
             Assert.Equal(-1, reader.ReadInt32());
@@ -109,6 +93,20 @@ namespace Maps.Tests
             Assert.Equal((int)MapBindingType.GeneralBinding, reader.ReadInt32());
             Assert.Equal(2, reader.ReadInt32());
             Assert.Equal(new byte[] { 2, 3 }, reader.ReadBytes(2));
+        }
+
+        // Runs the export's own write step over the records and reads back what it wrote.
+        private static BinaryReader Export(List<byte[]> saveDatas, UiServerTcpCommunication com)
+        {
+            MemoryStream written = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            MethodInfo write = typeof(ExportMapTemeplate).GetMethod("writeMapTemeplateData", BindingFlags.Instance | BindingFlags.NonPublic);
+            Action<MemoryStream> end = stream => { written = stream; done.Set(); };
+            Assert.True((bool)write.Invoke(new ExportMapTemeplate(), new object[] { saveDatas, com, new MemoryStream(), end }));
+            Assert.True(done.WaitOne(5000));
+            com.Close();
+
+            return new BinaryReader(new MemoryStream(written.ToArray()));
         }
     }
 }
