@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using VCom.Windows;
 using System.Xml.Serialization;
 using System.Reflection;
-using Confg = VCom.Windows.Common;
 using System.Windows.Threading;
 using VCom.Windows.Controls.Editor;
 
