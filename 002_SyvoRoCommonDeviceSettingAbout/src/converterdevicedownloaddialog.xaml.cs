@@ -38,14 +38,14 @@ namespace SyvoRo.Common.DeviceSettingAbout
             try
             {
                 //创建设备句柄
-                IntPtr ptr = KonNaDAPI.CreateNetworkDeviceW(m_ModelId, IntPtr.Zero, m_MAC);
+                IntPtr deviceHandle = KonNaDAPI.CreateNetworkDeviceW(m_ModelId, IntPtr.Zero, m_MAC);
                 // Every handle opened below is closed on each branch; an exception between open
                 // and close skips the closes.
-                if (KonNaDAPI.DravaZoHandleIsTrue(ptr))
+                if (KonNaDAPI.DravaZoHandleIsTrue(deviceHandle))
                 {
                     //创建通讯句柄
-                    IntPtr ptr2 = KonNaDAPI.CreateUdpConnectW(8000, 9000, null, null, 0);
-                    if (KonNaDAPI.DravaZoHandleIsTrue(ptr2))
+                    IntPtr connectHandle = KonNaDAPI.CreateUdpConnectW(8000, 9000, null, null, 0);
+                    if (KonNaDAPI.DravaZoHandleIsTrue(connectHandle))
                     {
                         byte[] sendData = null;
                         // The 0xff07 reply must fit in 100 bytes; the parsed fields use 44 of
@@ -54,8 +54,8 @@ namespace SyvoRo.Common.DeviceSettingAbout
                         int comResultSize = 100;
                         TestHelper.OutputMsg("开始发送0xff07命令", true);
                         int result = KonNaDAPI.DoC2000ProtocolFunction(
-                            ptr2,
-                            ptr,
+                            connectHandle,
+                            deviceHandle,
                             0xff07,
                             sendData,
                             0,
@@ -91,12 +91,12 @@ namespace SyvoRo.Common.DeviceSettingAbout
                             TestHelper.OutputMsg("发送0xff07命令失败，错误码：" + result, true);
                         }
 
-                        KonNaDAPI.CloseKndHandle(ptr2);
-                        KonNaDAPI.CloseKndHandle(ptr);
+                        KonNaDAPI.CloseKndHandle(connectHandle);
+                        KonNaDAPI.CloseKndHandle(deviceHandle);
                     }
                     else
                     {
-                        KonNaDAPI.CloseKndHandle(ptr);
+                        KonNaDAPI.CloseKndHandle(deviceHandle);
                     }
                 }
             }
