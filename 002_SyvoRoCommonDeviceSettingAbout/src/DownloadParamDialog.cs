@@ -371,7 +371,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
             var wCRCin = (ushort)0;
             for (int index = 0; index != pData.Length; index++)
             {
-                for (var num1 = 128; num1 != 0; num1 >>= 1)
+                for (var bitMask = 128; bitMask != 0; bitMask >>= 1)
                 {
                     // The top bit is tested before the shift because shifting a ushort drops it;
                     // that lost bit triggers the polynomial XOR.
@@ -386,7 +386,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
                     }
                     // The data bit is applied after the shift by a second XOR with the polynomial,
                     // so the order of these two steps determines the checksum value.
-                    if ((pData[index] & num1) != 0)
+                    if ((pData[index] & bitMask) != 0)
                     {
                         wCRCin ^= 4129;
                     }
