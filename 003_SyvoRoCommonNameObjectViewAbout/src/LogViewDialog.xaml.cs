@@ -165,10 +165,10 @@ namespace SyvoRo.Common.NameObjectViewAbout
                         // 1970-01-02 00:00:00. No time zone conversion is applied.
                         DateTime OrignTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
                         DateTime nowTime = OrignTime.AddSeconds(setting.Time);
-                        string str = String.Format("第{0}条：操作时间：{1} 操作主机MAC：{2} 操作主机IP：{3} 结果：设置成功\r\n", thisLogIndex + 1,
+                        string entryHeader = String.Format("第{0}条：操作时间：{1} 操作主机MAC：{2} 操作主机IP：{3} 结果：设置成功\r\n", thisLogIndex + 1,
                             nowTime.ToString("yyyy-MM-dd HH:mm:ss"), VCom.Windows.Common.DeviceDataParse.BytesToMACString(setting.MAC), socketDeviceIP);
                         readIndex = 0;
-                        string str1 = String.Format("设备MAC：{0} IP：{1} 设备ID：{2} socket工作模式：{3} 监听端口：{4} 远端IP：{5} 远端端口：{6} 是否主动上传：{7}\r\n" +
+                        string settingText = String.Format("设备MAC：{0} IP：{1} 设备ID：{2} socket工作模式：{3} 监听端口：{4} 远端IP：{5} 远端端口：{6} 是否主动上传：{7}\r\n" +
                             "串口socket模式：{8} 串口端口：{9} 串口对端IP：{10} 串口对端端口：{11} 是否启用控件协议：{12}\r\n" + "波特率：{13} 数据位：{14} 检验位：{15} 停止位：{16} 串口工作模式：485 流控方式：无 字节间隔超时时间：{17} 最大帧长度：{18}\r\n",
                             deviceMac, BytesToIPString(setting.IPAddr), setting.DeviceId, setting.WorkType == 0 ? "服务器" : "客户端",
                             setting.ListenPort, setting.ServerName, setting.ServerPort, setting.AutoUploadData == 1 ? "是" : "否",
@@ -179,7 +179,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
                         // appear in read order even when the worker moves on straight away.
                         Dispatcher.Invoke(new Action(() =>
                             {
-                                LogText += str + str1 + "\r\n";
+                                LogText += entryHeader + settingText + "\r\n";
                             }));
                         // This keeps reading while the reported total exceeds the entries shown so
                         // far. For example, a total of 3 and an index of 1 means 2 are shown, so
