@@ -291,12 +291,12 @@ namespace SyvoRo.Common.DeviceSettingAbout
                 }
 
                 //设置数据
-                bool flag = DeviceSettingManager.Single.SetNetWorkDeviceData((int)m_SearchDeviceInfo.dwModel,
+                bool isSuccess = DeviceSettingManager.Single.SetNetWorkDeviceData((int)m_SearchDeviceInfo.dwModel,
                     DeviceDataParse.BytesToMACString(m_SearchDeviceInfo.byMac),
                     DeviceDataParse.UIntToIPString(m_SearchDeviceInfo.dwIP),
                     settingData.ToArray());
 
-                if (!flag)
+                if (!isSuccess)
                 {
                     UiMessageBox.ShowDialog("设置失败!");
                     return;
@@ -307,7 +307,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
                 {
                     if (action != null)
                     {
-                        action(flag);
+                        action(isSuccess);
                     }
                 });
 

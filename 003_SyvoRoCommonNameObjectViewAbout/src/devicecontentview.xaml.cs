@@ -294,16 +294,16 @@ namespace SyvoRo.Common.NameObjectViewAbout
                                             // A point whose Index already appears in the list is
                                             // not added again, so a repeated add notification does
                                             // not create a duplicate row.
-                                            bool flag = false;
+                                            bool pointListed = false;
                                             foreach (var item in this.DevicePoints)
                                             {
                                                 if (item.PointData.Index == point.Index)
                                                 {
-                                                    flag = true;
+                                                    pointListed = true;
                                                     break;
                                                 }
                                             }
-                                            if (!flag)
+                                            if (!pointListed)
                                             {
                                                 DevicePointData pd = new DevicePointData();
                                                 this.InsertDevicePointTable(point, ref pd);
