@@ -340,7 +340,7 @@ namespace SyvoRo.Data
          /// <param name="classID">类型标识</param>
          /// <param name="Id">对象标识</param>
          /// <returns></returns>
-         private bool ShouldImmediateCacheNameObjectNameObject(UiClassID classID, int Id)
+         private bool ShouldImmediateCacheNameObject(UiClassID classID, int Id)
          {
              bool result = false;
              return result;
@@ -445,7 +445,7 @@ namespace SyvoRo.Data
 
                          //如果是测试配置文件的对象, 则加入到缓存中.
                          UiNameObject uiNameObject = msgRcv.MessageData[1] as UiNameObject;
-                         if (uiNameObject != null && this.ShouldImmediateCacheNameObjectNameObject(uiNameObject.ObjectClassId, uiNameObject.Id))
+                         if (uiNameObject != null && this.ShouldImmediateCacheNameObject(uiNameObject.ObjectClassId, uiNameObject.Id))
                          {
                              SaveNameObject(communicator.RemoteStringMachineCode, uiNameObject, uiNameObject.SaveMode);
                          }
@@ -791,7 +791,7 @@ namespace SyvoRo.Data
                         {
                             UiNameObject uiNameObject = uiNameObjectList[0];
 
-                            if (ShouldImmediateCacheNameObjectNameObject(uiNameObject.ObjectClassId, uiNameObject.Id))
+                            if (ShouldImmediateCacheNameObject(uiNameObject.ObjectClassId, uiNameObject.Id))
                             {
                                 SaveNameObject(comm.RemoteStringMachineCode, uiNameObject, uiObjectSaveMode);
                             }
