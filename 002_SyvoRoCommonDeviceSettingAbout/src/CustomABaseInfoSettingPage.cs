@@ -708,8 +708,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
                 rDel.Key = encryKey;
                 ICryptoTransform cTransform = rDel.CreateEncryptor();
                 byte[] toEncryptArray = Encoding.ASCII.GetBytes(password);
-                byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
-                return resultArray;
+                return cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
             }
             catch(Exception exp)
             {

@@ -267,8 +267,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
         private string BytesToIPString(byte[] data)
         {
             int i = 0;
-            String ipAddr = VCom.Windows.Common.DeviceDataParse.BytesToIPString(data, ref i);
-            return ipAddr;
+            return VCom.Windows.Common.DeviceDataParse.BytesToIPString(data, ref i);
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)

@@ -342,8 +342,7 @@ namespace SyvoRo.Data
          /// <returns></returns>
          private bool ShouldImmediateCacheNameObject(UiClassID classID, int Id)
          {
-             bool result = false;
-             return result;
+             return false;
          }
 
          /// <summary>
