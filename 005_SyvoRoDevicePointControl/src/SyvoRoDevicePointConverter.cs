@@ -27,7 +27,7 @@ namespace SyvoRo.DevicePointControl
 
                     case DevicePointDisplayFormat.Model:
                         string value = DeviceModelManager.Single.GetDeviceModelString(devicePointValue);
-                        //TASK633 下拉框数据采用设备ID/模块ID 
+                        //下拉框数据采用设备ID/模块ID 
                         if (!String.IsNullOrEmpty(value) && value != devicePointValue.ToString())
                         {
                             result = value;
