@@ -165,19 +165,19 @@ namespace SyvoRo.Data
                         OnEvent(LoginCompleted, new LoginOutEventArgs(e.Communication, e.MessageBag));
                     }
                     break;
-                case 0xF001: // 添加对象的通知: 父对象标识, 新对象
+                case UiLinkNameObjectCommandId.AddNameObjectRspCmdId: // 添加对象的通知: 父对象标识, 新对象
                     if (m_isTreeDataCreated && e.MessageBag.MessageData.Count > 1 && e.MessageBag.MessageData[0] is UiObjectIdentity)
                     {
                         AddNameObjectNode(e.Communication, (UiObjectIdentity)e.MessageBag.MessageData[0], e.MessageBag.MessageData[1] as UiNameObject);
                     }
                     break;
-                case 0xF003: // 删除对象的通知: 对象标识
+                case UiLinkNameObjectCommandId.DelNameObjectRspCmdId: // 删除对象的通知: 对象标识
                     if (m_isTreeDataCreated && e.MessageBag.MessageData.Count > 0 && e.MessageBag.MessageData[0] is UiObjectIdentity)
                     {
                         RemoveNameObjectNodes(e.Communication, (UiObjectIdentity)e.MessageBag.MessageData[0]);
                     }
                     break;
-                case 0xF004: // 修改对象的通知: 保存方式, 保存方式, 修改后的对象
+                case UiLinkNameObjectCommandId.UpdateNameObjectRspCmdId: // 修改对象的通知: 保存方式, 保存方式, 修改后的对象
                     if (m_isTreeDataCreated && e.MessageBag.MessageData.Count > 2 && e.MessageBag.MessageData[2] is UiNameObject)
                     {
                         ModifyNameObjectNodes(e.Communication, (UiNameObject)e.MessageBag.MessageData[2]);

@@ -434,7 +434,7 @@ namespace SyvoRo.Data
              UiNameObjectDataRecord localDataRecord;
              switch (msgRcv.Head.CommandID)
              {
-                 case 61441:
+                 case UiLinkNameObjectCommandId.AddNameObjectRspCmdId:
                      {
                          // A failed result leaves the cache untouched.
                          if (!ResultCodeEnumJudgeHelper.IsSucceeded(msgRcv.Head.ErrorCode))
@@ -450,7 +450,7 @@ namespace SyvoRo.Data
                          }
                      }
                      break;
-                 case 61443:
+                 case UiLinkNameObjectCommandId.DelNameObjectRspCmdId:
                      {
                          UiMessageBag msgRnd = e.MessageBag;
                          // The deleted object's identity is at data index 0. The server number
@@ -459,7 +459,7 @@ namespace SyvoRo.Data
                          DeleteNameObject(communicator.RemoteStringMachineCode, targeServerNO, uiObjectIdentity.ClassId, uiObjectIdentity.Id);
                      }
                      break;
-                 case 61444:
+                 case UiLinkNameObjectCommandId.UpdateNameObjectRspCmdId:
                      {
                          SendBagCallback suspendSendBagCallback = null;
                          UiMessageBag msgRnd = e.MessageBag;
@@ -493,7 +493,7 @@ namespace SyvoRo.Data
                                      saveMode = (UiObjectSaveMode)0x00FFFFFF;
 
                                      //删除之后，再去取最新的对象并覆盖或加入硬盘
-                                     UiMessageBag msgRnd2 = new UiMessageBag(7, targeServerNO);
+                                     UiMessageBag msgRnd2 = new UiMessageBag(UiLinkNameObjectCommandId.GetNameObjectReqCmdId, targeServerNO);
                                      msgRnd2.MessageData.Add(saveMode);
                                      msgRnd2.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(saveOldNameObject.ObjectClassId, saveOldNameObject.Id) });
 
@@ -774,7 +774,7 @@ namespace SyvoRo.Data
             if (communicator != null && communicator.IsOpen)
             {
                 //创建一个用于获取对象信息的消息包，以MessageBag设置的回调方法触发时的参数进行判定是否获取到服务器上的值
-                UiMessageBag msgRnd = new UiMessageBag(7, uiObjectIdentityWithServerNO.ServerNO);
+                UiMessageBag msgRnd = new UiMessageBag(UiLinkNameObjectCommandId.GetNameObjectReqCmdId, uiObjectIdentityWithServerNO.ServerNO);
 
                 //保存的方式 与 查询对象的 标识
                 msgRnd.MessageData.Add(uiObjectSaveMode);
@@ -850,7 +850,7 @@ namespace SyvoRo.Data
             if (communicator != null && communicator.IsOpen && uiNameObject != null && testResult != null)
             {
                 //创建一个用于获取对象信息的消息包，以MessageBag设置的回调方法触发时的参数进行判定是否获取到服务器上的值
-                UiMessageBag msgRnd = new UiMessageBag(7, uiNameObject.ServerNO);
+                UiMessageBag msgRnd = new UiMessageBag(UiLinkNameObjectCommandId.GetNameObjectReqCmdId, uiNameObject.ServerNO);
 
                 //保存的方式 与 查询对象的 标识
                 msgRnd.MessageData.Add(UiObjectSaveMode.Header);
