@@ -77,7 +77,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
                 IntPtr udpHandler = VCom.DeviceAPI.KonNaDAPI.CreateUdpConnectW(21677, 21678, null, m_DeviceInfo.IP, 0);
                 if (VCom.DeviceAPI.KonNaDAPI.DravaZoHandleIsTrue(udpHandler))
                 {
-                    IntPtr deviceHandler = VCom.DeviceAPI.KonNaDAPI.CreateNetworkDeviceW((int)m_DeviceInfo.ModelId, IntPtr.Zero, m_DeviceInfo.MAC);
+                    IntPtr deviceHandler = VCom.DeviceAPI.KonNaDAPI.CreateNetworkDeviceW(m_DeviceInfo.ModelId, IntPtr.Zero, m_DeviceInfo.MAC);
                     if (VCom.DeviceAPI.KonNaDAPI.DravaZoHandleIsTrue(deviceHandler))
                     {
                         int getIndex = 0;

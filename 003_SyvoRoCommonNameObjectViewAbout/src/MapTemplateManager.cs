@@ -225,7 +225,7 @@ namespace SyvoRo.Common.NameObjectViewAbout
                     editMsg.MessageData.AddRange(subEditData);
                     // The communicator is looked up from the node's server node on each step
                     // rather than passed in.
-                    UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>((UiTreeDataNode)node.ServerNode)
+                    UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(node.ServerNode)
                         .SendMessageBag(editMsg, (communication, responseMsg, requestMsg) =>
                         {
                             // The batch is removed only after the server answers, so the next send
