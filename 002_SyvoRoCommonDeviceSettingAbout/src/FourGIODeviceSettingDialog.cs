@@ -180,7 +180,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
         {
             TestHelper.OutputMsg($"Set mqtt, model id:{m_SearchDeviceInfo.dwModel} isloaddata:{m_ProtocolInfoSettingPage.IsLoadedData} issocket:{ m_ProtocolInfoSettingPage.IsSocket}");
             // 非N7821等支持MQTT的设备，则跳过设置
-            if (m_ProtocolInfoSettingPage == null || ((m_SearchDeviceInfo.dwModel != (int)ConstValue.DeviceModelID.N7821) && (m_SearchDeviceInfo.dwModel != (int)ConstValue.DeviceModelID.N7822)))
+            if (m_ProtocolInfoSettingPage == null || ((m_SearchDeviceInfo.dwModel != ConstValue.DeviceModelID.N7821) && (m_SearchDeviceInfo.dwModel != ConstValue.DeviceModelID.N7822)))
             {
                 TestHelper.OutputMsg($"MQTT not set, ModelId:{m_SearchDeviceInfo.dwModel} ");
                 if (action != null)
