@@ -102,10 +102,10 @@ namespace SyvoRo.ServerHelper
 
                         if (sFile != string.Empty)
                         {
-                            Assembly sm = null;
+                            Assembly dllAssembly = null;
                             try
                             {
-                                sm = Assembly.LoadFrom(sFile);
+                                dllAssembly = Assembly.LoadFrom(sFile);
                             }
                             catch
                             {
@@ -113,14 +113,14 @@ namespace SyvoRo.ServerHelper
                                    ));
                             }
 
-                            if (sm != null)
+                            if (dllAssembly != null)
                             {
                                 itemAttribute = elem.Attribute("InitType");
                                 if (itemAttribute != null)
                                 {
                                     try
                                     {
-                                        var t = sm.GetType(itemAttribute.Value);
+                                        var t = dllAssembly.GetType(itemAttribute.Value);
                                         var m = t.GetMethod("InitDllAllClass");
                                         // InitDllAllClass must be a public static method with no
                                         // parameters, because it is invoked with no target and no
