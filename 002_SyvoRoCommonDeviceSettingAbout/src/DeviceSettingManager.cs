@@ -331,8 +331,8 @@ namespace SyvoRo.Common.DeviceSettingAbout
             {
                 ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
                 //获取所有网卡
-                ManagementObjectCollection moc2 = mc.GetInstances();
-                foreach (ManagementObject mo in moc2)
+                ManagementObjectCollection moc = mc.GetInstances();
+                foreach (ManagementObject mo in moc)
                 {
                     // Only adapters with IP enabled are considered; of each one, only the first
                     // address in its IPAddress list is used.
