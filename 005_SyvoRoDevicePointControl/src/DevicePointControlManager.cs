@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows.Controls;
 using WelneTro.MessageCommonStruct;
 using WelneTro.UiMessage;
+using WelneTro.UiMessageID;
 using WelneTro.UiObject;
 using VCom.Windows;
 using VCom.Windows.Common;
@@ -192,7 +193,7 @@ namespace SyvoRo.DevicePointControl
 
             // The message order below is part of the request layout: device ID, action code,
             // count, parameter bytes, then an empty value buffer.
-            UiMessageBag bag = new UiMessageBag(131075, communication.TopLevelServerNO);
+            UiMessageBag bag = new UiMessageBag(UiMsgID.MSG_0x00020003, communication.TopLevelServerNO);
             bag.MessageData.Add(devicePoint.ParentDeviceID);
             bag.MessageData.Add(ModbusDeviceAction.ModbusDeviceDevicePointSet);//设置点值 
 
