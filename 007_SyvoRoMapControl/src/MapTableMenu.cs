@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WelneTro.MapCtrl;
-using Tuple1 = System.Tuple<int, int>;
 using VCom.Windows;
 using System.Windows.Controls;
 using SyvoRo.Windows.Controls;
@@ -53,7 +52,7 @@ namespace SyvoRo.MapControl
             {
                 // The cell is captured here, so the placement made when the dialog finishes uses
                 // this cell even if the selection changes meanwhile.
-                Tuple1 cell = maptable.SelectCell;
+                Tuple<int, int> cell = maptable.SelectCell;
                 if (cell != null)
                 {
                     MapBindingWin bindingWin = new MapBindingWin();
