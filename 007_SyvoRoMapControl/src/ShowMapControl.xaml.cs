@@ -2708,7 +2708,7 @@ namespace SyvoRo.MapControl
             editMap.mMapCtrl.UiMapCanvas.ClearAllItem();
             if (backImageBytes == null || backImageBytes.Length == 0)
             {
-                string text2 = MultiLanguageHelper.GetMultiLanguage("ShowMapControl.FailLoad", this);
+                string failLoadMessage = MultiLanguageHelper.GetMultiLanguage("ShowMapControl.FailLoad", this);
                 if (treatment == null)
                 {
                     treatment = new UiMessageBox.OKAndCanelEvenTreatment((DialogResult result) =>
@@ -2719,7 +2719,7 @@ namespace SyvoRo.MapControl
                                                                              }
                                                                          });
                 }
-                UiMessageBox.ShowDialog(text2, treatment); return null;
+                UiMessageBox.ShowDialog(failLoadMessage, treatment); return null;
             }
             editMap.btnSave.IsEnabled = false;
             editMap.IsCanEdit = false;
