@@ -223,17 +223,17 @@ namespace SyvoRo.MapControl
         }
 
 
-		private void LoadCurveViewData( MapCurveView arg1, bool isCleanPoint = true)
+		private void LoadCurveViewData( MapCurveView curveView, bool isCleanPoint = true)
 		{
-			if (arg1 != null)
+			if (curveView != null)
 			{
 				GraphicItem graitem = new GraphicItem();
-				graitem.GetStringToStruct(arg1.Key);
+				graitem.GetStringToStruct(curveView.Key);
 				if (UiNameObject.IsDerivedFrom((UiClassID)graitem.ChildClassID, UiClassID.CID_UiDevicePoint))
 				{
 					List<UiObjectIdentityWithServerNO> listnameobject = new List<UiObjectIdentityWithServerNO>();
 					listnameobject.Add(new UiObjectIdentityWithServerNO(new UiObjectIdentity((UiClassID)graitem.ChildClassID, graitem.ChildID), m_TcpCom.TopLevelServerNO));
-					foreach (KeyValuePair<string, Color> item in arg1.ValuesAndColor)
+					foreach (KeyValuePair<string, Color> item in curveView.ValuesAndColor)
 					{
 						graitem = new GraphicItem();
 						graitem.GetStringToStruct(item.Key);
@@ -243,7 +243,7 @@ namespace SyvoRo.MapControl
 					{
 						if (devicepoint != null)
 						{
-							string sqlSelectData = $"  select nDeviceID, nIndex,value,date from pointValue where    date between '{DateTime.Now.AddSeconds(arg1.TimeLength * -1)}' and '{DateTime.Now}' and nDeviceID = ({devicepoint.ParentDeviceID}) and nIndex={devicepoint.Index} order by Date ";
+							string sqlSelectData = $"  select nDeviceID, nIndex,value,date from pointValue where    date between '{DateTime.Now.AddSeconds(curveView.TimeLength * -1)}' and '{DateTime.Now}' and nDeviceID = ({devicepoint.ParentDeviceID}) and nIndex={devicepoint.Index} order by Date ";
 							UiMessageBag msg = new UiMessageBag(524289, m_TcpCom.TopLevelServerNO, MsgProperty.None, false);
 							msg.MessageData.Add(sqlSelectData);
 							new SortedDictionary<DateTime, double>();
@@ -261,20 +261,20 @@ namespace SyvoRo.MapControl
 											graitem.ChildID = devicepoint.Id;
 											if (isCleanPoint)
 											{
-												arg1.CleanPoint(graitem.GetStringKey());
+												curveView.CleanPoint(graitem.GetStringKey());
 											}
 											if (recordSet.Rows.Count != 0)
 											{
-												foreach (DataRow item2 in recordSet.Rows)
+												foreach (DataRow row in recordSet.Rows)
 												{
-													DateTime data2 = Convert.ToDateTime(item2[3]);
-													double data = double.Parse(item2[2].ToString());
-													int deviceId = Convert.ToInt32(item2[0]);
-													arg1.AddPointInfo(graitem.GetStringKey(), data2, data);
+													DateTime date = Convert.ToDateTime(row[3]);
+													double data = double.Parse(row[2].ToString());
+													int deviceId = Convert.ToInt32(row[0]);
+													curveView.AddPointInfo(graitem.GetStringKey(), date, data);
 												}
 
 											}
-											arg1.SortAllDevicePointValueData();
+											curveView.SortAllDevicePointValueData();
 										}
 									}
 								});
@@ -291,13 +291,13 @@ namespace SyvoRo.MapControl
         /// <summary>
         /// 画折线的加载数据统计
         /// </summary>
-        /// <param name="arg1"></param>
-        /// <param name="arg2"></param>
-        void UiMapCanvas_LoadMapCurveViewEvent(MapCurveView arg1, GraphicItem arg2)
+        /// <param name="curveView"></param>
+        /// <param name="graphicItem"></param>
+        void UiMapCanvas_LoadMapCurveViewEvent(MapCurveView curveView, GraphicItem graphicItem)
         {
-            if (arg1 != null)
+            if (curveView != null)
             {
-                LoadCurveViewData(arg1);
+                LoadCurveViewData(curveView);
             }
         }
 
