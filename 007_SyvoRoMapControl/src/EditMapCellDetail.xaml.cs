@@ -119,7 +119,7 @@ namespace SyvoRo.MapControl
         {
             // The add is sent only if this connection belongs to a server node in the framework
             // tree. If it does not, nothing is sent, but OK is still returned.
-            UiTreeServerDataNode server = FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetServerNodeByCommunication(m_com) as UiTreeServerDataNode;
+            UiTreeServerDataNode server = FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetServerNodeByCommunication(m_com);
             if (server != null)
             {
                 UiMessageBag msg = new UiMessageBag((int)MessageRouteType.ADD_OR_UPDATE_NAME_OBJECT, m_com.TopLevelServerNO, MsgProperty.Normal, false);

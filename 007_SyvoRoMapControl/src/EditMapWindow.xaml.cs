@@ -155,13 +155,13 @@ namespace SyvoRo.MapControl
                         WelneTro.UiMessage.UiMessageBag responseMsg = new UiMessageBag(7,
                                     treeNode.DataNode.ServerNO, MsgProperty.None, false);
                         responseMsg.MessageData = new List<object>();
-                        ((List<object>)responseMsg.MessageData).Add(WelneTro.UiObject.UiObjectSaveMode.LoadSubObjects);
+                        responseMsg.MessageData.Add(WelneTro.UiObject.UiObjectSaveMode.LoadSubObjects);
                         List<UiObjectIdentity> objlist = new List<UiObjectIdentity>();
                         objlist.Add(new UiObjectIdentity(treeNode.DataNode.ObjectInfo.ObjectClassId, treeNode.DataNode.ObjectInfo.Id));
-                        ((List<object>)responseMsg.MessageData).Add(objlist);
+                        responseMsg.MessageData.Add(objlist);
                         // The callback sends the second request through the captured treeNode's
                         // server, so it reaches the device's own server even if focus has moved.
-                        UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>((UiTreeDataNode)uitree.TreeView.FocusedNode.DataNode.ServerNode).SendMessageBag(responseMsg,
+                        UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(uitree.TreeView.FocusedNode.DataNode.ServerNode).SendMessageBag(responseMsg,
                             delegate(UiServerTcpCommunication com, UiMessageBag responseObjectInfo, UiMessageBag requestMsg)
                               {
                                   // A null reply ends the chain quietly, so the grid keeps
@@ -173,12 +173,12 @@ namespace SyvoRo.MapControl
                                   // The reply's MessageData is a list in which item 1 holds the
                                   // loaded objects. The casts throw if the server answers in
                                   // another shape or with an empty list.
-                                  List<UiNameObject> retObjList = (List<UiNameObject>)(((List<object>)responseObjectInfo.MessageData)[1]);
+                                  List<UiNameObject> retObjList = (List<UiNameObject>)(responseObjectInfo.MessageData[1]);
                                   UiDeviceBase obj = (UiDeviceBase)retObjList[0];
                                   UiMessageBag msg = new UiMessageBag(9, treeNode.DataNode.ServerNO, MsgProperty.None, false);
                                   msg.MessageData = new List<object>();
-                                  ((List<object>)msg.MessageData).Add(UiObjectSaveMode.LoadSubObjects);
-                                  ((List<object>)msg.MessageData).Add(new UiObjectIdentity(treeNode.DataNode.ObjectInfo.ObjectClassId, treeNode.DataNode.ObjectInfo.Id));
+                                  msg.MessageData.Add(UiObjectSaveMode.LoadSubObjects);
+                                  msg.MessageData.Add(new UiObjectIdentity(treeNode.DataNode.ObjectInfo.ObjectClassId, treeNode.DataNode.ObjectInfo.Id));
                                   // Asks for points of the analog-limit class and every class
                                   // derived from it, not only that exact class.
                                   List<GetSpecialSubObjectsType> typelist = new List<GetSpecialSubObjectsType>();
@@ -190,11 +190,11 @@ namespace SyvoRo.MapControl
                                   };
 
                                   typelist.Add(t);
-                                  ((List<object>)msg.MessageData).Add(typelist);
+                                  msg.MessageData.Add(typelist);
                                   // The second reply can arrive after the user has moved to
                                   // another node, and its rows still replace the grid, so the last
                                   // reply to come back wins.
-                                  UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>((UiTreeDataNode)treeNode.DataNode.ServerNode).SendMessageBag(msg, delegate(UiServerTcpCommunication subcom, UiMessageBag responseDevicePoint, UiMessageBag subrequestMsg)
+                                  UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(treeNode.DataNode.ServerNode).SendMessageBag(msg, delegate(UiServerTcpCommunication subcom, UiMessageBag responseDevicePoint, UiMessageBag subrequestMsg)
                                       {
                                           if (responseDevicePoint == null)
                                           {
@@ -219,7 +219,7 @@ namespace SyvoRo.MapControl
                                           // In this reply the points are item 2 of MessageData.
                                           // Every element is cast to UiDevicePoint, so an object
                                           // of any other type throws here.
-                                          List<UiNameObject> retPointObjList = (List<UiNameObject>)(((List<object>)responseDevicePoint.MessageData)[2]);
+                                          List<UiNameObject> retPointObjList = (List<UiNameObject>)(responseDevicePoint.MessageData[2]);
                                           foreach (UiDevicePoint dp in retPointObjList)
                                           {
                                               string desc = "";
@@ -332,7 +332,7 @@ namespace SyvoRo.MapControl
         {
 
             uitree.TreeView.LoadData(FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData,
-                FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.RootNode as UiTreeDataNode);
+                FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.RootNode);
             UiTreeView tree = sender as UiTreeView;
             // This assumes sender is the UiTreeView it was attached to. Any other sender makes the
             // cast null and this line throws.

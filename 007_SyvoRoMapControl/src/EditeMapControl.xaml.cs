@@ -206,7 +206,7 @@ namespace SyvoRo.MapControl
                 }));
                 return;
             }
-            UiMessageBag msg = new UiMessageBag((int)WorkStationMsgId.PREDEFINED_GROUP_SAVE_CELLS, com.TopLevelServerNO, MsgProperty.None, false);
+            UiMessageBag msg = new UiMessageBag(WorkStationMsgId.PREDEFINED_GROUP_SAVE_CELLS, com.TopLevelServerNO, MsgProperty.None, false);
             msg.MessageData.Add((int)TabTreeData.ObjectInfo.ObjectClassId);
             msg.MessageData.Add(TabTreeData.ObjectInfo.Id);
             msg.MessageData.Add(cells[index][0]);

@@ -82,7 +82,7 @@ namespace SyvoRo.MapControl
                 // the following key.
                 if (i % 2 == 1)
                 {
-                    byte[] tem = BitConverter.GetBytes((Int32)saveDatas[i].Length);
+                    byte[] tem = BitConverter.GetBytes(saveDatas[i].Length);
                     tem = tem.Concat(saveDatas[i]).ToArray();
                     memory.Write(tem, 0, tem.Length);
                 }

@@ -391,7 +391,7 @@ namespace SyvoRo.MapControl
                 try
                 {
                     MapItemImage item = new MapItemImage(editControl.UiMapCanvas);
-                    item.IndexID = (long)0;
+                    item.IndexID = 0;
                     item.IsChange = true;
                     item.AddImage(_source);
                     editControl.UiMapCanvas.LoadData(graphic.GetBytes(), item, itemData);
@@ -412,7 +412,7 @@ namespace SyvoRo.MapControl
                     loadItem = item;
                     if (item!= null)
                     {
-                        item.IndexID = (long)0;
+                        item.IndexID = 0;
                         item.IsChange = true;
                         if (item.GetType() == typeof(MapItemImage))
                         {
@@ -424,7 +424,7 @@ namespace SyvoRo.MapControl
                     else
                     {
                         MapItemImage tempItem = new MapItemImage(editControl.UiMapCanvas);
-                        tempItem.IndexID = (long)0;
+                        tempItem.IndexID = 0;
                         tempItem.IsChange = true;
                         tempItem.IsSelfDraw = true;
                         tempItem.AddImage(MapCanvas.GetTransparentCanvas());
@@ -488,7 +488,7 @@ namespace SyvoRo.MapControl
             graphic.ChildClassID = (int)identity.ClassId;
             graphic.ChildID = identity.Id;
             graphic.AttributeClassID = (int)UiClassID.Bit;
-            graphic.AttributeID = (int)alarmKeyId;
+            graphic.AttributeID = alarmKeyId;
 
 
             index += 4;

@@ -49,8 +49,8 @@ namespace SyvoRo.MapControl
             // identity as the attribute. Curve devices are their own child and carry no attribute.
             if (UiNameObject.IsDerivedFrom(objid.ClassId, UiClassID.Uid34BaseNewAbmSpecialData) == true)
             {
-                gitem.ChildClassID = (int)((TreeDataViewNode)(treenode)).DataNode.ObjectInfo.ObjectClassId;
-                gitem.ChildID = ((TreeDataViewNode)(treenode)).DataNode.ObjectInfo.Id;
+                gitem.ChildClassID = (int)treenode.DataNode.ObjectInfo.ObjectClassId;
+                gitem.ChildID = treenode.DataNode.ObjectInfo.Id;
                 gitem.AttributeClassID = (int)(objid.ClassId);
                 gitem.AttributeID = objid.Id;
             }
@@ -69,8 +69,8 @@ namespace SyvoRo.MapControl
                     return null;
                 }
 
-                gitem.ChildClassID = (int)(((TreeDataViewNode)datanote).DataNode.ObjectInfo.ObjectClassId);
-                gitem.ChildID = ((TreeDataViewNode)datanote).DataNode.ObjectInfo.Id;
+                gitem.ChildClassID = (int)(datanote.DataNode.ObjectInfo.ObjectClassId);
+                gitem.ChildID = datanote.DataNode.ObjectInfo.Id;
                 gitem.AttributeClassID = (int)(objid.ClassId);
                 gitem.AttributeID = objid.Id;
             }
@@ -87,8 +87,8 @@ namespace SyvoRo.MapControl
                     GraphicItem gt = new GraphicItem();
                     if (UiNameObject.IsDerivedFrom(objidentity.ClassId, UiClassID.Uid34BaseNewAbmSpecialData) == true)
                     {
-                        gt.ChildClassID = (int)( (TreeDataViewNode)(treenode) ).DataNode.ObjectInfo.ObjectClassId;
-                        gt.ChildID =  ( (TreeDataViewNode)(treenode) ).DataNode.ObjectInfo.Id;
+                        gt.ChildClassID = (int)treenode.DataNode.ObjectInfo.ObjectClassId;
+                        gt.ChildID =  treenode.DataNode.ObjectInfo.Id;
                         gt.AttributeClassID = (int)(objid.ClassId);
                         gt.AttributeID = objid.Id;
                     }
@@ -105,13 +105,13 @@ namespace SyvoRo.MapControl
                             return null;
                         }
 
-                        gt.ChildClassID = ( int ) ( ( (TreeDataViewNode)datanote ).DataNode.ObjectInfo.ObjectClassId );
-                        gt.ChildID = ( (TreeDataViewNode)datanote ).DataNode.ObjectInfo.Id;
+                        gt.ChildClassID = ( int ) ( datanote.DataNode.ObjectInfo.ObjectClassId );
+                        gt.ChildID = datanote.DataNode.ObjectInfo.Id;
                         gt.AttributeClassID = ( int ) ( objid.ClassId );
                         gt.AttributeID = objid.Id;
                     }
 
-                    int pDataLength = (int)pStream.Length;
+                    int pDataLength = pStream.Length;
                     gt.DateLength = pDataLength;
                     int pIndex = 0;
                     // Stream layout: an 8-byte save version, a 4-byte item count, an 8-byte

@@ -147,7 +147,7 @@ namespace SyvoRo.MapControl
             uitree.TreeView.Loaded -= uitree_Loaded;
 
             // Throws if TabTreeData was not set before the window was shown.
-            this.uitree.TreeView.LoadDataByLeafNodeFilter(FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData, (UiTreeDataNode)this.m_TabTreeData.TopLevelServerNode);
+            this.uitree.TreeView.LoadDataByLeafNodeFilter(FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData, this.m_TabTreeData.TopLevelServerNode);
         }
 
         #region 数据视图源
@@ -185,18 +185,18 @@ namespace SyvoRo.MapControl
 
             // Only objects derived from Controller have points. The None check keeps out nodes
             // with no real class.
-            if (tempNode != null && UiNameObject.IsDerivedFrom(((TreeDataViewNode)tempNode).DataNode.ObjectInfo.ObjectClassId, UiClassID.Controller)
-                && ((TreeDataViewNode)tempNode).DataNode.ObjectInfo.ObjectClassId != UiClassID.None)//控制器下的点位
+            if (tempNode != null && UiNameObject.IsDerivedFrom(tempNode.DataNode.ObjectInfo.ObjectClassId, UiClassID.Controller)
+                && tempNode.DataNode.ObjectInfo.ObjectClassId != UiClassID.None)//控制器下的点位
             {
                 // Step one asks the server to build the controller object. Its reply only triggers
                 // step two, which fetches the point list.
-                var sendMsg = new UiMessageBag((int)UiMessageClassID.S_C_GET_SERVER_OBJ_REQ, ((TreeDataViewNode)tempNode).DataNode.ServerNO, MsgProperty.None, false);
+                var sendMsg = new UiMessageBag(UiMessageClassID.S_C_GET_SERVER_OBJ_REQ, tempNode.DataNode.ServerNO, MsgProperty.None, false);
                 sendMsg.MessageData = new List<object>();
                 sendMsg.MessageData.Add(UiObjectSaveMode.Build);
-                sendMsg.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(((TreeDataViewNode)tempNode).DataNode.ObjectInfo.ObjectClassId, ((TreeDataViewNode)tempNode).DataNode.ObjectInfo.Id) });
+                sendMsg.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(tempNode.DataNode.ObjectInfo.ObjectClassId, tempNode.DataNode.ObjectInfo.Id) });
                 // The communicator is looked up from the focused node's server, so points come
                 // from the server that owns the controller.
-                UiServerTcpCommunication server = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>((UiTreeDataNode)((TreeDataViewNode)this.uitree.TreeView.FocusedNode).DataNode.ServerNode);
+                UiServerTcpCommunication server = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(this.uitree.TreeView.FocusedNode.DataNode.ServerNode);
 
                 server.SendMessageBag(sendMsg, (comm, rndMsg, rstMsg) =>
                     {
@@ -213,10 +213,10 @@ namespace SyvoRo.MapControl
                         #region 通过新的协议 获取数据
                         // Step two asks for sub-objects of class Device, including derived
                         // classes, under the controller.
-                        UiMessageBag msg = new UiMessageBag((int)UiMessageClassID.C_S_GET_SERVER_OBJ_REQ, ((TreeDataViewNode)tempNode).DataNode.ServerNO, MsgProperty.None, false);
+                        UiMessageBag msg = new UiMessageBag(UiMessageClassID.C_S_GET_SERVER_OBJ_REQ, tempNode.DataNode.ServerNO, MsgProperty.None, false);
                         msg.MessageData = new List<object>();
                         msg.MessageData.Add(UiObjectSaveMode.Build);
-                        msg.MessageData.Add(new UiObjectIdentity(((TreeDataViewNode)tempNode).DataNode.ObjectInfo.ObjectClassId, ((TreeDataViewNode)tempNode).DataNode.ObjectInfo.Id));
+                        msg.MessageData.Add(new UiObjectIdentity(tempNode.DataNode.ObjectInfo.ObjectClassId, tempNode.DataNode.ObjectInfo.Id));
                         msg.MessageData.Add(new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() {ClassID = UiClassID.Device, IsDerivedClass=true } });
                         // Focus may have been cleared while step one was in flight. In that case
                         // there is no server to ask, so the method stops.
@@ -225,7 +225,7 @@ namespace SyvoRo.MapControl
                             return;
                         }
                         // This is a blocking call made inside the callback of the first request.
-                        UiMessageBag rMsg = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>((UiTreeDataNode)((TreeDataViewNode)uitree.TreeView.FocusedNode).DataNode.ServerNode).SendMessageBagWait(msg);
+                        UiMessageBag rMsg = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(uitree.TreeView.FocusedNode.DataNode.ServerNode).SendMessageBagWait(msg);
                         if (rMsg == null)
                         {
                             return;
@@ -323,11 +323,11 @@ namespace SyvoRo.MapControl
             m_dicAlarmData.Clear();
             cmbAlarmLevel.Items.Clear();
 
-            if (tempNode != null && UiNameObject.IsDerivedFrom(((TreeDataViewNode)tempNode).DataNode.ObjectInfo.ObjectClassId, UiClassID.Controller) && ((TreeDataViewNode)tempNode).DataNode.ObjectInfo.ObjectClassId != UiClassID.None)//控制器下的点位
+            if (tempNode != null && UiNameObject.IsDerivedFrom(tempNode.DataNode.ObjectInfo.ObjectClassId, UiClassID.Controller) && tempNode.DataNode.ObjectInfo.ObjectClassId != UiClassID.None)//控制器下的点位
             {
                 // Asks the server for objects of class MainPicture. The reply carries the alarm
                 // classes.
-                var sendMsg = new UiMessageBag((int)UiMessageClassID.C_S_GET_CLASS_OBJ_REQ, UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(tempNode).ServerInfo.ServerNO, MsgProperty.None, false);
+                var sendMsg = new UiMessageBag(UiMessageClassID.C_S_GET_CLASS_OBJ_REQ, UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(tempNode).ServerInfo.ServerNO, MsgProperty.None, false);
                 sendMsg.MessageData.Add(UiObjectSaveMode.Build);
                 sendMsg.MessageData.Add(UiClassID.MainPicture);
                 sendMsg.MessageData.Add(true);
@@ -408,7 +408,7 @@ namespace SyvoRo.MapControl
             var tempNode = this.uitree.TreeView.FocusedNode;
             if (tempNode != null)
             {
-                var tempCalss = ((TreeDataViewNode)tempNode).DataNode.ObjectInfo.ObjectClassId;
+                var tempCalss = tempNode.DataNode.ObjectInfo.ObjectClassId;
 
                 // A null enum type means the class has no bindable properties, and the grid shows
                 // no rows.
@@ -594,8 +594,8 @@ namespace SyvoRo.MapControl
             // Attribute=(A,12).
             if (UiNameObject.IsDerivedFrom(newObjectInfo.ClassId, UiClassID.MainPicture))
             {
-                gItem.ChildClassID = (int)((TreeDataViewNode)curNode).DataNode.ObjectInfo.ObjectClassId;
-                gItem.ChildID = ((TreeDataViewNode)curNode).DataNode.ObjectInfo.Id;
+                gItem.ChildClassID = (int)curNode.DataNode.ObjectInfo.ObjectClassId;
+                gItem.ChildID = curNode.DataNode.ObjectInfo.Id;
 
                 gItem.AttributeClassID = (int)newObjectInfo.ClassId;
                 gItem.AttributeID = newObjectInfo.Id;
@@ -611,8 +611,8 @@ namespace SyvoRo.MapControl
                 {
                     return null;
                 }
-                gItem.ChildClassID = (int)((TreeDataViewNode)curNode).DataNode.ObjectInfo.ObjectClassId;
-                gItem.ChildID = ((TreeDataViewNode)curNode).DataNode.ObjectInfo.Id;
+                gItem.ChildClassID = (int)curNode.DataNode.ObjectInfo.ObjectClassId;
+                gItem.ChildID = curNode.DataNode.ObjectInfo.Id;
 
                 gItem.AttributeClassID = (int)newObjectInfo.ClassId;
                 gItem.AttributeID = newObjectInfo.Id;

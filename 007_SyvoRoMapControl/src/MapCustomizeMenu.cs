@@ -304,7 +304,7 @@ namespace SyvoRo.MapControl
             // The handler detaches itself after the first Loaded event so the tree is filled only
             // once.
             this.uitree.TreeView.LoadData(FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData,
-                            (UiTreeDataNode)FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.RootNode);
+                            FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.RootNode);
             ((UiTreeView)sender).Loaded -= new RoutedEventHandler(this.UiTree_Loaded);
         }
         #region 设置图形描述

@@ -161,8 +161,8 @@ namespace SyvoRo.MapControl
                                 // This dictionary is built but not used afterwards.
                                 topLevelServerNodeDict.Add(node.TopLevelServerNodeID, new UiObjectIdentity[] { new UiObjectIdentity(node.ObjectInfo.ObjectClassId, node.ObjectInfo.Id) });
 
-                                (uitree.Selector.MainTreeView as TreeDataView).BringTreeNodeIntoView(node);
-                                var v = (uitree.Selector.MainTreeView as TreeDataView).GetViewNodeByDataNode(node);
+                                uitree.Selector.MainTreeView.BringTreeNodeIntoView(node);
+                                var v = uitree.Selector.MainTreeView.GetViewNodeByDataNode(node);
                                 if (v != null)
                                 {
 
@@ -365,12 +365,12 @@ namespace SyvoRo.MapControl
                                     // Bytes 4 to 7 of ExtData hold the template object id, so
                                     // ExtData must be at least 8 bytes long or this throws.
                                     var childId=BitConverter.ToInt32(mapItem.ExtData, 4);
-                                    var reqmsg = new UiMessageBag((ushort)UiMessageTypeDef.UiGetListNameObjectRequest, com.TopLevelServerNO, MsgProperty.EncoderZip) { MessageData = new List<object>() };
-                                    ((List<object>)reqmsg.MessageData).Add(UiObjectSaveMode.ALL);
+                                    var reqmsg = new UiMessageBag(UiMessageTypeDef.UiGetListNameObjectRequest, com.TopLevelServerNO, MsgProperty.EncoderZip) { MessageData = new List<object>() };
+                                    reqmsg.MessageData.Add(UiObjectSaveMode.ALL);
                                     var list = new List<UiObjectIdentity>();
                                     list.Add(new UiObjectIdentity(UiClassID.XSimMapTempleteFileObject, childId));
 
-                                    ((List<object>)reqmsg.MessageData).Add(list);
+                                    reqmsg.MessageData.Add(list);
                                     com.SendMessageBag(reqmsg, (subcom, rspMsg, reqMsg) =>
                                     {
                                         /*
@@ -378,9 +378,9 @@ namespace SyvoRo.MapControl
                                          * 1判断是否有值
                                          * 2根据是否有值赋值
                                          */
-                                        if (rspMsg != null && ((List<object>)rspMsg.MessageData).Count > 1)
+                                        if (rspMsg != null && rspMsg.MessageData.Count > 1)
                                         {
-                                            var tempObjList = ((List<object>)rspMsg.MessageData)[1] as List<UiNameObject>;
+                                            var tempObjList = rspMsg.MessageData[1] as List<UiNameObject>;
                                             if (tempObjList != null && tempObjList.Count > 0)
                                             {
                                                 var tempobj = tempObjList[0] as UiSimpleMapTemplateFileObject;

@@ -101,7 +101,7 @@ namespace SyvoRo.MapControl
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
             
-            m_MapTableCell.FontColor = (SolidColorBrush)colSeleteFill.CurrentColor;
+            m_MapTableCell.FontColor = colSeleteFill.CurrentColor;
             // The check boxes are two-state and were set from bools, so IsChecked has a value.
             m_MapTableCell.FontItalic = chkFontItalic.IsChecked.Value;
             m_MapTableCell.FontThick = chkFontThick.IsChecked.Value;

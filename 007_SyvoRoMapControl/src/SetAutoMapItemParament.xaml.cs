@@ -224,7 +224,7 @@ namespace SyvoRo.MapControl
                 BitmapImage bImage = null;
                 if (this.m_dicValueImage.TryGetValue(nIndex,out bImage) == true)
                 {
-                    BitmapImage im = (BitmapImage)bImage;
+                    BitmapImage im = bImage;
                     imgSet.Source = im;
                 }
                 else

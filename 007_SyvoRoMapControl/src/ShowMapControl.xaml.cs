@@ -253,7 +253,7 @@ namespace SyvoRo.MapControl
 								{
 									if (ResultCodeEnumJudgeHelper.IsSucceeded(msgRnd.Head.ErrorCode))
 									{
-										DataTable recordSet = ((List<object>)msgRnd.MessageData)[3] as DataTable;
+										DataTable recordSet = msgRnd.MessageData[3] as DataTable;
 										if (recordSet != null)
 										{
 											graitem = new GraphicItem();
@@ -745,7 +745,7 @@ namespace SyvoRo.MapControl
             {
                 return;
             }
-            UiMessageBag msg = new UiMessageBag((int)BaseMessageCmdId.GET_TYPESNAMEOBJECT, dataNode.ServerNO,
+            UiMessageBag msg = new UiMessageBag(BaseMessageCmdId.GET_TYPESNAMEOBJECT, dataNode.ServerNO,
                                    MsgProperty.None);
             msg.MessageData = new List<object>();
             msg.MessageData.Add(UiObjectSaveMode.All);
@@ -754,9 +754,9 @@ namespace SyvoRo.MapControl
             msg.MessageData.Add(ltclassid);
             comm.SendMessageBag(msg, delegate (UiServerTcpCommunication comm2, UiMessageBag rndMsg, UiMessageBag sendMsg)
             {
-                if (ResultCodeEnumJudgeHelper.IsSucceeded(rndMsg.Head.ErrorCode) && ((List<object>)rndMsg.MessageData).Count > 1)
+                if (ResultCodeEnumJudgeHelper.IsSucceeded(rndMsg.Head.ErrorCode) && rndMsg.MessageData.Count > 1)
                 {
-                    List<UiNameObject> uiobjs = ((List<object>)rndMsg.MessageData)[1] as List<UiNameObject>;
+                    List<UiNameObject> uiobjs = rndMsg.MessageData[1] as List<UiNameObject>;
                     if (uiobjs != null && uiobjs.Count > 0)
                     {
                         return;
@@ -781,7 +781,7 @@ namespace SyvoRo.MapControl
             UiServerTcpCommunication comm = this.m_TcpCom;
             if (comm != null)
             {
-                UiTreeDataNode treeDataNode = FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetNode(comm.TopLevelServerNodeID, (UiClassID)classID, objectID);
+                UiTreeDataNode treeDataNode = FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetNode(comm.TopLevelServerNodeID, classID, objectID);
                 return treeDataNode;
             }
             return null;
@@ -817,7 +817,7 @@ namespace SyvoRo.MapControl
         {
             if (ResultCodeEnumJudgeHelper.IsSucceeded(e.ResultCode))
             {
-                UiServerTcpCommunication com = e.Communicator as UiServerTcpCommunication;
+                UiServerTcpCommunication com = e.Communicator;
                 m_isRegister = false;
                 RegisterMessage(com);
             }
@@ -829,7 +829,7 @@ namespace SyvoRo.MapControl
             if (!m_isRegister)
             {
                 m_isRegister = true;
-                UiMessageBag msg = new UiMessageBag((int)DeviceMessageCmdId.OPERATE_REPORT_POINTS, tcpcom.TopLevelServerNO, MsgProperty.None, false);
+                UiMessageBag msg = new UiMessageBag(DeviceMessageCmdId.OPERATE_REPORT_POINTS, tcpcom.TopLevelServerNO, MsgProperty.None, false);
                 List<int> listid = new List<int>();
                 listid.Add((int)UiClassID.CID_UiDevicePoint);
                 listid.Add((int)UiClassID.CID_DeviceAirCondition);
@@ -991,13 +991,13 @@ namespace SyvoRo.MapControl
 
                 switch (message.CmdID)
                 {
-                    case (int)DeviceMessageCmdId.OPERATE_RSP_POINTS_VALUE:
-                    case (int)DeviceMessageCmdId.OPERATE_RSP_POINTS:
+                    case DeviceMessageCmdId.OPERATE_RSP_POINTS_VALUE:
+                    case DeviceMessageCmdId.OPERATE_RSP_POINTS:
                     case 0xEF001:
                         message2F001(message);
                         break;
 
-                    case (int)UiMessageProperty.SET_OBJECT_PROPERTY:
+                    case UiMessageProperty.SET_OBJECT_PROPERTY:
                         message1F007(message);
                         break;
 
@@ -1045,7 +1045,7 @@ namespace SyvoRo.MapControl
 
                         break;
 
-                    case (int)UiMessageCmdIdForAlarm.ADD_RSP_GENERAL_ALARM_RECORD:
+                    case UiMessageCmdIdForAlarm.ADD_RSP_GENERAL_ALARM_RECORD:
                         messageAF0001(message);   //发送的通用报警
                         break;
                 }
@@ -1073,7 +1073,7 @@ namespace SyvoRo.MapControl
                             MapAutoArrangementItem arrangementitem = item as MapAutoArrangementItem;
                             if (arrangementitem != null)
                             {
-                                bool isresult = arrangementitem.SetDisplayItem((string)message.MessageData[2], (int)(byte)message.MessageData[3]);
+                                bool isresult = arrangementitem.SetDisplayItem((string)message.MessageData[2], (byte)message.MessageData[3]);
                                 if (!isresult)
                                 {
                                     arrangementitem.ResetItemWithAndHeight();
@@ -1119,7 +1119,7 @@ namespace SyvoRo.MapControl
         /// <param name="message"></param>
         private void message2F001(UiMessageBag message)
         {
-            if (message.CmdID == (int)DeviceMessageCmdId.OPERATE_RSP_POINTS_VALUE || message.CmdID == (int)DeviceMessageCmdId.OPERATE_RSP_POINTS)
+            if (message.CmdID == DeviceMessageCmdId.OPERATE_RSP_POINTS_VALUE || message.CmdID == DeviceMessageCmdId.OPERATE_RSP_POINTS)
             {
                 if (message.MessageData.Count > 2)
                 {
@@ -1547,7 +1547,7 @@ namespace SyvoRo.MapControl
 
         private void loadAllCell(byte[] bytes, MapCtrlEx mapCtrl, Type controltype, System.Action loadEnd = null)
         {
-            UiMessageBag messageBag = new UiMessageBag((int)WorkStationMsgId.PREDEFINED_GROUP_GET_CELLS, m_TcpCom.TopLevelServerNO, MsgProperty.None, false);
+            UiMessageBag messageBag = new UiMessageBag(WorkStationMsgId.PREDEFINED_GROUP_GET_CELLS, m_TcpCom.TopLevelServerNO, MsgProperty.None, false);
             messageBag.MessageData.Add(m_FocuseObjectIdentity.ClassId);
             messageBag.MessageData.Add(m_FocuseObjectIdentity.Id);
             m_TcpCom.SendMessageBag(messageBag, delegate (UiServerTcpCommunication tempTcpcom, UiMessageBag msgResponse, UiMessageBag msgRequest)
@@ -1701,7 +1701,7 @@ namespace SyvoRo.MapControl
                     }, m_FocuseObjectIdentity, listgraitem);
                     return;
                 }
-                graItem = new GraphicItem((byte[])listAllmapSimpleData[i].MapBindingCellData);
+                graItem = new GraphicItem(listAllmapSimpleData[i].MapBindingCellData);
                 loadNameObjectData(a, graItem, m_FocuseObjectIdentity, listgraitem);
             }
             );
@@ -1737,7 +1737,7 @@ namespace SyvoRo.MapControl
                 }
                 return;
             }
-            UiMessageBag messageBag = new UiMessageBag((int)WorkStationMsgId.PREDEFINED_GROUP_GET_CELL, m_TcpCom.TopLevelServerNO, MsgProperty.None, false);
+            UiMessageBag messageBag = new UiMessageBag(WorkStationMsgId.PREDEFINED_GROUP_GET_CELL, m_TcpCom.TopLevelServerNO, MsgProperty.None, false);
             messageBag.MessageData.Add(s_NameObject.ClassId);
             messageBag.MessageData.Add(s_NameObject.Id);
             messageBag.MessageData.Add(listGrap[index].MapBindingCellData);
@@ -1820,7 +1820,7 @@ namespace SyvoRo.MapControl
                     image.EventMapItemSizeChanage += mapitemImage_EventMapItemSizeChanage;
                     image.IndexID = (long)listitem[0];
                     image.IsSelfDraw = ischeckdata;
-                    image = mapctrl.UiMapCanvas.LoadData(makitem.GetBytes(), image, m_TestdataBytes) as MapItemImage;
+                    image = mapctrl.UiMapCanvas.LoadData(makitem.GetBytes(), image, m_TestdataBytes);
                     if (controlType == this.GetType() && image.GetValueAndImage().Count > 0)
                     {
                         int timetype = TreeStateIconConvert.GetSingleObject().GetValue(uinameobject.ObjectInfo.ObjectClassId, (int)uinameobject.StatusIndex);
@@ -1875,7 +1875,7 @@ namespace SyvoRo.MapControl
             }
             Dictionary<int, List<GraphicItem>> dicGra = new Dictionary<int, List<GraphicItem>>();
             {
-                UiMessageBag messageBag = new UiMessageBag((int)BaseMessageCmdId.GET_TYPESNAMEOBJECT, m_TcpCom.TopLevelServerNO, MsgProperty.None);
+                UiMessageBag messageBag = new UiMessageBag(BaseMessageCmdId.GET_TYPESNAMEOBJECT, m_TcpCom.TopLevelServerNO, MsgProperty.None);
                 messageBag.MessageData = new List<object>();
                 int saveMode = (int)(UiObjectSaveMode.All & ~UiObjectSaveMode.Database);
                 messageBag.MessageData.Add(saveMode);
@@ -2377,7 +2377,7 @@ namespace SyvoRo.MapControl
                             {
                                 if (mapitem.ExtData != null && mapitem.ExtData.Length > 0)
                                 {
-                                    LoadSimpleView(mapitem, new UiObjectIdentity((UiClassID)treeDataNode.ObjectInfo.ObjectClassId, treeDataNode.ObjectInfo.Id));
+                                    LoadSimpleView(mapitem, new UiObjectIdentity(treeDataNode.ObjectInfo.ObjectClassId, treeDataNode.ObjectInfo.Id));
                                 }
                                 else
                                 {
@@ -2397,7 +2397,7 @@ namespace SyvoRo.MapControl
                                     {
                                         return;
                                     }
-                                    LoadSimpleView(mapitem, new UiObjectIdentity((UiClassID)treeDataNode.ObjectInfo.ObjectClassId, treeDataNode.ObjectInfo.Id));
+                                    LoadSimpleView(mapitem, new UiObjectIdentity(treeDataNode.ObjectInfo.ObjectClassId, treeDataNode.ObjectInfo.Id));
                                 }
                             });
                         }
@@ -2437,7 +2437,7 @@ namespace SyvoRo.MapControl
                             }
                             else if (mapitem is MapCustomizeBaseCell)
                             {
-                                extData = ((MapItem)mapitem).ExtData;
+                                extData = mapitem.ExtData;
                             }
                             if (extData == null || extData.Length == 0)
                             {
@@ -2460,7 +2460,7 @@ namespace SyvoRo.MapControl
                                                 return;
                                             }
                                             ShowCustomSimplenessWin win = new ShowCustomSimplenessWin();
-                                            ShowCustomSimplenessControl simple = new ShowCustomSimplenessControl(m_TcpCom, (UiClassID)treeDataNode.ObjectInfo.ObjectClassId, treeDataNode.ObjectInfo.Id, identity, this);
+                                            ShowCustomSimplenessControl simple = new ShowCustomSimplenessControl(m_TcpCom, treeDataNode.ObjectInfo.ObjectClassId, treeDataNode.ObjectInfo.Id, identity, this);
                                             simple.LoadCellExtData(extData);
                                             win.SimplenessControl = simple;
                                             win.ShowDialog();
@@ -2480,7 +2480,7 @@ namespace SyvoRo.MapControl
                                 try
                                 {
                                     FocuseTreeView.BringTreeNodeIntoView(treeDataNode);
-                                    WelneTro.TreeView.Tree.UiTreeListNode viewnode = (WelneTro.TreeView.Tree.UiTreeListNode)FocuseTreeView.GetViewNodeByDataNode(treeDataNode);
+                                    WelneTro.TreeView.Tree.UiTreeListNode viewnode = FocuseTreeView.GetViewNodeByDataNode(treeDataNode);
                                     List<object> listobj = new List<object>();
                                     listobj.Add(new UiObjectIdentity() { ClassId = m_FocuseObjectIdentity.ClassId, Id = m_FocuseObjectIdentity.Id });
                                     viewnode.SetIsActive(true);
@@ -2488,7 +2488,7 @@ namespace SyvoRo.MapControl
                                     viewnode.IsSelected = true;
 
                                     m_dicPersonArea.Clear();
-                                    (FocuseTreeView as ListBox).ScrollIntoView(viewnode);
+                                    FocuseTreeView.ScrollIntoView(viewnode);
 
                                     if (MapCtrl.IsEffect)
                                     {
@@ -2574,7 +2574,7 @@ namespace SyvoRo.MapControl
                     //业务对象
                     GraphicItem gra = new GraphicItem();
                     gra.GetStructBytes(item.Key);
-                    if ((classId.HasValue && UiNameObject.IsDerivedFrom((UiClassID)gra.ChildClassID, (UiClassID)classId.Value)) || gra.ChildID != 0)
+                    if ((classId.HasValue && UiNameObject.IsDerivedFrom((UiClassID)gra.ChildClassID, classId.Value)) || gra.ChildID != 0)
                     {
                         if (businessMapItem != null)
                         {

@@ -100,7 +100,7 @@ namespace SyvoRo.MapControl
                                     // to find the symbols.
                                     String devicepointstring = graphitem.GetStringKey();
                                     List<MapItem> list;
-                                    if (((MapCanvas)m_map).DicUiClassMapItem.TryGetValue(devicepointstring, out list))
+                                    if (m_map.DicUiClassMapItem.TryGetValue(devicepointstring, out list))
                                     {
                                         // One point bound to several symbols gives several rows
                                         // with the same path, name and index.
@@ -198,7 +198,7 @@ namespace SyvoRo.MapControl
                                             // old binding even when the server succeeds.
                                             if (customcell != null)
                                             {
-                                                ((MapCanvas)m_map).ChanageMapItemKey((MapItem)customcell.Parent, graItem.GetStringKey(), null);
+                                                m_map.ChanageMapItemKey(customcell.Parent, graItem.GetStringKey(), null);
                                             }
                                         }
                                     }

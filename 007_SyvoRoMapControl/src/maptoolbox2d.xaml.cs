@@ -453,7 +453,7 @@ namespace SyvoRo.MapControl
                 return;
             }
             tempBitmap = new Bitmap(new MemoryStream(tempimgbytes));
-            if (tempBitmap.Width > tempBitmap.Height && (double)tempBitmap.Width / (double)tempBitmap.Height > panelSize.Width / panelSize.Height)
+            if (tempBitmap.Width > tempBitmap.Height && (double)tempBitmap.Width / tempBitmap.Height > panelSize.Width / panelSize.Height)
             {
                 var tempBitmapImage = this.GetWidthImage(panelSize, tempimgbytes);
                 if (tempBitmapImage == null)

@@ -341,7 +341,7 @@ namespace WelneTro.MapCtrl
                 // rows and 100 x 100 cells. Item 3 lands in row 1, column 1, at X + Right + 100
                 // and Y + Buttom + 100.
                 double itemWidth = Width / m_ColumCount;
-                double temp = (double)m_MapChild.Count / (double)m_ColumCount;
+                double temp = (double)m_MapChild.Count / m_ColumCount;
                 int intTemp =(int)Math.Ceiling(temp);
                 double itemHeight = Height / intTemp;
                 foreach (MapItemImage item in m_MapChild)
@@ -539,7 +539,7 @@ namespace WelneTro.MapCtrl
         {
             //先保存到内存然后在写入对应的文件流
             MemoryStream writtenMemoryStream = new MemoryStream();
-            MapCanvas mapCanvas = m_Canvas as MapCanvas;  //map源
+            MapCanvas mapCanvas = m_Canvas;  //map源
             // A flag bit is OR-ed into the show model before writing. LoadData skips these 4 bytes
             // without reading them.
             int nShowModel =(int)mapCanvas.CanvasMapItemManage.GetShowModel(this.GetType()) | 134217728;
@@ -640,7 +640,7 @@ namespace WelneTro.MapCtrl
             iter += 4;
             MapDrawType nShowModel = (MapDrawType)(BitConverter.ToInt32(bytes, iter));
             iter += 4;
-            if ((int)nShowModel != 0)
+            if (nShowModel != 0)
                 return false;
             int nSize = BitConverter.ToInt32(bytes, iter);
             iter += 4;

@@ -1782,7 +1782,7 @@ namespace WelneTro.MapCtrl
 				// A base cell is followed by its default cell and keyed cells. Because LoadData
 				// attaches cells to the most recently loaded base cell, this order is what lets
 				// them reattach on reload.
-				saveItem.Add(visual as MapItem);
+				saveItem.Add(visual);
 				if (visual is MapCustomizeBaseCell)
 				{
 					MapCustomizeBaseCell customizeBase = visual as MapCustomizeBaseCell;
@@ -1935,7 +1935,7 @@ namespace WelneTro.MapCtrl
 								if (itemCell.IndexID != -1)
 								{
 									MemoryStream MSS = new MemoryStream();
-									((MapItem)itemCell).SaveData(this, MSS);
+									itemCell.SaveData(this, MSS);
 
 									int igraId = int.Parse(itemCell.Key);
 									listbyte = new List<byte[]>();
@@ -2528,7 +2528,7 @@ namespace WelneTro.MapCtrl
 							// out again and false is returned.
 							if (MapImageHelper.CheckImageType(imageSourse) != MapImageType.None)
 							{
-								((MapItemImage)itemImage).ResetMapImageItem(imageSourse);
+								itemImage.ResetMapImageItem(imageSourse);
 							}
 							else
 							{

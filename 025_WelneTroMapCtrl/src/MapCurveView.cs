@@ -912,7 +912,7 @@ using SyvoRo.Windows.Controls;
             }
 
             //下面三个为必须保存数据
-            bMask = BitConverter.GetBytes((long)tmpStreamExInfo.Length);
+            bMask = BitConverter.GetBytes(tmpStreamExInfo.Length);
             stream.Write(bMask, 0, bMask.Length);
             stream.Write(tmpStreamExInfo.ToArray(), 0, (int)tmpStreamExInfo.Length);
         }

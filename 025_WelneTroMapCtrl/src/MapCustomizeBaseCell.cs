@@ -311,7 +311,7 @@ namespace WelneTro.MapCtrl
                 // A fully transparent brush still takes part in WPF hit testing, so this rectangle
                 // makes the area clickable. Its width is the sum of the cells' widths and its
                 // height is the first cell's.
-                dc.DrawRectangle(new SolidColorBrush(new Color() { A = (byte)0, B = (byte)0, G = (byte)0, R = (byte)0 }), new Pen(Brushes.Transparent, 1), new Rect(m_StarePoint, new Size(width, height)));
+                dc.DrawRectangle(new SolidColorBrush(new Color() { A = 0, B = 0, G = 0, R = 0 }), new Pen(Brushes.Transparent, 1), new Rect(m_StarePoint, new Size(width, height)));
             }
         }
 
@@ -338,7 +338,7 @@ namespace WelneTro.MapCtrl
 
                        Point p = this.StarePoint;
                         Point showPoint = new Point(p.X+StartLeft, this.StarePoint.Y+StartTop);
-                        dc.DrawRectangle(new SolidColorBrush(new Color() { A = (byte)100, B = (byte)0, G = (byte)0, R = (byte)0 }), new Pen(Brushes.Black, 1), new Rect(showPoint, new Size(textCell.m_dMaxGifWidth, textCell.m_dMaxGifHeight)));
+                        dc.DrawRectangle(new SolidColorBrush(new Color() { A = 100, B = 0, G = 0, R = 0 }), new Pen(Brushes.Black, 1), new Rect(showPoint, new Size(textCell.m_dMaxGifWidth, textCell.m_dMaxGifHeight)));
 
                     }
                 }
@@ -790,30 +790,30 @@ namespace WelneTro.MapCtrl
             int index = 4;
 
             offset += 1;
-            double oldWidth = BitConverter.ToDouble(bytes, (int)(offset * index));
+            double oldWidth = BitConverter.ToDouble(bytes, offset * index);
             offset += 2;
-            double oldHeight = BitConverter.ToDouble(bytes, (int)(offset * index));
+            double oldHeight = BitConverter.ToDouble(bytes, offset * index);
             offset += 2;
             m_InitialSize = new Size(oldWidth, oldHeight);
 
             // These are position ratios, because SaveData divided the point by the canvas
             // background size; x 0.25 means a quarter of that width.
-            double x = BitConverter.ToDouble(bytes, (int)(offset * index));
+            double x = BitConverter.ToDouble(bytes, offset * index);
             offset += 2;
-            double y = BitConverter.ToDouble(bytes, (int)(offset * index));
+            double y = BitConverter.ToDouble(bytes, offset * index);
             offset += 2;
-            long imagelong = BitConverter.ToInt64(bytes, (int)(offset * index));
+            long imagelong = BitConverter.ToInt64(bytes, offset * index);
             offset += 2;
             // The int at byte 44 tells the two layouts apart. The colour layout writes -1 here,
             // while the image layout starts its width double at the same place.
-            int imagesource = BitConverter.ToInt32(bytes, (int)(offset * index));
+            int imagesource = BitConverter.ToInt32(bytes, offset * index);
             double width = 0;
             double height = 0;
             if (imagesource != -1)
             {
-                width = BitConverter.ToDouble(bytes, (int)(offset * index));
+                width = BitConverter.ToDouble(bytes, offset * index);
                 offset += 2;
-                height = BitConverter.ToDouble(bytes, (int)(offset * index));
+                height = BitConverter.ToDouble(bytes, offset * index);
                 offset += 2;
                 byte[] imagebytes = new byte[imagelong];
                 // Image bytes begin at byte 60 (offset 15). imagelong is the length that SaveData
@@ -830,9 +830,9 @@ namespace WelneTro.MapCtrl
                 // Steps over the -1 marker, so width sits at byte 48, height at 56 and the RGBA
                 // bytes at 64. The later offset += 1 skips those four colour bytes.
                 offset += 1;
-                width = m_dImageWidth = BitConverter.ToDouble(bytes, (int)(offset * index));
+                width = m_dImageWidth = BitConverter.ToDouble(bytes, offset * index);
                 offset += 2;
-                height = m_dImageHeight = BitConverter.ToDouble(bytes, (int)(offset * index));
+                height = m_dImageHeight = BitConverter.ToDouble(bytes, offset * index);
                 offset += 2;
                 CreateBack(width, height);
                 byte[] imagebyte = new byte[4];
@@ -855,21 +855,21 @@ namespace WelneTro.MapCtrl
             this.m_StarePoint = new Point(x, y);
             // The flag follows the image bytes. In the colour layout imagelong was written as 0,
             // so this lands right after the colour, at byte 68.
-            this.IsDigitalType = BitConverter.ToBoolean(bytes, (int)((offset) * index) + (int)imagelong);
-            int posoffset = (int)((offset) * index) + (int)imagelong + 1;
+            this.IsDigitalType = BitConverter.ToBoolean(bytes, ((offset) * index) + (int)imagelong);
+            int posoffset = ((offset) * index) + (int)imagelong + 1;
             if (IsDigitalType)
             {
 
                 // The default cell's block is read as an 8-byte length followed by that many
                 // bytes. offset += 2 steps over the length before copying.
-                long digitallong = BitConverter.ToInt64(bytes, (int)((offset) * index) + (int)imagelong + 1);
+                long digitallong = BitConverter.ToInt64(bytes, ((offset) * index) + (int)imagelong + 1);
                 offset += 2;
                 byte[] digitalbytes = new byte[digitallong];
-                Array.Copy(bytes, (int)((offset) * index) + (int)imagelong + 1, digitalbytes, 0, digitalbytes.Length);
+                Array.Copy(bytes, ((offset) * index) + (int)imagelong + 1, digitalbytes, 0, digitalbytes.Length);
                 this.DefaultCell = new MapCustomizeCell(m_Canvas);
                 DefaultCell.LoadData(digitalbytes, false);
                 DefaultCell.Parent = this;
-                posoffset = (int)((offset) * index) +(int)imagelong + 1 + digitalbytes.Length;
+                posoffset = ((offset) * index) +(int)imagelong + 1 + digitalbytes.Length;
             }
             // From here on, positions are plain byte counts in posoffset, not 4-byte units.
             m_StartLeft = BitConverter.ToDouble(bytes, posoffset);

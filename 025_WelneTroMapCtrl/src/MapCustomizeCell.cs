@@ -889,7 +889,7 @@ namespace WelneTro.MapCtrl
             var dc = RenderOpen();
             // Font, size and colour always come from the parent's default cell, not from this
             // cell's own style. Text is measured with the zh-CN culture.
-            formattentext = new FormattedText( text, new CultureInfo( "zh-cn" ), FlowDirection.LeftToRight, new Typeface( Parent.DefaultCell.FontStyle.Fontfamily ), (double)Parent.DefaultCell.FontStyle.FontSize, (Brush)Parent.DefaultCell.FontStyle.FontColor );
+            formattentext = new FormattedText( text, new CultureInfo( "zh-cn" ), FlowDirection.LeftToRight, new Typeface( Parent.DefaultCell.FontStyle.Fontfamily ), Parent.DefaultCell.FontStyle.FontSize, Parent.DefaultCell.FontStyle.FontColor );
 
             this.m_Pt = new Point( startLeft + Parent.m_CurrentParseGifFrame.m_dShowLeft, Parent.m_CurrentParseGifFrame.m_dShowTop + startTop );
             dc.DrawText( formattentext, this.m_Pt );
@@ -1508,7 +1508,7 @@ namespace WelneTro.MapCtrl
             index += 1;
             for( int i = 0; i < customizeMotoionLength; i++ )
             {
-                var customizeLenght = ( int )System.BitConverter.ToInt32( bytes, index * intBytes + dataLength );
+                var customizeLenght = System.BitConverter.ToInt32( bytes, index * intBytes + dataLength );
                 index += 1;
                 if( !IsRangeInside( bytes, (long)index * intBytes + dataLength, customizeLenght ) )
                     return false;
@@ -1574,7 +1574,7 @@ namespace WelneTro.MapCtrl
             this.m_dImageHeight = graphicHeight;
             this.m_dImageWidth = graphicWidth;
 
-            var fontSstyleLength = (int)System.BitConverter.ToInt32( bytes, index * intBytes + dataLength + 2 );
+            var fontSstyleLength = System.BitConverter.ToInt32( bytes, index * intBytes + dataLength + 2 );
             index += 1;
             if( !IsRangeInside( bytes, (long)index * intBytes + dataLength + 2, fontSstyleLength ) )
                 return false;

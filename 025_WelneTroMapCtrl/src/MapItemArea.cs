@@ -848,7 +848,7 @@ namespace WelneTro.MapCtrl
             this.m_Canvas = (MapCanvas)sender;
             MapMoveItem item = new MapMoveItem(this.m_Canvas);
             item.OnMouseMove(sender, e);
-            Point vPoint = e.GetPosition((IInputElement)  this.m_Canvas);
+            Point vPoint = e.GetPosition(this.m_Canvas);
             PointInfo point = null;
             //改变区域操作 实现区域编辑功能
             //区域编辑处理。
@@ -1187,7 +1187,7 @@ namespace WelneTro.MapCtrl
 
   
             // 4 开始
-            long totalDataLen = (Int64)memStream.ToArray().Length;
+            long totalDataLen = memStream.ToArray().Length;
             bytes = BitConverter.GetBytes(totalDataLen);
             stream.Write(bytes, 0, bytes.Length);
             stream.Write(memStream.ToArray(), 0, memStream.ToArray().Length);

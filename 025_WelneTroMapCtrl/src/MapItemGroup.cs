@@ -105,10 +105,10 @@ namespace WelneTro.MapCtrl
                 }
                 else
                 {
-                    dct.DrawRectangle((Brush)Brushes.Transparent, new Pen(Brushes.CornflowerBlue, 1), new Rect(m_Pt, m_Size));
+                    dct.DrawRectangle(Brushes.Transparent, new Pen(Brushes.CornflowerBlue, 1), new Rect(m_Pt, m_Size));
                     foreach (MapItem temp in m_ChildMapItem)
                     {
-                        dct.DrawRectangle((Brush)Brushes.Transparent, new Pen(Brushes.Blue, 0.5), new Rect(temp.GetPoint(), new Size(temp.Width, temp.Height)));
+                        dct.DrawRectangle(Brushes.Transparent, new Pen(Brushes.Blue, 0.5), new Rect(temp.GetPoint(), new Size(temp.Width, temp.Height)));
                     }
                 }
                 if (m_IsDelete)
@@ -126,10 +126,10 @@ namespace WelneTro.MapCtrl
             else
             {
                 BrushConverter brushConvert = new BrushConverter();
-                dct.DrawRectangle((Brush)null, (Pen)null, new Rect(m_Pt, m_Size));
+                dct.DrawRectangle(null, null, new Rect(m_Pt, m_Size));
                 foreach (MapItem temp in m_ChildMapItem)
                 {
-                    dct.DrawRectangle((Brush)null, (Pen)null, new Rect(temp.GetPoint(), new Size(temp.Width, temp.Height)));
+                    dct.DrawRectangle(null, null, new Rect(temp.GetPoint(), new Size(temp.Width, temp.Height)));
                 }
             }
             dct.Close();

@@ -736,7 +736,7 @@ namespace WelneTro.MapCtrl
 
         public override System.Windows.Media.Visual GetShowObject()
         {
-            return (Visual)this;
+            return this;
         }
 
         public VerticalAlignment vAliment
@@ -961,7 +961,7 @@ namespace WelneTro.MapCtrl
             // The delay is raised to at least the canvas minimum refresh rate and then rounded
             // down to a multiple of it. A delay of 7 (70 ms) with a minimum of 30 becomes 60.
             franeInfo.m_iDelayTime = Math.Max(iCountToalTime, m_Canvas.MinRefreshRate);
-            franeInfo.m_iDelayTime = franeInfo.m_iDelayTime / ((int)m_Canvas.MinRefreshRate) * ((int)m_Canvas.MinRefreshRate);
+            franeInfo.m_iDelayTime = franeInfo.m_iDelayTime / m_Canvas.MinRefreshRate * m_Canvas.MinRefreshRate;
             while (gifData[iValue] != 0)
             {
                 iValue = iValue + gifData[iValue] + 1;

@@ -302,7 +302,7 @@ namespace WelneTro.MapCtrl
             }
             if (this.m_BindingPropertyName != null)
             {
-                string va = data as string;
+                string va = data;
                 double result;
                 if (va != null && double.TryParse(va, out result))
                 {

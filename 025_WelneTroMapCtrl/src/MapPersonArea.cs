@@ -233,7 +233,7 @@ namespace WelneTro.MapCtrl
             Point itempoint = new Point(areapoint.X + parentpoint.X + itemSize.Width * x,
                 areapoint.Y + parentpoint.Y + itemSize.Height * y);
 
-            ((MapItem)personitem).SetSize(itemSize, true);
+            personitem.SetSize(itemSize, true);
             personitem.SetPoint(itempoint, true);
         }
 

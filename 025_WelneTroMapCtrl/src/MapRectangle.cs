@@ -379,20 +379,20 @@ namespace WelneTro.MapCtrl
             memoryStream.WriteByte(m_FillTransparency);
 
             // Fill, SelectFill and LineBrush must all be SolidColorBrush or the casts throw.
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.A);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.R);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.G);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.B);
+            memoryStream.WriteByte(this.Fill.Color.A);
+            memoryStream.WriteByte(this.Fill.Color.R);
+            memoryStream.WriteByte(this.Fill.Color.G);
+            memoryStream.WriteByte(this.Fill.Color.B);
 
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.A);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.R);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.G);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.B);
+            memoryStream.WriteByte(this.SelectFill.Color.A);
+            memoryStream.WriteByte(this.SelectFill.Color.R);
+            memoryStream.WriteByte(this.SelectFill.Color.G);
+            memoryStream.WriteByte(this.SelectFill.Color.B);
 
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.A);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.R);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.G);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.B);
+            memoryStream.WriteByte(this.LineBrush.Color.A);
+            memoryStream.WriteByte(this.LineBrush.Color.R);
+            memoryStream.WriteByte(this.LineBrush.Color.G);
+            memoryStream.WriteByte(this.LineBrush.Color.B);
 
             if (m_extData == null)
             {

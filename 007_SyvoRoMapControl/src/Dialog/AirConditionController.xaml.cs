@@ -116,7 +116,7 @@ namespace SyvoRo.MapControl.Dialog
                 // The read request asks for the whole object plus all of its input-device
                 // sub-objects, including derived classes, so the reply contains the temperature,
                 // mode and power points.
-                UiMessageBag message = new UiMessageBag((int)UiMessageCommonStructID.OBJECT_READ, this.m_TreeNode.ServerNO, MsgProperty._NULL);
+                UiMessageBag message = new UiMessageBag(UiMessageCommonStructID.OBJECT_READ, this.m_TreeNode.ServerNO, MsgProperty._NULL);
                 message.MessageData = new List<object>();
                 message.MessageData.Add(UiObjectSaveMode.All);
                 message.MessageData.Add(new UiObjectIdentity(this.m_TreeNode.ObjectInfo.ObjectClassId, this.m_TreeNode.ObjectInfo.Id));
@@ -222,7 +222,7 @@ namespace SyvoRo.MapControl.Dialog
             UiMessageBag msg = e.MessageBag;
             // The update is accepted only if its second item is the ID of this dialog's object,
             // because the communicator delivers updates for every device on that server.
-            if (msg.CmdID == (int)UiMessageDeviceStructID.DEVICE_READ_ALL_RT_PT_RESPONSE && msg.MessageData.Count > 2
+            if (msg.CmdID == UiMessageDeviceStructID.DEVICE_READ_ALL_RT_PT_RESPONSE && msg.MessageData.Count > 2
                 && this.m_TreeNode.ObjectInfo.Id == (int)msg.MessageData[1])
             {
                 // Point values arrive here as untyped data and are parsed from their string form.
@@ -298,7 +298,7 @@ namespace SyvoRo.MapControl.Dialog
         /// <param name="e">路由事件参数</param>
         private void btnOpen_Click(object sender, RoutedEventArgs e)
         {
-            UiMessageBag message = new UiMessageBag((int)UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
+            UiMessageBag message = new UiMessageBag(UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
             // The fields are added in the order the write message expects: object ID, action,
             // point count (1), point payload, then an empty trailing byte array.
             message.MessageData.Add(this.m_TreeNode.ObjectInfo.Id);
@@ -316,7 +316,7 @@ namespace SyvoRo.MapControl.Dialog
             UiMessageBag responMsg = this.m_TreeNode.ServerNode.GetMainCommunicator<UiServerTcpCommunication>().SendMessageBagWait(message);
             if (responMsg != null && ResultCodeEnumJudgeHelper.IsFailed(responMsg.Head.ErrorCode))
             {
-                UiMessageBox.ShowDialog(Services.GetText((ResultCodeEnum)responMsg.Head.ErrorCode));
+                UiMessageBox.ShowDialog(Services.GetText(responMsg.Head.ErrorCode));
             }
         }
 
@@ -327,7 +327,7 @@ namespace SyvoRo.MapControl.Dialog
         /// <param name="e">路由事件参数</param>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-            UiMessageBag message = new UiMessageBag((int)UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
+            UiMessageBag message = new UiMessageBag(UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
             message.MessageData.Add(this.m_TreeNode.ObjectInfo.Id);
             message.MessageData.Add(DeviceAction.DEVICE_ACTION_LOCAL_CMD_SET_COMMAND);
             message.MessageData.Add(1);
@@ -340,7 +340,7 @@ namespace SyvoRo.MapControl.Dialog
             UiMessageBag responMsg = this.m_TreeNode.ServerNode.GetMainCommunicator<UiServerTcpCommunication>().SendMessageBagWait(message);
             if (responMsg != null && ResultCodeEnumJudgeHelper.IsFailed(responMsg.Head.ErrorCode))
             {
-                UiMessageBox.ShowDialog(Services.GetText((ResultCodeEnum)responMsg.Head.ErrorCode));
+                UiMessageBox.ShowDialog(Services.GetText(responMsg.Head.ErrorCode));
             }
         }
 
@@ -363,7 +363,7 @@ namespace SyvoRo.MapControl.Dialog
                 }
 
                 value -= 1;
-                UiMessageBag message = new UiMessageBag((int)UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
+                UiMessageBag message = new UiMessageBag(UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
                 message.MessageData.Add(this.m_TreeNode.ObjectInfo.Id);
                 message.MessageData.Add(DeviceAction.DEVICE_ACTION_LOCAL_CMD_SET_COMMAND_BY_NUM);
                 message.MessageData.Add(1);
@@ -381,7 +381,7 @@ namespace SyvoRo.MapControl.Dialog
                 {
                     if (ResultCodeEnumJudgeHelper.IsFailed(responMsg.Head.ErrorCode))
                     {
-                        UiMessageBox.ShowDialog(Services.GetText((ResultCodeEnum)responMsg.Head.ErrorCode));
+                        UiMessageBox.ShowDialog(Services.GetText(responMsg.Head.ErrorCode));
                         return;
                     }
                     // The box is updated only after the server answered without an error code.
@@ -409,7 +409,7 @@ namespace SyvoRo.MapControl.Dialog
                     return;
                 }
                 value += 1;
-                UiMessageBag message = new UiMessageBag((int)UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
+                UiMessageBag message = new UiMessageBag(UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
                 message.MessageData.Add(this.m_TreeNode.ObjectInfo.Id);
                 message.MessageData.Add(DeviceAction.DEVICE_ACTION_LOCAL_CMD_SET_COMMAND_BY_NUM);
                 message.MessageData.Add(1);
@@ -423,7 +423,7 @@ namespace SyvoRo.MapControl.Dialog
                 {
                     if (ResultCodeEnumJudgeHelper.IsFailed(responMsg.Head.ErrorCode))
                     {
-                        UiMessageBox.ShowDialog(Services.GetText((ResultCodeEnum)responMsg.Head.ErrorCode));
+                        UiMessageBox.ShowDialog(Services.GetText(responMsg.Head.ErrorCode));
                         return;
                     }
                     this.txtTemperature.Text = value.ToString();
@@ -438,7 +438,7 @@ namespace SyvoRo.MapControl.Dialog
         /// <param name="e">路由事件参数</param>
         private void btnRefrigeration_Click(object sender, RoutedEventArgs e)
         {
-            UiMessageBag message = new UiMessageBag((int)UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
+            UiMessageBag message = new UiMessageBag(UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
             message.MessageData.Add(this.m_TreeNode.ObjectInfo.Id);
             message.MessageData.Add(DeviceAction.DEVICE_ACTION_LOCAL_CMD_SET_COMMAND_BY_NUM);
             message.MessageData.Add(1);
@@ -452,7 +452,7 @@ namespace SyvoRo.MapControl.Dialog
             UiMessageBag responMsg = this.m_TreeNode.ServerNode.GetMainCommunicator<UiServerTcpCommunication>().SendMessageBagWait(message);
             if (responMsg != null && ResultCodeEnumJudgeHelper.IsFailed(responMsg.Head.ErrorCode))
             {
-                UiMessageBox.ShowDialog(Services.GetText((ResultCodeEnum)responMsg.Head.ErrorCode));
+                UiMessageBox.ShowDialog(Services.GetText(responMsg.Head.ErrorCode));
             }
         }
 
@@ -463,7 +463,7 @@ namespace SyvoRo.MapControl.Dialog
         /// <param name="e">路由事件参数</param>
         private void btnDehumidifier_Click(object sender, RoutedEventArgs e)
         {
-            UiMessageBag message = new UiMessageBag((int)UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
+            UiMessageBag message = new UiMessageBag(UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
             message.MessageData.Add(this.m_TreeNode.ObjectInfo.Id);
             message.MessageData.Add(DeviceAction.DEVICE_ACTION_LOCAL_CMD_SET_COMMAND_BY_NUM);
             message.MessageData.Add(1);
@@ -476,7 +476,7 @@ namespace SyvoRo.MapControl.Dialog
             UiMessageBag responMsg = this.m_TreeNode.ServerNode.GetMainCommunicator<UiServerTcpCommunication>().SendMessageBagWait(message);
             if (responMsg != null && ResultCodeEnumJudgeHelper.IsFailed(responMsg.Head.ErrorCode))
             {
-                UiMessageBox.ShowDialog(Services.GetText((ResultCodeEnum)responMsg.Head.ErrorCode));
+                UiMessageBox.ShowDialog(Services.GetText(responMsg.Head.ErrorCode));
             }
         }
 
@@ -487,7 +487,7 @@ namespace SyvoRo.MapControl.Dialog
         /// <param name="e">路由事件参数</param>
         private void btnAutomatic_Click(object sender, RoutedEventArgs e)
         {
-            UiMessageBag message = new UiMessageBag((int)UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
+            UiMessageBag message = new UiMessageBag(UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
             message.MessageData.Add(this.m_TreeNode.ObjectInfo.Id);
             message.MessageData.Add(DeviceAction.DEVICE_ACTION_LOCAL_CMD_SET_COMMAND_BY_NUM);
             message.MessageData.Add(1);
@@ -500,7 +500,7 @@ namespace SyvoRo.MapControl.Dialog
             UiMessageBag responMsg = this.m_TreeNode.ServerNode.GetMainCommunicator<UiServerTcpCommunication>().SendMessageBagWait(message);
             if (responMsg != null && ResultCodeEnumJudgeHelper.IsFailed(responMsg.Head.ErrorCode))
             {
-                UiMessageBox.ShowDialog(Services.GetText((ResultCodeEnum)responMsg.Head.ErrorCode));
+                UiMessageBox.ShowDialog(Services.GetText(responMsg.Head.ErrorCode));
             }
         }
 
@@ -511,7 +511,7 @@ namespace SyvoRo.MapControl.Dialog
         /// <param name="e">路由事件参数</param>
         private void btnHeating_Click(object sender, RoutedEventArgs e)
         {
-            UiMessageBag message = new UiMessageBag((int)UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
+            UiMessageBag message = new UiMessageBag(UiMessageDeviceStructID.DEVICE_WRITE, this.m_TreeNode.ServerNO, MsgProperty._NULL);
             message.MessageData.Add(this.m_TreeNode.ObjectInfo.Id);
             message.MessageData.Add(DeviceAction.DEVICE_ACTION_LOCAL_CMD_SET_COMMAND_BY_NUM);
             message.MessageData.Add(1);
@@ -524,7 +524,7 @@ namespace SyvoRo.MapControl.Dialog
             UiMessageBag responMsg = this.m_TreeNode.ServerNode.GetMainCommunicator<UiServerTcpCommunication>().SendMessageBagWait(message);
             if (responMsg != null && ResultCodeEnumJudgeHelper.IsFailed(responMsg.Head.ErrorCode))
             {
-                UiMessageBox.ShowDialog(Services.GetText((ResultCodeEnum)responMsg.Head.ErrorCode));
+                UiMessageBox.ShowDialog(Services.GetText(responMsg.Head.ErrorCode));
             }
         }
     }
