@@ -51,8 +51,7 @@ namespace SyvoRo.MapControl
             // than one test only ever gets the menu of the earliest one.
             if (mapItem is MapCurveView)
             {
-                MapCurveViewMenu curverviewMenu = new MapCurveViewMenu(editcontrol);
-                return curverviewMenu;
+                return new MapCurveViewMenu(editcontrol);
             }
             else if (mapItem is MapCustomizeBaseCell || mapItem is MapCustomizeCell)
             {
@@ -68,13 +67,11 @@ namespace SyvoRo.MapControl
                 // a DefaultCell holds text and number settings and gets the character menu.
                 if (_mapItem != null && _mapItem.DefaultCell == null)
                 {
-                    MapCustomizeMenu MapCustomizeMenu = new MapCustomizeMenu(editcontrol);                    
-                    return MapCustomizeMenu;
+                    return new MapCustomizeMenu(editcontrol);
                 }
                 else if (_mapItem != null)
                 {
-                    MapCharacterControlMenu MapCharacterControlMenu = new MapCharacterControlMenu(editcontrol);                   
-                    return MapCharacterControlMenu;
+                    return new MapCharacterControlMenu(editcontrol);
                 }
             }
             else if (mapItem is MapAutoArrangementItem || (mapItem is MapItemImage && ((MapItemImage)mapItem).Parent is  MapAutoArrangementItem))
@@ -98,40 +95,35 @@ namespace SyvoRo.MapControl
             {
                 if (mapItem != null)
                 {
-                    MapItemPieMenu mapItemPieMenu = new MapItemPieMenu(editcontrol);
-                    return mapItemPieMenu;
+                    return new MapItemPieMenu(editcontrol);
                 }
             }
             else if (mapItem is MapMainPersonArea)
             {
                 if (mapItem != null)
                 {
-                    MapPersonAreaMenu mapPersonAreaMenu = new MapPersonAreaMenu(editcontrol);
-                    return mapPersonAreaMenu;
+                    return new MapPersonAreaMenu(editcontrol);
                 }
             }
             else if (mapItem is MapItemArea)
             {
                 if (mapItem != null)
                 {
-                    MapAreaCustomizeMenu mapAreaCustomizeMenu = new MapAreaCustomizeMenu(editcontrol);
-                    return mapAreaCustomizeMenu;
+                    return new MapAreaCustomizeMenu(editcontrol);
                 }
             }
             else if (mapItem is MapCustomizeText)
             {
                 if (mapItem != null)
                 {
-                    MapCustomTextMenu mapCustomTextMenu = new MapCustomTextMenu(editcontrol);
-                    return mapCustomTextMenu;
+                    return new MapCustomTextMenu(editcontrol);
                 }
             }
             else if (mapItem != null && mapItem is MapItemImage && !(mapItem is MapCustomizeText) && ((MapItemImage)mapItem).Parent == null)
             {
                 if (mapItem != null)
                 {
-                    MapItemImageCustomizeMenu mapItemImageCustomizeMenu = new MapItemImageCustomizeMenu(editcontrol);
-                    return mapItemImageCustomizeMenu;
+                    return new MapItemImageCustomizeMenu(editcontrol);
                 }
             }
             else if (mapItem is MapItemGroup)
@@ -177,8 +169,7 @@ namespace SyvoRo.MapControl
             }
             else if (mapItem is MapTable)
             {
-                MapTableMenu mapTableMenu = new MapTableMenu(editcontrol);
-                return mapTableMenu;
+                return new MapTableMenu(editcontrol);
             }
 
             return null;

@@ -781,8 +781,7 @@ namespace SyvoRo.MapControl
             UiServerTcpCommunication comm = this.m_TcpCom;
             if (comm != null)
             {
-                UiTreeDataNode treeDataNode = FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetNode(comm.TopLevelServerNodeID, classID, objectID);
-                return treeDataNode;
+                return FrameworkWindowHolder.FrameworkWindow.ServerManager.TreeData.GetNode(comm.TopLevelServerNodeID, classID, objectID);
             }
             return null;
         }

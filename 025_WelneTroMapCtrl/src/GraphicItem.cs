@@ -209,8 +209,7 @@ namespace WelneTro.MapCtrl
         /// <returns></returns>
         public string GetStringKey()
         {
-            string str = ChildClassID + ";" + ChildID + ";" + AttributeClassID + ";" + AttributeID;
-            return str;
+            return ChildClassID + ";" + ChildID + ";" + AttributeClassID + ";" + AttributeID;
         }
         /// <summary>
         /// 是否可用

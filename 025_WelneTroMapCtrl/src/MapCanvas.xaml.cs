@@ -776,8 +776,7 @@ namespace WelneTro.MapCtrl
 			fs.Read(bytes, 0, bytes.Length);
 			fs.Close();
 
-			MapItemImage mapItemImage = LoadBackImage(bytes);
-			return mapItemImage;
+			return LoadBackImage(bytes);
 		}
 
 		public MapItemImage LoadBackImage(byte[] bytes)

@@ -256,8 +256,7 @@ using SyvoRo.Windows.Controls;
             double left = m_ShowScanlRect.Left * m_dMaxGifWidth;
             double width = m_dMaxGifWidth - m_dMaxGifWidth * m_ShowScanlRect.Right - left;
             double height = m_dMaxGifHeight - m_dMaxGifHeight * m_ShowScanlRect.Bottom - top;
-            Rect rect = new Rect(left, top, width, height);
-            return rect;
+            return new Rect(left, top, width, height);
         }
         /// <summary>
         /// 清除某属性的点
@@ -918,8 +917,7 @@ using SyvoRo.Windows.Controls;
         }
         public override IMouseAction Clone()
         {
-            MapCurveView pic = new MapCurveView(this.m_Canvas);
-            return pic;
+            return new MapCurveView(this.m_Canvas);
         }
 
         /*

@@ -1066,8 +1066,7 @@ namespace WelneTro.MapCtrl
         public IMouseAction Clone()
         {
             // Returns a new empty area on the same canvas; no points or colours are copied.
-            MapItemArea item = new MapItemArea(this.m_Canvas);
-            return item;
+            return new MapItemArea(this.m_Canvas);
         }
 
         public void KeyDown(object sender, KeyEventArgs e)

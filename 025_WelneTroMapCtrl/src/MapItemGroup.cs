@@ -514,8 +514,7 @@ namespace WelneTro.MapCtrl
 
         public IMouseAction Clone()
         {
-            MapItemGroup m_MapItemGroup = new MapItemGroup(m_Canvas);
-            return m_MapItemGroup;
+            return new MapItemGroup(m_Canvas);
         }
         #region 数据存储
 

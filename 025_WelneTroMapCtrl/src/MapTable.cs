@@ -347,8 +347,7 @@ namespace WelneTro.MapCtrl
 
         public override Point GetPoint()
         {
-            Point pt = new Point(m_rect.X, m_rect.Y);
-            return pt;
+            return new Point(m_rect.X, m_rect.Y);
         }
 
         public override void SetPoint(Point pt, bool bReDraw = false)

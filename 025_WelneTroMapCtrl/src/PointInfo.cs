@@ -145,8 +145,7 @@ namespace WelneTro.MapCtrl
             byte[] bit_x = BitConverter.GetBytes(this.Coordinate.X / initialWidth);
             byte[] bit_y = BitConverter.GetBytes(this.Coordinate.Y / initialHeight);
             byte[] bit_redian = BitConverter.GetBytes(this.Radian);
-            byte[] ret = Enumerable.Concat(Enumerable.Concat(bit_x, bit_y), bit_redian).ToArray();
-            return ret;
+            return Enumerable.Concat(Enumerable.Concat(bit_x, bit_y), bit_redian).ToArray();
         }
 
         /// <summary>
