@@ -314,7 +314,7 @@ namespace WelneTro.MapCtrl
                     // Corners 1 and 2 are (start.X, end.Y) and (end.X, start.Y), so their X
                     // difference is the width, e.g. 10 and 110 give 100.
                     double width = m_PointGeometry[1].Center.X - m_PointGeometry[2].Center.X;
-                    width = Math.Abs((double)width);
+                    width = Math.Abs(width);
                     return width;
                 }
                 return base.Width;
@@ -332,7 +332,7 @@ namespace WelneTro.MapCtrl
                 {
                     // Corners 0 and 1 share X, so their Y difference is the height.
                     double Height = m_PointGeometry[0].Center.Y - m_PointGeometry[1].Center.Y;
-                    Height = Math.Abs((double)Height);
+                    Height = Math.Abs(Height);
                     return Height;
                 }
                 return base.Height;
