@@ -152,7 +152,7 @@ namespace SyvoRo.MapControl
                     if (treeNode!=null && WelneTro.UiObject.UiNameObject.IsDerivedFrom(treeNode.DataNode.ObjectInfo.ObjectClassId, WelneTro.UiObject.UiClassID.UiDeviceClassView)
                         && treeNode.DataNode.ObjectInfo.ObjectClassId != WelneTro.UiObject.UiClassID.UiClassView)
                     {
-                        WelneTro.UiMessage.UiMessageBag responseMsg = new UiMessageBag(7,
+                        WelneTro.UiMessage.UiMessageBag responseMsg = new UiMessageBag(UiMessageTypeDef.UiGetListNameObjectRequest,
                                     treeNode.DataNode.ServerNO, MsgProperty.None, false);
                         responseMsg.MessageData = new List<object>();
                         responseMsg.MessageData.Add(WelneTro.UiObject.UiObjectSaveMode.LoadSubObjects);
@@ -175,7 +175,7 @@ namespace SyvoRo.MapControl
                                   // another shape or with an empty list.
                                   List<UiNameObject> retObjList = (List<UiNameObject>)(responseObjectInfo.MessageData[1]);
                                   UiDeviceBase obj = (UiDeviceBase)retObjList[0];
-                                  UiMessageBag msg = new UiMessageBag(9, treeNode.DataNode.ServerNO, MsgProperty.None, false);
+                                  UiMessageBag msg = new UiMessageBag(UiMessageCommonStructID.OBJECT_READ, treeNode.DataNode.ServerNO, MsgProperty.None, false);
                                   msg.MessageData = new List<object>();
                                   msg.MessageData.Add(UiObjectSaveMode.LoadSubObjects);
                                   msg.MessageData.Add(new UiObjectIdentity(treeNode.DataNode.ObjectInfo.ObjectClassId, treeNode.DataNode.ObjectInfo.Id));

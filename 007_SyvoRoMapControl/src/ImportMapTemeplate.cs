@@ -268,7 +268,7 @@ namespace SyvoRo.MapControl
                 var task = comm;
                 // Message 7 asks the server for all attributes of the target object, so the
                 // template's device class can be compared with the class of the actual device.
-                UiMessageBag bag = new UiMessageBag(7, task.TopLevelServerNO);
+                UiMessageBag bag = new UiMessageBag(UiMessageTypeDef.UiGetListNameObjectRequest, task.TopLevelServerNO);
                 bag.MessageData = new List<object>();
                 bag.MessageData.Add(UiObjectSaveMode.ObjectAllAttributes);
                 List<UiObjectIdentity> objs = new List<UiObjectIdentity>();
@@ -503,7 +503,7 @@ namespace SyvoRo.MapControl
         /// </summary>
         void loadDevicepointBinding(int index, byte[] allData, UiObjectIdentity identity, MapCtrlEx editControl, UiServerTcpCommunication maincom, Action loadEnd)
         {
-            UiMessageBag bag = new UiMessageBag(9, maincom.TopLevelServerNO);
+            UiMessageBag bag = new UiMessageBag(UiMessageCommonStructID.OBJECT_READ, maincom.TopLevelServerNO);
             bag.MessageData.Add(UiObjectSaveMode.ObjectAllAttributes);
             bag.MessageData.Add(new UiObjectIdentity(identity.ClassId, identity.Id));
             List<GetSpecialSubObjectsType> list = new List<GetSpecialSubObjectsType>();

@@ -244,7 +244,7 @@ namespace SyvoRo.MapControl
 						if (devicepoint != null)
 						{
 							string sqlSelectData = $"  select nDeviceID, nIndex,value,date from pointValue where    date between '{DateTime.Now.AddSeconds(curveView.TimeLength * -1)}' and '{DateTime.Now}' and nDeviceID = ({devicepoint.ParentDeviceID}) and nIndex={devicepoint.Index} order by Date ";
-							UiMessageBag msg = new UiMessageBag(524289, m_TcpCom.TopLevelServerNO, MsgProperty.None, false);
+							UiMessageBag msg = new UiMessageBag(UiMessageType.SQLQueryCommand, m_TcpCom.TopLevelServerNO, MsgProperty.None, false);
 							msg.MessageData.Add(sqlSelectData);
 							new SortedDictionary<DateTime, double>();
 							if (m_TcpCom != null)
