@@ -331,14 +331,14 @@ namespace SyvoRo.MapControl
         private void ZoomButton_MouseUp(object sender, MouseButtonEventArgs e)
         {
 
-            bool flag = this.mZoomBtn.IsChecked.GetValueOrDefault();
-            if (!flag && this.mZoomPopup.StaysOpen)
+            bool openPopup = this.mZoomBtn.IsChecked.GetValueOrDefault();
+            if (!openPopup && this.mZoomPopup.StaysOpen)
             {
                 this.mZoomPopup.StaysOpen = false;
                 this.mZoomBtn.IsChecked = new bool?(true);
-                flag = true;
+                openPopup = true;
             }
-            this.mZoomPopup.IsOpen = flag;
+            this.mZoomPopup.IsOpen = openPopup;
         }
 
         private void Popup_Closed(object sender, EventArgs e)

@@ -756,11 +756,11 @@ using SyvoRo.Windows.Controls;
                     return;
                 if (m_PropertyNames != null)
                 {
-                    string val1 = data.ToString();
+                    string text = data.ToString();
                     double va;
-                    if (val1 != null)
+                    if (text != null)
                     {
-                        if (double.TryParse(val1, out va))
+                        if (double.TryParse(text, out va))
                         {
                             this.AddPointInfo(key, va);
                         }

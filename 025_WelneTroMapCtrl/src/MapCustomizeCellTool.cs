@@ -82,10 +82,10 @@ namespace WelneTro.MapCtrl
                 // Auto items are skipped, so they never reach the saved list.
                 if (!item.IsAutoMapItem)
                 {
-                    GraphicItem item2 = default(GraphicItem);
+                    GraphicItem graphicItem = default(GraphicItem);
                     item.SaveData(this, stream);
-                    item2.DateLength = ((int)stream.Length);
-                    list.Add(item2.GetStructBytes(item.Key));
+                    graphicItem.DateLength = ((int)stream.Length);
+                    list.Add(graphicItem.GetStructBytes(item.Key));
                     list.Add(stream.ToArray());
                 }
             }

@@ -791,13 +791,13 @@ namespace WelneTro.MapCtrl
                         {
                             for (int i = 0; i < this.m_Canvas.HitResultList.Count; i++)
                             {
-                                MapItemArea item2 = this.m_Canvas.HitResultList[i] as MapItemArea;
-                                if (item2 != null)
+                                MapItemArea area = this.m_Canvas.HitResultList[i] as MapItemArea;
+                                if (area != null)
                                 {
-                                    int index = item2.HitPointsGeometry(vPoint);
+                                    int index = area.HitPointsGeometry(vPoint);
                                     if (index != -1)
                                     {
-                                        this.m_Canvas.DragAreaPoint = item2.Points[index];
+                                        this.m_Canvas.DragAreaPoint = area.Points[index];
                                         break;
                                     }
                                 }
@@ -866,27 +866,27 @@ namespace WelneTro.MapCtrl
                 {
                     for (int i = 0; i < this.m_Canvas.HitResultList.Count; i++)
                     {
-                        MapItemArea item2 = this.m_Canvas.HitResultList[i] as MapItemArea;
-                        if (item2 != null)
+                        MapItemArea area = this.m_Canvas.HitResultList[i] as MapItemArea;
+                        if (area != null)
                         {
-                            int index = item2.HitPointsGeometry(vPoint);
+                            int index = area.HitPointsGeometry(vPoint);
                             if (index != -1)
                             {
                                 //先将命中的点置为未选中
-                                item2.Points[index].IsSelect = false;
-                                point = item2.Points[index];
+                                area.Points[index].IsSelect = false;
+                                point = area.Points[index];
                                 // Only rectangle and ellipse hits set ChangeArea; plain areas just
                                 // get their vertex selected.
-                                if (!(item2 is MapRectangle || item2 is MapEllipse))
+                                if (!(area is MapRectangle || area is MapEllipse))
                                 {
                                     break;
                                 }
-                                this.m_Canvas.ChangeArea = item2;
+                                this.m_Canvas.ChangeArea = area;
                                 break;
                             }
-                            foreach (PointInfo item3 in item2.Points)
+                            foreach (PointInfo pointInfo in area.Points)
                             {
-                                item3.IsSelect = false;
+                                pointInfo.IsSelect = false;
                             }
                         }
                     }

@@ -1081,18 +1081,18 @@ namespace WelneTro.MapCtrl
             angleUpperLeftY = m_PointGeometry[0].Center.Y + m_dMaxGifHeight / 2;
             angleUpperLeftX = m_PointGeometry[0].Center.X + m_dMaxGifWidth / 2;
 
-            Point i = m_PointGeometry[selectIndex].Center;
+            Point center = m_PointGeometry[selectIndex].Center;
             // 旋转前的向量
-            Vector beginVector = new Point(angleUpperLeftX, angleUpperLeftY) - i;
+            Vector beginVector = new Point(angleUpperLeftX, angleUpperLeftY) - center;
             // 弧度
-            double num2 = Math.Atan2(beginVector.Y, beginVector.X);
+            double beginRadians = Math.Atan2(beginVector.Y, beginVector.X);
             // 角度
-            double beginAngle = (num2) * (180 / Math.PI);
+            double beginAngle = (beginRadians) * (180 / Math.PI);
 
             //旋转后的向量
             Vector endVector = new Point(this.getAngleX(), this.getAngleY()) - mousePoint;
-            double num4 = Math.Atan2(endVector.Y, endVector.X);
-            double endAngle = (num4) * (180 / Math.PI);
+            double endRadians = Math.Atan2(endVector.Y, endVector.X);
+            double endAngle = (endRadians) * (180 / Math.PI);
 
             // The angle is set as an absolute value: the difference between the direction of the
             // handle and the direction of the mouse, both taken from the centre. It does not add
@@ -1230,8 +1230,8 @@ namespace WelneTro.MapCtrl
                 // hit test. This is needed because the handle geometries are kept in unrotated
                 // coordinates.
                 Vector vector = new Point(this.getAngleX(), this.getAngleY()) - pt;
-                double num2 = Math.Atan2(vector.Y, vector.X);
-                double initialAngle = (num2) * (180 / Math.PI);
+                double radians = Math.Atan2(vector.Y, vector.X);
+                double initialAngle = (radians) * (180 / Math.PI);
                 Point angleUpperLeft = new Point(this.getAngleX(), this.getAngleY());
                 Vector hitPointsVector = pt - angleUpperLeft;
                 double absoluteX = Math.Abs(hitPointsVector.X);

@@ -237,14 +237,14 @@ namespace WelneTro.MapCtrl
                     if(!IsFull)
                     {
                     double OneLine= 180 / range;
-                    double value1 = OneLine * (value - MinValue);
-                    m_pie.WedgeAngle = value1;
+                    double wedgeAngle = OneLine * (value - MinValue);
+                    m_pie.WedgeAngle = wedgeAngle;
                     }
                     else
                     {
                     double OneLine = 360 / range;
-                    double value1 = OneLine * (value - MinValue);
-                    m_pie.WedgeAngle = value1;
+                    double wedgeAngle = OneLine * (value - MinValue);
+                    m_pie.WedgeAngle = wedgeAngle;
                     }
                 }
                 else

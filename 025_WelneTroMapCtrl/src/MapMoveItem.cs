@@ -96,28 +96,28 @@ namespace WelneTro.MapCtrl
             }
             else if (base.m_Canvas.StartPointInfo == null)
             {
-                Point point2 = e.GetPosition(base.m_Canvas);
+                Point point = e.GetPosition(base.m_Canvas);
                 // The hit list is refilled from scratch on each move, and the selection is rebuilt
                 // to hold only the areas and images now under the pointer.
                 base.m_Canvas.HitResultList.Clear();
-                VisualTreeHelper.HitTest(base.m_Canvas, new HitTestFilterCallback(base.m_Canvas.HitTestFilterNoAreaItem), new HitTestResultCallback(base.m_Canvas.GetHitTestResultList), new PointHitTestParameters(point2));
+                VisualTreeHelper.HitTest(base.m_Canvas, new HitTestFilterCallback(base.m_Canvas.HitTestFilterNoAreaItem), new HitTestResultCallback(base.m_Canvas.GetHitTestResultList), new PointHitTestParameters(point));
                 if (base.m_Canvas.HitResultList.Count > 0)
                 {
-                    int num;
-                    for (num = 0; num < base.m_Canvas.SelectAreaList.Count; num++)
+                    int i;
+                    for (i = 0; i < base.m_Canvas.SelectAreaList.Count; i++)
                     {
                         // Items that are no longer hit lose their main-select flag; items still
                         // hit keep it.
-                        if ((!base.m_Canvas.HitResultList.Contains(base.m_Canvas.SelectAreaList[num]) && (base.m_Canvas.SelectAreaList[num] != null)))
+                        if ((!base.m_Canvas.HitResultList.Contains(base.m_Canvas.SelectAreaList[i]) && (base.m_Canvas.SelectAreaList[i] != null)))
                         {
-                            base.m_Canvas.SelectAreaList[num].IsMainSelect = false;
+                            base.m_Canvas.SelectAreaList[i].IsMainSelect = false;
                         }
                     }
                     base.m_Canvas.SelectAreaList.Clear();
-                    for (num = 0; num < base.m_Canvas.HitResultList.Count; num++)
+                    for (i = 0; i < base.m_Canvas.HitResultList.Count; i++)
                     {
-                        MapItemArea item = base.m_Canvas.HitResultList[num] as MapItemArea;
-                        MapItemImage image = base.m_Canvas.HitResultList[num] as MapItemImage;
+                        MapItemArea item = base.m_Canvas.HitResultList[i] as MapItemArea;
+                        MapItemImage image = base.m_Canvas.HitResultList[i] as MapItemImage;
                         if (item != null)
                         {
                             base.m_Canvas.SelectAreaList.Add(item);
@@ -140,14 +140,14 @@ namespace WelneTro.MapCtrl
             }
             if ((e.LeftButton == MouseButtonState.Pressed) && (base.m_Canvas.StartPointInfo == null))
             {
-                Point point3 = e.GetPosition(sender as IInputElement);
+                Point point = e.GetPosition(sender as IInputElement);
                 // MouseStartPoint is advanced after each step, so MoveCanves receives only the
                 // delta since the last move event, not since the press.
-                if (base.m_Canvas.MouseStartPoint != point3)
+                if (base.m_Canvas.MouseStartPoint != point)
                 {
                     if (base.m_Canvas.MoveItem != null)
                     {
-                        Vector vector = point3 - base.m_Canvas.MouseStartPoint;
+                        Vector vector = point - base.m_Canvas.MouseStartPoint;
                         if (base.m_Canvas.MoveItem is MapItemArea)
                         {
                             ((MapItemArea)base.m_Canvas.MoveItem).MoveCanves(vector);
@@ -157,30 +157,30 @@ namespace WelneTro.MapCtrl
                             base.m_Canvas.DragItem = base.m_Canvas.MoveItem;
                             if ((base.m_Canvas.DragItem != null) && (e.LeftButton == MouseButtonState.Pressed))
                             {
-                                Point point4 = e.GetPosition(base.m_Canvas);
-                                point4.X -= base.m_Canvas.DragSz.Width;
-                                point4.Y -= base.m_Canvas.DragSz.Height;
+                                Point itemPoint = e.GetPosition(base.m_Canvas);
+                                itemPoint.X -= base.m_Canvas.DragSz.Width;
+                                itemPoint.Y -= base.m_Canvas.DragSz.Height;
                                 // The image's top-left corner is clamped so the whole image stays
                                 // inside the canvas bounds. With a width of 500 and an item width
                                 // of 100, X is limited to 0 through 400.
-                                if (point4.X < 0.0)
+                                if (itemPoint.X < 0.0)
                                 {
-                                    point4.X = 0.0;
+                                    itemPoint.X = 0.0;
                                 }
-                                else if (point4.X > (base.m_Canvas.Bounds.Width - base.m_Canvas.DragItem.Width))
+                                else if (itemPoint.X > (base.m_Canvas.Bounds.Width - base.m_Canvas.DragItem.Width))
                                 {
                                     Rect bounds = base.m_Canvas.Bounds;
-                                    point4.X = bounds.Width - base.m_Canvas.DragItem.Width;
+                                    itemPoint.X = bounds.Width - base.m_Canvas.DragItem.Width;
                                 }
-                                if (point4.Y < 0.0)
+                                if (itemPoint.Y < 0.0)
                                 {
-                                    point4.Y = 0.0;
+                                    itemPoint.Y = 0.0;
                                 }
-                                else if (point4.Y > (base.m_Canvas.Bounds.Height - base.m_Canvas.DragItem.Height))
+                                else if (itemPoint.Y > (base.m_Canvas.Bounds.Height - base.m_Canvas.DragItem.Height))
                                 {
-                                    point4.Y = base.m_Canvas.Bounds.Height - base.m_Canvas.DragItem.Height;
+                                    itemPoint.Y = base.m_Canvas.Bounds.Height - base.m_Canvas.DragItem.Height;
                                 }
-                                base.m_Canvas.DragItem.SetPoint(point4, true);
+                                base.m_Canvas.DragItem.SetPoint(itemPoint, true);
                             }
                             else
                             {
@@ -189,7 +189,7 @@ namespace WelneTro.MapCtrl
                             }
                         }
                     }
-                    base.m_Canvas.MouseStartPoint = point3;
+                    base.m_Canvas.MouseStartPoint = point;
                 }
             }
         }
