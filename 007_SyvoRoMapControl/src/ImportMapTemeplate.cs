@@ -268,7 +268,7 @@ namespace SyvoRo.MapControl
                 var task = comm;
                 // Message 7 asks the server for all attributes of the target object, so the
                 // template's device class can be compared with the class of the actual device.
-                UiMessageBag bag = new UiMessageBag(7, task.TopLevelServerNO);
+                UiMessageBag bag = new UiMessageBag(UiMessageTypeDef.UiGetListNameObjectRequest, task.TopLevelServerNO);
                 bag.MessageData = new List<object>();
                 bag.MessageData.Add(UiObjectSaveMode.ObjectAllAttributes);
                 List<UiObjectIdentity> objs = new List<UiObjectIdentity>();
@@ -391,7 +391,7 @@ namespace SyvoRo.MapControl
                 try
                 {
                     MapItemImage item = new MapItemImage(editControl.UiMapCanvas);
-                    item.IndexID = (long)0;
+                    item.IndexID = 0;
                     item.IsChange = true;
                     item.AddImage(_source);
                     editControl.UiMapCanvas.LoadData(graphic.GetBytes(), item, itemData);
@@ -412,7 +412,7 @@ namespace SyvoRo.MapControl
                     loadItem = item;
                     if (item!= null)
                     {
-                        item.IndexID = (long)0;
+                        item.IndexID = 0;
                         item.IsChange = true;
                         if (item.GetType() == typeof(MapItemImage))
                         {
@@ -424,7 +424,7 @@ namespace SyvoRo.MapControl
                     else
                     {
                         MapItemImage tempItem = new MapItemImage(editControl.UiMapCanvas);
-                        tempItem.IndexID = (long)0;
+                        tempItem.IndexID = 0;
                         tempItem.IsChange = true;
                         tempItem.IsSelfDraw = true;
                         tempItem.AddImage(MapCanvas.GetTransparentCanvas());
@@ -488,7 +488,7 @@ namespace SyvoRo.MapControl
             graphic.ChildClassID = (int)identity.ClassId;
             graphic.ChildID = identity.Id;
             graphic.AttributeClassID = (int)UiClassID.Bit;
-            graphic.AttributeID = (int)alarmKeyId;
+            graphic.AttributeID = alarmKeyId;
 
 
             index += 4;
@@ -503,7 +503,7 @@ namespace SyvoRo.MapControl
         /// </summary>
         void loadDevicepointBinding(int index, byte[] allData, UiObjectIdentity identity, MapCtrlEx editControl, UiServerTcpCommunication maincom, Action loadEnd)
         {
-            UiMessageBag bag = new UiMessageBag(9, maincom.TopLevelServerNO);
+            UiMessageBag bag = new UiMessageBag(UiMessageCommonStructID.OBJECT_READ, maincom.TopLevelServerNO);
             bag.MessageData.Add(UiObjectSaveMode.ObjectAllAttributes);
             bag.MessageData.Add(new UiObjectIdentity(identity.ClassId, identity.Id));
             List<GetSpecialSubObjectsType> list = new List<GetSpecialSubObjectsType>();

@@ -331,14 +331,14 @@ namespace SyvoRo.MapControl
         private void ZoomButton_MouseUp(object sender, MouseButtonEventArgs e)
         {
 
-            bool flag = this.mZoomBtn.IsChecked.GetValueOrDefault();
-            if (!flag && this.mZoomPopup.StaysOpen)
+            bool openPopup = this.mZoomBtn.IsChecked.GetValueOrDefault();
+            if (!openPopup && this.mZoomPopup.StaysOpen)
             {
                 this.mZoomPopup.StaysOpen = false;
                 this.mZoomBtn.IsChecked = new bool?(true);
-                flag = true;
+                openPopup = true;
             }
-            this.mZoomPopup.IsOpen = flag;
+            this.mZoomPopup.IsOpen = openPopup;
         }
 
         private void Popup_Closed(object sender, EventArgs e)
@@ -453,7 +453,7 @@ namespace SyvoRo.MapControl
                 return;
             }
             tempBitmap = new Bitmap(new MemoryStream(tempimgbytes));
-            if (tempBitmap.Width > tempBitmap.Height && (double)tempBitmap.Width / (double)tempBitmap.Height > panelSize.Width / panelSize.Height)
+            if (tempBitmap.Width > tempBitmap.Height && (double)tempBitmap.Width / tempBitmap.Height > panelSize.Width / panelSize.Height)
             {
                 var tempBitmapImage = this.GetWidthImage(panelSize, tempimgbytes);
                 if (tempBitmapImage == null)

@@ -256,8 +256,7 @@ using SyvoRo.Windows.Controls;
             double left = m_ShowScanlRect.Left * m_dMaxGifWidth;
             double width = m_dMaxGifWidth - m_dMaxGifWidth * m_ShowScanlRect.Right - left;
             double height = m_dMaxGifHeight - m_dMaxGifHeight * m_ShowScanlRect.Bottom - top;
-            Rect rect = new Rect(left, top, width, height);
-            return rect;
+            return new Rect(left, top, width, height);
         }
         /// <summary>
         /// 清除某属性的点
@@ -757,11 +756,11 @@ using SyvoRo.Windows.Controls;
                     return;
                 if (m_PropertyNames != null)
                 {
-                    string val1 = data.ToString();
+                    string text = data.ToString();
                     double va;
-                    if (val1 != null)
+                    if (text != null)
                     {
-                        if (double.TryParse(val1, out va))
+                        if (double.TryParse(text, out va))
                         {
                             this.AddPointInfo(key, va);
                         }
@@ -912,14 +911,13 @@ using SyvoRo.Windows.Controls;
             }
 
             //下面三个为必须保存数据
-            bMask = BitConverter.GetBytes((long)tmpStreamExInfo.Length);
+            bMask = BitConverter.GetBytes(tmpStreamExInfo.Length);
             stream.Write(bMask, 0, bMask.Length);
             stream.Write(tmpStreamExInfo.ToArray(), 0, (int)tmpStreamExInfo.Length);
         }
         public override IMouseAction Clone()
         {
-            MapCurveView pic = new MapCurveView(this.m_Canvas);
-            return pic;
+            return new MapCurveView(this.m_Canvas);
         }
 
         /*

@@ -791,13 +791,13 @@ namespace WelneTro.MapCtrl
                         {
                             for (int i = 0; i < this.m_Canvas.HitResultList.Count; i++)
                             {
-                                MapItemArea item2 = this.m_Canvas.HitResultList[i] as MapItemArea;
-                                if (item2 != null)
+                                MapItemArea area = this.m_Canvas.HitResultList[i] as MapItemArea;
+                                if (area != null)
                                 {
-                                    int index = item2.HitPointsGeometry(vPoint);
+                                    int index = area.HitPointsGeometry(vPoint);
                                     if (index != -1)
                                     {
-                                        this.m_Canvas.DragAreaPoint = item2.Points[index];
+                                        this.m_Canvas.DragAreaPoint = area.Points[index];
                                         break;
                                     }
                                 }
@@ -848,7 +848,7 @@ namespace WelneTro.MapCtrl
             this.m_Canvas = (MapCanvas)sender;
             MapMoveItem item = new MapMoveItem(this.m_Canvas);
             item.OnMouseMove(sender, e);
-            Point vPoint = e.GetPosition((IInputElement)  this.m_Canvas);
+            Point vPoint = e.GetPosition(this.m_Canvas);
             PointInfo point = null;
             //改变区域操作 实现区域编辑功能
             //区域编辑处理。
@@ -866,27 +866,27 @@ namespace WelneTro.MapCtrl
                 {
                     for (int i = 0; i < this.m_Canvas.HitResultList.Count; i++)
                     {
-                        MapItemArea item2 = this.m_Canvas.HitResultList[i] as MapItemArea;
-                        if (item2 != null)
+                        MapItemArea area = this.m_Canvas.HitResultList[i] as MapItemArea;
+                        if (area != null)
                         {
-                            int index = item2.HitPointsGeometry(vPoint);
+                            int index = area.HitPointsGeometry(vPoint);
                             if (index != -1)
                             {
                                 //先将命中的点置为未选中
-                                item2.Points[index].IsSelect = false;
-                                point = item2.Points[index];
+                                area.Points[index].IsSelect = false;
+                                point = area.Points[index];
                                 // Only rectangle and ellipse hits set ChangeArea; plain areas just
                                 // get their vertex selected.
-                                if (!(item2 is MapRectangle || item2 is MapEllipse))
+                                if (!(area is MapRectangle || area is MapEllipse))
                                 {
                                     break;
                                 }
-                                this.m_Canvas.ChangeArea = item2;
+                                this.m_Canvas.ChangeArea = area;
                                 break;
                             }
-                            foreach (PointInfo item3 in item2.Points)
+                            foreach (PointInfo pointInfo in area.Points)
                             {
-                                item3.IsSelect = false;
+                                pointInfo.IsSelect = false;
                             }
                         }
                     }
@@ -1066,8 +1066,7 @@ namespace WelneTro.MapCtrl
         public IMouseAction Clone()
         {
             // Returns a new empty area on the same canvas; no points or colours are copied.
-            MapItemArea item = new MapItemArea(this.m_Canvas);
-            return item;
+            return new MapItemArea(this.m_Canvas);
         }
 
         public void KeyDown(object sender, KeyEventArgs e)
@@ -1187,7 +1186,7 @@ namespace WelneTro.MapCtrl
 
   
             // 4 开始
-            long totalDataLen = (Int64)memStream.ToArray().Length;
+            long totalDataLen = memStream.ToArray().Length;
             bytes = BitConverter.GetBytes(totalDataLen);
             stream.Write(bytes, 0, bytes.Length);
             stream.Write(memStream.ToArray(), 0, memStream.ToArray().Length);

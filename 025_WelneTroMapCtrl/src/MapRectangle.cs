@@ -314,7 +314,7 @@ namespace WelneTro.MapCtrl
                     // Corners 1 and 2 are (start.X, end.Y) and (end.X, start.Y), so their X
                     // difference is the width, e.g. 10 and 110 give 100.
                     double width = m_PointGeometry[1].Center.X - m_PointGeometry[2].Center.X;
-                    width = Math.Abs((double)width);
+                    width = Math.Abs(width);
                     return width;
                 }
                 return base.Width;
@@ -332,7 +332,7 @@ namespace WelneTro.MapCtrl
                 {
                     // Corners 0 and 1 share X, so their Y difference is the height.
                     double Height = m_PointGeometry[0].Center.Y - m_PointGeometry[1].Center.Y;
-                    Height = Math.Abs((double)Height);
+                    Height = Math.Abs(Height);
                     return Height;
                 }
                 return base.Height;
@@ -379,20 +379,20 @@ namespace WelneTro.MapCtrl
             memoryStream.WriteByte(m_FillTransparency);
 
             // Fill, SelectFill and LineBrush must all be SolidColorBrush or the casts throw.
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.A);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.R);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.G);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.Fill).Color.B);
+            memoryStream.WriteByte(this.Fill.Color.A);
+            memoryStream.WriteByte(this.Fill.Color.R);
+            memoryStream.WriteByte(this.Fill.Color.G);
+            memoryStream.WriteByte(this.Fill.Color.B);
 
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.A);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.R);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.G);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.SelectFill).Color.B);
+            memoryStream.WriteByte(this.SelectFill.Color.A);
+            memoryStream.WriteByte(this.SelectFill.Color.R);
+            memoryStream.WriteByte(this.SelectFill.Color.G);
+            memoryStream.WriteByte(this.SelectFill.Color.B);
 
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.A);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.R);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.G);
-            memoryStream.WriteByte(((System.Windows.Media.SolidColorBrush)this.LineBrush).Color.B);
+            memoryStream.WriteByte(this.LineBrush.Color.A);
+            memoryStream.WriteByte(this.LineBrush.Color.R);
+            memoryStream.WriteByte(this.LineBrush.Color.G);
+            memoryStream.WriteByte(this.LineBrush.Color.B);
 
             if (m_extData == null)
             {
