@@ -140,7 +140,7 @@ namespace SyvoRo.ModbusCollectionServer
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
-            // Throws if no config was loaded, because OpenDoorPointList is then still null.
+            // OpenDoorPointList is the loaded config's list, which LoadConfig always gives, empty at least.
             OpenDoorPointList.Add(new OpenDoorPointInfo());
         }
 
