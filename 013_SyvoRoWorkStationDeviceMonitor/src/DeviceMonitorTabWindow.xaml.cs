@@ -6,6 +6,7 @@ using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using VCom.Windows;
 using WelneTro.Tree;
+using WelneTro.UiObject;
 
 namespace SyvoRo.WorkStation.DeviceMonitor
 {
@@ -73,10 +74,10 @@ namespace SyvoRo.WorkStation.DeviceMonitor
             // Only nodes with these class IDs are kept; the two entries with IsControlSubs also
             // govern their sub-nodes.
             this.treeWithSearch.TreeView.FilterItems.AddRange(new List<FilterItem> {
-                new FilterItem{ ClassaID = 62},
-                new FilterItem{ ClassaID = 63},
-                new FilterItem{ ClassaID = 905, IsControlSubs = true},
-                 new FilterItem{ ClassaID = 903, IsControlSubs = true},
+                new FilterItem{ ClassaID = (int)UiClassID.Area},
+                new FilterItem{ ClassaID = (int)UiClassID.AreaGroup},
+                new FilterItem{ ClassaID = (int)UiClassID.ModbusTcpDeviceBase, IsControlSubs = true},
+                 new FilterItem{ ClassaID = (int)UiClassID.ComDeviceBase, IsControlSubs = true},
             });
             // Requires the framework window and its server manager to be set up before this tab is
             // constructed.
