@@ -330,10 +330,9 @@ namespace SyvoRo.Setup
                            }
                            catch (Exception ex)
                            {
-                               var err = ex;
                                this.Dispatcher.BeginInvoke(new Action(() =>
                                {
-                                   System.Windows.MessageBox.Show(WelneTro.Utility.MultiLanguage.MultiLanguageHelper.GetMultiLanguage("MainWindow.SetupFailReason") + err.Message);
+                                   System.Windows.MessageBox.Show(WelneTro.Utility.MultiLanguage.MultiLanguageHelper.GetMultiLanguage("MainWindow.SetupFailReason") + ex.Message);
                                    this.Close();
                                }));
                            }
@@ -470,36 +469,29 @@ namespace SyvoRo.Setup
             for (int fIndex = 0; fIndex < files.Length; fIndex++)
             {
                 System.IO.FileInfo currentFile = new System.IO.FileInfo(files[fIndex]);
-                try
+                string newFileName = Path.Combine(targetDir, currentFile.Name);
+                if (File.Exists(newFileName))
                 {
-                    string newFileName = Path.Combine(targetDir, currentFile.Name);
+                    // Clears read-only on an existing target so it can be overwritten or
+                    // deleted.
+                    File.SetAttributes(newFileName, FileAttributes.Normal);
+                }
+                //工作站的服务文件不需要拷贝
+                if (!isSetupServer &&
+                    (currentFile.Name.ToLower().Contains("syvoro.modbuscollectionserver")  ||
+                        currentFile.Name.ToLower().Contains("kndserver"))
+                    )
+                {
                     if (File.Exists(newFileName))
                     {
-                        // Clears read-only on an existing target so it can be overwritten or
-                        // deleted.
-                        File.SetAttributes(newFileName, FileAttributes.Normal);
-                    }
-                    //工作站的服务文件不需要拷贝
-                    if (!isSetupServer &&
-                        (currentFile.Name.ToLower().Contains("syvoro.modbuscollectionserver")  ||
-                            currentFile.Name.ToLower().Contains("kndserver"))
-                        )
-                    {
-                        if (File.Exists(newFileName))
-                        {
-                            File.Delete(newFileName);
-                        }
-                    }
-                    else
-                    {
-                        File.SetAttributes(files[fIndex], FileAttributes.Normal);
-                        File.Copy(files[fIndex], newFileName, true);
-                        m_CopyFileList.Add(newFileName);
+                        File.Delete(newFileName);
                     }
                 }
-                catch
+                else
                 {
-                    throw;
+                    File.SetAttributes(files[fIndex], FileAttributes.Normal);
+                    File.Copy(files[fIndex], newFileName, true);
+                    m_CopyFileList.Add(newFileName);
                 }
                 // Progress advances per source file whether it was copied or skipped,
                 // matching GetFileCount's total.
