@@ -127,10 +127,10 @@ namespace SyvoRo.Setup
             string path = "";
             try
             {
-                string path1 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
+                string uninstallKeyPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
                 // The keys are opened read-only, so no elevation is needed to find an
                 // existing installation.
-                RegistryKey regKey = Registry.LocalMachine.OpenSubKey(path1, false);
+                RegistryKey regKey = Registry.LocalMachine.OpenSubKey(uninstallKeyPath, false);
 
                 if (regKey.OpenSubKey("SyvoRo", false) != null)
                 {

@@ -639,29 +639,29 @@ namespace SyvoRo.Setup
             try
             {
                 string subkey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
-                Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(subkey, true);
-                Microsoft.Win32.RegistryKey key2;
-                if ((key2 = key1.OpenSubKey("SyvoRo", true)) == null)
+                Microsoft.Win32.RegistryKey uninstallKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(subkey, true);
+                Microsoft.Win32.RegistryKey productKey;
+                if ((productKey = uninstallKey.OpenSubKey("SyvoRo", true)) == null)
                 {
                 
                     // 如果为空，则需要创建这个目录
-                    key1.CreateSubKey("SyvoRo");
-                    key2 = key1.OpenSubKey("SyvoRo", true);
-                    key2.SetValue("UninstallString", path + "SyvoRo.Uninstall.exe");
-                    key2.SetValue("DisplayName", m_VComToolText);
-                    key2.SetValue("DisplayIcon", path + "SyvoRo.Uninstall.exe");
-                    key2.SetValue("DisplayVersion", m_CurrentVersion);
-                    key2.SetValue("Publisher", m_CompanyName);
+                    uninstallKey.CreateSubKey("SyvoRo");
+                    productKey = uninstallKey.OpenSubKey("SyvoRo", true);
+                    productKey.SetValue("UninstallString", path + "SyvoRo.Uninstall.exe");
+                    productKey.SetValue("DisplayName", m_VComToolText);
+                    productKey.SetValue("DisplayIcon", path + "SyvoRo.Uninstall.exe");
+                    productKey.SetValue("DisplayVersion", m_CurrentVersion);
+                    productKey.SetValue("Publisher", m_CompanyName);
                 }
                 else
                 {
-                    key2 = key1.OpenSubKey("SyvoRo", true);
-                    key2.SetValue("UninstallString", path + "SyvoRo.Uninstall.exe");
-                    key2.SetValue("DisplayName", m_VComToolText);
-                    key2.SetValue("DisplayVersion", m_CurrentVersion);
-                    key2.SetValue("Publisher", m_CompanyName);
+                    productKey = uninstallKey.OpenSubKey("SyvoRo", true);
+                    productKey.SetValue("UninstallString", path + "SyvoRo.Uninstall.exe");
+                    productKey.SetValue("DisplayName", m_VComToolText);
+                    productKey.SetValue("DisplayVersion", m_CurrentVersion);
+                    productKey.SetValue("Publisher", m_CompanyName);
                 }
-                key2.Close();
+                productKey.Close();
             } catch
             {
             }
