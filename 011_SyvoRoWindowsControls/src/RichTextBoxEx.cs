@@ -120,7 +120,7 @@ namespace SyvoRo.Windows.Controls
         /// </summary>
         private void resetNaxtText(Run valueRun)
         {
-            for (Run itemR = valueRun as Run; itemR != null; itemR = itemR.NextInline as Run)
+            for (Run itemR = valueRun; itemR != null; itemR = itemR.NextInline as Run)
             {
                 itemR.Text = "";
             }

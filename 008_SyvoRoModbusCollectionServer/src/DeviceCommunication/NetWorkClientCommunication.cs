@@ -1172,7 +1172,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                         try
                                                         {
                                                             //此处无法进行字符串获取第N个字符不知道的原因
-                                                            string bits = Convert.ToString((uint)Convert.ToUInt32(value.ToString()), 2).PadLeft(32, '0');
+                                                            string bits = Convert.ToString(Convert.ToUInt32(value.ToString()), 2).PadLeft(32, '0');
                                                             if (bits.Length >= item.Value.Bit)
                                                             {
                                                                 devicePointValueList.Add(new KeyValuePair<int, object>(item.Key, Convert.ToInt32(bits[bits.Length - item.Value.Bit].ToString())));
@@ -1544,7 +1544,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     Array.Copy(devicePointInfo.WriteProtectionData, writePortectionData, writePortectionData.Length);
                                     nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, devicePointInfo.WriteProtectionCommand,
                                      devicePointInfo.WriteProtectionAddress, devicePointInfo.WriteProtectionAddressCount,
-                                      writePortectionData, writePortectionData.Length, ref responseDataBytes, (uint)(outTimeout * 2));
+                                      writePortectionData, writePortectionData.Length, ref responseDataBytes, outTimeout * 2);
                                     if (nret != 0)
                                     {
                                         TestHelper.OutputMsg("写保护寄存器返回结果：" + nret);
@@ -1562,7 +1562,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     if (info.WriteSingleCommand == 5)
                                     {
                                         actualWriteData = new byte[] { bitValue };
-                                        nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteSingleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, (uint)(outTimeout * 2));
+                                        nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteSingleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, outTimeout * 2);
                                     }
                                     else
                                     {
@@ -1571,13 +1571,13 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                         byte bitMaxValue = 0;
                                         bitValue = (byte)(bitMaxValue - bitValue);
                                         actualWriteData = new byte[] { bitValue };
-                                        nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteMultipleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, (uint)(outTimeout * 2));
+                                        nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteMultipleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, outTimeout * 2);
                                     }
                                 }
                             }
                             else
                             {
-                                nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteMultipleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, (uint)(outTimeout * 2));
+                                nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteMultipleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, outTimeout * 2);
                             }
 
                             TestHelper.OutputMsg(string.Format("设置点索引：{0} 点值：{1} 结果：{2}", devicePointIndex, value.ToString(), nret));
@@ -1625,7 +1625,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                 {
 
                                                     //此处无法进行字符串获取第N个字符不知道的原因
-                                                    string bits = Convert.ToString((uint)Convert.ToUInt32(deviceValue.ToString()), 2).PadLeft(32, '0');
+                                                    string bits = Convert.ToString(Convert.ToUInt32(deviceValue.ToString()), 2).PadLeft(32, '0');
                                                     if (bits.Length >= info.Bit)
                                                     {
                                                         devicePointValueList.Add(new KeyValuePair<int, object>(info.Index, Convert.ToInt32(bits[bits.Length - info.Bit].ToString())));
