@@ -135,11 +135,10 @@ namespace SyvoRo.ModbusCollectionServer
         {
             if (context == null)
                 return;
-            int coded = (int)code;
             HttpListenerResponse response = context.Response;
             // The real status code is kept only in StatusDescription, because the status is set to
             // 200 below.
-            response.StatusCode = coded;
+            response.StatusCode = (int)code;
             response.StatusDescription = code.ToString();
             try
             {
@@ -179,15 +178,13 @@ namespace SyvoRo.ModbusCollectionServer
             string result = string.Empty;
             if (context != null && context.Request.Headers.AllKeys.Contains("token"))
             {
-                string t = context.Request.Headers.Get("token");
-                result = t;
+                result = context.Request.Headers.Get("token");
             }
             // The lowercase "token" header wins; "Token" is used only when the first is missing or
             // empty.
             if (string.IsNullOrEmpty(result) && context != null && context.Request.Headers.AllKeys.Contains("Token"))
             {
-                string t = context.Request.Headers.Get("Token");
-                result = t;
+                result = context.Request.Headers.Get("Token");
             }
             return result;
         }

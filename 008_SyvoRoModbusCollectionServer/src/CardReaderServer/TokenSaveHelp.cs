@@ -63,8 +63,7 @@ namespace CardReaderServer
 
         public static string GetToken()
         {
-            string token = Guid.NewGuid().ToString("N");
-            return token;
+            return Guid.NewGuid().ToString("N");
 
         }
 

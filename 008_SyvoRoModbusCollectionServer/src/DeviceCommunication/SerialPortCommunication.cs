@@ -95,8 +95,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
         /// <returns></returns>
         private IntPtr CreateDeviceHandle(UiComDeviceBase deviceObject, IntPtr connectHandle)
         {
-            IntPtr handle = VCom.DeviceAPI.KonNaDAPI.CreateSerialPortDevice(deviceObject.ComDeviceType, deviceObject.Address, connectHandle);
-            return handle;
+            return VCom.DeviceAPI.KonNaDAPI.CreateSerialPortDevice(deviceObject.ComDeviceType, deviceObject.Address, connectHandle);
         }
 
 
