@@ -22,14 +22,14 @@ namespace SyvoRo.ModbusCollectionServer
             {
                 if (!string.IsNullOrWhiteSpace(actionName))
                 {
-                    var logic = System.Reflection.Assembly.GetExecutingAssembly();
-                    if (logic != null)
+                    var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+                    if (assembly != null)
                     {
                         try
                         {
                             // Only classes in this namespace of the executing assembly can be
                             // created; the name must be the short class name.
-                            var ob = logic.CreateInstance("SyvoRo.ModbusCollectionServer." + actionName);
+                            var ob = assembly.CreateInstance("SyvoRo.ModbusCollectionServer." + actionName);
                             // A created object that is not an ActionBase is dropped and reported
                             // as a failure.
                             if (ob != null&&ob is ActionBase)

@@ -137,9 +137,9 @@ namespace SyvoRo.ModbusCollectionServer
                                         }
                                     }
 
-                                    foreach (LinkageControlInfo item2 in listRemove)
+                                    foreach (LinkageControlInfo removeInfo in listRemove)
                                     {
-                                        item.Value.Remove(item2);
+                                        item.Value.Remove(removeInfo);
                                     }
                                 }
                             }
@@ -247,18 +247,18 @@ namespace SyvoRo.ModbusCollectionServer
                     listener.BeginGetContext(new AsyncCallback(GetContextCallBack), listener);
                 }
             }
-            catch (Exception ex3)
+            catch (Exception ex)
             {
-                TestHelper.OutputMsg("接收http请求异常 , msg：" + ex3.Message + " ;stack:" + ex3.StackTrace, true);
+                TestHelper.OutputMsg("接收http请求异常 , msg：" + ex.Message + " ;stack:" + ex.StackTrace, true);
                 try
                 {
                     HttpListener listener = ar.AsyncState as HttpListener;
                     if (listener != null && listener.IsListening)
                         listener.BeginGetContext(new AsyncCallback(GetContextCallBack), listener);
                 }
-                catch (Exception ex4)
+                catch (Exception retryEx)
                 {
-                    TestHelper.OutputMsg("接收http请求异常 , msg：" + ex4.Message + " ;stack:" + ex4.StackTrace, true);
+                    TestHelper.OutputMsg("接收http请求异常 , msg：" + retryEx.Message + " ;stack:" + retryEx.StackTrace, true);
                     if (m_httpListener != null)
                         Stop();
                 }

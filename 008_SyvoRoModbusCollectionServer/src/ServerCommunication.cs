@@ -171,10 +171,10 @@ namespace SyvoRo.ModbusCollectionServer
                                                 if (sndMsg.MessageState != null)
                                                 {
                                                     var state = (KeyValuePair<UiDevicePoint, string>)sndMsg.MessageState;
-                                                    bool result1 = false;
+                                                    bool lockTaken = false;
                                                     try
                                                     {
-                                                        Monitor.Enter(m_DevicePointValueListLock, ref result1);
+                                                        Monitor.Enter(m_DevicePointValueListLock, ref lockTaken);
                                                         // Forgetting the last sent value for a failed point
                                                         // means the next reading is no longer filtered as a
                                                         // duplicate, so it is sent again instead of being
@@ -186,7 +186,7 @@ namespace SyvoRo.ModbusCollectionServer
                                                     }
                                                     finally
                                                     {
-                                                        if (result1)
+                                                        if (lockTaken)
                                                         {
                                                             Monitor.Exit(m_DevicePointValueListLock);
                                                         }
@@ -322,10 +322,10 @@ namespace SyvoRo.ModbusCollectionServer
                             {
                                 TestHelper.OutputMsg("需要上传的点数量："+ devicePointValueUploadStructList.Count, true);//临时调试时间用，2018-08-03
                                 changePointCount = devicePointValueUploadStructList.Count;
-                                bool result1 = false;
+                                bool lockTaken = false;
                                 try
                                 {
-                                    Monitor.Enter(m_Ui20016MessageBagListLock, ref result1);
+                                    Monitor.Enter(m_Ui20016MessageBagListLock, ref lockTaken);
                                     UiMessageBag messageBag = null;
                                     // One pending bag per device: new values are merged into the
                                     // bag already waiting. Fresh values win, and older queued
@@ -367,7 +367,7 @@ namespace SyvoRo.ModbusCollectionServer
                                 }
                                 finally
                                 {
-                                    if (result1)
+                                    if (lockTaken)
                                     {
                                         Monitor.Exit(m_Ui20016MessageBagListLock);
                                     }
@@ -598,10 +598,10 @@ namespace SyvoRo.ModbusCollectionServer
             // The failure callback in the upload thread reads this state, so the point's
             // suppression record can be cleared when the server rejects it.
             messageBag.MessageState = new KeyValuePair<UiDevicePoint, string>(devicePoint, s);
-            bool result1 = false;
+            bool bagLockTaken = false;
             try
             {
-                Monitor.Enter(m_Ui20016MessageBagListLock, ref result1);
+                Monitor.Enter(m_Ui20016MessageBagListLock, ref bagLockTaken);
                 if (m_Ui20016MessageBagList.ContainsKey(devicePoint.Id))
                 {
                     // A newer value replaces an unsent older bag for the same key; only the latest
@@ -615,7 +615,7 @@ namespace SyvoRo.ModbusCollectionServer
             }
             finally
             {
-                if (result1)
+                if (bagLockTaken)
                 {
                     Monitor.Exit(m_Ui20016MessageBagListLock);
                 }
@@ -945,10 +945,10 @@ namespace SyvoRo.ModbusCollectionServer
                                     // is unchanged.
                                     if (devicePoint.Index == 9999)
                                     {
-                                        bool result1 = false;
+                                        bool lockTaken = false;
                                         try
                                         {
-                                            Monitor.Enter(m_DeviceOnlineStatusListLock, ref result1);
+                                            Monitor.Enter(m_DeviceOnlineStatusListLock, ref lockTaken);
                                             if (m_DeviceOnlineStatusList.ContainsKey(devicePoint.ParentDeviceID))
                                             {
                                                 m_DeviceOnlineStatusList.Remove(devicePoint.ParentDeviceID);
@@ -956,7 +956,7 @@ namespace SyvoRo.ModbusCollectionServer
                                         }
                                         finally
                                         {
-                                            if (result1)
+                                            if (lockTaken)
                                             {
                                                 Monitor.Exit(m_DeviceOnlineStatusListLock);
                                             }
@@ -1099,10 +1099,10 @@ namespace SyvoRo.ModbusCollectionServer
                                 UiDevicePoint devicePoint = obj as UiDevicePoint;
                                 if (devicePoint != null)
                                 {
-                                    bool result1 = false;
+                                    bool lockTaken = false;
                                     try
                                     {
-                                        Monitor.Enter(m_DevicePointListLock, ref result1);
+                                        Monitor.Enter(m_DevicePointListLock, ref lockTaken);
                                         Dictionary<int, UiDevicePoint> devicePointList = null;
                                         if (!m_DevicePointList.TryGetValue(devicePoint.ParentDeviceID, out devicePointList))
                                         {
@@ -1121,7 +1121,7 @@ namespace SyvoRo.ModbusCollectionServer
                                     }
                                     finally
                                     {
-                                        if (result1)
+                                        if (lockTaken)
                                         {
                                             Monitor.Exit(m_DevicePointListLock);
                                         }
@@ -1622,10 +1622,10 @@ namespace SyvoRo.ModbusCollectionServer
                 }
             }
 
-            bool result1 = false;
+            bool lockTaken = false;
             try
             {
-                Monitor.Enter(m_DevicePointValueListLock, ref result1);
+                Monitor.Enter(m_DevicePointValueListLock, ref lockTaken);
                 if (m_DevicePointValueList.ContainsKey(id))
                 {
                     m_DevicePointValueList.Remove(id);
@@ -1633,7 +1633,7 @@ namespace SyvoRo.ModbusCollectionServer
             }
             finally
             {
-                if (result1)
+                if (lockTaken)
                 {
                     Monitor.Exit(m_DevicePointValueListLock);
                 }

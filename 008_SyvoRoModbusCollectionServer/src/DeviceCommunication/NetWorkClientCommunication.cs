@@ -412,7 +412,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                     TestHelper.OutputMsg(string.Format("收到主动上传数据，命令：{0} 长度：{1} 数据：{2}", nCmd, nResponseDataBytes, BitConverter.ToString(responseData)));
                     if (responseData != null && responseData.Length > 0)
                     {
-                        int arre = 0;
+                        int indexTmp = 0;
                         try
                         {
                             byte[] valueData = null;
@@ -504,7 +504,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     {
                                         if (item.Value.IsAutoUploadData && item.Value.ReadCommand == nCmd)
                                         {
-                                            object value = DeviceDataParse.BytesToObject(valueData, item.Value.AddressCount * 2, ref arre, item.Value.DevicePointType, false, 1d, true);
+                                            object value = DeviceDataParse.BytesToObject(valueData, item.Value.AddressCount * 2, ref indexTmp, item.Value.DevicePointType, false, 1d, true);
                                             if (value != null)
                                             {
                                                 devicePointValueList.Add(new KeyValuePair<int, object>(item.Key, value));
@@ -1163,8 +1163,8 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                     Array.Reverse(deviceBytes, 0, item.Value.AddressCount * 2);
                                                 }
 
-                                                int arre = 0;
-                                                object value = DeviceDataParse.BytesToObject(deviceBytes, item.Value.AddressCount * 2, ref arre, item.Value.DevicePointType, false, item.Value.Ratio);
+                                                int indexTmp = 0;
+                                                object value = DeviceDataParse.BytesToObject(deviceBytes, item.Value.AddressCount * 2, ref indexTmp, item.Value.DevicePointType, false, item.Value.Ratio);
                                                 if (value != null)
                                                 {
                                                     if (item.Value.Bit > 0)
@@ -1615,8 +1615,8 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                             }
                                         }
                                         List<KeyValuePair<int, object>> devicePointValueList = new List<KeyValuePair<int, object>>();
-                                        int arre = 0;
-                                        object deviceValue = DeviceDataParse.BytesToObject(deviceBytes, info.AddressCount * 2, ref arre, info.DevicePointType, false, info.Ratio);
+                                        int indexTmp = 0;
+                                        object deviceValue = DeviceDataParse.BytesToObject(deviceBytes, info.AddressCount * 2, ref indexTmp, info.DevicePointType, false, info.Ratio);
                                         if (deviceValue != null)
                                         {
                                             if (info.Bit > 0)

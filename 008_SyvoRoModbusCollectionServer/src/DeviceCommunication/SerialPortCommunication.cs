@@ -890,10 +890,10 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
         /// </summary>
         private void GetDevicePointRelation()
         {
-            bool lockIsVoid = false;
+            bool lockTaken = false;
             try
             {
-                Monitor.Enter(m_DevicePointRelationInfoListLock, ref lockIsVoid);
+                Monitor.Enter(m_DevicePointRelationInfoListLock, ref lockTaken);
                 // The list is cleared under the lock, but the new dictionary is assigned
                 // afterwards without it. Readers that lock the old instance still see a consistent
                 // object.
@@ -901,7 +901,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
             }
             finally
             {
-                if (lockIsVoid)
+                if (lockTaken)
                 {
                     Monitor.Exit(m_DevicePointRelationInfoListLock);
                 }
