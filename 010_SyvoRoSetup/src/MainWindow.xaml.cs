@@ -330,10 +330,9 @@ namespace SyvoRo.Setup
                            }
                            catch (Exception ex)
                            {
-                               var err = ex;
                                this.Dispatcher.BeginInvoke(new Action(() =>
                                {
-                                   System.Windows.MessageBox.Show(WelneTro.Utility.MultiLanguage.MultiLanguageHelper.GetMultiLanguage("MainWindow.SetupFailReason") + err.Message);
+                                   System.Windows.MessageBox.Show(WelneTro.Utility.MultiLanguage.MultiLanguageHelper.GetMultiLanguage("MainWindow.SetupFailReason") + ex.Message);
                                    this.Close();
                                }));
                            }
@@ -470,36 +469,29 @@ namespace SyvoRo.Setup
             for (int fIndex = 0; fIndex < files.Length; fIndex++)
             {
                 System.IO.FileInfo currentFile = new System.IO.FileInfo(files[fIndex]);
-                try
+                string newFileName = Path.Combine(targetDir, currentFile.Name);
+                if (File.Exists(newFileName))
                 {
-                    string newFileName = Path.Combine(targetDir, currentFile.Name);
+                    // Clears read-only on an existing target so it can be overwritten or
+                    // deleted.
+                    File.SetAttributes(newFileName, FileAttributes.Normal);
+                }
+                //工作站的服务文件不需要拷贝
+                if (!isSetupServer &&
+                    (currentFile.Name.ToLower().Contains("syvoro.modbuscollectionserver")  ||
+                        currentFile.Name.ToLower().Contains("kndserver"))
+                    )
+                {
                     if (File.Exists(newFileName))
                     {
-                        // Clears read-only on an existing target so it can be overwritten or
-                        // deleted.
-                        File.SetAttributes(newFileName, FileAttributes.Normal);
-                    }
-                    //工作站的服务文件不需要拷贝
-                    if (!isSetupServer &&
-                        (currentFile.Name.ToLower().Contains("syvoro.modbuscollectionserver")  ||
-                            currentFile.Name.ToLower().Contains("kndserver"))
-                        )
-                    {
-                        if (File.Exists(newFileName))
-                        {
-                            File.Delete(newFileName);
-                        }
-                    }
-                    else
-                    {
-                        File.SetAttributes(files[fIndex], FileAttributes.Normal);
-                        File.Copy(files[fIndex], newFileName, true);
-                        m_CopyFileList.Add(newFileName);
+                        File.Delete(newFileName);
                     }
                 }
-                catch
+                else
                 {
-                    throw;
+                    File.SetAttributes(files[fIndex], FileAttributes.Normal);
+                    File.Copy(files[fIndex], newFileName, true);
+                    m_CopyFileList.Add(newFileName);
                 }
                 // Progress advances per source file whether it was copied or skipped,
                 // matching GetFileCount's total.
@@ -647,29 +639,29 @@ namespace SyvoRo.Setup
             try
             {
                 string subkey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
-                Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(subkey, true);
-                Microsoft.Win32.RegistryKey key2;
-                if ((key2 = key1.OpenSubKey("SyvoRo", true)) == null)
+                Microsoft.Win32.RegistryKey uninstallKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(subkey, true);
+                Microsoft.Win32.RegistryKey productKey;
+                if ((productKey = uninstallKey.OpenSubKey("SyvoRo", true)) == null)
                 {
                 
                     // 如果为空，则需要创建这个目录
-                    key1.CreateSubKey("SyvoRo");
-                    key2 = key1.OpenSubKey("SyvoRo", true);
-                    key2.SetValue("UninstallString", path + "SyvoRo.Uninstall.exe");
-                    key2.SetValue("DisplayName", m_VComToolText);
-                    key2.SetValue("DisplayIcon", path + "SyvoRo.Uninstall.exe");
-                    key2.SetValue("DisplayVersion", m_CurrentVersion);
-                    key2.SetValue("Publisher", m_CompanyName);
+                    uninstallKey.CreateSubKey("SyvoRo");
+                    productKey = uninstallKey.OpenSubKey("SyvoRo", true);
+                    productKey.SetValue("UninstallString", path + "SyvoRo.Uninstall.exe");
+                    productKey.SetValue("DisplayName", m_VComToolText);
+                    productKey.SetValue("DisplayIcon", path + "SyvoRo.Uninstall.exe");
+                    productKey.SetValue("DisplayVersion", m_CurrentVersion);
+                    productKey.SetValue("Publisher", m_CompanyName);
                 }
                 else
                 {
-                    key2 = key1.OpenSubKey("SyvoRo", true);
-                    key2.SetValue("UninstallString", path + "SyvoRo.Uninstall.exe");
-                    key2.SetValue("DisplayName", m_VComToolText);
-                    key2.SetValue("DisplayVersion", m_CurrentVersion);
-                    key2.SetValue("Publisher", m_CompanyName);
+                    productKey = uninstallKey.OpenSubKey("SyvoRo", true);
+                    productKey.SetValue("UninstallString", path + "SyvoRo.Uninstall.exe");
+                    productKey.SetValue("DisplayName", m_VComToolText);
+                    productKey.SetValue("DisplayVersion", m_CurrentVersion);
+                    productKey.SetValue("Publisher", m_CompanyName);
                 }
-                key2.Close();
+                productKey.Close();
             } catch
             {
             }

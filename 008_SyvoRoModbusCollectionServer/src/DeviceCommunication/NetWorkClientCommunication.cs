@@ -412,7 +412,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                     TestHelper.OutputMsg(string.Format("收到主动上传数据，命令：{0} 长度：{1} 数据：{2}", nCmd, nResponseDataBytes, BitConverter.ToString(responseData)));
                     if (responseData != null && responseData.Length > 0)
                     {
-                        int arre = 0;
+                        int indexTmp = 0;
                         try
                         {
                             byte[] valueData = null;
@@ -504,7 +504,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     {
                                         if (item.Value.IsAutoUploadData && item.Value.ReadCommand == nCmd)
                                         {
-                                            object value = DeviceDataParse.BytesToObject(valueData, item.Value.AddressCount * 2, ref arre, item.Value.DevicePointType, false, 1d, true);
+                                            object value = DeviceDataParse.BytesToObject(valueData, item.Value.AddressCount * 2, ref indexTmp, item.Value.DevicePointType, false, 1d, true);
                                             if (value != null)
                                             {
                                                 devicePointValueList.Add(new KeyValuePair<int, object>(item.Key, value));
@@ -1163,8 +1163,8 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                     Array.Reverse(deviceBytes, 0, item.Value.AddressCount * 2);
                                                 }
 
-                                                int arre = 0;
-                                                object value = DeviceDataParse.BytesToObject(deviceBytes, item.Value.AddressCount * 2, ref arre, item.Value.DevicePointType, false, item.Value.Ratio);
+                                                int indexTmp = 0;
+                                                object value = DeviceDataParse.BytesToObject(deviceBytes, item.Value.AddressCount * 2, ref indexTmp, item.Value.DevicePointType, false, item.Value.Ratio);
                                                 if (value != null)
                                                 {
                                                     if (item.Value.Bit > 0)
@@ -1172,7 +1172,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                         try
                                                         {
                                                             //此处无法进行字符串获取第N个字符不知道的原因
-                                                            string bits = Convert.ToString((uint)Convert.ToUInt32(value.ToString()), 2).PadLeft(32, '0');
+                                                            string bits = Convert.ToString(Convert.ToUInt32(value.ToString()), 2).PadLeft(32, '0');
                                                             if (bits.Length >= item.Value.Bit)
                                                             {
                                                                 devicePointValueList.Add(new KeyValuePair<int, object>(item.Key, Convert.ToInt32(bits[bits.Length - item.Value.Bit].ToString())));
@@ -1544,7 +1544,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     Array.Copy(devicePointInfo.WriteProtectionData, writePortectionData, writePortectionData.Length);
                                     nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, devicePointInfo.WriteProtectionCommand,
                                      devicePointInfo.WriteProtectionAddress, devicePointInfo.WriteProtectionAddressCount,
-                                      writePortectionData, writePortectionData.Length, ref responseDataBytes, (uint)(outTimeout * 2));
+                                      writePortectionData, writePortectionData.Length, ref responseDataBytes, outTimeout * 2);
                                     if (nret != 0)
                                     {
                                         TestHelper.OutputMsg("写保护寄存器返回结果：" + nret);
@@ -1562,7 +1562,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     if (info.WriteSingleCommand == 5)
                                     {
                                         actualWriteData = new byte[] { bitValue };
-                                        nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteSingleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, (uint)(outTimeout * 2));
+                                        nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteSingleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, outTimeout * 2);
                                     }
                                     else
                                     {
@@ -1571,13 +1571,13 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                         byte bitMaxValue = 0;
                                         bitValue = (byte)(bitMaxValue - bitValue);
                                         actualWriteData = new byte[] { bitValue };
-                                        nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteMultipleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, (uint)(outTimeout * 2));
+                                        nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteMultipleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, outTimeout * 2);
                                     }
                                 }
                             }
                             else
                             {
-                                nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteMultipleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, (uint)(outTimeout * 2));
+                                nret = KonNaDAPI.SyncModbusCmd(m_DeviceHandle, info.WriteMultipleCommand, actualStartAddress, (int)info.AddressCount, actualWriteData, actualWriteData.Length, ref responseDataBytes, outTimeout * 2);
                             }
 
                             TestHelper.OutputMsg(string.Format("设置点索引：{0} 点值：{1} 结果：{2}", devicePointIndex, value.ToString(), nret));
@@ -1615,8 +1615,8 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                             }
                                         }
                                         List<KeyValuePair<int, object>> devicePointValueList = new List<KeyValuePair<int, object>>();
-                                        int arre = 0;
-                                        object deviceValue = DeviceDataParse.BytesToObject(deviceBytes, info.AddressCount * 2, ref arre, info.DevicePointType, false, info.Ratio);
+                                        int indexTmp = 0;
+                                        object deviceValue = DeviceDataParse.BytesToObject(deviceBytes, info.AddressCount * 2, ref indexTmp, info.DevicePointType, false, info.Ratio);
                                         if (deviceValue != null)
                                         {
                                             if (info.Bit > 0)
@@ -1625,7 +1625,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                 {
 
                                                     //此处无法进行字符串获取第N个字符不知道的原因
-                                                    string bits = Convert.ToString((uint)Convert.ToUInt32(deviceValue.ToString()), 2).PadLeft(32, '0');
+                                                    string bits = Convert.ToString(Convert.ToUInt32(deviceValue.ToString()), 2).PadLeft(32, '0');
                                                     if (bits.Length >= info.Bit)
                                                     {
                                                         devicePointValueList.Add(new KeyValuePair<int, object>(info.Index, Convert.ToInt32(bits[bits.Length - info.Bit].ToString())));

@@ -95,8 +95,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
         /// <returns></returns>
         private IntPtr CreateDeviceHandle(UiComDeviceBase deviceObject, IntPtr connectHandle)
         {
-            IntPtr handle = VCom.DeviceAPI.KonNaDAPI.CreateSerialPortDevice(deviceObject.ComDeviceType, deviceObject.Address, connectHandle);
-            return handle;
+            return VCom.DeviceAPI.KonNaDAPI.CreateSerialPortDevice(deviceObject.ComDeviceType, deviceObject.Address, connectHandle);
         }
 
 
@@ -891,10 +890,10 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
         /// </summary>
         private void GetDevicePointRelation()
         {
-            bool lockIsVoid = false;
+            bool lockTaken = false;
             try
             {
-                Monitor.Enter(m_DevicePointRelationInfoListLock, ref lockIsVoid);
+                Monitor.Enter(m_DevicePointRelationInfoListLock, ref lockTaken);
                 // The list is cleared under the lock, but the new dictionary is assigned
                 // afterwards without it. Readers that lock the old instance still see a consistent
                 // object.
@@ -902,7 +901,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
             }
             finally
             {
-                if (lockIsVoid)
+                if (lockTaken)
                 {
                     Monitor.Exit(m_DevicePointRelationInfoListLock);
                 }
