@@ -238,13 +238,13 @@ namespace SyvoRo.WorkStation.DeviceManager
                 msg.MessageData.Add(new WelneTro.MessageCommonStruct.UiObjectIdentity(UiClassID.UiClassID_Start, -1));
                 msg.MessageData.Add(linkage);
 
-                m_Communication.SendMessageBag(msg, delegate(UiServerTcpCommunication comm001, UiMessageBag response001, UiMessageBag request001)
+                m_Communication.SendMessageBag(msg, delegate(UiServerTcpCommunication comm, UiMessageBag responseMsg, UiMessageBag requestMsg)
                 {
-                    if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(response001.Head.ErrorCode))
+                    if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(responseMsg.Head.ErrorCode))
                     {
                         // The server's reply carries the saved linkage, with its assigned Id, at
                         // index 1.
-                        UiLinkage newLinkage = response001.MessageData[1] as UiLinkage;
+                        UiLinkage newLinkage = responseMsg.MessageData[1] as UiLinkage;
 
                         UiAlarmCondition alarmcondition = alarmConditionObject as UiAlarmCondition;
 
@@ -262,7 +262,7 @@ namespace SyvoRo.WorkStation.DeviceManager
 
                         msg2.MessageData.Add(new List<UiNameObject> { (UiNameObject)alarmcondition });
 
-                        m_Communication.SendMessageBag(msg2, delegate(UiServerTcpCommunication comm00D, UiMessageBag msgRnd00D, UiMessageBag msgRst00D)
+                        m_Communication.SendMessageBag(msg2, delegate(UiServerTcpCommunication setComm, UiMessageBag setResponseMsg, UiMessageBag setRequestMsg)
                         {
                             // The reload runs whatever the SetObject result was, so the list is
                             // refreshed even when linking failed.
@@ -271,7 +271,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     }
                     else
                     {
-                        UiMessageBox.ShowDialog(Services.GetText(response001.Head.ErrorCode));
+                        UiMessageBox.ShowDialog(Services.GetText(responseMsg.Head.ErrorCode));
                     }
                 });
             }

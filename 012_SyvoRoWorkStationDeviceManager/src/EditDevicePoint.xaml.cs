@@ -310,18 +310,18 @@ namespace SyvoRo.WorkStation.DeviceManager
                     // skipped.
                     if (areaId != 0)
                     {
-                        UiMessageBag msg13 = new UiMessageBag((UInt16)CommandTypeEnum.CMD_RequestSubAreaStructure, communication.TopLevelServerNO);
-                        msg13.MessageData = new List<object>();
-                        msg13.MessageData.Add((UiObjectSaveMode)0x00FFFFFF);
-                        msg13.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(devicePoint.ObjectClassId, devicePoint.Id) });
-                        msgs.Add(msg13);
+                        UiMessageBag structureMsg = new UiMessageBag((UInt16)CommandTypeEnum.CMD_RequestSubAreaStructure, communication.TopLevelServerNO);
+                        structureMsg.MessageData = new List<object>();
+                        structureMsg.MessageData.Add((UiObjectSaveMode)0x00FFFFFF);
+                        structureMsg.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(devicePoint.ObjectClassId, devicePoint.Id) });
+                        msgs.Add(structureMsg);
                     }
                 }
                 // If none of the selected points is in an area, no messages are sent.
                 if (msgs.Count == 0) return;
                 // Filled by the per-reply callback and read by the completion action, which runs
                 // after every structure request has been answered.
-                List<UiMessageBag> uiMsg_0x000Dlist = new List<UiMessageBag>();
+                List<UiMessageBag> modifyMsgs = new List<UiMessageBag>();
                 communication.SendMessageBagInSequence(msgs, (comm, rndMsg, rstMsg) =>
                 {
                     if (rndMsg == null || rndMsg.MessageData == null || rndMsg.MessageData.Count < 2)
@@ -336,14 +336,14 @@ namespace SyvoRo.WorkStation.DeviceManager
                             // first one.
                             item.AreaIDs = new HashSet<int>();
                         }
-                        UiMessageBag msg0x000D = new UiMessageBag((UInt16)CommandTypeEnum.CMD_RequestModifySubArea, communication.TopLevelServerNO);
-                        msg0x000D.MessageData.Add(new List<UiNameObject>() { item });
-                        uiMsg_0x000Dlist.Add(msg0x000D);
+                        UiMessageBag modifyMsg = new UiMessageBag((UInt16)CommandTypeEnum.CMD_RequestModifySubArea, communication.TopLevelServerNO);
+                        modifyMsg.MessageData.Add(new List<UiNameObject>() { item });
+                        modifyMsgs.Add(modifyMsg);
                     }
                 }, true,
                  new Action(() =>
                 {
-                    communication.SendMessageBagInSequence(uiMsg_0x000Dlist, (comm1, msgRnd, requestMsg) =>
+                    communication.SendMessageBagInSequence(modifyMsgs, (comm1, msgRnd, requestMsg) =>
                     {
                         // A reply carries either a result list, of which only the first result is
                         // checked, or just a header error code.
@@ -388,14 +388,14 @@ namespace SyvoRo.WorkStation.DeviceManager
                 var devicePoint = obj as UiDevicePoint;
                 if (devicePoint != null)
                 {
-                    UiMessageBag msg13 = new UiMessageBag((UInt16)CommandTypeEnum.CMD_RequestSubAreaStructure, treeNode.ObjectInfo.ServerNO);
-                    msg13.MessageData = new List<object>();
-                    msg13.MessageData.Add((UiObjectSaveMode)0x00FFFFFF);
-                    msg13.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(devicePoint.ObjectClassId, devicePoint.Id) });
-                    msgs.Add(msg13);
+                    UiMessageBag structureMsg = new UiMessageBag((UInt16)CommandTypeEnum.CMD_RequestSubAreaStructure, treeNode.ObjectInfo.ServerNO);
+                    structureMsg.MessageData = new List<object>();
+                    structureMsg.MessageData.Add((UiObjectSaveMode)0x00FFFFFF);
+                    structureMsg.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(devicePoint.ObjectClassId, devicePoint.Id) });
+                    msgs.Add(structureMsg);
                 }
             }
-            List<UiMessageBag> uiMsg_0x000Dlist = new List<UiMessageBag>();
+            List<UiMessageBag> modifyMsgs = new List<UiMessageBag>();
             communication.SendMessageBagInSequence(msgs, (comm, rndMsg, rstMsg) =>
             {
                 if (rndMsg != null && rndMsg.MessageData.Count > 1)
@@ -409,15 +409,15 @@ namespace SyvoRo.WorkStation.DeviceManager
                         item.AreaIDs = new HashSet<int>() { treeNode.ObjectInfo.Id };
                         // The modify requests go to the server of this screen's connection, while
                         // the structure requests above go to the server of the tree node.
-                        UiMessageBag msg0x000D = new UiMessageBag((UInt16)CommandTypeEnum.CMD_RequestModifySubArea, m_Communication.ServerInfo.ServerNO);
-                        msg0x000D.MessageData.Add(new List<UiNameObject>() { item });
-                        uiMsg_0x000Dlist.Add(msg0x000D);
+                        UiMessageBag modifyMsg = new UiMessageBag((UInt16)CommandTypeEnum.CMD_RequestModifySubArea, m_Communication.ServerInfo.ServerNO);
+                        modifyMsg.MessageData.Add(new List<UiNameObject>() { item });
+                        modifyMsgs.Add(modifyMsg);
                     }
                 }
             }, true,
                  new Action(() =>
                  {
-                     communication.SendMessageBagInSequence(uiMsg_0x000Dlist, (comm, msgRnd, requestMsg) =>
+                     communication.SendMessageBagInSequence(modifyMsgs, (comm, msgRnd, requestMsg) =>
                      {
                          if (msgRnd.MessageData.Count > 0)
                          {
