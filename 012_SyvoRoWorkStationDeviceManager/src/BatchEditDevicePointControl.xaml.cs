@@ -438,12 +438,12 @@ namespace SyvoRo.WorkStation.DeviceManager
                             DataGridColumn column = e.Column;
                             if (column == null)
                                 break;
-                            string testName = column.SortMemberPath;
-                            var aaaa = fromData.GetType();
-                            if (aaaa == null)
+                            string memberPath = column.SortMemberPath;
+                            var dataType = fromData.GetType();
+                            if (dataType == null)
                                 break;
-                            var test = aaaa.GetProperty(testName); 
-                            if (test == null)
+                            var rowProperty = dataType.GetProperty(memberPath); 
+                            if (rowProperty == null)
                                 break;
                             object realData = null;
                             object propinfoData = null;
@@ -458,14 +458,14 @@ namespace SyvoRo.WorkStation.DeviceManager
                                 // A value that cannot be converted, such as letters in a numeric
                                 // property, is dropped for that row and the property keeps its old
                                 // value.
-                                realData = System.Convert.ChangeType(propinfoData, test.PropertyType);
+                                realData = System.Convert.ChangeType(propinfoData, rowProperty.PropertyType);
                             }
                             catch
                             {
                             }
 
                             if (realData != null)
-                                test.SetValue(fromData, realData, null);
+                                rowProperty.SetValue(fromData, realData, null);
                         }
                     }
                     // The commit and refresh cannot run inside CellEditEnding, so the timer defers
@@ -524,18 +524,18 @@ namespace SyvoRo.WorkStation.DeviceManager
                     {
                         // CurrentCell.Column can be null when no cell is current. The exception
                         // this raises is swallowed by the catch.
-                        var cou = this.DataPresenter1.CurrentCell.Column.GetCellContent(row);
-                        if (cou != null)
+                        var cellContent = this.DataPresenter1.CurrentCell.Column.GetCellContent(row);
+                        if (cellContent != null)
                         {
-                            if (cou is TextBlock)
+                            if (cellContent is TextBlock)
                             {
-                                ((TextBlock)cou).Foreground = Brushes.Red;
-                                m_lastSelectedList.Add(cou);
+                                ((TextBlock)cellContent).Foreground = Brushes.Red;
+                                m_lastSelectedList.Add(cellContent);
                             }
-                            else if (cou is TextBox)
+                            else if (cellContent is TextBox)
                             {
-                                ((TextBox)cou).Foreground = Brushes.Red;
-                                m_lastSelectedList.Add(cou);
+                                ((TextBox)cellContent).Foreground = Brushes.Red;
+                                m_lastSelectedList.Add(cellContent);
                             }
                         }
                     }

@@ -22,7 +22,7 @@ namespace SyvoRo.WorkStation.DeviceManager
     {
         private int m_iDeviceID;
         private UiServerTcpCommunication m_com = null;
-        private ObservableCollection<DevicePointExpressionDataRecord> obc = new ObservableCollection<DevicePointExpressionDataRecord>();
+        private ObservableCollection<DevicePointExpressionDataRecord> records = new ObservableCollection<DevicePointExpressionDataRecord>();
         /// <summary>
         /// Read-only view of an expression: the text is shown as in the editor, and each point
         /// token adds one row with the point's full tree path to the grid.
@@ -39,7 +39,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             // event that fills the grid.
             this.richText.AddString(value);
             this.richText.IsReadOnly = true;
-            this.devicePointData.ItemsSource = obc;
+            this.devicePointData.ItemsSource = records;
         }
         private void btnClock_Click(object sender, RoutedEventArgs e)
         {
@@ -93,7 +93,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                                     string fullpath = getTreeFullPath(m_com.TopLevelServerNodeID, temp.ParentDeviceID, temp, ref dataNode);
                                     DevicePointExpressionDataRecord recod = new DevicePointExpressionDataRecord();
                                     recod.Path = fullpath;
-                                    obc.Add(recod);
+                                    records.Add(recod);
                                 }
                             }
                         }

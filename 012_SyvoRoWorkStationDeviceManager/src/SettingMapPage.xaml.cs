@@ -42,18 +42,18 @@ namespace SyvoRo.WorkStation.DeviceManager
                         {
                             if (UiNameObject.IsDerivedFrom(obj.ObjectClassId, UiClassID.ModbusTcpDeviceBase))
                             {
-                                UiModbusTcpDeviceBase base2 = obj as UiModbusTcpDeviceBase;
-                                if (base2 != null)
+                                UiModbusTcpDeviceBase modbusDevice = obj as UiModbusTcpDeviceBase;
+                                if (modbusDevice != null)
                                 {
-                                    modbusConfigId = base2.DeviceType;
+                                    modbusConfigId = modbusDevice.DeviceType;
                                 }
                             }
                             else if (UiNameObject.IsDerivedFrom(obj.ObjectClassId, UiClassID.ComDeviceBase))
                             {
-                                UiComDeviceBase base3 = obj as UiComDeviceBase;
-                                if (base3 != null)
+                                UiComDeviceBase comDevice = obj as UiComDeviceBase;
+                                if (comDevice != null)
                                 {
-                                    modbusConfigId = base3.ComDeviceType;
+                                    modbusConfigId = comDevice.ComDeviceType;
                                 }
                             }
                         }

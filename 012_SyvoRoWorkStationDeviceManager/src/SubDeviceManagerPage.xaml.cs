@@ -64,8 +64,8 @@ namespace SyvoRo.WorkStation.DeviceManager
             // keeps the baud list built in InitDataTypes.
             VCom.Windows.Common.UiNameObjectManager.Single.GetNameObject(comm, containerID, containClassID, delegate(WelneTro.UiObject.UiNameObject nameObject)
             {
-                WelneTro.UiObject.UiModbusTcpDeviceBase base2 = nameObject as WelneTro.UiObject.UiModbusTcpDeviceBase;
-                if ((base2 != null) && (base2.DeviceType == 0x1437))
+                WelneTro.UiObject.UiModbusTcpDeviceBase modbusDevice = nameObject as WelneTro.UiObject.UiModbusTcpDeviceBase;
+                if ((modbusDevice != null) && (modbusDevice.DeviceType == 0x1437))
                 {
                     // Replaces the baud list that InitDataTypes loaded with the one built from
                     // 9600, then selects its first entry so BaudRate matches an item in the new
@@ -147,34 +147,34 @@ namespace SyvoRo.WorkStation.DeviceManager
 
         public bool EnterPage(object initiator)
         {
-            UiComDeviceBase base2 = initiator as UiComDeviceBase;
+            UiComDeviceBase comDevice = initiator as UiComDeviceBase;
             // Fields are loaded from the record only in edit mode (m_isDefault) with a
             // UiComDeviceBase initiator. Otherwise the page keeps the defaults from InitDataTypes
             // and gets the "add" title.
-            if ((base2 != null) && this.m_isDefault)
+            if ((comDevice != null) && this.m_isDefault)
             {
                 // m_windowTitle is set only by the container constructor, so with the other
                 // constructor the title is just the prefix.
                 this.WizardContentTitle = MultiLanguageHelper.GetMultiLanguage("Common.Setting") + this.m_windowTitle;
-                this.SubDeviceName = base2.FullName;
-                this.Com = base2.Com;
-                this.Address = base2.Address;
-                this.SubDeviceType = VCom.Windows.Common.DeviceModelManager.Single.GetSubDeviceModelInfo(base2.ComDeviceType);
-                this.BaudRate = base2.Rate;
-                this.DataBits = base2.DataBits;
-                this.CheckMode = base2.Parity;
-                this.StopBits = base2.StopBit;
-                this.BeforeTimeOut = base2.HeadTimeOut;
-                this.TimeoutInterval = base2.IntervalTimeOut;
-                this.CollectTimeout = base2.ResponseTime;
+                this.SubDeviceName = comDevice.FullName;
+                this.Com = comDevice.Com;
+                this.Address = comDevice.Address;
+                this.SubDeviceType = VCom.Windows.Common.DeviceModelManager.Single.GetSubDeviceModelInfo(comDevice.ComDeviceType);
+                this.BaudRate = comDevice.Rate;
+                this.DataBits = comDevice.DataBits;
+                this.CheckMode = comDevice.Parity;
+                this.StopBits = comDevice.StopBit;
+                this.BeforeTimeOut = comDevice.HeadTimeOut;
+                this.TimeoutInterval = comDevice.IntervalTimeOut;
+                this.CollectTimeout = comDevice.ResponseTime;
                 int num = 0;
                 // When the record has no stored sampling frequency, the current value is kept,
                 // which is 1000 by default.
-                if (base2.ObjectExtData.ExtData_Get("SamplingFrequency", out num))
+                if (comDevice.ObjectExtData.ExtData_Get("SamplingFrequency", out num))
                 {
                     this.SamplingFrequency = num;
                 }
-                this.DeviceDescription = base2.Description;
+                this.DeviceDescription = comDevice.Description;
             }
             else
             {
@@ -246,25 +246,25 @@ namespace SyvoRo.WorkStation.DeviceManager
             // The record is written only after every check has passed, so a rejected page leaves
             // dataAccepter untouched. A dataAccepter that is not a UiComDeviceBase still returns
             // true without any writes.
-            UiComDeviceBase base2 = dataAccepter as UiComDeviceBase;
-            if (base2 != null)
+            UiComDeviceBase comDevice = dataAccepter as UiComDeviceBase;
+            if (comDevice != null)
             {
-                base2.FullName = this.SubDeviceName;
-                base2.Com = this.Com;
-                base2.Address = this.Address;
+                comDevice.FullName = this.SubDeviceName;
+                comDevice.Com = this.Com;
+                comDevice.Address = this.Address;
                 // SubDeviceType cannot be null here because the check above returned early.
-                base2.ComDeviceType = this.SubDeviceType.ModelId;
-                base2.Rate = this.BaudRate;
-                base2.DataBits = this.DataBits;
-                base2.Parity = this.CheckMode;
-                base2.StopBit = this.StopBits;
-                base2.HeadTimeOut = this.BeforeTimeOut;
-                base2.IntervalTimeOut = this.TimeoutInterval;
-                base2.ResponseTime = this.CollectTimeout;
+                comDevice.ComDeviceType = this.SubDeviceType.ModelId;
+                comDevice.Rate = this.BaudRate;
+                comDevice.DataBits = this.DataBits;
+                comDevice.Parity = this.CheckMode;
+                comDevice.StopBit = this.StopBits;
+                comDevice.HeadTimeOut = this.BeforeTimeOut;
+                comDevice.IntervalTimeOut = this.TimeoutInterval;
+                comDevice.ResponseTime = this.CollectTimeout;
                 // Sampling frequency is not a field of the record and is kept under the
                 // "SamplingFrequency" key in its extension data, the same key EnterPage reads.
-                base2.ObjectExtData.ExtData_Set("SamplingFrequency", this.SamplingFrequency);
-                base2.Description = this.DeviceDescription;
+                comDevice.ObjectExtData.ExtData_Set("SamplingFrequency", this.SamplingFrequency);
+                comDevice.Description = this.DeviceDescription;
             }
             return true;
         }

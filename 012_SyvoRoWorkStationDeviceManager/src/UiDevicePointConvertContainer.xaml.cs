@@ -182,11 +182,11 @@ namespace SyvoRo.WorkStation.DeviceManager
                 Match m = Regex.Match(value, @"\(\d+,\d+\)");
                 if (m != null)
                 {
-                    string vv = m.Value;
-                    vv = vv.Replace("(", "").Replace(")", "");
-                    string[] vv1 = vv.Split(',');
-                    deviceID = (int)uint.Parse(vv1[0]);
-                    index = int.Parse(vv1[1]);
+                    string token = m.Value;
+                    token = token.Replace("(", "").Replace(")", "");
+                    string[] parts = token.Split(',');
+                    deviceID = (int)uint.Parse(parts[0]);
+                    index = int.Parse(parts[1]);
                     return true;
                 }
             }
