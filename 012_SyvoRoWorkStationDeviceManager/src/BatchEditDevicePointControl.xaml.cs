@@ -1181,7 +1181,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 // ServerNO.Value requires the displayed object to have a server number.
                 uimsg.MessageData.Add(this.m_NameObject.ServerNO.Value);
                 uimsg.MessageData.Add(this.m_NameObject.ObjectClassId);
-                uimsg.MessageData.Add((Boolean)true);
+                uimsg.MessageData.Add(true);
 
                 com.SendMessageBag(uimsg, (subcom, responseMsg, requestMsg) =>
                 {
@@ -1296,7 +1296,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     if (uitree.DialogResult == VCom.Windows.DialogResult.OK)
                     {
                         var itemdate = uitree.Selector.SelectionTreeDataNode;
-                        var objectkeydate = itemdate.ToList() as List<UiTreeDataNode>;
+                        var objectkeydate = itemdate.ToList();
 
                         List<UiObjectIdentity> uiobjkey=new List<UiObjectIdentity>();
                         foreach (UiTreeDataNode testObj in objectkeydate)

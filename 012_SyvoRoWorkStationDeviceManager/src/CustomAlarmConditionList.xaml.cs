@@ -113,7 +113,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         {
             if (m_SelectDataNode.ObjectInfo.ObjectClassId == UiClassID.UiClassID_UiArea)
             {
-                UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_GetObjectPara, m_SelectDataNode.ServerNO, MsgProperty.None);
+                UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_GetObjectPara, m_SelectDataNode.ServerNO, MsgProperty.None);
                 msg.MessageData = new List<object>();
                 msg.MessageData.Add(m_SelectDataNode.ObjectInfo.Id);
                 msg.MessageData.Add(UiObjectSaveMode.MapByte_1DimDevice_AndAllTag);
@@ -146,7 +146,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             }
             else
             {
-                UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_GetSubObjects, m_SelectDataNode.ServerNO, MsgProperty.None);
+                UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_GetSubObjects, m_SelectDataNode.ServerNO, MsgProperty.None);
                 // The field order here (save mode, identity, class filter) is what the
                 // GetSubObjects request expects.
                 msg.MessageData.Add(UiObjectSaveMode.MapByte_1DimDevice_AndAllTag);
@@ -231,7 +231,7 @@ namespace SyvoRo.WorkStation.DeviceManager
 
             if (linkage != null)
             {
-                UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_SaveObjectPara,
+                UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_SaveObjectPara,
                     alarmConditionObject.ServerNO, MsgProperty.None);
                 // The identity with ID -1 is sent as the owner of the saved linkage; the linkage
                 // itself travels as the second item.
@@ -257,7 +257,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                             alarmcondition.LinkageIDs = linkageIDs;
                         }
 
-                        UiMessageBag msg2 = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_SetObject,
+                        UiMessageBag msg2 = new UiMessageBag(UiMessageXType_Server.UiMessageXType_SetObject,
                             alarmConditionObject.ServerNO, MsgProperty.None);
 
                         msg2.MessageData.Add(new List<UiNameObject> { (UiNameObject)alarmcondition });
@@ -312,7 +312,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 conditionObject.InsertConditionParam(param);
             }
 
-            UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_BuildAlarmCondition, m_SelectDataNode.ServerNO, MsgProperty.None);
+            UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_BuildAlarmCondition, m_SelectDataNode.ServerNO, MsgProperty.None);
             List<WelneTro.MessageCommonStruct.UiObjectIdentity> objectIDs = new List<WelneTro.MessageCommonStruct.UiObjectIdentity>();
 
             foreach (int id in alarmCondition.DeviceIds)
@@ -364,7 +364,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// </summary>
         void GetObjectFromServer(UiNameObject nameObject)
         {
-            UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_GetObject, nameObject.ServerNO, MsgProperty.None);
+            UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_GetObject, nameObject.ServerNO, MsgProperty.None);
             msg.MessageData = new List<object>();
             msg.MessageData.Add(UiObjectSaveMode.MapByte_1DimDevice_AndAllTag);
             List<WelneTro.MessageCommonStruct.UiObjectIdentity> identities = new List<WelneTro.MessageCommonStruct.UiObjectIdentity>();
@@ -413,7 +413,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         if (dialogResult == DialogResult.OK)
                         {
                             UiMessageBag msg = new UiMessageBag(
-                                (int)UiMessageXType_Server.UiMessageXType_DeleteObject,
+                                UiMessageXType_Server.UiMessageXType_DeleteObject,
                                 m_SelectDataNode.ServerNO, MsgProperty.None);
 
                             UiMessageBag rstMsg = null;
@@ -501,7 +501,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                             // Linkage IDs are sent empty with the change.
                             conditionObject.LinkageIDs = new  HashSet<int>();
 
-                            UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_SetAlarmCondition, m_SelectDataNode.ServerNO, MsgProperty.None);
+                            UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_SetAlarmCondition, m_SelectDataNode.ServerNO, MsgProperty.None);
                             msg.MessageData.Add(objectIDs);
                             msg.MessageData.Add(conditionObject);
 

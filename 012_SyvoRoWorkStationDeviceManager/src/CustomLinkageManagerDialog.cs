@@ -62,7 +62,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     // linkage-derived objects are fetched and added to the list.
                     case 0xF001:
                         {
-                            UiNameObject obj = (e.MessageBag.MessageData as List<object>)[1] as UiNameObject;
+                            UiNameObject obj = e.MessageBag.MessageData[1] as UiNameObject;
                             if (obj != null)
                             {
                                 if (UiNameObject.IsDerivedFrom(obj.ObjectClassId, UiClassID.UCLSID_LINKAGE))
@@ -105,12 +105,12 @@ namespace SyvoRo.WorkStation.DeviceManager
                     // Mode zero and Delete return early, so only other modes refresh list entries.
                     case 0xF004:
                         {
-                            UiObjectSaveMode uiObjectSaveMode = (UiObjectSaveMode)((e.MessageBag.MessageData as List<object>)[0]);
+                            UiObjectSaveMode uiObjectSaveMode = (UiObjectSaveMode)(e.MessageBag.MessageData[0]);
                             if (uiObjectSaveMode == 0 || uiObjectSaveMode == UiObjectSaveMode.Delete)
                             {
                                 return;
                             }
-                            UiNameObject uiObjectIndentity = (e.MessageBag.MessageData as List<object>)[2] as UiNameObject;
+                            UiNameObject uiObjectIndentity = e.MessageBag.MessageData[2] as UiNameObject;
                             UiNameObjectManager.Single.GetNameObject((e as CommunicationEventArgs).Communication, uiObjectIndentity.Id, uiObjectIndentity.ObjectClassId,
                                 (UiNameObject obj) =>
                                 {

@@ -163,7 +163,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             {
                 // Asynchronous query for all stored conditions. The list fills in the callback,
                 // after Loaded has returned.
-                msg = new UiMessageBag((int)MessageClassTag.c_ltQueryAttributeAllOfClassStaticly, ServerNO, MsgProperty.None, false);
+                msg = new UiMessageBag(MessageClassTag.c_ltQueryAttributeAllOfClassStaticly, ServerNO, MsgProperty.None, false);
                 msg.MessageData.Add((UiObjectSaveMode)0x00FFFFFF);
                 msg.MessageData.Add(UiClassID.UiDevicePointAlarmCondition);
                 msg.MessageData.Add(true);
@@ -512,7 +512,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                                     {
                                         // Same add-object shape as CreateAlarmCondition: a null
                                         // parent identity with -1, followed by the object.
-                                        requestMessages.Add(new UiMessageBag((int)MessageClassTag.c_ltAddObject, Communicator.TopLevelServerNO, MsgProperty.None, false)
+                                        requestMessages.Add(new UiMessageBag(MessageClassTag.c_ltAddObject, Communicator.TopLevelServerNO, MsgProperty.None, false)
                                         { MessageData = new List<object>() { new UiObjectIdentity(UiClassID.NullObject, -1), dataItem } });
                                     }
                                 }
@@ -608,7 +608,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         {
                             // One message is reused for every item; its data is cleared and
                             // refilled each time.
-                            UiMessageBag msg = new UiMessageBag((int)MessageClassTag.c_ltDeleteObject, Communicator.TopLevelServerNO, MsgProperty.None, false);
+                            UiMessageBag msg = new UiMessageBag(MessageClassTag.c_ltDeleteObject, Communicator.TopLevelServerNO, MsgProperty.None, false);
                             foreach (CustomAlarmCondition alarm in alarmClassList)
                             {
                                 msg.MessageData.Clear();
@@ -676,7 +676,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             {
                 condition.InsertConditionParam(infos);
             }
-            UiMessageBag msg = new UiMessageBag((int)MessageClassTag.c_ltAddObject, Communicator.TopLevelServerNO);
+            UiMessageBag msg = new UiMessageBag(MessageClassTag.c_ltAddObject, Communicator.TopLevelServerNO);
             msg.MessageData.Add(new UiObjectIdentity(UiClassID.NullObject, -1));
             msg.MessageData.Add(condition);
             Communicator.SendMessageBag(msg, delegate(UiServerTcpCommunication comm, UiMessageBag rndMsg, UiMessageBag sndMsg)
@@ -759,7 +759,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                             condition.InsertConditionParam(infos);
                         }
 
-                        UiMessageBag message = new UiMessageBag((int)MessageClassTag.c_ltResetAttributeOfClassStaticly, Communicator.TopLevelServerNO);
+                        UiMessageBag message = new UiMessageBag(MessageClassTag.c_ltResetAttributeOfClassStaticly, Communicator.TopLevelServerNO);
                         message.MessageData.Add(new List<UiNameObject>() { condition });
                         Communicator.SendMessageBag(message, delegate(UiServerTcpCommunication comm, UiMessageBag rndMsg, UiMessageBag sndMsg)
                         {

@@ -246,7 +246,7 @@ namespace SyvoRo.WorkStation.DeviceManager
 					UiServerTcpCommunication communication = m_FocusedTreeNode.GetMainCommunicator<UiServerTcpCommunication>();
                     // Only failures are reported to the user. A success changes nothing here, so
                     // the tree has to update from whatever the server sends back.
-                    UiMessageBag msgBag = new UiMessageBag((int)CommNO.MoveObject, communication.TopLevelServerNO, MsgProperty.Original, false);
+                    UiMessageBag msgBag = new UiMessageBag(CommNO.MoveObject, communication.TopLevelServerNO, MsgProperty.Original, false);
 					msgBag.MessageData.Add(new List<MoveObjectIdentityInfo>() { moveInfo });
 
 					communication.SendMessageBag(msgBag, (comm, rndMsg, sndMsg) =>
@@ -1361,7 +1361,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         {
                             // The message data is the parent's identity followed by the new
                             // object. The reply handler reads the created object back at index 1.
-                            msgBags.Add(new UiMessageBag((int)CommNO.InsertObject, communication.TopLevelServerNO, MsgProperty.Original, false)
+                            msgBags.Add(new UiMessageBag(CommNO.InsertObject, communication.TopLevelServerNO, MsgProperty.Original, false)
                             {
                                 MessageData = new List<object>() { 
                                     new UiObjectIdentity(node.DataNode.ObjectInfo.ObjectClassId, node.DataNode.ObjectInfo.Id), 
@@ -1557,7 +1557,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 int cmd = e.MessageBag.Head.CommandID;
                 switch(cmd)
                 {
-                    case (int)CommNO.UpdateObject:
+                    case CommNO.UpdateObject:
                         {
                             UiNameObject obj = e.MessageBag.MessageData[1] as UiNameObject;
                         }
@@ -1582,7 +1582,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             UiServerTcpCommunication communication = node.GetMainCommunicator<UiServerTcpCommunication>();
             if (communication != null)
             {
-                UiMessageBag bag = new UiMessageBag((int)CommNO.GetObject, communication.TopLevelServerNO, MsgProperty.Original, false);
+                UiMessageBag bag = new UiMessageBag(CommNO.GetObject, communication.TopLevelServerNO, MsgProperty.Original, false);
                 // The save mode goes at index 0 and the identity list at index 1. The reply's
                 // object list is read from index 1.
                 bag.MessageData.Add(UiObjectSaveMode.MainExtendSubHistory);

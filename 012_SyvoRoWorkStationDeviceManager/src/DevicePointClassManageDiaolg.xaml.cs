@@ -103,7 +103,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             // New classes are sent with this fixed parent identity of area class and id -1.
             UiObjectIdentity parentDeviceClass = new UiObjectIdentity(UiClassID.AreaClass, -1);
             // All requests go to the top-level server number of this connection.
-            UiMessageBag msg = new UiMessageBag((Int32)MsgOperator.AddNameObject, this.m_Communication.TopLevelServerNO);
+            UiMessageBag msg = new UiMessageBag(MsgOperator.AddNameObject, this.m_Communication.TopLevelServerNO);
             msg.MessageData = new List<Object>();
             msg.MessageData.Add(parentDeviceClass);
             msg.MessageData.Add(devicePointClass);
@@ -130,7 +130,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// <param name="devicePointClass"></param>
         private void UpdateDevicePointClass(UiDevicePointClass devicePointClass)
         {
-            UiMessageBag msg = new UiMessageBag((Int32)MsgOperator.UpdateNameObject, this.m_Communication.TopLevelServerNO);
+            UiMessageBag msg = new UiMessageBag(MsgOperator.UpdateNameObject, this.m_Communication.TopLevelServerNO);
             List<UiNameObject> updateNameObjectList = new List<UiNameObject>();
             updateNameObjectList.Add(devicePointClass);
             msg.MessageData.Add(updateNameObjectList);
@@ -177,7 +177,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         // goes to the server until the user answers the prompt.
                         if (dialogResult == DialogResult.Yes)
                         {
-                            UiMessageBag msg = new UiMessageBag((Int32)MsgOperator.DeleteNameObject, this.m_Communication.TopLevelServerNO);
+                            UiMessageBag msg = new UiMessageBag(MsgOperator.DeleteNameObject, this.m_Communication.TopLevelServerNO);
                             foreach (DevicePointClassInfo dpcInfo in devicePointClassInfoList)
                             {
                                 // Built-in classes in the selection are skipped without any

@@ -92,7 +92,7 @@ namespace SyvoRo.WorkStation.DeviceManager
 
                 // The server object's class id picks the dialog. An id with no matching case
                 // leaves both windows null, so nothing is shown and the callback is never called.
-                switch ((UiClassID)obj.ObjectClassId)
+                switch (obj.ObjectClassId)
                 {
                     //模拟量点
                     case UiClassID.UiAnalogPoint:

@@ -468,7 +468,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// </summary>
         private void GetDevicePoint(int deviceId, int devicePointIndex, Action<UiNameObject> action)
         {
-            UiMessageBag mb = new UiMessageBag((int)UiMessageType.GetSinglePointRequest,
+            UiMessageBag mb = new UiMessageBag(UiMessageType.GetSinglePointRequest,
                 m_Communication.TopLevelServerNO);
             mb.MessageData.Add(deviceId);
             mb.MessageData.Add(devicePointIndex);

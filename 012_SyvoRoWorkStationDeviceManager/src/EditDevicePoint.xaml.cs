@@ -624,7 +624,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     {
                         DataRow row = PointDataSourse.Table.Rows[pos - deviceCount];//修改未考虑服务端排序
                         row["PointName"] = ((UiDevicePoint)nameObject).FullName;
-                        row["PointType"] = ((UiNameObject)nameObject).ObjectClassId.GetText();
+                        row["PointType"] = nameObject.ObjectClassId.GetText();
                         row["DevicePointObject"] = nameObject;
                     }
                     m_NameObjectData.RemoveAt(pos);
@@ -635,7 +635,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     DataRow row = PointDataSourse.Table.NewRow();
                     row["PointNumber"] = ((UiDevicePoint)nameObject).Index;
                     row["PointName"] = ((UiDevicePoint)nameObject).FullName;
-                    row["PointType"] = ((UiNameObject)nameObject).ObjectClassId.GetText();
+                    row["PointType"] = nameObject.ObjectClassId.GetText();
                     row["DevicePointObject"] = nameObject;
                     row[IsSelectedStr] = false;
                     PointDataSourse.Table.Rows.Add(row);

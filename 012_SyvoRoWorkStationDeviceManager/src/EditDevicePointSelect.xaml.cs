@@ -114,7 +114,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 if (UiNameObject.IsDerivedFrom(ContainerObject.ClassId, UiClassID.DevicePointMgr))
                 {
                     List<UiNameObject> GetAllDevicePointList = new List<UiNameObject>();
-                    var Message = new UiMessageBag((int)UiMessageBasic.GetSubObjectById, serverNo);
+                    var Message = new UiMessageBag(UiMessageBasic.GetSubObjectById, serverNo);
                     Message.MessageData.Add((UiObjectSaveMode.Unit | UiObjectSaveMode.MainAttribute | UiObjectSaveMode.WorkspaceList | UiObjectSaveMode.SubAttribute | UiObjectSaveMode.AssociateAttribute));
                     Message.MessageData.Add((object)new UiObjectIdentity(ContainerObject.ClassId, ContainerObject.Id));
                     Message.MessageData.Add(new List<GetSpecialSubObjectsType>() { new GetSpecialSubObjectsType() { ClassID = UiClassID.DevicePoint, IsDerivedClass = true } });
@@ -144,7 +144,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 else
                 {
                     //Get all device point in work space                    
-                    var Message = new UiMessageBag((int)UiMessageBasic.GetLab, serverNo);
+                    var Message = new UiMessageBag(UiMessageBasic.GetLab, serverNo);
                     Message.MessageData.Add(ContainerObject.Id);
                     Message.MessageData.Add((UiObjectSaveMode.Unit | UiObjectSaveMode.MainAttribute | UiObjectSaveMode.WorkspaceList | UiObjectSaveMode.SubAttribute | UiObjectSaveMode.AssociateAttribute));
                     communication.SendMessageBag(Message, (comm, responseMessage, req) =>

@@ -197,7 +197,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     dicDevicePoint.Add(onlinePoint.Index, onlinePoint);
                 }
                 //获取原来数据有哪些需要更新的
-                UiMessageBag getOnePoint = new UiMessageBag((int)UiUcMessageCommon.AlarmEditor_GetAllDevicePointBU,
+                UiMessageBag getOnePoint = new UiMessageBag(UiUcMessageCommon.AlarmEditor_GetAllDevicePointBU,
                     m_FocuseTreeNode.ObjectInfo.ServerNO, (MsgProperty)0, false);
                 getOnePoint.MessageData = new List<object>();
                 getOnePoint.MessageData.Add((UiObjectSaveMode)(0x00ffffff));
@@ -238,7 +238,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                                     // changed in place through ChangePro, so its Id is kept.
                                     if (devicePoint.ObjectClassId == item.ObjectClassId)//修改 包括点的索引值没有变化的 包括点的索引值已经发生改变了的
                                     {
-                                        UiMessageBag changePoint = new UiMessageBag((int)UiUcMessageCommon.AlarmEditor_SaveObjects
+                                        UiMessageBag changePoint = new UiMessageBag(UiUcMessageCommon.AlarmEditor_SaveObjects
                                    , m_FocuseTreeNode.ServerNO, (MsgProperty)0, false);
                                         changePoint.MessageData = new List<object>();
                                         //修改点的属性
@@ -249,14 +249,14 @@ namespace SyvoRo.WorkStation.DeviceManager
                                     else//点的类型,索引值都改变了 先删除后添加
                                     {
                                         //添加删除设备命令
-                                        UiMessageBag deleteMsg = new UiMessageBag((int)UiUcMessageCommon.AlarmEditor_DeleteObjects
+                                        UiMessageBag deleteMsg = new UiMessageBag(UiUcMessageCommon.AlarmEditor_DeleteObjects
                                             , m_FocuseTreeNode.ServerNO, (MsgProperty)0, false);
                                         deleteMsg.MessageData = new List<object>();
                                         deleteMsg.MessageData.Add(new UiObjectIdentity(item.ObjectClassId, item.Id));
                                         uiMsg_List.Add(deleteMsg);
 
                                         //添加新增设备命令
-                                        UiMessageBag addMsg = new UiMessageBag((int)UiUcMessageCommon.AlarmEditor_CreateObject,
+                                        UiMessageBag addMsg = new UiMessageBag(UiUcMessageCommon.AlarmEditor_CreateObject,
                                             m_FocuseTreeNode.ObjectInfo.ServerNO, (MsgProperty)0, false);
                                         addMsg.MessageData = new List<object>();
                                         addMsg.MessageData.Add(new UiObjectIdentity(m_FocuseTreeNode.ObjectInfo.ObjectClassId, m_FocuseTreeNode.ObjectInfo.Id));
@@ -272,7 +272,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                             // point when it was added above, each get a create request.
                             foreach (KeyValuePair<int, UiDevicePoint> item in dicDevicePoint)
                             {
-                                UiMessageBag msgObject = new UiMessageBag((int)UiUcMessageCommon.AlarmEditor_CreateObject,
+                                UiMessageBag msgObject = new UiMessageBag(UiUcMessageCommon.AlarmEditor_CreateObject,
                                              m_FocuseTreeNode.ObjectInfo.ServerNO, (MsgProperty)0, false);
                                 msgObject.MessageData = new List<object>();
                                 msgObject.MessageData.Add(new UiObjectIdentity(m_FocuseTreeNode.ObjectInfo.ObjectClassId, m_FocuseTreeNode.ObjectInfo.Id));
@@ -323,7 +323,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 // Formula placeholders "(^," are filled in with the target device's Id, not the
                 // focused node's Id.
                 setGeneralDevicePointData(ref devicePoint, item, nameObject.Id);
-                UiMessageBag createMsg = new UiMessageBag((int)UiUcMessageCommon.AlarmEditor_CreateObject, communication.TopLevelServerNO, (MsgProperty)0, false);
+                UiMessageBag createMsg = new UiMessageBag(UiUcMessageCommon.AlarmEditor_CreateObject, communication.TopLevelServerNO, (MsgProperty)0, false);
                 createMsg.MessageData = new List<object>();
                 createMsg.MessageData.Add(new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id));
                 createMsg.MessageData.Add(devicePoint);
@@ -335,7 +335,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             UiDevicePoint onlinePoint = CreateOnlineStatusPoint();
             if (onlinePoint != null)
             {
-                UiMessageBag onlineMsg = new UiMessageBag((int)UiUcMessageCommon.AlarmEditor_CreateObject, communication.TopLevelServerNO, (MsgProperty)0, false);
+                UiMessageBag onlineMsg = new UiMessageBag(UiUcMessageCommon.AlarmEditor_CreateObject, communication.TopLevelServerNO, (MsgProperty)0, false);
                 onlineMsg.MessageData = new List<object>();
                 onlineMsg.MessageData.Add(new UiObjectIdentity(nameObject.ObjectClassId, nameObject.Id));
                 onlineMsg.MessageData.Add(onlinePoint);
@@ -682,7 +682,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             {
                 //请求设备点信息
                 UiMessageBag getMsg_GetObjectByID = new
-                    UiMessageBag((int)UiUcMessageCommon.AlarmEditor_GetObjectsByIDs,
+                    UiMessageBag(UiUcMessageCommon.AlarmEditor_GetObjectsByIDs,
                     m_FocuseTreeNode.ObjectInfo.ServerNO, (MsgProperty)0, false);
                 getMsg_GetObjectByID.MessageData = new List<object>();
                 getMsg_GetObjectByID.MessageData.Add((UiObjectSaveMode)(0x00ffffff));
@@ -705,7 +705,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     {
                         //注册数据库返回来的具体设备信息：该设备下的所以点的基本属性
                         UiMessageBag getMsg_GetSubKeyObjectByID = new
-                            UiMessageBag((int)UiUcMessageCommon.AlarmEditor_GetAllDevicePointBU,
+                            UiMessageBag(UiUcMessageCommon.AlarmEditor_GetAllDevicePointBU,
                             nameObject.ServerNO, (MsgProperty)0, false);
                         getMsg_GetSubKeyObjectByID.MessageData = new List<object>();
                         getMsg_GetSubKeyObjectByID.MessageData.Add((UiObjectSaveMode)(0x00ffffff));
@@ -1005,7 +1005,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         return;
                     //获取消息
                     UiMessageBag msg_GetClassIdByKey =
-                        new UiMessageBag((int)UiMessageArguement.UiMsgArgValue_SecurityCell_GetCellDeleAndSubTypes,
+                        new UiMessageBag(UiMessageArguement.UiMsgArgValue_SecurityCell_GetCellDeleAndSubTypes,
                         com.TopLevelServerNO, (MsgProperty)0, false);
                     // ServerNO.Value is read directly, so the focused object must have a server
                     // number.
@@ -1036,7 +1036,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         private void loadNameObject(UiServerTcpCommunication com, Action<UiNameObject> loadNameObject)
         {
             UiMessageBag getMsg_GetObjectByID =
-                 new UiMessageBag((int)UiUcMessageCommon.AlarmEditor_GetObjectsByIDs,
+                 new UiMessageBag(UiUcMessageCommon.AlarmEditor_GetObjectsByIDs,
                  com.TopLevelServerNO, (MsgProperty)0, false);
             getMsg_GetObjectByID.MessageData.Add((UiObjectSaveMode)(0x00ffffff));
             getMsg_GetObjectByID.MessageData.Add(new List<UiObjectIdentity>() { new UiObjectIdentity(m_FocuseTreeNode.ObjectInfo.ObjectClassId, m_FocuseTreeNode.ObjectInfo.Id) });

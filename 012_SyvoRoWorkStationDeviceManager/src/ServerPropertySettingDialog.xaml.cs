@@ -287,7 +287,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     }
                 }
                 this.UiServer.RecordMaxCount = this.serverPropertySettingControl.RecordMaxCount;
-                this.UiServer.AlarmDisplayTime =(int) this.serverPropertySettingControl.AlarmDisplayTime;
+                this.UiServer.AlarmDisplayTime = this.serverPropertySettingControl.AlarmDisplayTime;
                 // Runs after the alarm settings are already copied into UiServer, so a rejected
                 // code leaves those changes in the object.
                 if (this.MachineCode.Contains(" "))

@@ -283,7 +283,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     {
                         // Going through int to uint turns the parent id into the same unsigned
                         // form used in the token text.
-                        uint selid = (uint)(int)(devicePointSelector.SelectedDevicePoint as UiDevicePoint).ParentDeviceID;
+                        uint selid = (uint)(devicePointSelector.SelectedDevicePoint as UiDevicePoint).ParentDeviceID;
                         string attribute = "";
                         if (selid == m_iDeviceID)
                         {

@@ -256,7 +256,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             {
                 DataTable dt = CreateDataSource();
                 this.m_DevicePointList.Clear();
-                UiMessageBag bag = new UiMessageBag((int)UiMessage.Event.GetFilterFullNameObject, dataNode.ServerNO);
+                UiMessageBag bag = new UiMessageBag(UiMessage.Event.GetFilterFullNameObject, dataNode.ServerNO);
                 bag.MessageData.Add(UiObjectSaveMode.Full);
                 bag.MessageData.Add(new UiObjectIdentity(dataNode.ObjectInfo.ObjectClassId, dataNode.ObjectInfo.Id));
 
@@ -435,7 +435,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         public void LoadData(List<UiDevicePointStruct> data)
         {
             
-            UiMessageBag bag = new UiMessageBag((int)UiMessage.Event.GetPointsInfo, m_communication.TopLevelServerNO);
+            UiMessageBag bag = new UiMessageBag(UiMessage.Event.GetPointsInfo, m_communication.TopLevelServerNO);
             List<DevicePointMsg> devicePoints = new List<DevicePointMsg>();
             foreach (var item in data)
             {

@@ -383,7 +383,7 @@ namespace SyvoRo.WorkStation.DeviceManager.Control
                                 // as UInt16 becomes 64.
                                 subDeviceStruct.SubDeviceModel = (ushort)com.ComDeviceType;
                                 subDeviceStruct.Name = com.FullName;
-                                subDeviceStruct.SubDeviceAddress = (byte)((UiComDeviceBase)com).Address;
+                                subDeviceStruct.SubDeviceAddress = (byte)com.Address;
                                 subDeviceStruct.Databit = (byte)com.DataBits;
                                 subDeviceStruct.Baudrate = (UInt32)com.Rate;
                                 subDeviceStruct.HeaderTimeout = (UInt16)com.HeadTimeOut;
