@@ -218,8 +218,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     // byte; BitConverter expects the bytes in little-endian order.
                     serverIDBytes[ii] = (byte)int.Parse(idArray[3 - ii]);
                 }
-                int newID = BitConverter.ToInt32(serverIDBytes, 0);
-                return newID;
+                return BitConverter.ToInt32(serverIDBytes, 0);
             }
             catch
             {
