@@ -81,7 +81,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     {
                         // The delete request goes to the top-level server of the communicator, not
                         // to the node's own server number.
-                        UiMessageBag msgBag = new UiMessageBag(2, com.TopLevelServerNO,
+                        UiMessageBag msgBag = new UiMessageBag(MsgOperator.DeleteNameObject, com.TopLevelServerNO,
                             default(MsgProperty), false);
                         msgBag.MessageData.Add(new UiObjectIdentity(currentNode.ObjectInfo.ObjectClassId, currentNode.ObjectInfo.Id));
                         com.SendMessageBag(msgBag,

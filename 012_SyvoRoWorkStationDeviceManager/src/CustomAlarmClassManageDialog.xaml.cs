@@ -245,7 +245,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     // server id exists yet.
                     UiObjectIdentity identity = new UiObjectIdentity(UiClassID.Null, -1);
 
-                    UiMessageBag msgBagData = new UiMessageBag(1, Communicator.TopLevelServerNO, default(MsgProperty), false);
+                    UiMessageBag msgBagData = new UiMessageBag(MsgOperator.AddNameObject, Communicator.TopLevelServerNO, default(MsgProperty), false);
                     msgBagData.MessageData = new List<object>();
                     msgBagData.MessageData.Add(identity);
                     msgBagData.MessageData.Add(alarmClass);
@@ -311,7 +311,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 {
                     if (dialogResult == DialogResult.Yes)
                     {
-                        UiMessageBag msgBagReq = new UiMessageBag(2, Communicator.TopLevelServerNO, default(MsgProperty), false);
+                        UiMessageBag msgBagReq = new UiMessageBag(MsgOperator.DeleteNameObject, Communicator.TopLevelServerNO, default(MsgProperty), false);
                         UiMessageBag msgBagRsp;
 
                         foreach (CustomAlarmClass alarmClass in alarmClassList)
@@ -356,7 +356,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         alarmClass.Level = alarmDialog.Level;
                         alarmClass.Description = alarmDialog.Description;
 
-                        UiMessageBag msgBagData = new UiMessageBag(13, Communicator.TopLevelServerNO, default(MsgProperty), false);
+                        UiMessageBag msgBagData = new UiMessageBag(MsgOperator.UpdateNameObject, Communicator.TopLevelServerNO, default(MsgProperty), false);
 
                         List<UiNameObject> alarmList = new List<UiNameObject>();
                         alarmList.Add(alarmClass as UiNameObject);

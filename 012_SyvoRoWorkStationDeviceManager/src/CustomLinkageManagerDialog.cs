@@ -60,7 +60,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 {
                     // For 0xF001, index 1 of the message data carries the object. Only
                     // linkage-derived objects are fetched and added to the list.
-                    case 0xF001:
+                    case CommandTypeEnum.CMD_IndicationCreateObjectsComplete:
                         {
                             UiNameObject obj = e.MessageBag.MessageData[1] as UiNameObject;
                             if (obj != null)
@@ -103,7 +103,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         break;
                     // For 0xF004, index 0 holds the save mode and index 2 the object identity.
                     // Mode zero and Delete return early, so only other modes refresh list entries.
-                    case 0xF004:
+                    case CommandTypeEnum.CMD_IndicationModifyObjectsComplete:
                         {
                             UiObjectSaveMode uiObjectSaveMode = (UiObjectSaveMode)(e.MessageBag.MessageData[0]);
                             if (uiObjectSaveMode == 0 || uiObjectSaveMode == UiObjectSaveMode.Delete)

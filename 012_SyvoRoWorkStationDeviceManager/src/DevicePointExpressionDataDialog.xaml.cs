@@ -67,7 +67,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         return ;
                     }
                     
-                    UiMessageBag messge = new UiMessageBag(131087, m_com.TopLevelServerNO, MsgProperty.None, false);
+                    UiMessageBag messge = new UiMessageBag(UiMessage.Event.GetPointsInfo, m_com.TopLevelServerNO, MsgProperty.None, false);
                     List<DevicePointMsg> pointMsg = new List<DevicePointMsg>();
                     DevicePointMsg pointmsg = new DevicePointMsg();
                     pointmsg.DeviceID = (uint)id;

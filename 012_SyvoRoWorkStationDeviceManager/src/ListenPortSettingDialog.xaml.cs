@@ -83,9 +83,9 @@ namespace SyvoRo.WorkStation.DeviceManager
 
         void GetCollectServerObject(Action<UiNameObject> action)
         {
-            UiMessageBag    reqMsg  =   new WelneTro.UiMessage.UiMessageBag(12, m_Communication.TopLevelServerNO);
+            UiMessageBag    reqMsg  =   new WelneTro.UiMessage.UiMessageBag(MessageClassTag.c_ltQueryAttributeAllOfClassStaticly, m_Communication.TopLevelServerNO);
             reqMsg.MessageData.Add((UiObjectSaveMode)(0x00FFFFFF));
-            reqMsg.MessageData.Add((UiClassID)381);
+            reqMsg.MessageData.Add(UiClassID.ModbusCollectServer);
             reqMsg.MessageData.Add(true);
             reqMsg.MessageData.Add(m_Communication.TopLevelServerNO.Value);
 

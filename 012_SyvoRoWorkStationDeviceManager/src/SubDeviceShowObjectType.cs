@@ -123,7 +123,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 {
                     return;
                 }
-                UiMessageBag msgBag = new UiMessageBag(7, findedObj.ServerNO,
+                UiMessageBag msgBag = new UiMessageBag(CommNO.GetObject, findedObj.ServerNO,
                     default(MsgProperty), false);
                 msgBag.MessageData = new List<Object>();
                 // The mask 0x00ffffff is cast into the save mode, asking for every field in the

@@ -134,7 +134,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                                 m_DeviceID.Add(device.Id);
                                 // Second request goes to the top-level server for the point at
                                 // devicePointIndex on that device.
-                                UiMessageBag messageBag = new UiMessageBag(131082, this.m_communication.TopLevelServerNO, MsgProperty.None, false);
+                                UiMessageBag messageBag = new UiMessageBag(UiMessageType.GetSinglePointRequest, this.m_communication.TopLevelServerNO, MsgProperty.None, false);
                                 messageBag.MessageData.Add(device.Id);
                                 messageBag.MessageData.Add(devicePointIndex);
                                 messageBag.MessageData.Add(UiObjectSaveMode.AllAttribute);

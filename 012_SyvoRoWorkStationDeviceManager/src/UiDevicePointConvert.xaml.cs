@@ -170,7 +170,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 if (m_OriginDataNode != null)
                 {
                     UiMessageBag msg =
-                        new UiMessageBag(131082, Communication.TopLevelServerNO);
+                        new UiMessageBag(UiMessageType.GetSinglePointRequest, Communication.TopLevelServerNO);
                     msg.MessageData.Add(deviceId);
                     msg.MessageData.Add(pointIndex);
                     msg.MessageData.Add(UiObjectSaveMode.AllField);

@@ -114,7 +114,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                   
                     // Asks the device's server for all its sub-objects of class UiDevicePoint or
                     // derived classes, then matches the token's point by Index.
-                    UiMessageBag messge = new UiMessageBag(9, node.ServerNO, MsgProperty.None, false);
+                    UiMessageBag messge = new UiMessageBag(UiLinkNameObjectCommandId.GetSpecialSubObjectsReqCmdId, node.ServerNO, MsgProperty.None, false);
                     messge.MessageData = new List<object>();
                     messge.MessageData.Add(UiObjectSaveMode.ObjectAllInfo);
                     messge.MessageData.Add(new UiObjectIdentity(node.ObjectInfo.ObjectClassId, node.ObjectInfo.Id));

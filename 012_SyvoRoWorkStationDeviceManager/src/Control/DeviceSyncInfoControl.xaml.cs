@@ -230,7 +230,7 @@ namespace SyvoRo.WorkStation.DeviceManager.Control
             // The request carries three items in this order: the save mode, the identity of the
             // parent device, and the filter of sub-object classes. The reply is read by position,
             // so this order matters.
-            UiMessageBag messageSend = new UiMessageBag(9, communication.TopLevelServerNO, 0, false);
+            UiMessageBag messageSend = new UiMessageBag(UiLinkNameObjectCommandId.GetSpecialSubObjectsReqCmdId, communication.TopLevelServerNO, 0, false);
             messageSend.MessageData.Add(UiObjectSaveMode.Part);
 
             messageSend.MessageData.Add(new UiObjectIdentity(tcpDevice.ObjectClassId, tcpDevice.Id));
