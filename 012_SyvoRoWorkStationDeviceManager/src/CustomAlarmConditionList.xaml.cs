@@ -113,7 +113,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         {
             if (m_SelectDataNode.ObjectInfo.ObjectClassId == UiClassID.UiClassID_UiArea)
             {
-                UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_GetObjectPara, m_SelectDataNode.ServerNO, MsgProperty.None);
+                UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_GetObjectPara, m_SelectDataNode.ServerNO, MsgProperty.None);
                 msg.MessageData = new List<object>();
                 msg.MessageData.Add(m_SelectDataNode.ObjectInfo.Id);
                 msg.MessageData.Add(UiObjectSaveMode.MapByte_1DimDevice_AndAllTag);
@@ -146,7 +146,7 @@ namespace SyvoRo.WorkStation.DeviceManager
             }
             else
             {
-                UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_GetSubObjects, m_SelectDataNode.ServerNO, MsgProperty.None);
+                UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_GetSubObjects, m_SelectDataNode.ServerNO, MsgProperty.None);
                 // The field order here (save mode, identity, class filter) is what the
                 // GetSubObjects request expects.
                 msg.MessageData.Add(UiObjectSaveMode.MapByte_1DimDevice_AndAllTag);
@@ -231,20 +231,20 @@ namespace SyvoRo.WorkStation.DeviceManager
 
             if (linkage != null)
             {
-                UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_SaveObjectPara,
+                UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_SaveObjectPara,
                     alarmConditionObject.ServerNO, MsgProperty.None);
                 // The identity with ID -1 is sent as the owner of the saved linkage; the linkage
                 // itself travels as the second item.
                 msg.MessageData.Add(new WelneTro.MessageCommonStruct.UiObjectIdentity(UiClassID.UiClassID_Start, -1));
                 msg.MessageData.Add(linkage);
 
-                m_Communication.SendMessageBag(msg, delegate(UiServerTcpCommunication comm001, UiMessageBag response001, UiMessageBag request001)
+                m_Communication.SendMessageBag(msg, delegate(UiServerTcpCommunication comm, UiMessageBag responseMsg, UiMessageBag requestMsg)
                 {
-                    if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(response001.Head.ErrorCode))
+                    if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(responseMsg.Head.ErrorCode))
                     {
                         // The server's reply carries the saved linkage, with its assigned Id, at
                         // index 1.
-                        UiLinkage newLinkage = response001.MessageData[1] as UiLinkage;
+                        UiLinkage newLinkage = responseMsg.MessageData[1] as UiLinkage;
 
                         UiAlarmCondition alarmcondition = alarmConditionObject as UiAlarmCondition;
 
@@ -257,12 +257,12 @@ namespace SyvoRo.WorkStation.DeviceManager
                             alarmcondition.LinkageIDs = linkageIDs;
                         }
 
-                        UiMessageBag msg2 = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_SetObject,
+                        UiMessageBag msg2 = new UiMessageBag(UiMessageXType_Server.UiMessageXType_SetObject,
                             alarmConditionObject.ServerNO, MsgProperty.None);
 
                         msg2.MessageData.Add(new List<UiNameObject> { (UiNameObject)alarmcondition });
 
-                        m_Communication.SendMessageBag(msg2, delegate(UiServerTcpCommunication comm00D, UiMessageBag msgRnd00D, UiMessageBag msgRst00D)
+                        m_Communication.SendMessageBag(msg2, delegate(UiServerTcpCommunication setComm, UiMessageBag setResponseMsg, UiMessageBag setRequestMsg)
                         {
                             // The reload runs whatever the SetObject result was, so the list is
                             // refreshed even when linking failed.
@@ -271,7 +271,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     }
                     else
                     {
-                        UiMessageBox.ShowDialog(Services.GetText(response001.Head.ErrorCode));
+                        UiMessageBox.ShowDialog(Services.GetText(responseMsg.Head.ErrorCode));
                     }
                 });
             }
@@ -312,7 +312,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                 conditionObject.InsertConditionParam(param);
             }
 
-            UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_BuildAlarmCondition, m_SelectDataNode.ServerNO, MsgProperty.None);
+            UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_BuildAlarmCondition, m_SelectDataNode.ServerNO, MsgProperty.None);
             List<WelneTro.MessageCommonStruct.UiObjectIdentity> objectIDs = new List<WelneTro.MessageCommonStruct.UiObjectIdentity>();
 
             foreach (int id in alarmCondition.DeviceIds)
@@ -364,7 +364,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         /// </summary>
         void GetObjectFromServer(UiNameObject nameObject)
         {
-            UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_GetObject, nameObject.ServerNO, MsgProperty.None);
+            UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_GetObject, nameObject.ServerNO, MsgProperty.None);
             msg.MessageData = new List<object>();
             msg.MessageData.Add(UiObjectSaveMode.MapByte_1DimDevice_AndAllTag);
             List<WelneTro.MessageCommonStruct.UiObjectIdentity> identities = new List<WelneTro.MessageCommonStruct.UiObjectIdentity>();
@@ -413,7 +413,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                         if (dialogResult == DialogResult.OK)
                         {
                             UiMessageBag msg = new UiMessageBag(
-                                (int)UiMessageXType_Server.UiMessageXType_DeleteObject,
+                                UiMessageXType_Server.UiMessageXType_DeleteObject,
                                 m_SelectDataNode.ServerNO, MsgProperty.None);
 
                             UiMessageBag rstMsg = null;
@@ -501,7 +501,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                             // Linkage IDs are sent empty with the change.
                             conditionObject.LinkageIDs = new  HashSet<int>();
 
-                            UiMessageBag msg = new UiMessageBag((int)UiMessageXType_Server.UiMessageXType_SetAlarmCondition, m_SelectDataNode.ServerNO, MsgProperty.None);
+                            UiMessageBag msg = new UiMessageBag(UiMessageXType_Server.UiMessageXType_SetAlarmCondition, m_SelectDataNode.ServerNO, MsgProperty.None);
                             msg.MessageData.Add(objectIDs);
                             msg.MessageData.Add(conditionObject);
 

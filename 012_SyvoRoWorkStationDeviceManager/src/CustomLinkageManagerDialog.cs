@@ -60,9 +60,9 @@ namespace SyvoRo.WorkStation.DeviceManager
                 {
                     // For 0xF001, index 1 of the message data carries the object. Only
                     // linkage-derived objects are fetched and added to the list.
-                    case 0xF001:
+                    case CommandTypeEnum.CMD_IndicationCreateObjectsComplete:
                         {
-                            UiNameObject obj = (e.MessageBag.MessageData as List<object>)[1] as UiNameObject;
+                            UiNameObject obj = e.MessageBag.MessageData[1] as UiNameObject;
                             if (obj != null)
                             {
                                 if (UiNameObject.IsDerivedFrom(obj.ObjectClassId, UiClassID.UCLSID_LINKAGE))
@@ -103,14 +103,14 @@ namespace SyvoRo.WorkStation.DeviceManager
                         break;
                     // For 0xF004, index 0 holds the save mode and index 2 the object identity.
                     // Mode zero and Delete return early, so only other modes refresh list entries.
-                    case 0xF004:
+                    case CommandTypeEnum.CMD_IndicationModifyObjectsComplete:
                         {
-                            UiObjectSaveMode uiObjectSaveMode = (UiObjectSaveMode)((e.MessageBag.MessageData as List<object>)[0]);
+                            UiObjectSaveMode uiObjectSaveMode = (UiObjectSaveMode)(e.MessageBag.MessageData[0]);
                             if (uiObjectSaveMode == 0 || uiObjectSaveMode == UiObjectSaveMode.Delete)
                             {
                                 return;
                             }
-                            UiNameObject uiObjectIndentity = (e.MessageBag.MessageData as List<object>)[2] as UiNameObject;
+                            UiNameObject uiObjectIndentity = e.MessageBag.MessageData[2] as UiNameObject;
                             UiNameObjectManager.Single.GetNameObject((e as CommunicationEventArgs).Communication, uiObjectIndentity.Id, uiObjectIndentity.ObjectClassId,
                                 (UiNameObject obj) =>
                                 {

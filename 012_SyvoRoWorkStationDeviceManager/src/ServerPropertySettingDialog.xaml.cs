@@ -218,8 +218,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     // byte; BitConverter expects the bytes in little-endian order.
                     serverIDBytes[ii] = (byte)int.Parse(idArray[3 - ii]);
                 }
-                int newID = BitConverter.ToInt32(serverIDBytes, 0);
-                return newID;
+                return BitConverter.ToInt32(serverIDBytes, 0);
             }
             catch
             {
@@ -287,7 +286,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     }
                 }
                 this.UiServer.RecordMaxCount = this.serverPropertySettingControl.RecordMaxCount;
-                this.UiServer.AlarmDisplayTime =(int) this.serverPropertySettingControl.AlarmDisplayTime;
+                this.UiServer.AlarmDisplayTime = this.serverPropertySettingControl.AlarmDisplayTime;
                 // Runs after the alarm settings are already copied into UiServer, so a rejected
                 // code leaves those changes in the object.
                 if (this.MachineCode.Contains(" "))

@@ -114,7 +114,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                   
                     // Asks the device's server for all its sub-objects of class UiDevicePoint or
                     // derived classes, then matches the token's point by Index.
-                    UiMessageBag messge = new UiMessageBag(9, node.ServerNO, MsgProperty.None, false);
+                    UiMessageBag messge = new UiMessageBag(UiLinkNameObjectCommandId.GetSpecialSubObjectsReqCmdId, node.ServerNO, MsgProperty.None, false);
                     messge.MessageData = new List<object>();
                     messge.MessageData.Add(UiObjectSaveMode.ObjectAllInfo);
                     messge.MessageData.Add(new UiObjectIdentity(node.ObjectInfo.ObjectClassId, node.ObjectInfo.Id));
@@ -182,11 +182,11 @@ namespace SyvoRo.WorkStation.DeviceManager
                 Match m = Regex.Match(value, @"\(\d+,\d+\)");
                 if (m != null)
                 {
-                    string vv = m.Value;
-                    vv = vv.Replace("(", "").Replace(")", "");
-                    string[] vv1 = vv.Split(',');
-                    deviceID = (int)uint.Parse(vv1[0]);
-                    index = int.Parse(vv1[1]);
+                    string token = m.Value;
+                    token = token.Replace("(", "").Replace(")", "");
+                    string[] parts = token.Split(',');
+                    deviceID = (int)uint.Parse(parts[0]);
+                    index = int.Parse(parts[1]);
                     return true;
                 }
             }
@@ -283,7 +283,7 @@ namespace SyvoRo.WorkStation.DeviceManager
                     {
                         // Going through int to uint turns the parent id into the same unsigned
                         // form used in the token text.
-                        uint selid = (uint)(int)(devicePointSelector.SelectedDevicePoint as UiDevicePoint).ParentDeviceID;
+                        uint selid = (uint)(devicePointSelector.SelectedDevicePoint as UiDevicePoint).ParentDeviceID;
                         string attribute = "";
                         if (selid == m_iDeviceID)
                         {
