@@ -11,8 +11,7 @@ namespace WelneTro.UiObject
         /// </summary>
         public bool IsExit()
         {
-            bool result = m_bExit;
-            return result;
+            return m_bExit;
         }
 
         protected UiAccessInitClass()

@@ -36,8 +36,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiAccessObject(ptr);
-			return uiNameObject;
+			return new UiAccessObject(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -59,8 +58,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjAccessClassId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjAccessClassId();
 			}
 		}
 
@@ -81,8 +79,7 @@ namespace WelneTro.UiObject
 					array[num] = current;
 					num++;
 				}
-				int[] result = array;
-				return result;
+				return array;
 			}
 		}
 

@@ -32,8 +32,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiAdminActor(ptr);
-			return uiNameObject;
+			return new UiAdminActor(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -52,7 +51,6 @@ namespace WelneTro.UiObject
 		public unsafe UiAdminActor CreateObject()
 		{
 			UiAdminActor result;
-			UiAdminActor uiAdminActor = null;
 			if (this.m_pObject == null)
 			{
 				result = null;
@@ -61,8 +59,7 @@ namespace WelneTro.UiObject
 			{
 				// Both wrappers point at one native object, so changes made through one are seen
 				// through the other.
-				uiAdminActor = new UiAdminActor(UiNameObject.ObjectPtrToIntPtr((void*)this.m_pObject));
-				result = uiAdminActor;
+				result = new UiAdminActor(UiNameObject.ObjectPtrToIntPtr((void*)this.m_pObject));
 			}
 			return result;
 		}
@@ -79,8 +76,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjAdminActorId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjAdminActorId();
 			}
 		}
 

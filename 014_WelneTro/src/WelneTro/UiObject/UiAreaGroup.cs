@@ -34,8 +34,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiAreaGroup(ptr);
-			return uiNameObject;
+			return new UiAreaGroup(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -59,8 +58,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjAreaGroupClassId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjAreaGroupClassId();
 			}
 		}
 

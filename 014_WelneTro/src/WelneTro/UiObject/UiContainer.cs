@@ -36,8 +36,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiContainer(ptr);
-			return uiNameObject;
+			return new UiContainer(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -61,8 +60,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjContainerClassId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjContainerClassId();
 			}
 		}
 

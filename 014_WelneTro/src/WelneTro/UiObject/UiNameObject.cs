@@ -49,18 +49,12 @@ namespace WelneTro.UiObject
 
         public static unsafe IntPtr ObjectPtrToIntPtr(void* pObject)
         {
-            IntPtr ptr;
-            IntPtr ptr2 = new IntPtr(pObject);
-            ptr = ptr2;
-            return ptr;
+            return new IntPtr(pObject);
         }
 
         public unsafe IntPtr GetIntPtr()
         {
-            IntPtr ptr;
-            IntPtr ptr2 = new IntPtr(this.m_pObject);
-            ptr = ptr2;
-            return ptr;
+            return new IntPtr(this.m_pObject);
         }
 
         /// <summary>
@@ -70,8 +64,7 @@ namespace WelneTro.UiObject
         public static object GetObjectPropertyEnum(UiClassID classId, int propertyId)
         {
             object obj2;
-            UiClassID id = classId;
-            if (id == UiClassID.Area)
+            if (classId == UiClassID.Area)
             {
                 obj2 = (AreaProperty) propertyId;
             }
@@ -84,17 +77,15 @@ namespace WelneTro.UiObject
 
         public static Type GetObjectPropertyEnumType(UiClassID classId)
         {
-            Type type;
-            UiClassID id = classId;
             // Only exact class ids match here, and derived classes get null.
             // GetUiClasssIDPropertyEnum is the method that follows the hierarchy.
-            if (id != UiClassID.Device)
+            if (classId != UiClassID.Device)
             {
-                if (id == UiClassID.Area)
+                if (classId == UiClassID.Area)
                 {
                     return typeof(AreaProperty);
                 }
-                if (id == UiClassID.AreaGroup)
+                if (classId == UiClassID.AreaGroup)
                 {
                     return typeof(AreaGroupProperty);
                 }
@@ -103,8 +94,7 @@ namespace WelneTro.UiObject
             {
                 return typeof(DeviceProperty);
             }
-            type = null;
-            return type;
+            return null;
         }
 
         /// <summary>
@@ -115,8 +105,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiClassID generalItem = (UiClassID) Module1.dgy();
-                return generalItem;
+                return (UiClassID) Module1.dgy();
             }
         }
 
@@ -124,8 +113,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                int count = sm_dicCreators.Count;
-                return count;
+                return sm_dicCreators.Count;
             }
         }
 
@@ -225,20 +213,17 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiNameObjectAttribute objectAttribute = this.ObjectAttribute;
-                return objectAttribute;
+                return this.ObjectAttribute;
             }
             set
             {
-                Dictionary<UiClassID, HashSet<int>> objectAttribute = null;
-                Dictionary<UiClassID, HashSet<int>> dictionary2 = null;
                 // value must not be null. If value holds no attribute map, the current attributes
                 // stay unchanged. Otherwise every existing class is cleared first, so the result
                 // is a replacement, not a merge.
-                objectAttribute = value.GetObjectAttribute();
+                Dictionary<UiClassID, HashSet<int>> objectAttribute = value.GetObjectAttribute();
                 if (objectAttribute != null)
                 {
-                    dictionary2 = this.ObjectAttribute.GetObjectAttribute();
+                    Dictionary<UiClassID, HashSet<int>> dictionary2 = this.ObjectAttribute.GetObjectAttribute();
                     foreach (KeyValuePair<UiClassID, HashSet<int>> pair in dictionary2)
                     {
                         this.ObjectAttribute.ClearAttribute(pair.Key);
@@ -260,8 +245,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiNameObjectProperty objectProperty = this.ObjectProperty;
-                return objectProperty;
+                return this.ObjectProperty;
             }
         }
 
@@ -275,14 +259,12 @@ namespace WelneTro.UiObject
                 {
                     num2 = (int) Module1.dge(this.m_pObject);
                 }
-                int num = num2;
-                return num;
+                return num2;
             }
         }
 
         public static Type GetUiClasssIDPropertyEnum(UiClassID classID)
         {
-            Type type;
             // The first match wins, so the order of these checks decides the result when a class
             // derives from more than one listed class. Unmatched classes get typeof(object), never
             // null.
@@ -302,16 +284,14 @@ namespace WelneTro.UiObject
             {
                 return typeof(AreaGroupProperty);
             }
-            type = typeof(object);
-            return type;
+            return typeof(object);
         }
 
         public virtual ImageInfo GetImageInfo(int index)
         {
             ImageInfo info;
-            Dictionary<int, ImageInfo> infos = null;
+            Dictionary<int, ImageInfo> infos = this.GetAllImageInfo();
             ImageInfo info2 = null;
-            infos = this.GetAllImageInfo();
             // An index without an entry gives null, not an exception.
             if (!infos.TryGetValue(index, out info2))
             {
@@ -332,9 +312,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                Dictionary<int, ImageInfo> allImageInfo = null;
-                byte[] bitmap;
-                allImageInfo = this.GetAllImageInfo();
+                Dictionary<int, ImageInfo> allImageInfo = this.GetAllImageInfo();
                 if (allImageInfo == null)
                 {
                     return null;
@@ -344,8 +322,7 @@ namespace WelneTro.UiObject
                 {
                     return null;
                 }
-                bitmap = info.Bitmap;
-                return bitmap;
+                return info.Bitmap;
             }
             set
             {
@@ -357,12 +334,8 @@ namespace WelneTro.UiObject
 
         public static UiNameObject CreateObject(UiNameObject obj, UiObjectSaveMode nObjectDataMask)
         {
-            IntPtr zero;
-            int pnObjectDataLength;
-            UiNameObject obj4;
-            obj4 = null;
-            zero = new IntPtr();
-            pnObjectDataLength = 0;
+            IntPtr zero = new IntPtr();
+            int pnObjectDataLength = 0;
             // Two-pass copy. The first SaveData call passes a zero pointer and length 0 to learn
             // the buffer size. A reported length of 0 means there is nothing to copy, so null is
             // returned.
@@ -387,7 +360,7 @@ namespace WelneTro.UiObject
                 Marshal.FreeCoTaskMem(zero);
                 return null;
             }
-            obj4 = CreateObject(zero, pnObjectDataLength, nObjectDataMask);
+            UiNameObject obj4 = CreateObject(zero, pnObjectDataLength, nObjectDataMask);
             // The buffer only lives for this call. It is released once CreateObject has read it.
             Marshal.FreeCoTaskMem(zero);
             return obj4;
@@ -396,21 +369,18 @@ namespace WelneTro.UiObject
         public static UiNameObject CreateObject(byte[] objectData)
         {
             UiNameObject obj2 = null;
-            obj2 = null;
             // A null array gives null instead of an exception.
             if (objectData != null)
             {
                 obj2 = CreateObject(objectData, 0, objectData.Length);
             }
-            UiNameObject obj3 = obj2;
-            return obj3;
+            return obj2;
         }
 
         public static UiNameObject CreateObject(byte[] objectData, int offSet, int objectDataLength)
         {
             // The byte[] overloads always load with the Auto mask.
-            UiNameObject obj2 = CreateObject(objectData, offSet, objectDataLength, UiObjectSaveMode.ObjectLoadDataMaskAuto);
-            return obj2;
+            return CreateObject(objectData, offSet, objectDataLength, UiObjectSaveMode.ObjectLoadDataMaskAuto);
         }
 
         /// <summary>
@@ -428,21 +398,18 @@ namespace WelneTro.UiObject
             {
                 flag = false;
             }
-            bool flag2 = flag;
-            return flag2;
+            return flag;
         }
 
         public static UiClassID GetParentClassID(UiClassID nChildClassID)
         {
-            UiClassID generalItem = (UiClassID) Module1.GetParentClassID((uint) nChildClassID);
-            return generalItem;
+            return (UiClassID) Module1.GetParentClassID((uint) nChildClassID);
         }
 
         public static List<UiClassID> GetParentClassIDs(UiClassID nChildClassID)
         {
             UiClassID parentClassID;
-            List<UiClassID> list2 = null;
-            list2 = new List<UiClassID>();
+            List<UiClassID> list2 = new List<UiClassID>();
             parentClassID = GetParentClassID(nChildClassID);
             // The walk stops at UnKnow. The list is ordered nearest parent first. The child itself
             // is never included, and a root class gives an empty list. For a chain C under B under
@@ -459,9 +426,7 @@ namespace WelneTro.UiObject
         public static HashSet<UiClassID> GetAllChildClassID(UiClassID parentClassID)
         {
             HashSet<UiClassID> iDs;
-            HashSet<UiClassID> dicCreators = null;
-            iDs = null;
-            dicCreators = GetChildClassID(parentClassID);
+            HashSet<UiClassID> dicCreators = GetChildClassID(parentClassID);
             // This loop enumerates a copy because UnionWith grows dicCreators inside it. Changing
             // a HashSet while enumerating it throws InvalidOperationException. The result holds
             // every descendant, not only direct children.
@@ -478,22 +443,18 @@ namespace WelneTro.UiObject
 
         public static int GetClassGradeGap(UiClassID classID1, UiClassID classID2)
         {
-            int num2 = Module1.GetClassGradeGap((uint) classID1, (uint) classID2);
-            return num2;
+            return Module1.GetClassGradeGap((uint) classID1, (uint) classID2);
         }
 
         public unsafe UiServerNO ServerNO
         {
             get
             {
-                UiServerNO nO;
                 if (this.m_pObject == null)
                 {
                     return new UiServerNO(0);
                 }
-                UiServerNO nO2 = new UiServerNO((int) Module1.dgd(this.m_pObject));
-                nO = nO2;
-                return nO;
+                return new UiServerNO((int) Module1.dgd(this.m_pObject));
             }
             set
             {

@@ -44,23 +44,20 @@ namespace WelneTro.UiObject
 		public unsafe UiOndutyGroupMJ CreateObject()
 		{
 			UiOndutyGroupMJ result;
-			UiOndutyGroupMJ uiOndutyGroupMJ = null;
 			if (this.m_pObject == null)
 			{
 				result = null;
 			}
 			else
 			{
-				uiOndutyGroupMJ = new UiOndutyGroupMJ(UiNameObject.ObjectPtrToIntPtr((void*)this.m_pObject));
-				result = uiOndutyGroupMJ;
+				result = new UiOndutyGroupMJ(UiNameObject.ObjectPtrToIntPtr((void*)this.m_pObject));
 			}
 			return result;
 		}
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiOndutyGroupMJ(ptr);
-			return uiNameObject;
+			return new UiOndutyGroupMJ(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -80,8 +77,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjOndutyGroupMJId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjOndutyGroupMJId();
 			}
 		}
 

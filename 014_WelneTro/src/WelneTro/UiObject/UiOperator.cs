@@ -24,8 +24,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiOperator(ptr);
-			return uiNameObject;
+			return new UiOperator(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -41,8 +40,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjOperatorClassId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjOperatorClassId();
 			}
 		}
 

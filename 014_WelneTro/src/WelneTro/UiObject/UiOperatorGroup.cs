@@ -37,8 +37,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiOperatorGroup(ptr);
-			return uiNameObject;
+			return new UiOperatorGroup(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -62,8 +61,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjOperatorGroupClassId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjOperatorGroupClassId();
 			}
 		}
 

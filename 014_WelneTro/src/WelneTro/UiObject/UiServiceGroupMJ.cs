@@ -34,8 +34,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiServiceGroupMJ(ptr);
-			return uiNameObject;
+			return new UiServiceGroupMJ(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -59,8 +58,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjServiceGroupMJId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjServiceGroupMJId();
 			}
 		}
 

@@ -40,15 +40,9 @@ namespace WelneTro.UiObject
         {
             // this is never null, so Release always disposes, exactly like Dispose.
             IDisposable disposable = this;
-            int num;
             if (disposable != null)
             {
                 disposable.Dispose();
-                num = 0;
-            }
-            else
-            {
-                num = 0;
             }
         }
 

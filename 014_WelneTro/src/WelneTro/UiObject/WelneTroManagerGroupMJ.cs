@@ -34,8 +34,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new WelneTroManagerGroupMJ(ptr);
-			return uiNameObject;
+			return new WelneTroManagerGroupMJ(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -60,8 +59,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjSysManagerGroupMJId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjSysManagerGroupMJId();
 			}
 		}
 
