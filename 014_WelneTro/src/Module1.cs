@@ -6,19 +6,19 @@ using WelneTro.UiObject;
 internal static unsafe partial class Module1
 {
     // NameObject: class id, id, server number, attribute, private data, save mode.
-    internal static int dgy() { return (int)UiClassID.NameObject; }
-    internal static uint dgx(CNameObject* p) { return p->m_nId; }
-    internal static void dgw(CNameObject* p, uint nId) { p->m_nId = nId; }
-    internal static int dgv(CNameObject* p) { return p->m_nClassId; }
-    internal static uint dgn(CNameObject* p) { return p->m_nSaveMode; }
-    internal static uint dgg(CNameObject* p) { return p->m_nAttribute; }
-    internal static void dgf(CNameObject* p, uint nAttribute) { p->m_nAttribute = nAttribute; }
-    internal static uint dge(CNameObject* p) { return p->m_nPrivateData; }
-    internal static uint dgd(CNameObject* p) { return p->m_nServerNO; }
-    internal static void dgc(CNameObject* p, uint nServerNO) { p->m_nServerNO = nServerNO; }
+    internal static int ObjNameObjectClassId() { return (int)UiClassID.NameObject; }
+    internal static uint CNameObject_GetId(CNameObject* p) { return p->m_nId; }
+    internal static void CNameObject_SetId(CNameObject* p, uint nId) { p->m_nId = nId; }
+    internal static int CNameObject_GetClassId(CNameObject* p) { return p->m_nClassId; }
+    internal static uint CNameObject_GetSaveMode(CNameObject* p) { return p->m_nSaveMode; }
+    internal static uint CNameObject_GetAttribute(CNameObject* p) { return p->m_nAttribute; }
+    internal static void CNameObject_SetAttribute(CNameObject* p, uint nAttribute) { p->m_nAttribute = nAttribute; }
+    internal static uint CNameObject_GetPrivateData(CNameObject* p) { return p->m_nPrivateData; }
+    internal static uint CNameObject_GetServerNO(CNameObject* p) { return p->m_nServerNO; }
+    internal static void CNameObject_SetServerNO(CNameObject* p, uint nServerNO) { p->m_nServerNO = nServerNO; }
 
-    internal static int dfx(CSocialSecurity* p) { return p->m_nType; }
-    internal static void dfw(CSocialSecurity* p, int nType) { p->m_nType = nType; }
+    internal static int CSocialSecurity_GetType(CSocialSecurity* p) { return p->m_nType; }
+    internal static void CSocialSecurity_SetType(CSocialSecurity* p, int nType) { p->m_nType = nType; }
     internal static int COperator__GetIdType(CSocialSecurity* p) { return p->m_nType; }
     internal static void COperator__SetIdType(CSocialSecurity* p, int nType) { p->m_nType = nType; }
 

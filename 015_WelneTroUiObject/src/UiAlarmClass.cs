@@ -13,7 +13,7 @@ public class UiAlarmClass : UiAccessObject
  public static UiClassID ClassId
         {
             get{
-                    return  global::Module1.fdq();
+                    return  global::Module1.ObjAlarmClassId();
                }
         }
 
@@ -43,7 +43,7 @@ public class UiAlarmClass : UiAccessObject
                 bool flag;
                 // Any nonzero native value counts as true; the getter is marshalled as a one-byte
                 // boolean.
-                if (global::Module1.fdp(this.m_pAlarmClass) == 0)
+                if (global::Module1.CAlarmClass_GetInherent(this.m_pAlarmClass) == 0)
                 {
 					flag = false;
 				}
@@ -56,21 +56,21 @@ public class UiAlarmClass : UiAccessObject
 
      public unsafe int Level
         {
-            get{return (int)global::Module1.fdo(m_pAlarmClass);}
+            get{return (int)global::Module1.CAlarmClass_GetLevel(m_pAlarmClass);}
             // Negative values are cast to uint unchecked, so -1 reaches the native side as
             // 4294967295.
-            set{ global::Module1.fdn(m_pAlarmClass, (uint)value);}
+            set{ global::Module1.CAlarmClass_SetLevel(m_pAlarmClass, (uint)value);}
         }
      
      public unsafe int Version
         {
             get
             {
-                return (int)global::Module1.fdm(this.m_pAlarmClass);
+                return (int)global::Module1.CAlarmClass_GetVersion(this.m_pAlarmClass);
             }
             set
             {
-                global::Module1.fdl(this.m_pAlarmClass, (uint)value);
+                global::Module1.CAlarmClass_SetVersion(this.m_pAlarmClass, (uint)value);
             }
         }
 

@@ -20,14 +20,14 @@ namespace WelneTro.UiObject
         /// </summary>
         public unsafe int Device
         {
-            get { return (int)global::Module1.fgp(m_pObject); }
-            set { global::Module1.fgd(m_pObject, (uint)value); }
+            get { return (int)global::Module1.CDeviceActInfo_GetDevice(m_pObject); }
+            set { global::Module1.CDeviceActInfo_SetDevice(m_pObject, (uint)value); }
         }
 
         public unsafe int Action
         {
-            get { return (int)global::Module1.fgo(m_pObject); }
-            set { global::Module1.fgc(m_pObject, (uint)value); }
+            get { return (int)global::Module1.CDeviceActInfo_GetAction(m_pObject); }
+            set { global::Module1.CDeviceActInfo_SetAction(m_pObject, (uint)value); }
         }
 
         public void Dispose()

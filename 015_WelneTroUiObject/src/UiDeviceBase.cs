@@ -15,7 +15,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                return global::Module1.fhl();
+                return global::Module1.ObjDeviceClassId();
             }
         }
 
@@ -74,16 +74,16 @@ namespace WelneTro.UiObject
   
     public unsafe int ResponseTime
         {
-            get { return (int)global::Module1.fhk(this.m_pDevice); }
+            get { return (int)global::Module1.CDevice_GetResponseTime(this.m_pDevice); }
             // Negative input wraps when cast to uint, so -1 is stored as 4294967295.
-            set { global::Module1.fhj(this.m_pDevice, (uint)value); }
+            set { global::Module1.CDevice_SetResponseTime(this.m_pDevice, (uint)value); }
         }
 
      public unsafe int DeviceChannelCount
      {
          get
          {
-             return (int)global::Module1.fhi(this.m_pDevice);
+             return (int)global::Module1.CDevice_GetDeviceChannelCount(this.m_pDevice);
          }
      }
 
@@ -92,11 +92,11 @@ namespace WelneTro.UiObject
     {
         get
         {
-            return (int)global::Module1.fhh(this.m_pDevice);
+            return (int)global::Module1.CDevice_GetVersion(this.m_pDevice);
         }
         set
         {
-            global::Module1.fhg(this.m_pDevice, (uint)value);
+            global::Module1.CDevice_SetVersion(this.m_pDevice, (uint)value);
         }
     }
 
@@ -114,14 +114,14 @@ namespace WelneTro.UiObject
                 return 0L;
             }
             // Unsigned 64-bit values above long.MaxValue come back negative.
-            return (long)global::Module1.fft(device);
+            return (long)global::Module1.CDevice_GetIdentifier(device);
         }
         set
         {
             CDevice* device = this.m_pDevice; 
             if (device != null)
             {
-                global::Module1.ffs(device, (ulong)value);
+                global::Module1.CDevice_SetIdentifier(device, (ulong)value);
             }
         }
     }
@@ -135,14 +135,14 @@ namespace WelneTro.UiObject
             {
                 return 0;
             }
-            return (int)global::Module1.ffr(device);
+            return (int)global::Module1.CDevice_GetControllerPointUploadInterval(device);
         }
         set
         {
             CDevice* device = this.m_pDevice; 
             if (device != null)
             {
-                global::Module1.ffq(device, (uint)value);
+                global::Module1.CDevice_SetControllerPointUploadInterval(device, (uint)value);
             }
         }
     }
@@ -152,7 +152,7 @@ namespace WelneTro.UiObject
         get
         {
             // Unlike the guarded properties, this reads through the pointer without a null check.
-            return (int)global::Module1.ffn(this.m_pDevice);
+            return (int)global::Module1.CDevice_GetBackupDeviceID(this.m_pDevice);
         }
     }
 
@@ -165,14 +165,14 @@ namespace WelneTro.UiObject
             {
                 return 0;
             }
-            return (int)global::Module1.ffm(device);
+            return (int)global::Module1.CDevice_GetCOVT_ConfigVersion(device);
         }
         set
         {
             CDevice* device = this.m_pDevice; 
             if (device != null)
             {
-                global::Module1.ffl(device, (uint)value);
+                global::Module1.CDevice_SetCOVT_ConfigVersion(device, (uint)value);
             }
         }
     }
@@ -187,14 +187,14 @@ namespace WelneTro.UiObject
             {
                 return 0;
             }
-            return (int)global::Module1.ffk(device);
+            return (int)global::Module1.CDevice_GetCollectFailCheckTime(device);
         }
         set
         {
             CDevice* device = this.m_pDevice;
             if (device != null)
             {
-                global::Module1.ffj(device, (uint)value);
+                global::Module1.CDevice_SetCollectFailCheckTime(device, (uint)value);
             }
         }
     }
@@ -208,14 +208,14 @@ namespace WelneTro.UiObject
             {
                 return 0;
             }
-            return (int)global::Module1.ffi(device);
+            return (int)global::Module1.CDevice_GetOfflineAlarmDuration(device);
         }
         set
         {
             CDevice* device = this.m_pDevice;
             if (device != null)
             {
-                global::Module1.ffh(device, (uint)value);
+                global::Module1.CDevice_SetOfflineAlarmDuration(device, (uint)value);
             }
         }
     }
@@ -229,14 +229,14 @@ namespace WelneTro.UiObject
             {
                 return 0;
             }
-            return (int)global::Module1.ffg(device);
+            return (int)global::Module1.CDevice_GetOnlinePointIndex(device);
         }
         set
         {
             CDevice* device = this.m_pDevice;
             if (device != null)
             {
-                global::Module1.fff(device, (uint)value);
+                global::Module1.CDevice_SetOnlinePointIndex(device, (uint)value);
             }
         }
     }
@@ -250,14 +250,14 @@ namespace WelneTro.UiObject
             {
                 return 0;
             }
-            return (int)global::Module1.ffe(device);
+            return (int)global::Module1.CDevice_GetOnlinePointMethod(device);
         }
         set
         {
             CDevice* device = this.m_pDevice;
             if (device != null)
             {
-                global::Module1.ffd(device, (uint)value);
+                global::Module1.CDevice_SetOnlinePointMethod(device, (uint)value);
             }
         }
     }

@@ -105,7 +105,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                return (UiClassID) Module1.dgy();
+                return (UiClassID) Module1.ObjNameObjectClassId();
             }
         }
 
@@ -132,7 +132,7 @@ namespace WelneTro.UiObject
                 }
                 else
                 {
-                    num2 = (int) Module1.dgx(this.m_pObject);
+                    num2 = (int) Module1.CNameObject_GetId(this.m_pObject);
                 }
                 return num2;
             }
@@ -140,7 +140,7 @@ namespace WelneTro.UiObject
             {
                 if (this.m_pObject != null)
                 {
-                    Module1.dgw(this.m_pObject, (uint) value);
+                    Module1.CNameObject_SetId(this.m_pObject, (uint) value);
                 }
             }
         }
@@ -157,7 +157,7 @@ namespace WelneTro.UiObject
                 }
                 else
                 {
-                    generalItem = (UiClassID) Module1.dgv(this.m_pObject);
+                    generalItem = (UiClassID) Module1.CNameObject_GetClassId(this.m_pObject);
                 }
                 return generalItem;
             }
@@ -175,7 +175,7 @@ namespace WelneTro.UiObject
                 }
                 else
                 {
-                    generalItem = (UiObjectSaveMode) Module1.dgn(this.m_pObject);
+                    generalItem = (UiObjectSaveMode) Module1.CNameObject_GetSaveMode(this.m_pObject);
                 }
                 return generalItem;
             }
@@ -196,7 +196,7 @@ namespace WelneTro.UiObject
                 }
                 else
                 {
-                    num2 = (int) Module1.dgg(this.m_pObject);
+                    num2 = (int) Module1.CNameObject_GetAttribute(this.m_pObject);
                 }
                 return num2;
             }
@@ -204,7 +204,7 @@ namespace WelneTro.UiObject
             {
                 if (this.m_pObject != null)
                 {
-                    Module1.dgf(this.m_pObject, (uint) value);
+                    Module1.CNameObject_SetAttribute(this.m_pObject, (uint) value);
                 }
             }
         }
@@ -257,7 +257,7 @@ namespace WelneTro.UiObject
                 int num2 = 0;
                 if (this.m_pObject != null)
                 {
-                    num2 = (int) Module1.dge(this.m_pObject);
+                    num2 = (int) Module1.CNameObject_GetPrivateData(this.m_pObject);
                 }
                 return num2;
             }
@@ -454,13 +454,13 @@ namespace WelneTro.UiObject
                 {
                     return new UiServerNO(0);
                 }
-                return new UiServerNO((int) Module1.dgd(this.m_pObject));
+                return new UiServerNO((int) Module1.CNameObject_GetServerNO(this.m_pObject));
             }
             set
             {
                 if (this.m_pObject != null)
                 {
-                    Module1.dgc(this.m_pObject, (uint) value.Value);
+                    Module1.CNameObject_SetServerNO(this.m_pObject, (uint) value.Value);
                 }
             }
         }

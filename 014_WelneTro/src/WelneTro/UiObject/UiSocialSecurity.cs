@@ -23,7 +23,7 @@ namespace WelneTro.UiObject
                 }
                 else
                 {
-                    num2 = Module1.dfx(this.m_pSocialSecurity);
+                    num2 = Module1.CSocialSecurity_GetType(this.m_pSocialSecurity);
                 }
                 return num2;
             }
@@ -31,7 +31,7 @@ namespace WelneTro.UiObject
             {
                 if (this.m_pSocialSecurity != null)
                 {
-                    Module1.dfw(this.m_pSocialSecurity, value);
+                    Module1.CSocialSecurity_SetType(this.m_pSocialSecurity, value);
                 }
             }
         }
