@@ -79,9 +79,9 @@ public class UiAlarmClass : UiAccessObject
      /// violation.
      /// </summary>
      [HandleProcessCorruptedStateExceptions]
-     protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool h)
+     protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
      {
-            if (h)
+            if (disposing)
             {
                 try
                 {

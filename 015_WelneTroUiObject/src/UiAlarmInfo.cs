@@ -14,11 +14,11 @@ namespace WelneTro.UiObject
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool h)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // True runs only ReleaseManaged and false only ReleaseNative, so one call never runs
             // both steps.
-            if (h)
+            if (disposing)
             {
                 ReleaseManaged();
             }

@@ -266,10 +266,10 @@ namespace WelneTro.UiObject
     /// Native cleanup in the base still runs after a corrupted-state exception.
     /// </summary>
     [HandleProcessCorruptedStateExceptions]
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool h)
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
 
-        if (h)
+        if (disposing)
         {
             try
             {

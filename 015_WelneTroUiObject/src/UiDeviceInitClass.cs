@@ -50,9 +50,9 @@ namespace WelneTro.UiObject
             UiLinkage.Init_NameObject();
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool h)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (h)
+            if (disposing)
             {
                 m_bExit = true;
             }

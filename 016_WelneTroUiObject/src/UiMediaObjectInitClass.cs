@@ -52,11 +52,11 @@ public class UiMediaObjectInitClass : IDisposable
     //-----------------------------------------------------------------------------
     #region IDisposable 成员
 
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool h)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
-        // Only an explicit Dispose call (h true) marks the object as exited; a false argument
+        // Only an explicit Dispose call (disposing true) marks the object as exited; a false argument
         // leaves m_bExit unchanged.
-        if (h)
+        if (disposing)
         {
             m_bExit = true;
         }

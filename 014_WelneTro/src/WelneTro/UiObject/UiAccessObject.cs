@@ -84,11 +84,11 @@ namespace WelneTro.UiObject
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			// A true flag means an explicit dispose; CleanUp runs first and the base dispose still
+			// disposing true means an explicit dispose; CleanUp runs first and the base dispose still
 			// runs in finally even if CleanUp throws.
-			if (flag)
+			if (disposing)
 			{
 				try
 				{

@@ -65,10 +65,10 @@ namespace WelneTro.UiObject
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// The base dispose runs in finally so that a throwing CleanUp does not skip it.
-			if (flag)
+			if (disposing)
 			{
 				try
 				{

@@ -66,10 +66,10 @@ namespace WelneTro.UiObject
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// CleanUp is empty, so an explicit dispose reduces to base.Dispose(true).
-			if (flag)
+			if (disposing)
 			{
 				try
 				{

@@ -63,9 +63,9 @@ namespace WelneTro.UiObject
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (flag)
+			if (disposing)
 			{
 				try
 				{

@@ -46,11 +46,11 @@ namespace WelneTro.UiObject
             }
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            // Only the explicit path destroys the native record. With b false, nothing is released
+            // Only the explicit path destroys the native record. With disposing false, nothing is released
             // here.
-            if (b)
+            if (disposing)
             {
                 this.DestroySocialSecurity();
             }
