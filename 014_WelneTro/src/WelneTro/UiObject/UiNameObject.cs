@@ -63,16 +63,16 @@ namespace WelneTro.UiObject
         /// </summary>
         public static object GetObjectPropertyEnum(UiClassID classId, int propertyId)
         {
-            object obj2;
+            object propertyEnum;
             if (classId == UiClassID.Area)
             {
-                obj2 = (AreaProperty) propertyId;
+                propertyEnum = (AreaProperty) propertyId;
             }
             else
             {
-                obj2 = null;
+                propertyEnum = null;
             }
-            return obj2;
+            return propertyEnum;
         }
 
         public static Type GetObjectPropertyEnumType(UiClassID classId)
@@ -125,16 +125,16 @@ namespace WelneTro.UiObject
         {
             get
             {
-                int num2;
+                int id;
                 if (this.m_pObject == null)
                 {
-                    num2 = -1;
+                    id = -1;
                 }
                 else
                 {
-                    num2 = (int) Module1.CNameObject_GetId(this.m_pObject);
+                    id = (int) Module1.CNameObject_GetId(this.m_pObject);
                 }
-                return num2;
+                return id;
             }
             set
             {
@@ -149,17 +149,17 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiClassID generalItem;
+                UiClassID classId;
                 if (this.m_pObject == null)
                 {
                     // UnKnow marks an instance that wraps no native object.
-                    generalItem = UiClassID.UnKnow;
+                    classId = UiClassID.UnKnow;
                 }
                 else
                 {
-                    generalItem = (UiClassID) Module1.CNameObject_GetClassId(this.m_pObject);
+                    classId = (UiClassID) Module1.CNameObject_GetClassId(this.m_pObject);
                 }
-                return generalItem;
+                return classId;
             }
         }
 
@@ -167,17 +167,17 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiObjectSaveMode generalItem;
+                UiObjectSaveMode saveMode;
                 if (this.m_pObject == null)
                 {
                     // With no native object, the mask reports that no data is saved.
-                    generalItem = UiObjectSaveMode.ObjectSaveDataMaskNone;
+                    saveMode = UiObjectSaveMode.ObjectSaveDataMaskNone;
                 }
                 else
                 {
-                    generalItem = (UiObjectSaveMode) Module1.CNameObject_GetSaveMode(this.m_pObject);
+                    saveMode = (UiObjectSaveMode) Module1.CNameObject_GetSaveMode(this.m_pObject);
                 }
-                return generalItem;
+                return saveMode;
             }
         }
 
@@ -189,16 +189,16 @@ namespace WelneTro.UiObject
         {
             get
             {
-                int num2;
+                int attribute;
                 if (this.m_pObject == null)
                 {
-                    num2 = 0;
+                    attribute = 0;
                 }
                 else
                 {
-                    num2 = (int) Module1.CNameObject_GetAttribute(this.m_pObject);
+                    attribute = (int) Module1.CNameObject_GetAttribute(this.m_pObject);
                 }
-                return num2;
+                return attribute;
             }
             set
             {
@@ -223,8 +223,8 @@ namespace WelneTro.UiObject
                 Dictionary<UiClassID, HashSet<int>> objectAttribute = value.GetObjectAttribute();
                 if (objectAttribute != null)
                 {
-                    Dictionary<UiClassID, HashSet<int>> dictionary2 = this.ObjectAttribute.GetObjectAttribute();
-                    foreach (KeyValuePair<UiClassID, HashSet<int>> pair in dictionary2)
+                    Dictionary<UiClassID, HashSet<int>> currentAttribute = this.ObjectAttribute.GetObjectAttribute();
+                    foreach (KeyValuePair<UiClassID, HashSet<int>> pair in currentAttribute)
                     {
                         this.ObjectAttribute.ClearAttribute(pair.Key);
                     }
@@ -233,8 +233,8 @@ namespace WelneTro.UiObject
                         HashSet<int>.Enumerator enumerator = pair2.Value.GetEnumerator();
                         while (enumerator.MoveNext())
                         {
-                            int num2 = enumerator.Current;
-                            this.ObjectAttribute.AddAttribute(pair2.Key, num2);
+                            int attribute = enumerator.Current;
+                            this.ObjectAttribute.AddAttribute(pair2.Key, attribute);
                         }
                     }
                 }
@@ -254,12 +254,12 @@ namespace WelneTro.UiObject
             get
             {
                 // This is 0 when no native object is wrapped.
-                int num2 = 0;
+                int privateData = 0;
                 if (this.m_pObject != null)
                 {
-                    num2 = (int) Module1.CNameObject_GetPrivateData(this.m_pObject);
+                    privateData = (int) Module1.CNameObject_GetPrivateData(this.m_pObject);
                 }
-                return num2;
+                return privateData;
             }
         }
 
@@ -291,15 +291,15 @@ namespace WelneTro.UiObject
         {
             ImageInfo info;
             Dictionary<int, ImageInfo> infos = this.GetAllImageInfo();
-            ImageInfo info2 = null;
+            ImageInfo entry = null;
             // An index without an entry gives null, not an exception.
-            if (!infos.TryGetValue(index, out info2))
+            if (!infos.TryGetValue(index, out entry))
             {
                 info = null;
             }
             else
             {
-                info = info2;
+                info = entry;
             }
             return info;
         }
@@ -334,12 +334,12 @@ namespace WelneTro.UiObject
 
         public static UiNameObject CreateObject(UiNameObject obj, UiObjectSaveMode nObjectDataMask)
         {
-            IntPtr zero = new IntPtr();
+            IntPtr pObjectData = new IntPtr();
             int pnObjectDataLength = 0;
             // Two-pass copy. The first SaveData call passes a zero pointer and length 0 to learn
             // the buffer size. A reported length of 0 means there is nothing to copy, so null is
             // returned.
-            obj.SaveData(zero, ref pnObjectDataLength, nObjectDataMask);
+            obj.SaveData(pObjectData, ref pnObjectDataLength, nObjectDataMask);
             if (pnObjectDataLength == 0)
             {
                 return null;
@@ -347,7 +347,7 @@ namespace WelneTro.UiObject
             try
             {
                 // If the co-task allocation fails, the caller gets null instead of an exception.
-                zero = Marshal.AllocCoTaskMem(pnObjectDataLength);
+                pObjectData = Marshal.AllocCoTaskMem(pnObjectDataLength);
             }
             catch (OutOfMemoryException)
             {
@@ -355,26 +355,26 @@ namespace WelneTro.UiObject
             }
             // A zero result from the second SaveData call means the save failed. The buffer is
             // freed here because no object was built from it.
-            if (obj.SaveData(zero, ref pnObjectDataLength, nObjectDataMask) == 0)
+            if (obj.SaveData(pObjectData, ref pnObjectDataLength, nObjectDataMask) == 0)
             {
-                Marshal.FreeCoTaskMem(zero);
+                Marshal.FreeCoTaskMem(pObjectData);
                 return null;
             }
-            UiNameObject obj4 = CreateObject(zero, pnObjectDataLength, nObjectDataMask);
+            UiNameObject copy = CreateObject(pObjectData, pnObjectDataLength, nObjectDataMask);
             // The buffer only lives for this call. It is released once CreateObject has read it.
-            Marshal.FreeCoTaskMem(zero);
-            return obj4;
+            Marshal.FreeCoTaskMem(pObjectData);
+            return copy;
         }
 
         public static UiNameObject CreateObject(byte[] objectData)
         {
-            UiNameObject obj2 = null;
+            UiNameObject nameObject = null;
             // A null array gives null instead of an exception.
             if (objectData != null)
             {
-                obj2 = CreateObject(objectData, 0, objectData.Length);
+                nameObject = CreateObject(objectData, 0, objectData.Length);
             }
-            return obj2;
+            return nameObject;
         }
 
         public static UiNameObject CreateObject(byte[] objectData, int offSet, int objectDataLength)
@@ -389,16 +389,16 @@ namespace WelneTro.UiObject
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool IsDerivedFrom(UiClassID child, UiClassID parent)
         {
-            bool flag;
+            bool isDerived;
             if (Module1.IsDerivedFrom((uint) child, (uint) parent) != 0)
             {
-                flag = true;
+                isDerived = true;
             }
             else
             {
-                flag = false;
+                isDerived = false;
             }
-            return flag;
+            return isDerived;
         }
 
         public static UiClassID GetParentClassID(UiClassID nChildClassID)
@@ -409,36 +409,36 @@ namespace WelneTro.UiObject
         public static List<UiClassID> GetParentClassIDs(UiClassID nChildClassID)
         {
             UiClassID parentClassID;
-            List<UiClassID> list2 = new List<UiClassID>();
+            List<UiClassID> parentClassIDs = new List<UiClassID>();
             parentClassID = GetParentClassID(nChildClassID);
             // The walk stops at UnKnow. The list is ordered nearest parent first. The child itself
             // is never included, and a root class gives an empty list. For a chain C under B under
             // A, C yields [B, A].
             while (parentClassID != UiClassID.UnKnow)
             {
-                list2.Add(parentClassID);
+                parentClassIDs.Add(parentClassID);
                 nChildClassID = parentClassID;
                 parentClassID = GetParentClassID(nChildClassID);
             }
-            return list2;
+            return parentClassIDs;
         }
 
         public static HashSet<UiClassID> GetAllChildClassID(UiClassID parentClassID)
         {
-            HashSet<UiClassID> iDs;
-            HashSet<UiClassID> dicCreators = GetChildClassID(parentClassID);
-            // This loop enumerates a copy because UnionWith grows dicCreators inside it. Changing
+            HashSet<UiClassID> descendantClassIDs;
+            HashSet<UiClassID> childClassIDs = GetChildClassID(parentClassID);
+            // This loop enumerates a copy because UnionWith grows childClassIDs inside it. Changing
             // a HashSet while enumerating it throws InvalidOperationException. The result holds
             // every descendant, not only direct children.
-            foreach (UiClassID nChildClassID in new List<UiClassID>(dicCreators))
+            foreach (UiClassID nChildClassID in new List<UiClassID>(childClassIDs))
             {
-                iDs = GetAllChildClassID(nChildClassID);
-                if ((iDs != null) && (iDs.Count != 0))
+                descendantClassIDs = GetAllChildClassID(nChildClassID);
+                if ((descendantClassIDs != null) && (descendantClassIDs.Count != 0))
                 {
-                    dicCreators.UnionWith(iDs);
+                    childClassIDs.UnionWith(descendantClassIDs);
                 }
             }
-            return dicCreators;
+            return childClassIDs;
         }
 
         public static int GetClassGradeGap(UiClassID classID1, UiClassID classID2)

@@ -16,16 +16,16 @@ namespace WelneTro.UiObject
         {
             get
             {
-                int num2;
+                int type;
                 if (this.m_pSocialSecurity == null)
                 {
-                    num2 = 0;
+                    type = 0;
                 }
                 else
                 {
-                    num2 = Module1.CSocialSecurity_GetType(this.m_pSocialSecurity);
+                    type = Module1.CSocialSecurity_GetType(this.m_pSocialSecurity);
                 }
-                return num2;
+                return type;
             }
             set
             {
