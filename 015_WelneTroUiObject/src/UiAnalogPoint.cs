@@ -207,8 +207,7 @@ namespace WelneTro.UiObject
                 // A precision of 0 yields "f0", for example 2.6f becomes "3". Formatting uses the
                 // current culture.
                 string str2 = (precision > 0) ? $"f{precision}" : "f0";
-                float num = num2;
-                return num.ToString(str2);
+                return num2.ToString(str2);
             }
         }
 
