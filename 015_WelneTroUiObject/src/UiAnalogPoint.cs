@@ -199,15 +199,15 @@ namespace WelneTro.UiObject
                 // back to 2, so "3" turns 1.5f into "1.500" and "x" gives "1.50".
                 int precision = 2;
                 string format = base.Format;
-                float num2 = *((float*) (((IntPtr) this.m_pAnalogPoint) + 420));
+                float pointValue = *((float*) (((IntPtr) this.m_pAnalogPoint) + 420));
                 if (string.IsNullOrEmpty(format) || !int.TryParse(format, out precision) || (precision < 0))
                 {
                     precision = 2;
                 }
                 // A precision of 0 yields "f0", for example 2.6f becomes "3". Formatting uses the
                 // current culture.
-                string str2 = (precision > 0) ? $"f{precision}" : "f0";
-                return num2.ToString(str2);
+                string formatString = (precision > 0) ? $"f{precision}" : "f0";
+                return pointValue.ToString(formatString);
             }
         }
 

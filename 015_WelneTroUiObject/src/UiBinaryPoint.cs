@@ -89,7 +89,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                int num2 = 0;
+                int index = 0;
                 string str = null;
                 byte[] value = this.GetValue();
                 int length = value.Length;
@@ -97,10 +97,10 @@ namespace WelneTro.UiObject
                 {
                     do
                     {
-                        str = str + $"{value[num2]:x2}";
-                        num2++;
+                        str = str + $"{value[index]:x2}";
+                        index++;
                     }
-                    while (num2 < length);
+                    while (index < length);
                 }
                 return str;
             }
