@@ -36,8 +36,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiAccessObject(ptr);
-			return uiNameObject;
+			return new UiAccessObject(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -59,8 +58,7 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjAccessClassId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjAccessClassId();
 			}
 		}
 
@@ -81,17 +79,16 @@ namespace WelneTro.UiObject
 					array[num] = current;
 					num++;
 				}
-				int[] result = array;
-				return result;
+				return array;
 			}
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			// A true flag means an explicit dispose; CleanUp runs first and the base dispose still
+			// disposing true means an explicit dispose; CleanUp runs first and the base dispose still
 			// runs in finally even if CleanUp throws.
-			if (flag)
+			if (disposing)
 			{
 				try
 				{

@@ -36,8 +36,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiContainer(ptr);
-			return uiNameObject;
+			return new UiContainer(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -61,16 +60,15 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjContainerClassId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjContainerClassId();
 			}
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// The base dispose runs in finally so that a throwing CleanUp does not skip it.
-			if (flag)
+			if (disposing)
 			{
 				try
 				{

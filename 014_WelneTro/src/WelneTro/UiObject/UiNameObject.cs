@@ -49,18 +49,12 @@ namespace WelneTro.UiObject
 
         public static unsafe IntPtr ObjectPtrToIntPtr(void* pObject)
         {
-            IntPtr ptr;
-            IntPtr ptr2 = new IntPtr(pObject);
-            ptr = ptr2;
-            return ptr;
+            return new IntPtr(pObject);
         }
 
         public unsafe IntPtr GetIntPtr()
         {
-            IntPtr ptr;
-            IntPtr ptr2 = new IntPtr(this.m_pObject);
-            ptr = ptr2;
-            return ptr;
+            return new IntPtr(this.m_pObject);
         }
 
         /// <summary>
@@ -69,32 +63,29 @@ namespace WelneTro.UiObject
         /// </summary>
         public static object GetObjectPropertyEnum(UiClassID classId, int propertyId)
         {
-            object obj2;
-            UiClassID id = classId;
-            if (id == UiClassID.Area)
+            object propertyEnum;
+            if (classId == UiClassID.Area)
             {
-                obj2 = (AreaProperty) propertyId;
+                propertyEnum = (AreaProperty) propertyId;
             }
             else
             {
-                obj2 = null;
+                propertyEnum = null;
             }
-            return obj2;
+            return propertyEnum;
         }
 
         public static Type GetObjectPropertyEnumType(UiClassID classId)
         {
-            Type type;
-            UiClassID id = classId;
             // Only exact class ids match here, and derived classes get null.
             // GetUiClasssIDPropertyEnum is the method that follows the hierarchy.
-            if (id != UiClassID.Device)
+            if (classId != UiClassID.Device)
             {
-                if (id == UiClassID.Area)
+                if (classId == UiClassID.Area)
                 {
                     return typeof(AreaProperty);
                 }
-                if (id == UiClassID.AreaGroup)
+                if (classId == UiClassID.AreaGroup)
                 {
                     return typeof(AreaGroupProperty);
                 }
@@ -103,8 +94,7 @@ namespace WelneTro.UiObject
             {
                 return typeof(DeviceProperty);
             }
-            type = null;
-            return type;
+            return null;
         }
 
         /// <summary>
@@ -115,8 +105,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiClassID generalItem = (UiClassID) Module1.dgy();
-                return generalItem;
+                return (UiClassID) Module1.ObjNameObjectClassId();
             }
         }
 
@@ -124,8 +113,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                int count = sm_dicCreators.Count;
-                return count;
+                return sm_dicCreators.Count;
             }
         }
 
@@ -137,22 +125,22 @@ namespace WelneTro.UiObject
         {
             get
             {
-                int num2;
+                int id;
                 if (this.m_pObject == null)
                 {
-                    num2 = -1;
+                    id = -1;
                 }
                 else
                 {
-                    num2 = (int) Module1.dgx(this.m_pObject);
+                    id = (int) Module1.CNameObject_GetId(this.m_pObject);
                 }
-                return num2;
+                return id;
             }
             set
             {
                 if (this.m_pObject != null)
                 {
-                    Module1.dgw(this.m_pObject, (uint) value);
+                    Module1.CNameObject_SetId(this.m_pObject, (uint) value);
                 }
             }
         }
@@ -161,17 +149,17 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiClassID generalItem;
+                UiClassID classId;
                 if (this.m_pObject == null)
                 {
                     // UnKnow marks an instance that wraps no native object.
-                    generalItem = UiClassID.UnKnow;
+                    classId = UiClassID.UnKnow;
                 }
                 else
                 {
-                    generalItem = (UiClassID) Module1.dgv(this.m_pObject);
+                    classId = (UiClassID) Module1.CNameObject_GetClassId(this.m_pObject);
                 }
-                return generalItem;
+                return classId;
             }
         }
 
@@ -179,17 +167,17 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiObjectSaveMode generalItem;
+                UiObjectSaveMode saveMode;
                 if (this.m_pObject == null)
                 {
                     // With no native object, the mask reports that no data is saved.
-                    generalItem = UiObjectSaveMode.ObjectSaveDataMaskNone;
+                    saveMode = UiObjectSaveMode.ObjectSaveDataMaskNone;
                 }
                 else
                 {
-                    generalItem = (UiObjectSaveMode) Module1.dgn(this.m_pObject);
+                    saveMode = (UiObjectSaveMode) Module1.CNameObject_GetSaveMode(this.m_pObject);
                 }
-                return generalItem;
+                return saveMode;
             }
         }
 
@@ -201,22 +189,22 @@ namespace WelneTro.UiObject
         {
             get
             {
-                int num2;
+                int attribute;
                 if (this.m_pObject == null)
                 {
-                    num2 = 0;
+                    attribute = 0;
                 }
                 else
                 {
-                    num2 = (int) Module1.dgg(this.m_pObject);
+                    attribute = (int) Module1.CNameObject_GetAttribute(this.m_pObject);
                 }
-                return num2;
+                return attribute;
             }
             set
             {
                 if (this.m_pObject != null)
                 {
-                    Module1.dgf(this.m_pObject, (uint) value);
+                    Module1.CNameObject_SetAttribute(this.m_pObject, (uint) value);
                 }
             }
         }
@@ -225,21 +213,18 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiNameObjectAttribute objectAttribute = this.ObjectAttribute;
-                return objectAttribute;
+                return this.ObjectAttribute;
             }
             set
             {
-                Dictionary<UiClassID, HashSet<int>> objectAttribute = null;
-                Dictionary<UiClassID, HashSet<int>> dictionary2 = null;
                 // value must not be null. If value holds no attribute map, the current attributes
                 // stay unchanged. Otherwise every existing class is cleared first, so the result
                 // is a replacement, not a merge.
-                objectAttribute = value.GetObjectAttribute();
+                Dictionary<UiClassID, HashSet<int>> objectAttribute = value.GetObjectAttribute();
                 if (objectAttribute != null)
                 {
-                    dictionary2 = this.ObjectAttribute.GetObjectAttribute();
-                    foreach (KeyValuePair<UiClassID, HashSet<int>> pair in dictionary2)
+                    Dictionary<UiClassID, HashSet<int>> currentAttribute = this.ObjectAttribute.GetObjectAttribute();
+                    foreach (KeyValuePair<UiClassID, HashSet<int>> pair in currentAttribute)
                     {
                         this.ObjectAttribute.ClearAttribute(pair.Key);
                     }
@@ -248,8 +233,8 @@ namespace WelneTro.UiObject
                         HashSet<int>.Enumerator enumerator = pair2.Value.GetEnumerator();
                         while (enumerator.MoveNext())
                         {
-                            int num2 = enumerator.Current;
-                            this.ObjectAttribute.AddAttribute(pair2.Key, num2);
+                            int attribute = enumerator.Current;
+                            this.ObjectAttribute.AddAttribute(pair2.Key, attribute);
                         }
                     }
                 }
@@ -260,8 +245,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                UiNameObjectProperty objectProperty = this.ObjectProperty;
-                return objectProperty;
+                return this.ObjectProperty;
             }
         }
 
@@ -270,19 +254,17 @@ namespace WelneTro.UiObject
             get
             {
                 // This is 0 when no native object is wrapped.
-                int num2 = 0;
+                int privateData = 0;
                 if (this.m_pObject != null)
                 {
-                    num2 = (int) Module1.dge(this.m_pObject);
+                    privateData = (int) Module1.CNameObject_GetPrivateData(this.m_pObject);
                 }
-                int num = num2;
-                return num;
+                return privateData;
             }
         }
 
         public static Type GetUiClasssIDPropertyEnum(UiClassID classID)
         {
-            Type type;
             // The first match wins, so the order of these checks decides the result when a class
             // derives from more than one listed class. Unmatched classes get typeof(object), never
             // null.
@@ -302,24 +284,22 @@ namespace WelneTro.UiObject
             {
                 return typeof(AreaGroupProperty);
             }
-            type = typeof(object);
-            return type;
+            return typeof(object);
         }
 
         public virtual ImageInfo GetImageInfo(int index)
         {
             ImageInfo info;
-            Dictionary<int, ImageInfo> infos = null;
-            ImageInfo info2 = null;
-            infos = this.GetAllImageInfo();
+            Dictionary<int, ImageInfo> infos = this.GetAllImageInfo();
+            ImageInfo entry = null;
             // An index without an entry gives null, not an exception.
-            if (!infos.TryGetValue(index, out info2))
+            if (!infos.TryGetValue(index, out entry))
             {
                 info = null;
             }
             else
             {
-                info = info2;
+                info = entry;
             }
             return info;
         }
@@ -332,9 +312,7 @@ namespace WelneTro.UiObject
         {
             get
             {
-                Dictionary<int, ImageInfo> allImageInfo = null;
-                byte[] bitmap;
-                allImageInfo = this.GetAllImageInfo();
+                Dictionary<int, ImageInfo> allImageInfo = this.GetAllImageInfo();
                 if (allImageInfo == null)
                 {
                     return null;
@@ -344,8 +322,7 @@ namespace WelneTro.UiObject
                 {
                     return null;
                 }
-                bitmap = info.Bitmap;
-                return bitmap;
+                return info.Bitmap;
             }
             set
             {
@@ -357,16 +334,12 @@ namespace WelneTro.UiObject
 
         public static UiNameObject CreateObject(UiNameObject obj, UiObjectSaveMode nObjectDataMask)
         {
-            IntPtr zero;
-            int pnObjectDataLength;
-            UiNameObject obj4;
-            obj4 = null;
-            zero = new IntPtr();
-            pnObjectDataLength = 0;
+            IntPtr pObjectData = new IntPtr();
+            int pnObjectDataLength = 0;
             // Two-pass copy. The first SaveData call passes a zero pointer and length 0 to learn
             // the buffer size. A reported length of 0 means there is nothing to copy, so null is
             // returned.
-            obj.SaveData(zero, ref pnObjectDataLength, nObjectDataMask);
+            obj.SaveData(pObjectData, ref pnObjectDataLength, nObjectDataMask);
             if (pnObjectDataLength == 0)
             {
                 return null;
@@ -374,7 +347,7 @@ namespace WelneTro.UiObject
             try
             {
                 // If the co-task allocation fails, the caller gets null instead of an exception.
-                zero = Marshal.AllocCoTaskMem(pnObjectDataLength);
+                pObjectData = Marshal.AllocCoTaskMem(pnObjectDataLength);
             }
             catch (OutOfMemoryException)
             {
@@ -382,35 +355,32 @@ namespace WelneTro.UiObject
             }
             // A zero result from the second SaveData call means the save failed. The buffer is
             // freed here because no object was built from it.
-            if (obj.SaveData(zero, ref pnObjectDataLength, nObjectDataMask) == 0)
+            if (obj.SaveData(pObjectData, ref pnObjectDataLength, nObjectDataMask) == 0)
             {
-                Marshal.FreeCoTaskMem(zero);
+                Marshal.FreeCoTaskMem(pObjectData);
                 return null;
             }
-            obj4 = CreateObject(zero, pnObjectDataLength, nObjectDataMask);
+            UiNameObject copy = CreateObject(pObjectData, pnObjectDataLength, nObjectDataMask);
             // The buffer only lives for this call. It is released once CreateObject has read it.
-            Marshal.FreeCoTaskMem(zero);
-            return obj4;
+            Marshal.FreeCoTaskMem(pObjectData);
+            return copy;
         }
 
         public static UiNameObject CreateObject(byte[] objectData)
         {
-            UiNameObject obj2 = null;
-            obj2 = null;
+            UiNameObject nameObject = null;
             // A null array gives null instead of an exception.
             if (objectData != null)
             {
-                obj2 = CreateObject(objectData, 0, objectData.Length);
+                nameObject = CreateObject(objectData, 0, objectData.Length);
             }
-            UiNameObject obj3 = obj2;
-            return obj3;
+            return nameObject;
         }
 
         public static UiNameObject CreateObject(byte[] objectData, int offSet, int objectDataLength)
         {
             // The byte[] overloads always load with the Auto mask.
-            UiNameObject obj2 = CreateObject(objectData, offSet, objectDataLength, UiObjectSaveMode.ObjectLoadDataMaskAuto);
-            return obj2;
+            return CreateObject(objectData, offSet, objectDataLength, UiObjectSaveMode.ObjectLoadDataMaskAuto);
         }
 
         /// <summary>
@@ -419,95 +389,86 @@ namespace WelneTro.UiObject
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool IsDerivedFrom(UiClassID child, UiClassID parent)
         {
-            bool flag;
+            bool isDerived;
             if (Module1.IsDerivedFrom((uint) child, (uint) parent) != 0)
             {
-                flag = true;
+                isDerived = true;
             }
             else
             {
-                flag = false;
+                isDerived = false;
             }
-            bool flag2 = flag;
-            return flag2;
+            return isDerived;
         }
 
         public static UiClassID GetParentClassID(UiClassID nChildClassID)
         {
-            UiClassID generalItem = (UiClassID) Module1.GetParentClassID((uint) nChildClassID);
-            return generalItem;
+            return (UiClassID) Module1.GetParentClassID((uint) nChildClassID);
         }
 
         public static List<UiClassID> GetParentClassIDs(UiClassID nChildClassID)
         {
             UiClassID parentClassID;
-            List<UiClassID> list2 = null;
-            list2 = new List<UiClassID>();
+            List<UiClassID> parentClassIDs = new List<UiClassID>();
             parentClassID = GetParentClassID(nChildClassID);
             // The walk stops at UnKnow. The list is ordered nearest parent first. The child itself
             // is never included, and a root class gives an empty list. For a chain C under B under
             // A, C yields [B, A].
             while (parentClassID != UiClassID.UnKnow)
             {
-                list2.Add(parentClassID);
+                parentClassIDs.Add(parentClassID);
                 nChildClassID = parentClassID;
                 parentClassID = GetParentClassID(nChildClassID);
             }
-            return list2;
+            return parentClassIDs;
         }
 
         public static HashSet<UiClassID> GetAllChildClassID(UiClassID parentClassID)
         {
-            HashSet<UiClassID> iDs;
-            HashSet<UiClassID> dicCreators = null;
-            iDs = null;
-            dicCreators = GetChildClassID(parentClassID);
-            // This loop enumerates a copy because UnionWith grows dicCreators inside it. Changing
+            HashSet<UiClassID> descendantClassIDs;
+            HashSet<UiClassID> childClassIDs = GetChildClassID(parentClassID);
+            // This loop enumerates a copy because UnionWith grows childClassIDs inside it. Changing
             // a HashSet while enumerating it throws InvalidOperationException. The result holds
             // every descendant, not only direct children.
-            foreach (UiClassID nChildClassID in new List<UiClassID>(dicCreators))
+            foreach (UiClassID nChildClassID in new List<UiClassID>(childClassIDs))
             {
-                iDs = GetAllChildClassID(nChildClassID);
-                if ((iDs != null) && (iDs.Count != 0))
+                descendantClassIDs = GetAllChildClassID(nChildClassID);
+                if ((descendantClassIDs != null) && (descendantClassIDs.Count != 0))
                 {
-                    dicCreators.UnionWith(iDs);
+                    childClassIDs.UnionWith(descendantClassIDs);
                 }
             }
-            return dicCreators;
+            return childClassIDs;
         }
 
         public static int GetClassGradeGap(UiClassID classID1, UiClassID classID2)
         {
-            int num2 = Module1.GetClassGradeGap((uint) classID1, (uint) classID2);
-            return num2;
+            return Module1.GetClassGradeGap((uint) classID1, (uint) classID2);
         }
 
         public unsafe UiServerNO ServerNO
         {
             get
             {
-                UiServerNO nO;
                 if (this.m_pObject == null)
                 {
                     return new UiServerNO(0);
                 }
-                UiServerNO nO2 = new UiServerNO((int) Module1.dgd(this.m_pObject));
-                nO = nO2;
-                return nO;
+                return new UiServerNO((int) Module1.CNameObject_GetServerNO(this.m_pObject));
             }
             set
             {
                 if (this.m_pObject != null)
                 {
-                    Module1.dgc(this.m_pObject, (uint) value.Value);
+                    Module1.CNameObject_SetServerNO(this.m_pObject, (uint) value.Value);
                 }
             }
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (b)
+            if (disposing)
             {
                 this.DisposeNativeObject();
             }

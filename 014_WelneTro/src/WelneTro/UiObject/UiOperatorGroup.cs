@@ -37,8 +37,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiOperatorGroup(ptr);
-			return uiNameObject;
+			return new UiOperatorGroup(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -62,16 +61,15 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjOperatorGroupClassId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjOperatorGroupClassId();
 			}
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// CleanUp is empty, so an explicit dispose reduces to base.Dispose(true).
-			if (flag)
+			if (disposing)
 			{
 				try
 				{

@@ -34,8 +34,7 @@ namespace WelneTro.UiObject
 
 		public static UiNameObject CreateCore(IntPtr ptr)
 		{
-			UiNameObject uiNameObject = new UiServiceGroupMJ(ptr);
-			return uiNameObject;
+			return new UiServiceGroupMJ(ptr);
 		}
 
 		public new static void Init_NameObject()
@@ -59,15 +58,14 @@ namespace WelneTro.UiObject
 		{
 			get
 			{
-				UiClassID uiClassID = (UiClassID)Module1.ObjServiceGroupMJId();
-				return uiClassID;
+				return (UiClassID)Module1.ObjServiceGroupMJId();
 			}
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (flag)
+			if (disposing)
 			{
 				try
 				{

@@ -16,22 +16,22 @@ namespace WelneTro.UiObject
         {
             get
             {
-                int num2;
+                int type;
                 if (this.m_pSocialSecurity == null)
                 {
-                    num2 = 0;
+                    type = 0;
                 }
                 else
                 {
-                    num2 = Module1.dfx(this.m_pSocialSecurity);
+                    type = Module1.CSocialSecurity_GetType(this.m_pSocialSecurity);
                 }
-                return num2;
+                return type;
             }
             set
             {
                 if (this.m_pSocialSecurity != null)
                 {
-                    Module1.dfw(this.m_pSocialSecurity, value);
+                    Module1.CSocialSecurity_SetType(this.m_pSocialSecurity, value);
                 }
             }
         }
@@ -40,23 +40,17 @@ namespace WelneTro.UiObject
         {
             // this is never null, so Release always disposes, exactly like Dispose.
             IDisposable disposable = this;
-            int num;
             if (disposable != null)
             {
                 disposable.Dispose();
-                num = 0;
-            }
-            else
-            {
-                num = 0;
             }
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            // Only the explicit path destroys the native record. With b false, nothing is released
+            // Only the explicit path destroys the native record. With disposing false, nothing is released
             // here.
-            if (b)
+            if (disposing)
             {
                 this.DestroySocialSecurity();
             }
