@@ -424,8 +424,7 @@ namespace WelneTro.Alarm.AlarmEventsList
         /// </summary>
         private long MakeFilterTypeKey(int filterWayId, int filterTypeId)
         {
-            long retKey = ((long)filterWayId << 32) | ((uint)filterTypeId);
-            return retKey;
+            return ((long)filterWayId << 32) | ((uint)filterTypeId);
         }
 
         /// <summary>

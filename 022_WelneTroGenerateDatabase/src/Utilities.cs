@@ -124,9 +124,7 @@ namespace WelneTro.GenerateDatabase
                 path = path + @"\" + Language.CurrentLanguage;
             }
 
-            List<ExecuteItem> list = GetAllSQL(path);
-
-            return list;
+            return GetAllSQL(path);
         }
 
         private static List<ExecuteItem> GetAllSQL(string path)

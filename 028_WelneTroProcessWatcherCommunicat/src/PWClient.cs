@@ -89,8 +89,7 @@ namespace WelneTro.ProcessWatcher.Communication
 
         private PWMessageHead HeadChecker(Byte[] messageHeadInBytes)
         {
-            var head = PWMessageHead.ParseHead(messageHeadInBytes);
-            return head;
+            return PWMessageHead.ParseHead(messageHeadInBytes);
         }
 
         /// <summary>

@@ -333,9 +333,7 @@ namespace WelneTro.ProcessWatcher.Communication
 
         private byte[] GetBytes(int data)
         {
-            byte[] bytes = BitConverter.GetBytes(data);
-
-            return bytes;
+            return BitConverter.GetBytes(data);
         }
 
         /// <summary>

@@ -393,8 +393,7 @@ namespace WelneTro.ProcessWatcher.Communication
         /// </summary>
         private byte[] GetBytes(int data)
         {
-            byte[] btDatas = BitConverter.GetBytes(data);
-            return btDatas;
+            return BitConverter.GetBytes(data);
         }
 
         /// <summary>

@@ -1652,8 +1652,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
             // The filter type id is cast to uint so it fills only the low 32 bits, while the
             // filter way id sits in the high 32 bits. For example, filter way 2 and filter type 7
             // give (2 << 32) + 7 = 8589934599.
-            long key = ((long)filterWayId << 32) + (uint)filterTypeId;
-            return key;
+            return ((long)filterWayId << 32) + (uint)filterTypeId;
         }
 
         private void DeleteAlarmFilterWay(string machineCode, int id)
