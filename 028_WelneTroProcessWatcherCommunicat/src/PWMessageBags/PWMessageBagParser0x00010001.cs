@@ -13,7 +13,7 @@ namespace WelneTro.ProcessWatcher.Communication.PWMessageBags
 
         public int[] PWMessageIDs
         {
-            get { return new int[] { 0x00010001 }; }
+            get { return new int[] { PWMessageID.PWM_0x00010001 }; }
         }
 
         public void BodyToBytes(System.IO.Stream stream, List<object> pwMessageBagData)
