@@ -862,37 +862,37 @@ namespace WelneTro.GenerateConf
                         return;
                     }
 
-                    string text2 = "确定要删除选中的设备吗？";
-                    string header2 = "提示";
-                    UiMessageButtons button2 = UiMessageButtons.OKCancel;
+                    string text = "确定要删除选中的设备吗？";
+                    string header = "提示";
+                    UiMessageButtons button = UiMessageButtons.OKCancel;
 
-                    UiMessageBox.OKAndCanelEvenTreatment delegateFunc2 = new UiMessageBox.OKAndCanelEvenTreatment((ret) =>
+                    UiMessageBox.OKAndCanelEvenTreatment treatment = new UiMessageBox.OKAndCanelEvenTreatment((ret) =>
                         {
                             if (ret == VCom.Windows.DialogResult.OK)
                             {
                                 // The selection is snapshotted first, because removing from
                                 // DeviceConfs changes SelectedItems while it would be enumerated.
-                                List<Conf> conf2List_temp = new List<Conf>();
-                                foreach (var cdCell2 in m_listBoxConf.SelectedItems)
+                                List<Conf> selectedConfs = new List<Conf>();
+                                foreach (var item in m_listBoxConf.SelectedItems)
                                 {
-                                    var con2 = cdCell2 as Conf;
-                                    if (con2 is not null)
+                                    var conf = item as Conf;
+                                    if (conf is not null)
                                     {
-                                        conf2List_temp.Add(con2);
+                                        selectedConfs.Add(conf);
                                     }
                                 }
 
-                                foreach (var conf2 in conf2List_temp)
+                                foreach (var conf in selectedConfs)
                                 {
                                     // Delete removes the configuration and its point files
                                     // immediately, without waiting for a save.
-                                    DeviceConfs.Remove(conf2);
+                                    DeviceConfs.Remove(conf);
                                     //直接删除所有文件
-                                    Delete(conf2);
+                                    Delete(conf);
                                 }
                             }
                         });
-                    UiMessageBox.ShowDialog(text2, header2, button2, delegateFunc2);
+                    UiMessageBox.ShowDialog(text, header, button, treatment);
                 }
 
                 #endregion
@@ -900,7 +900,7 @@ namespace WelneTro.GenerateConf
                 #region 保存选中项
                 else if (string.Compare(tag, "save", false) == 0)
                 {
-                    UiMessageBox.OKAndCanelEvenTreatment delegateFunc1 = null;
+                    UiMessageBox.OKAndCanelEvenTreatment treatment = null;
                     if (m_listBoxConf.SelectedItem == null)
                     {
                         return;
@@ -909,11 +909,11 @@ namespace WelneTro.GenerateConf
                     var conf = m_listBoxConf.SelectedItem as Conf;
                     if (conf is not null)
                     {
-                        string text1 = "将会覆盖此设备原来文件，确定保存吗？";
-                        string header1 = "提示";
-                        UiMessageButtons button1 = UiMessageButtons.OKCancel;
+                        string text = "将会覆盖此设备原来文件，确定保存吗？";
+                        string header = "提示";
+                        UiMessageButtons button = UiMessageButtons.OKCancel;
 
-                        delegateFunc1 = delegate (VCom.Windows.DialogResult ret)
+                        treatment = delegate (VCom.Windows.DialogResult ret)
                         {
                             if (ret == VCom.Windows.DialogResult.OK)
                             {
@@ -927,7 +927,7 @@ namespace WelneTro.GenerateConf
                                 }
                             }
                         };
-                        UiMessageBox.ShowDialog(text1, header1, button1, delegateFunc1);
+                        UiMessageBox.ShowDialog(text, header, button, treatment);
                     }
                 }
                 #endregion
@@ -935,17 +935,17 @@ namespace WelneTro.GenerateConf
                 #region 保存所有
                 else if (string.Compare(tag, "saveAll", false) == 0)
                 {
-                    UiMessageBox.OKAndCanelEvenTreatment delegateFunc0 = null;
+                    UiMessageBox.OKAndCanelEvenTreatment treatment = null;
                     if (m_listBoxConf.Items.Count <= 0)
                     {
                         return;
                     }
 
-                    string text0 = "将会覆盖原来所有设备相关配置文件，确定保存吗？";
-                    string header0 = "提示";
-                    UiMessageButtons button0 = UiMessageButtons.OKCancel;
+                    string text = "将会覆盖原来所有设备相关配置文件，确定保存吗？";
+                    string header = "提示";
+                    UiMessageButtons button = UiMessageButtons.OKCancel;
 
-                    delegateFunc0 = delegate (VCom.Windows.DialogResult ret)
+                    treatment = delegate (VCom.Windows.DialogResult ret)
                         {
                             if (ret == VCom.Windows.DialogResult.OK)
                             {
@@ -953,12 +953,12 @@ namespace WelneTro.GenerateConf
                                 // box appears only when every save returned true.
                                 CacheItem();
                                 bool rel = true;
-                                foreach (var cd3Cell in m_listBoxConf.Items)
+                                foreach (var item in m_listBoxConf.Items)
                                 {
-                                    var con3 = cd3Cell as Conf;
-                                    if (con3 is not null)
+                                    var conf = item as Conf;
+                                    if (conf is not null)
                                     {
-                                        rel = Save(con3);
+                                        rel = Save(conf);
                                         if (!rel)
                                         {
                                             break;
@@ -972,7 +972,7 @@ namespace WelneTro.GenerateConf
                             }
                         };
 
-                    UiMessageBox.ShowDialog(text0, header0, button0, delegateFunc0);
+                    UiMessageBox.ShowDialog(text, header, button, treatment);
                 }
                 #endregion
             }
@@ -1211,12 +1211,12 @@ namespace WelneTro.GenerateConf
                                 if (input.DialogResult == VCom.Windows.DialogResult.OK)
                                 {
                                     List<Point> copyPointList = new List<Point>();
-                                    foreach (var cdCell in dgvDeviceList.SelectedItems)
+                                    foreach (var item in dgvDeviceList.SelectedItems)
                                     {
-                                        var item4 = cdCell as Point;
-                                        if (item4 is not null)
+                                        var point = item as Point;
+                                        if (point is not null)
                                         {
-                                            copyPointList.Add(item4);
+                                            copyPointList.Add(point);
                                         }
                                     }
                                     Copys(copyPointList, input.CopyTimes, isEnsureIndexAsc);
@@ -1254,33 +1254,33 @@ namespace WelneTro.GenerateConf
                 {
                     if (dgvDeviceList.SelectedItems is not null)
                     {
-                        string text2 = "确定要删除选中的设备点吗？";
-                        string header2 = "提示";
-                        UiMessageButtons button2 = UiMessageButtons.OKCancel;
+                        string text = "确定要删除选中的设备点吗？";
+                        string header = "提示";
+                        UiMessageButtons button = UiMessageButtons.OKCancel;
 
-                        UiMessageBox.OKAndCanelEvenTreatment delegateFunc2 = delegate (VCom.Windows.DialogResult ret)
+                        UiMessageBox.OKAndCanelEvenTreatment treatment = delegate (VCom.Windows.DialogResult ret)
                             {
                                 if (ret == VCom.Windows.DialogResult.OK)
                                 {
                                     // The selection is snapshotted before removal, as for
                                     // configurations.
-                                    List<Point> point2List_temp = new List<Point>();
-                                    foreach (var cdCell2 in dgvDeviceList.SelectedItems)
+                                    List<Point> selectedPoints = new List<Point>();
+                                    foreach (var item in dgvDeviceList.SelectedItems)
                                     {
-                                        var point2 = cdCell2 as Point;
-                                        if (point2 is not null)
+                                        var point = item as Point;
+                                        if (point is not null)
                                         {
-                                            point2List_temp.Add(point2);
+                                            selectedPoints.Add(point);
                                         }
                                     }
 
-                                    foreach (var point2 in point2List_temp)
+                                    foreach (var point in selectedPoints)
                                     {
-                                        DevicePoints.Remove(point2);
+                                        DevicePoints.Remove(point);
                                     }
                                 }
                             };
-                        UiMessageBox.ShowDialog(text2, header2, button2, delegateFunc2);
+                        UiMessageBox.ShowDialog(text, header, button, treatment);
                     }
                 }
                 #endregion
