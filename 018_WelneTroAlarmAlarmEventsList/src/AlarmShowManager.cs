@@ -217,13 +217,13 @@ namespace WelneTro.Alarm.AlarmEventsList
                 return filterTypes[0];
             }
             if (alarm.AlarmClass == (int)UiAlarmClassDefs.CashCardResult && way.BrushCardFilterTypeList != null
-                && way.BrushCardFilterTypeList.TryGetValue((uint)UiAlarmClassDefs.CashCardResult, out filterTypes) && filterTypes.Count > 0)
+                && way.BrushCardFilterTypeList.TryGetValue(UiAlarmClassDefs.CashCardResult, out filterTypes) && filterTypes.Count > 0)
             {
                 return filterTypes[0];
             }
             UiAlarmClass alarmClass = AlarmDataUtility.Singleton.GetAlarmClass(machineCode, alarm.AlarmClass);
             Dictionary<int, List<UiFilterType>> byLevel = alarmClass != null && !alarmClass.Inherent ? way.CustomAlarmLevelFilterTypeList : way.PreDefAlarmLevelFilterTypeList;
-            if (byLevel != null && byLevel.TryGetValue((int)alarm.Level, out filterTypes) && filterTypes.Count > 0)
+            if (byLevel != null && byLevel.TryGetValue(alarm.Level, out filterTypes) && filterTypes.Count > 0)
             {
                 return filterTypes[0];
             }

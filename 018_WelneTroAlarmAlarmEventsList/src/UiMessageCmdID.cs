@@ -41,6 +41,6 @@ namespace WelneTro.Alarm.AlarmEventsList
 
     public enum GlobalAlarmLevel
     {
-        UnKnown = (int)AlarmLevel.LevelUnkown,
+        UnKnown = AlarmLevel.LevelUnkown,
     }
 }

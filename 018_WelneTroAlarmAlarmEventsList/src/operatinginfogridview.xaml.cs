@@ -254,7 +254,7 @@ namespace WelneTro.Alarm.AlarmEventsList
         {
             // Runs on whatever thread the communication raises the event on. The handlers below
             // modify the bound ObservableCollection.
-            UiServerTcpCommunication communication = (UiServerTcpCommunication)e.Communication;
+            UiServerTcpCommunication communication = e.Communication;
             UiMessageBag uiMessageBag = e.MessageBag;
 
             //分析判断消息类型然后相应处理

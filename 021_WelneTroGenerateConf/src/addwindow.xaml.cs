@@ -26,7 +26,7 @@ namespace WelneTro.GenerateConf
         {
             get
             {
-                return ((TextBox)txtMode).Text;
+                return txtMode.Text;
             }
         }
 
@@ -58,7 +58,7 @@ namespace WelneTro.GenerateConf
                 UiMessageBox.ShowDialog("请输入名称");
                 return;
             }
-            if (string.IsNullOrWhiteSpace(((TextBox)txtMode).Text))
+            if (string.IsNullOrWhiteSpace(txtMode.Text))
             {
                 UiMessageBox.ShowDialog("请输入型号");
                 return;

@@ -11,7 +11,7 @@ namespace WelneTro.ProcessWatcher.Communication
         /// Only the top bit marks failure. For example, 0x80000005 is an error and 0x00000005 is
         /// OK.
         /// </summary>
-        public const int ERROR_FIX = unchecked((int)(1 << 31));
+        public const int ERROR_FIX = unchecked(1 << 31);
         public const int OK_FIX = 0;
 
         /// <summary>

@@ -262,7 +262,7 @@ namespace WelneTro.ProcessWatcher.Communication
 
             // Compared as long so a large DataLenght cannot overflow the sum. With a 10-byte body,
             // 34 bytes must be buffered.
-            if ((long)receiveData.Count < (long)pmh.DataLenght + PwNewProcessMessageHead.HeaderLength + 4) return false;
+            if (receiveData.Count < (long)pmh.DataLenght + PwNewProcessMessageHead.HeaderLength + 4) return false;
 
             int checkCode = BitConverter.ToInt32(receiveData.ToArray(), pmh.DataLenght + PwNewProcessMessageHead.HeaderLength);
             byte[] verifyArray = receiveData.GetRange(0, pmh.DataLenght + PwNewProcessMessageHead.HeaderLength).ToArray();

@@ -156,7 +156,7 @@ namespace WelneTro.Reporting
                         }
                         else
                         {
-                            DataTable table = (DataTable)((List<object>)responseBag.MessageData)[3];
+                            DataTable table = (DataTable)responseBag.MessageData[3];
                             AnalysisData(table, comm);
                         }
                     }

@@ -40,7 +40,7 @@ namespace WelneTro.Alarm.AlarmEventsList.Common
             {
                 TTSVoiceInfo voice = new TTSVoiceInfo();
                 voice.Key = key;
-                voice.Level = (int)alarm.Level;
+                voice.Level = alarm.Level;
                 voice.PlayCount = info.PlayCount;
                 voice.Content = GetSpeakText(communication, alarm, info.SoundFormat);
                 WelneTro.TTSVoiceManager.TTSVoiceManager.Single.Speak(voice);

@@ -73,7 +73,7 @@ namespace WelneTro.Alarm.AlarmEventsList.ObjectGridViews
         #region Public Properties
         public object ViewHeader
         {
-            get { return (object)GetValue(ViewHeaderProperty); }
+            get { return GetValue(ViewHeaderProperty); }
             set { SetValue(ViewHeaderProperty, value); }
         }
         public static readonly DependencyProperty ViewHeaderProperty =

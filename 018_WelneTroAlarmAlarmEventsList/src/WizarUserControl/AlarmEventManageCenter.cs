@@ -1341,7 +1341,7 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
             // low 32 bits. For example, top server 3 and server number 5 give (3 << 32) + 5 =
             // 12884901893. ConfirmOrEndAlarm recovers the top server id with key >> 32, so the two
             // halves must keep this layout.
-            return (((long)topServerNumber) << 32) + (int)serverNo;
+            return (((long)topServerNumber) << 32) + serverNo;
         }
 
         private int MakeAlarmObjectKey(int objectID, int objectClassID)
@@ -1603,10 +1603,10 @@ namespace WelneTro.Alarm.AlarmEventsList.WizarUserControl
                         {
                             // All filter types with swipe results share one bucket keyed by the
                             // card-result class.
-                            if (!objFilterWay_Info.BrushCardFilterTypeList.TryGetValue((uint)UiAlarmClassDefs.CashCardResult, out lstBrushCardFilterTypeList))
+                            if (!objFilterWay_Info.BrushCardFilterTypeList.TryGetValue(UiAlarmClassDefs.CashCardResult, out lstBrushCardFilterTypeList))
                             {
                                 lstBrushCardFilterTypeList = new List<UiFilterType>();
-                                objFilterWay_Info.BrushCardFilterTypeList.Add((uint)UiAlarmClassDefs.CashCardResult, lstBrushCardFilterTypeList);
+                                objFilterWay_Info.BrushCardFilterTypeList.Add(UiAlarmClassDefs.CashCardResult, lstBrushCardFilterTypeList);
                             }
                             lstBrushCardFilterTypeList.Add(uft);
                         }
