@@ -61,104 +61,104 @@ namespace WelneTro.Theme.Helper
             h = (float)MathHelper.Clamp(h);
             s = (float)MathHelper.Clamp(s);
             v = (float)MathHelper.Clamp(v);
-            // num is the high channel level and num2 the low one. Both stay within 0..1 for inputs
+            // high is the high channel level and low the low one. Both stay within 0..1 for inputs
             // in that range. Example: s 1 and v 0.5 give 1 and 0.
-            float num = (v < 0.5f) ? (v * (s + 1f)) : (v + s - (v * s));
-            float num2 = v + v - num;
+            float high = (v < 0.5f) ? (v * (s + 1f)) : (v + s - (v * s));
+            float low = v + v - high;
             // Red samples the hue a third ahead and blue a third behind, each wrapped back into
             // 0..1.
-            float num3 = h + OneThird;
-            if (num3 > 1f)
+            float red = h + OneThird;
+            if (red > 1f)
             {
-                num3 -= 1f;
+                red -= 1f;
             }
-            float num4 = h;
-            float num5 = h - OneThird;
-            if (num5 < 0f)
+            float green = h;
+            float blue = h - OneThird;
+            if (blue < 0f)
             {
-                num5 += 1f;
+                blue += 1f;
             }
             // Each channel ramps up over the first sixth, holds high until one half, ramps down
             // until two thirds, then stays low. Example: h 0, s 1, v 0.5 gives 255, 0, 0.
-            if (num3 < OneSixth)
+            if (red < OneSixth)
             {
-                num3 = (((num - num2) * num3) * 6f) + num2;
+                red = (((high - low) * red) * 6f) + low;
             }
-            else if (num3 < 0.5f)
+            else if (red < 0.5f)
             {
-                num3 = num;
+                red = high;
             }
-            else if (num3 < TwoThirds)
+            else if (red < TwoThirds)
             {
-                num3 = (((num - num2) * (TwoThirds - num3)) * 6f) + num2;
-            }
-            else
-            {
-                num3 = num2;
-            }
-            if (num4 < OneSixth)
-            {
-                num4 = (((num - num2) * num4) * 6f) + num2;
-            }
-            else if (num4 < 0.5f)
-            {
-                num4 = num;
-            }
-            else if (num4 < TwoThirds)
-            {
-                num4 = (((num - num2) * (TwoThirds - num4)) * 6f) + num2;
+                red = (((high - low) * (TwoThirds - red)) * 6f) + low;
             }
             else
             {
-                num4 = num2;
+                red = low;
             }
-            if (num5 < OneSixth)
+            if (green < OneSixth)
             {
-                num5 = (((num - num2) * num5) * 6f) + num2;
+                green = (((high - low) * green) * 6f) + low;
             }
-            else if (num5 < 0.5f)
+            else if (green < 0.5f)
             {
-                num5 = num;
+                green = high;
             }
-            else if (num5 < TwoThirds)
+            else if (green < TwoThirds)
             {
-                num5 = (((num - num2) * (TwoThirds - num5)) * 6f) + num2;
+                green = (((high - low) * (TwoThirds - green)) * 6f) + low;
             }
             else
             {
-                num5 = num2;
+                green = low;
+            }
+            if (blue < OneSixth)
+            {
+                blue = (((high - low) * blue) * 6f) + low;
+            }
+            else if (blue < 0.5f)
+            {
+                blue = high;
+            }
+            else if (blue < TwoThirds)
+            {
+                blue = (((high - low) * (TwoThirds - blue)) * 6f) + low;
+            }
+            else
+            {
+                blue = low;
             }
             // Convert.ToByte rounds to the nearest value and throws OverflowException outside
             // 0..255.
-            r = Convert.ToByte((float)(num3 * 255f));
-            g = Convert.ToByte((float)(num4 * 255f));
-            b = Convert.ToByte((float)(num5 * 255f));
+            r = Convert.ToByte((float)(red * 255f));
+            g = Convert.ToByte((float)(green * 255f));
+            b = Convert.ToByte((float)(blue * 255f));
         }
 
         public static void ToHsv(byte r, byte g, byte b, out float h, out float s, out float v)
         {
-            float num = r * ColorChannelConversionFactor;
-            float num2 = g * ColorChannelConversionFactor;
-            float num3 = b * ColorChannelConversionFactor;
+            float red = r * ColorChannelConversionFactor;
+            float green = g * ColorChannelConversionFactor;
+            float blue = b * ColorChannelConversionFactor;
             // Minimum and maximum of the three channels, scaled to 0..1.
-            float num4 = (num < num2) ? ((num < num3) ? num : num3) : ((num2 < num3) ? num2 : num3);
-            float num5 = (num > num2) ? ((num > num3) ? num : num3) : ((num2 > num3) ? num2 : num3);
+            float min = (red < green) ? ((red < blue) ? red : blue) : ((green < blue) ? green : blue);
+            float max = (red > green) ? ((red > blue) ? red : blue) : ((green > blue) ? green : blue);
             h = 0f;
             // Grey (all channels equal) keeps hue 0 and avoids dividing by zero. On ties red wins,
             // then green.
-            if (num5 != num4)
+            if (max != min)
             {
-                if (num5 == num)
+                if (max == red)
                 {
-                    h = (num2 - num3) / (num5 - num4);
+                    h = (green - blue) / (max - min);
                 }
-                else if (num5 == num2)
+                else if (max == green)
                 {
-                    h = 2f + ((num3 - num) / (num5 - num4));
+                    h = 2f + ((blue - red) / (max - min));
                 }
-                else if (num5 == num3)
+                else if (max == blue)
                 {
-                    h = 4f + ((num - num2) / (num5 - num4));
+                    h = 4f + ((red - green) / (max - min));
                 }
             }
             // The red-maximum case goes negative when blue exceeds green; adding 6 wraps it.
@@ -169,18 +169,18 @@ namespace WelneTro.Theme.Helper
             // Scales the 0..6 sector value to 0..1.
             h /= 6f;
             // Midpoint of min and max, not the max. Pure red gives 0.5 here and saturation 1.
-            v = (num4 + num5) / 2f;
-            if (num5 == num4)
+            v = (min + max) / 2f;
+            if (max == min)
             {
                 s = 0f;
             }
             else if (v <= 0.5f)
             {
-                s = (num5 - num4) / (num5 + num4);
+                s = (max - min) / (max + min);
             }
             else
             {
-                s = (num5 - num4) / (2f - num5 - num4);
+                s = (max - min) / (2f - max - min);
             }
         }
 
@@ -256,12 +256,12 @@ namespace WelneTro.Theme.Helper
 
         public Color ToColor()
         {
-            byte num;
-            byte num2;
-            byte num3;
-            FromHsv(this.Hue, this.Saturation, this.Value, out num, out num2, out num3);
+            byte r;
+            byte g;
+            byte b;
+            FromHsv(this.Hue, this.Saturation, this.Value, out r, out g, out b);
             // Alpha 0.5 gives 127.5, which Convert.ToByte rounds to the even 128.
-            return new Color { A = Convert.ToByte((float)(this.Alpha * 255f)), R = num, G = num2, B = num3 };
+            return new Color { A = Convert.ToByte((float)(this.Alpha * 255f)), R = r, G = g, B = b };
         }
 
         static HsvColor()
