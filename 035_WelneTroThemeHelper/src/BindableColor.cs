@@ -34,17 +34,17 @@ namespace WelneTro.Theme.Helper
             // lost.
             add
             {
-                PropertyChangedEventHandler propertyChangedEventHandler = null;
-                PropertyChangedEventHandler value2 = evPropertyChanged;
+                PropertyChangedEventHandler snapshot = null;
+                PropertyChangedEventHandler current = evPropertyChanged;
                 do
                 {
-                    propertyChangedEventHandler = value2;
-                    PropertyChangedEventHandler value3 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler, value);
+                    snapshot = current;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(snapshot, value);
                     // CompareExchange returns the value the field held before the call. When that
                     // equals the snapshot, the swap happened and the loop ends.
-                    value2 = Interlocked.CompareExchange(ref evPropertyChanged, value3, propertyChangedEventHandler);
+                    current = Interlocked.CompareExchange(ref evPropertyChanged, updated, snapshot);
                 }
-                while ((object)value2 != propertyChangedEventHandler);
+                while ((object)current != snapshot);
             }
             // Lock-free unsubscribe, using the same retry pattern as add. Removing a handler that
             // was never added leaves the list unchanged and still ends the loop after one pass. If
@@ -52,15 +52,15 @@ namespace WelneTro.Theme.Helper
             // occurrence.
             remove
             {
-                PropertyChangedEventHandler propertyChangedEventHandler = null;
-                PropertyChangedEventHandler value2 = evPropertyChanged;
+                PropertyChangedEventHandler snapshot = null;
+                PropertyChangedEventHandler current = evPropertyChanged;
                 do
                 {
-                    propertyChangedEventHandler = value2;
-                    PropertyChangedEventHandler value3 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler, value);
-                    value2 = Interlocked.CompareExchange(ref evPropertyChanged, value3, propertyChangedEventHandler);
+                    snapshot = current;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(snapshot, value);
+                    current = Interlocked.CompareExchange(ref evPropertyChanged, updated, snapshot);
                 }
-                while ((object)value2 != propertyChangedEventHandler);
+                while ((object)current != snapshot);
             }
         }
 
@@ -481,18 +481,18 @@ namespace WelneTro.Theme.Helper
                 LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
                 linearGradientBrush.StartPoint = new System.Windows.Point(0.0, 0.0);
                 linearGradientBrush.EndPoint = new System.Windows.Point(0.0, 1.0);
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = BlackOverlay.Color;
-                gradientStop.Offset = 0.0;
-                linearGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                linearGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = WhiteOverlay.Color;
-                value2.Offset = 1.0;
-                linearGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = BlackOverlay.Color;
+                startStop.Offset = 0.0;
+                linearGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                linearGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = WhiteOverlay.Color;
+                endStop.Offset = 1.0;
+                linearGradientBrush.GradientStops.Add(endStop);
                 return linearGradientBrush;
             }
         }
@@ -511,18 +511,18 @@ namespace WelneTro.Theme.Helper
                 LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
                 linearGradientBrush.StartPoint = new System.Windows.Point(0.0, 0.0);
                 linearGradientBrush.EndPoint = new System.Windows.Point(0.0, 1.0);
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = BlackSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                linearGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                linearGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = WhiteSoftLight.Color;
-                value2.Offset = 1.0;
-                linearGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = BlackSoftLight.Color;
+                startStop.Offset = 0.0;
+                linearGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                linearGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = WhiteSoftLight.Color;
+                endStop.Offset = 1.0;
+                linearGradientBrush.GradientStops.Add(endStop);
                 return linearGradientBrush;
             }
         }
@@ -542,18 +542,18 @@ namespace WelneTro.Theme.Helper
                 LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
                 linearGradientBrush.StartPoint = new System.Windows.Point(0.0, 0.0);
                 linearGradientBrush.EndPoint = new System.Windows.Point(0.0, 1.0);
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                linearGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                linearGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                linearGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                linearGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                linearGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                linearGradientBrush.GradientStops.Add(endStop);
                 return linearGradientBrush;
             }
         }
@@ -573,18 +573,18 @@ namespace WelneTro.Theme.Helper
                 LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
                 linearGradientBrush.StartPoint = new System.Windows.Point(0.0, 0.0);
                 linearGradientBrush.EndPoint = new System.Windows.Point(0.0, 1.0);
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                linearGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                linearGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackSoftLight.Color;
-                value2.Offset = 1.0;
-                linearGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                linearGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                linearGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackSoftLight.Color;
+                endStop.Offset = 1.0;
+                linearGradientBrush.GradientStops.Add(endStop);
                 return linearGradientBrush;
             }
         }
@@ -701,18 +701,18 @@ namespace WelneTro.Theme.Helper
                 // base color at offset 0.5 sits 0.7 from the corner.
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteNaturalLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackNaturalLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteNaturalLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackNaturalLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -734,18 +734,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.0, 1.0);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -765,18 +765,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.0, 1.0);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackSoftLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackSoftLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -799,18 +799,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.5, 1.0);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteNaturalLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackNaturalLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteNaturalLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackNaturalLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -832,18 +832,18 @@ namespace WelneTro.Theme.Helper
                 // close to the dark end.
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -863,18 +863,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(1.0, 1.0);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteNaturalLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackNaturalLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteNaturalLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackNaturalLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -894,18 +894,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(1.0, 1.0);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -925,18 +925,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(1.0, 1.0);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackSoftLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackSoftLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -956,18 +956,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.5, 1.0);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackSoftLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackSoftLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -989,18 +989,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.5, 0.5);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteNaturalLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackNaturalLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteNaturalLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackNaturalLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1022,18 +1022,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.5, 0.5);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1055,18 +1055,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.5, 0.5);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = WhiteSoftLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = WhiteSoftLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1088,18 +1088,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.0, 0.5);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteNaturalLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackNaturalLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteNaturalLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackNaturalLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1120,18 +1120,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.0, 0.5);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1151,18 +1151,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.0, 0.5);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackSoftLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackSoftLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1183,18 +1183,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(1.0, 0.5);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteNaturalLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackNaturalLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteNaturalLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackNaturalLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1214,18 +1214,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(1.0, 0.5);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1245,18 +1245,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(1.0, 0.5);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackSoftLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackSoftLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1278,18 +1278,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.0, 0.0);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteNaturalLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackNaturalLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteNaturalLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackNaturalLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1311,18 +1311,18 @@ namespace WelneTro.Theme.Helper
                 // in the natural-light brush.
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1342,18 +1342,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.0, 0.0);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackSoftLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackSoftLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1374,18 +1374,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.5, 0.0);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteNaturalLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackNaturalLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteNaturalLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackNaturalLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1406,18 +1406,18 @@ namespace WelneTro.Theme.Helper
                 // Radius 1.4: the bottom corners, about 1.118 away, sit near offset 0.8.
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1438,18 +1438,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(1.0, 0.0);
                 radialGradientBrush.RadiusX = 1.4;
                 radialGradientBrush.RadiusY = 1.4;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteNaturalLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackNaturalLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteNaturalLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackNaturalLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1469,18 +1469,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(1.0, 0.0);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteOverlay.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackOverlay.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteOverlay.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackOverlay.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1500,18 +1500,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(1.0, 0.0);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackSoftLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackSoftLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
@@ -1531,18 +1531,18 @@ namespace WelneTro.Theme.Helper
                 radialGradientBrush.GradientOrigin = new System.Windows.Point(0.5, 0.0);
                 radialGradientBrush.RadiusX = 1.2;
                 radialGradientBrush.RadiusY = 1.2;
-                GradientStop gradientStop = new GradientStop();
-                gradientStop.Color = WhiteSoftLight.Color;
-                gradientStop.Offset = 0.0;
-                radialGradientBrush.GradientStops.Add(gradientStop);
-                GradientStop value = new GradientStop();
-                value.Color = Color;
-                value.Offset = 0.5;
-                radialGradientBrush.GradientStops.Add(value);
-                GradientStop value2 = new GradientStop();
-                value2.Color = BlackSoftLight.Color;
-                value2.Offset = 1.0;
-                radialGradientBrush.GradientStops.Add(value2);
+                GradientStop startStop = new GradientStop();
+                startStop.Color = WhiteSoftLight.Color;
+                startStop.Offset = 0.0;
+                radialGradientBrush.GradientStops.Add(startStop);
+                GradientStop middleStop = new GradientStop();
+                middleStop.Color = Color;
+                middleStop.Offset = 0.5;
+                radialGradientBrush.GradientStops.Add(middleStop);
+                GradientStop endStop = new GradientStop();
+                endStop.Color = BlackSoftLight.Color;
+                endStop.Offset = 1.0;
+                radialGradientBrush.GradientStops.Add(endStop);
                 return radialGradientBrush;
             }
         }
