@@ -130,9 +130,9 @@ namespace WelneTro.Theme.Helper
             }
             // Convert.ToByte rounds to the nearest value and throws OverflowException outside
             // 0..255.
-            r = Convert.ToByte((float)(red * 255f));
-            g = Convert.ToByte((float)(green * 255f));
-            b = Convert.ToByte((float)(blue * 255f));
+            r = Convert.ToByte(red * 255f);
+            g = Convert.ToByte(green * 255f);
+            b = Convert.ToByte(blue * 255f);
         }
 
         public static void ToHsv(byte r, byte g, byte b, out float h, out float s, out float v)
@@ -261,7 +261,7 @@ namespace WelneTro.Theme.Helper
             byte b;
             FromHsv(this.Hue, this.Saturation, this.Value, out r, out g, out b);
             // Alpha 0.5 gives 127.5, which Convert.ToByte rounds to the even 128.
-            return new Color { A = Convert.ToByte((float)(this.Alpha * 255f)), R = r, G = g, B = b };
+            return new Color { A = Convert.ToByte(this.Alpha * 255f), R = r, G = g, B = b };
         }
 
         static HsvColor()
