@@ -1001,7 +1001,7 @@ namespace WelneTro.Services
         /// <returns></returns>
         public int GetDeviceAlarmClassCount(Int32 topLevelServerId, Int32 deviceId, Int32 alarmClassId)
         {
-            int num = 0;
+            int count = 0;
             Dictionary<int, Dictionary<int, int>> alarmClassDict;
             if (this.m_deviceAlarmClassList != null)
             {
@@ -1010,13 +1010,13 @@ namespace WelneTro.Services
                     Dictionary<int, int> countDict;
                     if (alarmClassDict.TryGetValue(deviceId, out countDict))
                     {
-                        if (!countDict.TryGetValue(alarmClassId, out num))
+                        if (!countDict.TryGetValue(alarmClassId, out count))
                         {
                         }
                     }
                 }
             }
-            return num;
+            return count;
         }
 
         public bool HasDeviceAlarmClass(Int32 topLevelServerId, Int32 deviceId, Int32 alarmClassId)
@@ -1414,35 +1414,35 @@ namespace WelneTro.Services
         /// </summary>
         public int GetAlarmTotalCountByClass(int alarmClass)
         {
-            int num = 0;
+            int count = 0;
             foreach (KeyValuePair<int, Dictionary<int, Dictionary<Int32, int>>> kvpItem in m_AlarmClassCountList)
             {
                 if (kvpItem.Value.ContainsKey(alarmClass))
                 {
-                    num += kvpItem.Value[alarmClass].Count;
+                    count += kvpItem.Value[alarmClass].Count;
                 }
             }
-            return num;
+            return count;
         }
 
         public int GetAlarmTotalCountByClass(Int32 topLevelServerId, int alarmClass)
         {
-            int num = 0;
+            int count = 0;
             if (m_AlarmClassCountList.ContainsKey(topLevelServerId))
             {
                 Dictionary<int, Dictionary<Int32, int>> statisticsClassDict = m_AlarmClassCountList[topLevelServerId];
                 if (statisticsClassDict.ContainsKey(alarmClass))
                 {
-                    num = statisticsClassDict[alarmClass].Count;
+                    count = statisticsClassDict[alarmClass].Count;
                 }
             }
 
-            return num;
+            return count;
         }
 
         public int GetAlarmCardBrushResultCountByDeviceID(Int32 topLevelServerId, Int32 deviceID, Int32 cardBrushResult)
         {
-            int num = 0;
+            int count = 0;
 
             Dictionary<int, Dictionary<Int32, int>> deviceCardResultDict = null;
             if (m_deviceAlarmCardResultList.TryGetValue(topLevelServerId, out deviceCardResultDict))
@@ -1450,14 +1450,14 @@ namespace WelneTro.Services
                 Dictionary<Int32, int> alarmCardResults = null;
                 if (deviceCardResultDict.TryGetValue(deviceID, out alarmCardResults))
                 {
-                    if (!alarmCardResults.TryGetValue(cardBrushResult, out num))
+                    if (!alarmCardResults.TryGetValue(cardBrushResult, out count))
                     {
-                        num = 0;
+                        count = 0;
                     }
                 }
             }
 
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -1466,14 +1466,14 @@ namespace WelneTro.Services
         /// </summary>
         public int GetAlarmTotalCountByArea(Int32 topLevelServerId, Int32 areaId)
         {
-            int num = 0;
+            int count = 0;
             if (m_alarmObjectList.ContainsKey(topLevelServerId))
             {
-                num = (int)m_alarmObjectList[topLevelServerId].LongCount((uiAlarm) => uiAlarm.Value.AreaID == areaId);
+                count = (int)m_alarmObjectList[topLevelServerId].LongCount((uiAlarm) => uiAlarm.Value.AreaID == areaId);
 
             }
 
-            return num;
+            return count;
         }
 
         /// <summary>
