@@ -43,13 +43,13 @@ namespace WelneTro.Services
         private void LoadData()
         {
             //状态表
-            Array array = Enum.GetValues(typeof(BrushCardResult));
+            Array results = Enum.GetValues(typeof(BrushCardResult));
             // Keeps the low 28 bits of each enum value as the key, e.g. 0x1000F001 becomes 0xF001.
             uint indexMask = 0x0FFFFFFF;
-            foreach (object obj in array)
+            foreach (object result in results)
             {
-                uint index = (uint)((int)obj & indexMask);
-                string strName = Services.GetText((BrushCardResult)obj);
+                uint index = (uint)((int)result & indexMask);
+                string strName = Services.GetText((BrushCardResult)result);
                 // Add throws if two enum values share the same masked index, and the singleton
                 // then fails to initialize.
                 m_UiBrushCardResultCollecton.Add((int)index, strName);
