@@ -178,7 +178,7 @@ namespace WelneTro.Services
             {
                 var icons = xIconConfig.Elements("item");
                 int classId, category;
-                Category m_category;
+                Category iconCategory;
                 XAttribute attr = null;
                 IEnumerable<XElement> xCategorys;
                 foreach (XElement xItem in icons)
@@ -198,7 +198,7 @@ namespace WelneTro.Services
                                     // Reset for each category so a missing or unparsable value
                                     // attribute means category 0 rather than the previous
                                     // category.
-                                    m_category = 0;
+                                    iconCategory = 0;
                                     if (xCategory.HasAttributes)
                                     {
                                         attr = xCategory.Attribute("value");
@@ -208,11 +208,11 @@ namespace WelneTro.Services
                                             {
                                                 // Only the low 16 bits are kept, because the value
                                                 // is shifted by 16 into the key.
-                                                m_category = (Category)(short)category;
+                                                iconCategory = (Category)(short)category;
                                             }
                                         }
                                     }
-                                    LoadIcons(xCategory.Elements("status"), classId, imgFolder, m_category);
+                                    LoadIcons(xCategory.Elements("status"), classId, imgFolder, iconCategory);
                                 }
                             }
                             else
@@ -235,15 +235,15 @@ namespace WelneTro.Services
                 {
                     IconCategoryIndex.Add(category, ((int)category )<< 16);
                 }
-                long m_imageKey;
+                long imageKey;
                 TreeIconInfo imageInfo;
                 foreach (var item in xStatus)
                 {
                     // A missing or non-numeric statusIndex attribute throws here and stops loading
                     // the remaining items.
-                    m_imageKey = ((long)classId << 32) + (int.Parse(item.Attribute("statusIndex").Value) | IconCategoryIndex[category]);
+                    imageKey = ((long)classId << 32) + (int.Parse(item.Attribute("statusIndex").Value) | IconCategoryIndex[category]);
                     // The first entry for a key wins; duplicates later in the file are ignored.
-                    if (!ImageList.ContainsKey(m_imageKey))
+                    if (!ImageList.ContainsKey(imageKey))
                     {
                         imageInfo = new TreeIconInfo();
                         try
@@ -256,7 +256,7 @@ namespace WelneTro.Services
                             // it but no icon file is ever loaded for it.
                             TestHelper.OutputErrorMsg(string.Format("加载图标文件 {0} 失败", imgFolder + "/" + Path.GetFileName(imageInfo.m_strIconName)), true);
                         }
-                        ImageList.Add(m_imageKey, imageInfo);
+                        ImageList.Add(imageKey, imageInfo);
                     }
                 }
             }
@@ -290,9 +290,9 @@ namespace WelneTro.Services
             UiNameObjectStatusIndex statusIndex)
         {
             // This key has no category bits, so it only matches entries loaded under category 0.
-            long m_imageKey = ((long)classId << 32) + (int)statusIndex;
+            long imageKey = ((long)classId << 32) + (int)statusIndex;
             TreeIconInfo imageInfo;
-            if (ImageList.TryGetValue(m_imageKey, out imageInfo)&&imageInfo!=null)
+            if (ImageList.TryGetValue(imageKey, out imageInfo)&&imageInfo!=null)
             {
                 return imageInfo.m_strIconName;
             }
