@@ -388,18 +388,18 @@ namespace WelneTro.Reporting.Reports
                 this.m_selectedCustomAlarmClass = new Dictionary<string, List<Int32>>();
                 foreach (KeyValuePair<string, Dictionary<int, CheckBox>> item in m_alarmClassChoose.AlarmCondtionCheckBox)
                 {
-                    foreach (KeyValuePair<int, CheckBox> item2 in item.Value)
+                    foreach (KeyValuePair<int, CheckBox> classCheckBox in item.Value)
                     {
-                        if (item2.Value.IsChecked == true)
+                        if (classCheckBox.Value.IsChecked == true)
                         {
                             if (this.m_selectedCustomAlarmClass.TryGetValue(item.Key, out  ids))
                             {
-                                ids.Add(item2.Key);
+                                ids.Add(classCheckBox.Key);
                             }
                             else
                             {
                                 ids = new List<Int32>();
-                                ids.Add(item2.Key);
+                                ids.Add(classCheckBox.Key);
                                 m_selectedCustomAlarmClass.Add(item.Key, ids);
                             }
                         }
@@ -925,19 +925,19 @@ namespace WelneTro.Reporting.Reports
                     XElement store = new XElement("Server");
                     store.SetAttributeValue("MachineCode", meachineCode);
 
-                    foreach (var item2 in m_selectedCustomAlarmClass)
+                    foreach (var serverClasses in m_selectedCustomAlarmClass)
                     {
                         string meachineCode2 = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(item).RemoteStringMachineCode;
-                        if (item2.Key == meachineCode2)
+                        if (serverClasses.Key == meachineCode2)
                         {
                             string customString = "";
-                            foreach (var item3 in item2.Value)
+                            foreach (var classId in serverClasses.Value)
                             {
                                 if (!string.IsNullOrEmpty(customString))
                                 {
                                     customString += ",";
                                 }
-                                customString = customString + item3;
+                                customString = customString + classId;
                             }
                             XElement customerAlarm = new XElement("CustomerAlarm");
                             customerAlarm.SetAttributeValue("Value", customString);

@@ -318,7 +318,7 @@ namespace WelneTro.Reporting.Reports
 
                         DataRow dr = dataRow as DataRow;
                         string devicePointClassName = string.Empty;
-                        UiDevicePointClass class1 = null;
+                        UiDevicePointClass pointClass = null;
 
                         // Entries that are not DataRows are still written, as a PointValue element
                         // with no attributes. LoadReportTemplate skips such elements.
@@ -345,9 +345,9 @@ namespace WelneTro.Reporting.Reports
                             // The point type name stays empty when the class table is missing or
                             // has no entry for this type.
                             if (m_PointValueInfoCtrl.DicDevicePointClass != null &&
-                                m_PointValueInfoCtrl.DicDevicePointClass.TryGetValue(((UiDevicePoint)obj).DevicePointType, out class1))
+                                m_PointValueInfoCtrl.DicDevicePointClass.TryGetValue(((UiDevicePoint)obj).DevicePointType, out pointClass))
                             {
-                                devicePointClassName = class1.FullName;
+                                devicePointClassName = pointClass.FullName;
                             }
 
                             pointNode.SetAttributeValue("PointIndex", pIndex);
