@@ -824,8 +824,7 @@ namespace WelneTro.Reporting.Reports
                 sqlBuilder.Append(" and (" + m_alarmCondition.Substring(0, m_alarmCondition.LastIndexOf("Or")) + ")");
             }
 
-            string sql = sqlBuilder.ToString();
-            return sql;
+            return sqlBuilder.ToString();
         }
 
         protected override void ShowReport(DataSet dataSet, out BasePopupDialog basePopupDialog)

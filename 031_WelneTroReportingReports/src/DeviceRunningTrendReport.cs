@@ -643,8 +643,7 @@ namespace WelneTro.Reporting.Reports
             // passes the device list as selectedPointIndexs' slot and the point list as
             // selectedDeviceIds' slot, so the two lists are routed through each other's names.
             sbSql.Append(string.Format("select top {0} '' as AreaID,'' as AreaDesc,'' as AreaSort,nDeviceID,nIndex,[value],[date],'' as nIndexName from ( select * from PointValue where [date] between '{1}' and '{2}' and [nDeviceID] in ({3}) ) P where P.nIndex in ({4}) order by p.date asc", recordMaxCount, beginTime, endTime, selectedDeviceIds, selectedPointIndexs));
-            string sql = sbSql.ToString();
-            return sql;
+            return sbSql.ToString();
         }
 
         /// <summary>

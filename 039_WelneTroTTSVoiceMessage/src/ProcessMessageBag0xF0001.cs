@@ -18,8 +18,7 @@ namespace WelneTro.TTSVoiceMessage
 
         public ProcessMessageBag ParseBody(ProcessMessageHead head, byte[] bodyBytes)
         {
-            ProcessMessageBag msgBag = new ProcessMessageBag(head);
-            return msgBag;
+            return new ProcessMessageBag(head);
         }
 
         public void ToBytes(ProcessMessageBag bag, Stream stream)
