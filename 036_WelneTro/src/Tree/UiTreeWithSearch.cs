@@ -96,7 +96,7 @@ namespace WelneTro.Tree
 
                         searchResult = treeDataView1.FindTreeDataNode(uiTreeDataNode => 
                         {
-                            bool flag = false;
+                            bool isMatch = false;
                             // Once a newer keystroke has replaced the timer, every remaining node
                             // is rejected.
                             if (timer == m_seacherTimer && !String.IsNullOrEmpty(SearchArea.Text))
@@ -105,11 +105,11 @@ namespace WelneTro.Tree
                                     && !(uiTreeDataNode is UiTreeRootDataNode)
                                     && uiTreeDataNode.ObjectInfo != null)
                                 {
-                                    flag = uiTreeDataNode.ObjectInfo.DisplayText.IndexOf(SearchArea.Text, StringComparison.OrdinalIgnoreCase) != -1
+                                    isMatch = uiTreeDataNode.ObjectInfo.DisplayText.IndexOf(SearchArea.Text, StringComparison.OrdinalIgnoreCase) != -1
                                     || ChineseSpellService.Find(uiTreeDataNode.ObjectInfo.DisplayText, SearchArea.Text);
                                 }
                             }
-                            return flag;
+                            return isMatch;
                         });
                         // A stale result is dropped so it cannot overwrite a newer one.
                         if (timer == m_seacherTimer)
@@ -144,7 +144,7 @@ namespace WelneTro.Tree
             if (source != null && !String.IsNullOrEmpty(condition))
             {
                 result = source.Where(m => {
-                    bool flag = false;
+                    bool isMatch = false;
 
                     UiTreeNode viewNode = m as UiTreeNode;
                     if (viewNode != null
@@ -152,10 +152,10 @@ namespace WelneTro.Tree
                         && !(viewNode.DataNode is UiTreeRootDataNode)
                         && viewNode.DataNode.ObjectInfo != null)
                     {
-                        flag = viewNode.DataNode.ObjectInfo.DisplayText.IndexOf(condition, StringComparison.OrdinalIgnoreCase) != -1
+                        isMatch = viewNode.DataNode.ObjectInfo.DisplayText.IndexOf(condition, StringComparison.OrdinalIgnoreCase) != -1
                         || ChineseSpellService.Find(viewNode.DataNode.ObjectInfo.DisplayText, condition);
                     }
-                    return flag;
+                    return isMatch;
                 }).Select(m => (m as UiTreeNode).DataNode);
 
                 foreach (var item in source)
