@@ -5,17 +5,17 @@ namespace WelneTro.Services
 {
   public class AlarmEventArgs:EventArgs
   {
-    private UiAlarm ad;
-    private int ae;
+    private UiAlarm _alarmData;
+    private int _serverId;
     public UiAlarm AlarmData
     {
-      get => ad;
-      set => ad = value;
+      get => _alarmData;
+      set => _alarmData = value;
     }
     public int ServerId
     {
-      get => ae;
-      set => ae = value;
+      get => _serverId;
+      set => _serverId = value;
     }
     /// <summary>
     /// The server id comes first here but is stored in ServerId; the alarm data goes to AlarmData.
