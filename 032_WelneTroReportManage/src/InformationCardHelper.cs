@@ -173,7 +173,7 @@ namespace WelneTro.ReportManage
             }
         }
 
-        private static void info_DeleteReportTemplate(InformationCard obj)
+        private static void info_DeleteReportTemplate(InformationCard card)
         {
             VCom.Windows.UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("ReportManage.Menu.IsDeleteReport"), MultiLanguageHelper.GetMultiLanguage("Common.AppTitle"), UiMessageButtons.OKCancel, result =>
             {
@@ -183,8 +183,8 @@ namespace WelneTro.ReportManage
 
                     // The relation entry goes first, then the button and template file are
                     // removed.
-                    DeleteReportRelation(obj.ReportKey);
-                    DeleteReportTemplate(obj.ReportKey, obj.TemplatePath);
+                    DeleteReportRelation(card.ReportKey);
+                    DeleteReportTemplate(card.ReportKey, card.TemplatePath);
 
                     // Types are reloaded before reports so each type's ReportKeys reflect the
                     // removal before ReportModelChanged fires.
@@ -765,9 +765,9 @@ namespace WelneTro.ReportManage
                 // load.
                 if (xmlEl.Attributes["value"].Value == typeKey)
                 {
-                    foreach (XmlNode node1 in xmlEl.GetElementsByTagName("ReportKey"))
+                    foreach (XmlNode keyNode in xmlEl.GetElementsByTagName("ReportKey"))
                     {
-                        reports.Add(node1.InnerText);
+                        reports.Add(keyNode.InnerText);
                     }
                 }
             }

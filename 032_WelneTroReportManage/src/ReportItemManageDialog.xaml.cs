@@ -104,20 +104,20 @@ namespace WelneTro.ReportManage
         /// </summary>
         private int GetReportKey()
         {
-            int num = 0;
+            int maxKey = 0;
             foreach (InformationCard item in InformationCardHelper.m_AllReportInfoList)
             {
-                int tem = 0;
-                if(int.TryParse(item.ReportKey, out tem))
+                int key = 0;
+                if(int.TryParse(item.ReportKey, out key))
                 {
-                    if(tem>num)
+                    if(key>maxKey)
                     {
-                        num = tem;
+                        maxKey = key;
                     }
                 }
             }
 
-            return ++num;                   
+            return ++maxKey;                   
         }
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
