@@ -375,33 +375,33 @@ namespace WelneTro.Reporting.Reports
                                    " on O.nid=L.OPERATOR and  (O.nClassID=1200 or O.nClassID=1201) " +
                                    "where  L.logTime >= '" + beginTimes + "' and L.logTime <= '" + endTimes + "' ";
 
-            string[] s = this.m_checkedClassId.Split(':');
+            string[] checkedIds = this.m_checkedClassId.Split(':');
 
             // If the checked list contains the '无' entry, the query excludes every unchecked id
             // instead of listing the checked ones.
-            if (this.m_notCheckedId != null && s.Contains(MultiLanguageHelper.GetMultiLanguage("'无'", this)))
+            if (this.m_notCheckedId != null && checkedIds.Contains(MultiLanguageHelper.GetMultiLanguage("'无'", this)))
             {
                 // "1 = 1" lets each exclusion be appended with "and" without special-casing the
                 // first.
                 discripSql += " and  (1 = 1";
-                string[] s1 = this.m_notCheckedId.Split(':');
+                string[] notCheckedIds = this.m_notCheckedId.Split(':');
 
-                for (int i = 0; i < s1.Length - 1; i++)
+                for (int i = 0; i < notCheckedIds.Length - 1; i++)
                 {
-                    discripSql += "  and  L.ClassID <> " + s1[i];
+                    discripSql += "  and  L.ClassID <> " + notCheckedIds[i];
                 }
 
                 discripSql += ")";
             }
-            else if (!s.Contains("'无'") && this.m_notCheckedId != null)
+            else if (!checkedIds.Contains("'无'") && this.m_notCheckedId != null)
             {
                 // "1= 2" lets each checked id be appended with "or"; when no id follows, the
                 // clause matches nothing.
                 discripSql += " and (1= 2";
 
-                for (int i = 0; i < s.Length - 1; i++)
+                for (int i = 0; i < checkedIds.Length - 1; i++)
                 {
-                    discripSql += " or L.ClassID = " + s[i];
+                    discripSql += " or L.ClassID = " + checkedIds[i];
                 }
 
                 discripSql += ")";
