@@ -378,9 +378,9 @@ namespace WelneTro.TTSVoicePlayer
             {
                 // The reply is always sent. It is false only when the request carried no key, even
                 // if that key was not found.
-                ProcessMessageBag msg2 = new ProcessMessageBag(0x60002);
-                msg2.MessageData.Add(isNormalOperation);
-                action(msg2);
+                ProcessMessageBag reply = new ProcessMessageBag(0x60002);
+                reply.MessageData.Add(isNormalOperation);
+                action(reply);
             }
         }
 
@@ -397,9 +397,9 @@ namespace WelneTro.TTSVoicePlayer
                 int volume = (int)receiveMsg.MessageData[1];
                 isNormalOperation = TTSVoice.Single.SetTTSParameters(index, volume); 
             }
-            ProcessMessageBag msg2 = new ProcessMessageBag(0x60003);
-            msg2.MessageData.Add(isNormalOperation);
-            action(msg2);
+            ProcessMessageBag reply = new ProcessMessageBag(0x60003);
+            reply.MessageData.Add(isNormalOperation);
+            action(reply);
         }
 
         /// <summary>
