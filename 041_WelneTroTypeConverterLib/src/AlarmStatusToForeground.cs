@@ -75,12 +75,11 @@ namespace WelneTro.TypeConverterLib
             switch (level)
             {
                 case AlarmLevel.Idle:
-                    Object[] valueArray = values as Object[];
-                    AlarmConditionId conditionId = (AlarmConditionId)valueArray[1];
+                    AlarmConditionId conditionId = (AlarmConditionId)values[1];
 
                     if (conditionId == AlarmConditionId.AlarmConditionPunchCard)
                     {
-                        PunchCardResult punchResult = (PunchCardResult)valueArray[2];
+                        PunchCardResult punchResult = (PunchCardResult)values[2];
 
                         // Punch-card results use palette slots 4, 5 and 6, which sit after the
                         // slots indexed by alarm level.
