@@ -151,8 +151,8 @@ namespace WelneTro.Theme.Helper
             get
             {
                 HsvColor hsvColor = HsvColor;
-                HsvColor hsvColor2 = new HsvColor(hsvColor.Alpha, BlendingLevel, hsvColor.Saturation, hsvColor.Value);
-                return new BindableColor(hsvColor2.ToColor(), BlendingLevel);
+                HsvColor adjusted = new HsvColor(hsvColor.Alpha, BlendingLevel, hsvColor.Saturation, hsvColor.Value);
+                return new BindableColor(adjusted.ToColor(), BlendingLevel);
             }
         }
 
@@ -602,8 +602,8 @@ namespace WelneTro.Theme.Helper
                 // Scales brightness by (1 − level). Example: a value of 0.8 at level 0.25 becomes
                 // 0.6. Level 1 gives 0, and a level above 1 makes the factor negative.
                 HsvColor hsvColor = HsvColor;
-                HsvColor hsvColor2 = new HsvColor(hsvColor.Alpha, hsvColor.Hue, hsvColor.Saturation, hsvColor.Value * (1f - BlendingLevel));
-                return new BindableColor(hsvColor2.ToColor(), BlendingLevel);
+                HsvColor adjusted = new HsvColor(hsvColor.Alpha, hsvColor.Hue, hsvColor.Saturation, hsvColor.Value * (1f - BlendingLevel));
+                return new BindableColor(adjusted.ToColor(), BlendingLevel);
             }
         }
 
@@ -620,8 +620,8 @@ namespace WelneTro.Theme.Helper
                 // Scales saturation by (1 − level). Example: a saturation of 0.6 at level 0.5
                 // becomes 0.3.
                 HsvColor hsvColor = HsvColor;
-                HsvColor hsvColor2 = new HsvColor(hsvColor.Alpha, hsvColor.Hue, hsvColor.Saturation * (1f - BlendingLevel), hsvColor.Value);
-                return new BindableColor(hsvColor2.ToColor(), BlendingLevel);
+                HsvColor adjusted = new HsvColor(hsvColor.Alpha, hsvColor.Hue, hsvColor.Saturation * (1f - BlendingLevel), hsvColor.Value);
+                return new BindableColor(adjusted.ToColor(), BlendingLevel);
             }
         }
 
@@ -638,8 +638,8 @@ namespace WelneTro.Theme.Helper
                 // Saturation is forced to 0 regardless of level; the level is only carried over to
                 // the new instance.
                 HsvColor hsvColor = HsvColor;
-                HsvColor hsvColor2 = new HsvColor(hsvColor.Alpha, hsvColor.Hue, 0f, hsvColor.Value);
-                return new BindableColor(hsvColor2.ToColor(), BlendingLevel);
+                HsvColor adjusted = new HsvColor(hsvColor.Alpha, hsvColor.Hue, 0f, hsvColor.Value);
+                return new BindableColor(adjusted.ToColor(), BlendingLevel);
             }
         }
         /// <summary>
@@ -1636,8 +1636,8 @@ namespace WelneTro.Theme.Helper
             {
                 HsvColor hsvColor = HsvColor;
                 // Shifts the hue back by the effective level and keeps the other components.
-                HsvColor hsvColor2 = new HsvColor(hsvColor.Alpha, ((hsvColor.Hue - BlendingLevel) % 1f + 1f) % 1f, hsvColor.Saturation, hsvColor.Value);
-                return new BindableColor(hsvColor2.ToColor(), BlendingLevel);
+                HsvColor adjusted = new HsvColor(hsvColor.Alpha, ((hsvColor.Hue - BlendingLevel) % 1f + 1f) % 1f, hsvColor.Saturation, hsvColor.Value);
+                return new BindableColor(adjusted.ToColor(), BlendingLevel);
             }
         }
 
@@ -1654,8 +1654,8 @@ namespace WelneTro.Theme.Helper
                 HsvColor hsvColor = HsvColor;
                 // Shifts the hue forward by the effective level and wraps with % 1. Example: 0.9 +
                 // 0.2 = 1.1, which becomes about 0.1.
-                HsvColor hsvColor2 = new HsvColor(hsvColor.Alpha, (hsvColor.Hue + BlendingLevel) % 1f, hsvColor.Saturation, hsvColor.Value);
-                return new BindableColor(hsvColor2.ToColor(), BlendingLevel);
+                HsvColor adjusted = new HsvColor(hsvColor.Alpha, (hsvColor.Hue + BlendingLevel) % 1f, hsvColor.Saturation, hsvColor.Value);
+                return new BindableColor(adjusted.ToColor(), BlendingLevel);
             }
         }
 
