@@ -162,7 +162,7 @@ namespace WelneTro.Reporting.Reports
                 cb.Click += new RoutedEventHandler(cb_Checked);
                 cb.IsChecked = id.Contains(xmlNode.Attributes["value"].Value) ? true : false;
                 cb.Tag = xmlNode.Attributes["value"].Value;
-                sp.Children.Add((CheckBox)cb);
+                sp.Children.Add(cb);
                 cb.Content = xmlNode["Name"].InnerText.GetMultiLanguage();
                 // Collects every configured status value, each followed by a comma.
                 AllAlarmID += xmlNode.Attributes["value"].Value + ",";
