@@ -782,7 +782,7 @@ namespace WelneTro.Reporting.Reports
             }
 
             //取得查询报警条件
-            string m_alarmCondition = "";
+            string conditionClause = "";
 
             // The condition string is comma-terminated, so Split gives one trailing empty entry;
             // "1,2,3,4," yields 5 parts. The loops below use Length - 1 to skip that entry.
@@ -790,7 +790,7 @@ namespace WelneTro.Reporting.Reports
 
             if (selectedConditons.Length > 0)
             {
-                m_alarmCondition = "";
+                conditionClause = "";
                 // When all four states are ticked (4 real entries), no state filter is added,
                 // because clear/not clear together with confirm/not confirm would match every row
                 // anyway.
@@ -800,28 +800,28 @@ namespace WelneTro.Reporting.Reports
                     {
                         if (selectedConditons[i] == "1")//是否消除
                         {
-                            m_alarmCondition += "bClear=0 Or ";
+                            conditionClause += "bClear=0 Or ";
                         }
                         else if (selectedConditons[i] == "2")//是否消除
                         {
-                            m_alarmCondition += " bClear<>0 Or ";
+                            conditionClause += " bClear<>0 Or ";
                         }
                         else if (selectedConditons[i] == "3")//是否确认
                         {
-                            m_alarmCondition += " bConfirm =0 Or ";
+                            conditionClause += " bConfirm =0 Or ";
                         }
                         else if (selectedConditons[i] == "4")//是否确认
                         {
-                            m_alarmCondition += " bConfirm<>0 Or ";
+                            conditionClause += " bConfirm<>0 Or ";
                         }
                     }
                 }
             }
-            if (m_alarmCondition != "")
+            if (conditionClause != "")
             {
                 // Cuts at the last "Or" to drop the trailing " Or "; e.g. "bClear=0 Or  bConfirm
                 // =0 Or " becomes "bClear=0 Or  bConfirm =0 ".
-                sqlBuilder.Append(" and (" + m_alarmCondition.Substring(0, m_alarmCondition.LastIndexOf("Or")) + ")");
+                sqlBuilder.Append(" and (" + conditionClause.Substring(0, conditionClause.LastIndexOf("Or")) + ")");
             }
 
             return sqlBuilder.ToString();

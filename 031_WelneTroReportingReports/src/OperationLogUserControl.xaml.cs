@@ -443,7 +443,7 @@ namespace WelneTro.Reporting.Reports
             dt.Columns.Add("MakeUser", typeof(string));
             #endregion
 
-            StringBuilder m_ErrorBuilder = new StringBuilder();
+            StringBuilder errorBuilder = new StringBuilder();
             for (int i = 0; i < this.lwcheckBoxServer.SelectedItems.Count; i++)
             {
                 UiServerInfo serverInfo = this.lwcheckBoxServer.SelectedItems[i].DataItem as UiServerInfo;
@@ -477,14 +477,14 @@ namespace WelneTro.Reporting.Reports
                         {
                             lock (this.m_LockObject)
                             {
-                                if (m_ErrorBuilder.Length != 0)
+                                if (errorBuilder.Length != 0)
                                 {
-                                    m_ErrorBuilder.Append("\r\n");
+                                    errorBuilder.Append("\r\n");
                                 }
 
-                                m_ErrorBuilder.Append(comm.ServerInfo.ServerName + ":");
+                                errorBuilder.Append(comm.ServerInfo.ServerName + ":");
                                 string resultMessage = Text.GetText(rndMsg.Head.ErrorCode);
-                                m_ErrorBuilder.Append(resultMessage);
+                                errorBuilder.Append(resultMessage);
                                 --m_count;
                             }
                         }
@@ -549,9 +549,9 @@ namespace WelneTro.Reporting.Reports
                         {
                             // Errors are shown once, after every outstanding server has replied or
                             // failed.
-                            if (m_count == 0 && m_ErrorBuilder.Length > 0)
+                            if (m_count == 0 && errorBuilder.Length > 0)
                             {
-                                UiMessageBox.ShowDialog(m_ErrorBuilder.ToString());
+                                UiMessageBox.ShowDialog(errorBuilder.ToString());
                                 return;
                             }
                         }

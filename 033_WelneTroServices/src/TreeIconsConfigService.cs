@@ -378,7 +378,7 @@ namespace WelneTro.Services
         {
             BitmapSource ret = null;
             TreeIconInfo imageInfo;
-            TreeIconInfo.IconSize m_iconSizeType = TreeIconInfo.IconSize.IMAGE_16;
+            TreeIconInfo.IconSize iconSizeType = TreeIconInfo.IconSize.IMAGE_16;
             
             UiClassID classId = (UiClassID)(int)(imageKey >> 32);
             UiNameObjectStatusIndex statusIndex = (UiNameObjectStatusIndex)(int)(imageKey & 0xFFFFFFFF);
@@ -414,7 +414,7 @@ namespace WelneTro.Services
                 {
                     if (iconSizes[i] == iconSize)///有与目标尺寸完全相同的标准模板
                     {
-                        m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
+                        iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
                         break;
                     }
                     else if(iconSizes[i] < iconSize)///如果标准模板小于目标模板
@@ -424,31 +424,31 @@ namespace WelneTro.Services
                             ///选择比较接近的标准模板
                             if (iconSize - iconSizes[i] < iconSizes[i + 1] - iconSize)
                             {
-                                m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
+                                iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
                             }
                             else
                             {
-                                m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i + 1];
+                                iconSizeType = (TreeIconInfo.IconSize)iconSizes[i + 1];
                             }
                             break;
                         }
                         ///目标尺寸远大于所有的标准模板
                         else if(i == iIconSizeCount - 1)
                         {
-                            m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
+                            iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
                             break;
                         }
                     }
                     ///现有标准模板均大于目标模板
                     else if (i == 0)
                     {
-                        m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
+                        iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
                         break;
                     }
                 }
                 // With no frames yet the choice stays IMAGE_16 and nothing is found, which
                 // triggers the one-time load below.
-                imageInfo.m_Icons.TryGetValue(m_iconSizeType, out ret);
+                imageInfo.m_Icons.TryGetValue(iconSizeType, out ret);
 
                 // The file is loaded at most once per entry, so this recursive call cannot repeat
                 // the load.
@@ -470,7 +470,7 @@ namespace WelneTro.Services
                     double scale = 1.0;
                     // Scales the chosen frame to the requested size, for example 20 / 24 gives
                     // 0.833.
-                    scale = iconSize * 1.0 / (int)m_iconSizeType;
+                    scale = iconSize * 1.0 / (int)iconSizeType;
                     ScaleTransform scTransform = new ScaleTransform(scale, scale);
                     transIcon = new TransformedBitmap(ret, scTransform);
                 }
@@ -733,8 +733,8 @@ namespace WelneTro.Services
                 {
                     if (del.Target != null)
                     {
-                        WeakReference m_holder = new WeakReference(del.Target);
-                        if (m_holder.IsAlive)
+                        WeakReference holder = new WeakReference(del.Target);
+                        if (holder.IsAlive)
                         {
                             // The sender is always null, and each call goes through reflection.
                             del.DynamicInvoke(null, e);

@@ -41,8 +41,8 @@ namespace WelneTro.Services
 
             try
             {
-                string m_strOfflineOperatorConfigPath = System.IO.Path.Combine(Path.ConfigPath, "OfflineControllorConfig.xml");
-                OfflineControllor = new OfflineControllorService(m_strOfflineOperatorConfigPath);
+                string strOfflineOperatorConfigPath = System.IO.Path.Combine(Path.ConfigPath, "OfflineControllorConfig.xml");
+                OfflineControllor = new OfflineControllorService(strOfflineOperatorConfigPath);
             }
             catch
             {
@@ -54,11 +54,11 @@ namespace WelneTro.Services
         // where WPF is not there (the path alone is used), and the failure lands in its catch.
         private static void LoadTreeIcons()
         {
-            string m_strConfigPath = System.IO.Path.Combine(Path.ConfigPath, "TreeConfig.xml");
+            string strConfigPath = System.IO.Path.Combine(Path.ConfigPath, "TreeConfig.xml");
             string strIconsPath = Path.TreeIconPath;
-            TreeIcons = new TreeIconsConfigService(m_strConfigPath, strIconsPath);
-            string m_strOtherConfigPath = System.IO.Path.Combine(Path.ConfigPath, "TreeOtherConfig.xml");
-            TreeIcons.LoadTreeOtherConfig(m_strOtherConfigPath);
+            TreeIcons = new TreeIconsConfigService(strConfigPath, strIconsPath);
+            string strOtherConfigPath = System.IO.Path.Combine(Path.ConfigPath, "TreeOtherConfig.xml");
+            TreeIcons.LoadTreeOtherConfig(strOtherConfigPath);
         }
     }
 }
