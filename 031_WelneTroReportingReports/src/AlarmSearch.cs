@@ -388,18 +388,18 @@ namespace WelneTro.Reporting.Reports
                 this.m_selectedCustomAlarmClass = new Dictionary<string, List<Int32>>();
                 foreach (KeyValuePair<string, Dictionary<int, CheckBox>> item in m_alarmClassChoose.AlarmCondtionCheckBox)
                 {
-                    foreach (KeyValuePair<int, CheckBox> item2 in item.Value)
+                    foreach (KeyValuePair<int, CheckBox> classCheckBox in item.Value)
                     {
-                        if (item2.Value.IsChecked == true)
+                        if (classCheckBox.Value.IsChecked == true)
                         {
                             if (this.m_selectedCustomAlarmClass.TryGetValue(item.Key, out  ids))
                             {
-                                ids.Add(item2.Key);
+                                ids.Add(classCheckBox.Key);
                             }
                             else
                             {
                                 ids = new List<Int32>();
-                                ids.Add(item2.Key);
+                                ids.Add(classCheckBox.Key);
                                 m_selectedCustomAlarmClass.Add(item.Key, ids);
                             }
                         }
@@ -782,7 +782,7 @@ namespace WelneTro.Reporting.Reports
             }
 
             //取得查询报警条件
-            string m_alarmCondition = "";
+            string conditionClause = "";
 
             // The condition string is comma-terminated, so Split gives one trailing empty entry;
             // "1,2,3,4," yields 5 parts. The loops below use Length - 1 to skip that entry.
@@ -790,7 +790,7 @@ namespace WelneTro.Reporting.Reports
 
             if (selectedConditons.Length > 0)
             {
-                m_alarmCondition = "";
+                conditionClause = "";
                 // When all four states are ticked (4 real entries), no state filter is added,
                 // because clear/not clear together with confirm/not confirm would match every row
                 // anyway.
@@ -800,32 +800,31 @@ namespace WelneTro.Reporting.Reports
                     {
                         if (selectedConditons[i] == "1")//是否消除
                         {
-                            m_alarmCondition += "bClear=0 Or ";
+                            conditionClause += "bClear=0 Or ";
                         }
                         else if (selectedConditons[i] == "2")//是否消除
                         {
-                            m_alarmCondition += " bClear<>0 Or ";
+                            conditionClause += " bClear<>0 Or ";
                         }
                         else if (selectedConditons[i] == "3")//是否确认
                         {
-                            m_alarmCondition += " bConfirm =0 Or ";
+                            conditionClause += " bConfirm =0 Or ";
                         }
                         else if (selectedConditons[i] == "4")//是否确认
                         {
-                            m_alarmCondition += " bConfirm<>0 Or ";
+                            conditionClause += " bConfirm<>0 Or ";
                         }
                     }
                 }
             }
-            if (m_alarmCondition != "")
+            if (conditionClause != "")
             {
                 // Cuts at the last "Or" to drop the trailing " Or "; e.g. "bClear=0 Or  bConfirm
                 // =0 Or " becomes "bClear=0 Or  bConfirm =0 ".
-                sqlBuilder.Append(" and (" + m_alarmCondition.Substring(0, m_alarmCondition.LastIndexOf("Or")) + ")");
+                sqlBuilder.Append(" and (" + conditionClause.Substring(0, conditionClause.LastIndexOf("Or")) + ")");
             }
 
-            string sql = sqlBuilder.ToString();
-            return sql;
+            return sqlBuilder.ToString();
         }
 
         protected override void ShowReport(DataSet dataSet, out BasePopupDialog basePopupDialog)
@@ -925,19 +924,19 @@ namespace WelneTro.Reporting.Reports
                     XElement store = new XElement("Server");
                     store.SetAttributeValue("MachineCode", meachineCode);
 
-                    foreach (var item2 in m_selectedCustomAlarmClass)
+                    foreach (var serverClasses in m_selectedCustomAlarmClass)
                     {
                         string meachineCode2 = UiTreeNodeHelper.GetMainCommunicator<UiServerTcpCommunication>(item).RemoteStringMachineCode;
-                        if (item2.Key == meachineCode2)
+                        if (serverClasses.Key == meachineCode2)
                         {
                             string customString = "";
-                            foreach (var item3 in item2.Value)
+                            foreach (var classId in serverClasses.Value)
                             {
                                 if (!string.IsNullOrEmpty(customString))
                                 {
                                     customString += ",";
                                 }
-                                customString = customString + item3;
+                                customString = customString + classId;
                             }
                             XElement customerAlarm = new XElement("CustomerAlarm");
                             customerAlarm.SetAttributeValue("Value", customString);

@@ -178,7 +178,7 @@ namespace WelneTro.Services
             {
                 var icons = xIconConfig.Elements("item");
                 int classId, category;
-                Category m_category;
+                Category iconCategory;
                 XAttribute attr = null;
                 IEnumerable<XElement> xCategorys;
                 foreach (XElement xItem in icons)
@@ -198,7 +198,7 @@ namespace WelneTro.Services
                                     // Reset for each category so a missing or unparsable value
                                     // attribute means category 0 rather than the previous
                                     // category.
-                                    m_category = 0;
+                                    iconCategory = 0;
                                     if (xCategory.HasAttributes)
                                     {
                                         attr = xCategory.Attribute("value");
@@ -208,11 +208,11 @@ namespace WelneTro.Services
                                             {
                                                 // Only the low 16 bits are kept, because the value
                                                 // is shifted by 16 into the key.
-                                                m_category = (Category)(short)category;
+                                                iconCategory = (Category)(short)category;
                                             }
                                         }
                                     }
-                                    LoadIcons(xCategory.Elements("status"), classId, imgFolder, m_category);
+                                    LoadIcons(xCategory.Elements("status"), classId, imgFolder, iconCategory);
                                 }
                             }
                             else
@@ -235,15 +235,15 @@ namespace WelneTro.Services
                 {
                     IconCategoryIndex.Add(category, ((int)category )<< 16);
                 }
-                long m_imageKey;
+                long imageKey;
                 TreeIconInfo imageInfo;
                 foreach (var item in xStatus)
                 {
                     // A missing or non-numeric statusIndex attribute throws here and stops loading
                     // the remaining items.
-                    m_imageKey = ((long)classId << 32) + (int.Parse(item.Attribute("statusIndex").Value) | IconCategoryIndex[category]);
+                    imageKey = ((long)classId << 32) + (int.Parse(item.Attribute("statusIndex").Value) | IconCategoryIndex[category]);
                     // The first entry for a key wins; duplicates later in the file are ignored.
-                    if (!ImageList.ContainsKey(m_imageKey))
+                    if (!ImageList.ContainsKey(imageKey))
                     {
                         imageInfo = new TreeIconInfo();
                         try
@@ -256,7 +256,7 @@ namespace WelneTro.Services
                             // it but no icon file is ever loaded for it.
                             TestHelper.OutputErrorMsg(string.Format("加载图标文件 {0} 失败", imgFolder + "/" + Path.GetFileName(imageInfo.m_strIconName)), true);
                         }
-                        ImageList.Add(m_imageKey, imageInfo);
+                        ImageList.Add(imageKey, imageInfo);
                     }
                 }
             }
@@ -290,9 +290,9 @@ namespace WelneTro.Services
             UiNameObjectStatusIndex statusIndex)
         {
             // This key has no category bits, so it only matches entries loaded under category 0.
-            long m_imageKey = ((long)classId << 32) + (int)statusIndex;
+            long imageKey = ((long)classId << 32) + (int)statusIndex;
             TreeIconInfo imageInfo;
-            if (ImageList.TryGetValue(m_imageKey, out imageInfo)&&imageInfo!=null)
+            if (ImageList.TryGetValue(imageKey, out imageInfo)&&imageInfo!=null)
             {
                 return imageInfo.m_strIconName;
             }
@@ -378,7 +378,7 @@ namespace WelneTro.Services
         {
             BitmapSource ret = null;
             TreeIconInfo imageInfo;
-            TreeIconInfo.IconSize m_iconSizeType = TreeIconInfo.IconSize.IMAGE_16;
+            TreeIconInfo.IconSize iconSizeType = TreeIconInfo.IconSize.IMAGE_16;
             
             UiClassID classId = (UiClassID)(int)(imageKey >> 32);
             UiNameObjectStatusIndex statusIndex = (UiNameObjectStatusIndex)(int)(imageKey & 0xFFFFFFFF);
@@ -414,7 +414,7 @@ namespace WelneTro.Services
                 {
                     if (iconSizes[i] == iconSize)///有与目标尺寸完全相同的标准模板
                     {
-                        m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
+                        iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
                         break;
                     }
                     else if(iconSizes[i] < iconSize)///如果标准模板小于目标模板
@@ -424,31 +424,31 @@ namespace WelneTro.Services
                             ///选择比较接近的标准模板
                             if (iconSize - iconSizes[i] < iconSizes[i + 1] - iconSize)
                             {
-                                m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
+                                iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
                             }
                             else
                             {
-                                m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i + 1];
+                                iconSizeType = (TreeIconInfo.IconSize)iconSizes[i + 1];
                             }
                             break;
                         }
                         ///目标尺寸远大于所有的标准模板
                         else if(i == iIconSizeCount - 1)
                         {
-                            m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
+                            iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
                             break;
                         }
                     }
                     ///现有标准模板均大于目标模板
                     else if (i == 0)
                     {
-                        m_iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
+                        iconSizeType = (TreeIconInfo.IconSize)iconSizes[i];
                         break;
                     }
                 }
                 // With no frames yet the choice stays IMAGE_16 and nothing is found, which
                 // triggers the one-time load below.
-                imageInfo.m_Icons.TryGetValue(m_iconSizeType, out ret);
+                imageInfo.m_Icons.TryGetValue(iconSizeType, out ret);
 
                 // The file is loaded at most once per entry, so this recursive call cannot repeat
                 // the load.
@@ -470,7 +470,7 @@ namespace WelneTro.Services
                     double scale = 1.0;
                     // Scales the chosen frame to the requested size, for example 20 / 24 gives
                     // 0.833.
-                    scale = iconSize * 1.0 / (int)m_iconSizeType;
+                    scale = iconSize * 1.0 / (int)iconSizeType;
                     ScaleTransform scTransform = new ScaleTransform(scale, scale);
                     transIcon = new TransformedBitmap(ret, scTransform);
                 }
@@ -733,8 +733,8 @@ namespace WelneTro.Services
                 {
                     if (del.Target != null)
                     {
-                        WeakReference m_holder = new WeakReference(del.Target);
-                        if (m_holder.IsAlive)
+                        WeakReference holder = new WeakReference(del.Target);
+                        if (holder.IsAlive)
                         {
                             // The sender is always null, and each call goes through reflection.
                             del.DynamicInvoke(null, e);
