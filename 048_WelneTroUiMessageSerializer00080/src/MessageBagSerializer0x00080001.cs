@@ -28,17 +28,10 @@ namespace WelneTro.UiMessageSerializer0008_0009
 
         public override void ToBytes(WelneTro.UiMessage.UiMessageBag bag, System.IO.Stream stream)
         {
-            try
-            {
-                UiMessageBag m0002Bag = bag as UiMessageBag;
-                // MessageData[0] must be a string, and it is written as the whole body. Any
-                // exception here is passed on to the caller.
-                ParseUtility.WriteObject(stream, (string)((List<object>)m0002Bag.MessageData)[0]);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            UiMessageBag m0002Bag = bag as UiMessageBag;
+            // MessageData[0] must be a string, and it is written as the whole body. Any
+            // exception here is passed on to the caller.
+            ParseUtility.WriteObject(stream, (string)((List<object>)m0002Bag.MessageData)[0]);
         }
     }
 }
