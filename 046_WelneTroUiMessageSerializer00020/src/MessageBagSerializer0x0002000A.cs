@@ -21,11 +21,11 @@ namespace WelneTro.UiMessageSerializer0002_0003
        
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            if (((List<object>)bag.MessageData).Count >= 3)
+            if (bag.MessageData.Count >= 3)
             {
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[0]);
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[1]);
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[2]);
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[0]);
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[1]);
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[2]);
             }
         }
 

@@ -22,7 +22,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
        
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[0]);
+            ParseUtility.WriteObject(stream, (int)bag.MessageData[0]);
 
         }
     }

@@ -24,7 +24,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            List<int> priIDs = (List<int>)((List<object>)bag.MessageData)[0];
+            List<int> priIDs = (List<int>)bag.MessageData[0];
             ParseUtility.WriteObject(stream, priIDs.Count);
             foreach (int id in priIDs)
             {

@@ -18,7 +18,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            List<int> connectIDs = (List<int>)((List<object>)bag.MessageData)[0];
+            List<int> connectIDs = (List<int>)bag.MessageData[0];
             ParseUtility.WriteObject(stream, connectIDs.Count);
             foreach (int id in connectIDs)
             {

@@ -11,8 +11,8 @@ namespace WelneTro.UiMessageSerializer0002_0003
     {
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[0]);
-            ParseUtility.WriteObject(stream, (bool)((List<object>)bag.MessageData)[1]);
+            ParseUtility.WriteObject(stream, (int)bag.MessageData[0]);
+            ParseUtility.WriteObject(stream, (bool)bag.MessageData[1]);
         }
         public override int[] SerializeCommandIDs
         {

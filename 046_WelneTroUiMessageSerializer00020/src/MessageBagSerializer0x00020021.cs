@@ -23,9 +23,9 @@ namespace WelneTro.UiMessageSerializer0002_0003
         /// </summary>
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            UiClassID uiClassID = (UiClassID)((List<object>)bag.MessageData)[0];
-            int priID = (int)((List<object>)bag.MessageData)[1];
-            List<DevicePointValueUploadStruct> devicePointValues = ((List<object>)bag.MessageData)[2] as List<DevicePointValueUploadStruct>;
+            UiClassID uiClassID = (UiClassID)bag.MessageData[0];
+            int priID = (int)bag.MessageData[1];
+            List<DevicePointValueUploadStruct> devicePointValues = bag.MessageData[2] as List<DevicePointValueUploadStruct>;
             ParseUtility.WriteObject(stream, uiClassID);            
             ParseUtility.WriteObject(stream, priID);
             

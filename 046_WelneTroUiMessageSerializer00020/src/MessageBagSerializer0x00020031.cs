@@ -30,9 +30,9 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            if (((List<object>)bag.MessageData).Count > 0)
+            if (bag.MessageData.Count > 0)
             {
-                List<UInt64> deviceAddresses = ((List<object>)bag.MessageData)[0] as List<UInt64>;
+                List<UInt64> deviceAddresses = bag.MessageData[0] as List<UInt64>;
                 if (deviceAddresses != null && deviceAddresses.Count > 0)
                 {
                     ParseUtility.WriteObject(stream, deviceAddresses.Count);

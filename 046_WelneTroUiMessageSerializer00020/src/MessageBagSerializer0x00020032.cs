@@ -29,10 +29,10 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            if (((List<object>)bag.MessageData).Count > 1)
+            if (bag.MessageData.Count > 1)
             {
-                int listenerItem = (int)((List<object>)bag.MessageData)[0];
-                List<UInt32> deviceAddresses = ((List<object>)bag.MessageData)[1] as List<UInt32>;
+                int listenerItem = (int)bag.MessageData[0];
+                List<UInt32> deviceAddresses = bag.MessageData[1] as List<UInt32>;
                 if (deviceAddresses != null && deviceAddresses.Count > 0)
                 {
                     ParseUtility.WriteObject(stream, listenerItem);

@@ -53,10 +53,10 @@ namespace WelneTro.UiMessageSerializer0002_0003
                 rs = System.Convert.ToString(mac[i], 16);
                 rs = rs.PadLeft(2, '0').ToUpper();
                 mac_str = mac_str + rs;
-                ((List<object>)Bag.MessageData).Add(mac_str);
+                Bag.MessageData.Add(mac_str);
 
 
-                ((List<object>)Bag.MessageData).Add(BitConverter.ToInt32(bodyBytes, headIndex * index));
+                Bag.MessageData.Add(BitConverter.ToInt32(bodyBytes, headIndex * index));
                 index++;
                 string ip = "";
                 byte[] ipByte = new byte[4];
@@ -67,28 +67,28 @@ namespace WelneTro.UiMessageSerializer0002_0003
                 ip = ip + System.Convert.ToString(ipByte[2], 10) + ".";
                 ip = ip + System.Convert.ToString(ipByte[3], 10);
 
-                ((List<object>)Bag.MessageData).Add(ip);
+                Bag.MessageData.Add(ip);
                 index++;
-                ((List<object>)Bag.MessageData).Add((UiClassID)BitConverter.ToInt32(bodyBytes, headIndex * index));
+                Bag.MessageData.Add((UiClassID)BitConverter.ToInt32(bodyBytes, headIndex * index));
 
                 index++;
-                ((List<object>)Bag.MessageData).Add(BitConverter.ToInt32(bodyBytes, headIndex * index));
+                Bag.MessageData.Add(BitConverter.ToInt32(bodyBytes, headIndex * index));
                 index++;
 
-                ((List<object>)Bag.MessageData).Add(BitConverter.ToInt32(bodyBytes, headIndex * index));
+                Bag.MessageData.Add(BitConverter.ToInt32(bodyBytes, headIndex * index));
                 index++;
-                ((List<object>)Bag.MessageData).Add(System.Text.Encoding.Unicode.GetString(bodyBytes, index * headIndex, fillLen));
+                Bag.MessageData.Add(System.Text.Encoding.Unicode.GetString(bodyBytes, index * headIndex, fillLen));
                 index += fillLen / 4;
-                ((List<object>)Bag.MessageData).Add(System.Text.Encoding.ASCII.GetString(bodyBytes, index * headIndex, fillLen));
-                index += fillLen / 4;
-
-                ((List<object>)Bag.MessageData).Add(BitConverter.ToInt32(bodyBytes, index * headIndex));
-                index++;
-
-                ((List<object>)Bag.MessageData).Add(System.Text.Encoding.ASCII.GetString(bodyBytes, index * headIndex, fillLen));
+                Bag.MessageData.Add(System.Text.Encoding.ASCII.GetString(bodyBytes, index * headIndex, fillLen));
                 index += fillLen / 4;
 
-                ((List<object>)Bag.MessageData).Add(BitConverter.ToInt32(bodyBytes, index * headIndex));
+                Bag.MessageData.Add(BitConverter.ToInt32(bodyBytes, index * headIndex));
+                index++;
+
+                Bag.MessageData.Add(System.Text.Encoding.ASCII.GetString(bodyBytes, index * headIndex, fillLen));
+                index += fillLen / 4;
+
+                Bag.MessageData.Add(BitConverter.ToInt32(bodyBytes, index * headIndex));
                 index++;
 
                 int fillBytes = BitConverter.ToInt32(bodyBytes, index * headIndex);
@@ -101,7 +101,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
                     }
                     byte[] buffer = new byte[fillBytes];
                     Array.Copy(bodyBytes, index * headIndex, buffer, 0, fillBytes);
-                    ((List<object>)Bag.MessageData).Add(buffer);
+                    Bag.MessageData.Add(buffer);
                 }
                 return Bag;
         }

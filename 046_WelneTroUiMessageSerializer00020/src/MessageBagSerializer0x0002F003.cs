@@ -54,30 +54,30 @@ namespace WelneTro.UiMessageSerializer0002_0003
             UiMessageBag Bag = new UiMessageBag(head);
 
             int offset = 0;
-            ((List<object>)Bag.MessageData).Add(ParseUtility.ReadInt32(bodyBytes, ref offset));     // 视图GUID
-            ((List<object>)Bag.MessageData).Add(ParseUtility.ReadInt32(bodyBytes, ref offset));     // 端口
-            ((List<object>)Bag.MessageData).Add(ParseUtility.ReadInt32(bodyBytes, ref offset));     // 设备地址类型
+            Bag.MessageData.Add(ParseUtility.ReadInt32(bodyBytes, ref offset));     // 视图GUID
+            Bag.MessageData.Add(ParseUtility.ReadInt32(bodyBytes, ref offset));     // 端口
+            Bag.MessageData.Add(ParseUtility.ReadInt32(bodyBytes, ref offset));     // 设备地址类型
 
             int needCasSearch = ParseUtility.ReadInt32(bodyBytes, ref offset); // 是否需要进行级联查询
-            ((List<object>)Bag.MessageData).Add(needCasSearch);
+            Bag.MessageData.Add(needCasSearch);
 
             int dirNameBytesLen = 0;
             if (needCasSearch == 1)
             {
                 // 二级目录名长度
                 dirNameBytesLen = ParseUtility.ReadInt32(bodyBytes, ref offset);
-                ((List<object>)Bag.MessageData).Add(dirNameBytesLen);
+                Bag.MessageData.Add(dirNameBytesLen);
                 // 二级目录名
-                ((List<object>)Bag.MessageData).Add(ParseUtility.ReadByteArray(bodyBytes, ref offset, dirNameBytesLen));
+                Bag.MessageData.Add(ParseUtility.ReadByteArray(bodyBytes, ref offset, dirNameBytesLen));
 
             }
             else if (needCasSearch == 2)
             {
                 // 三级目录名长度
                 dirNameBytesLen = ParseUtility.ReadInt32(bodyBytes, ref offset);
-                ((List<object>)Bag.MessageData).Add(dirNameBytesLen);
+                Bag.MessageData.Add(dirNameBytesLen);
                 // 三级目录名
-                ((List<object>)Bag.MessageData).Add(ParseUtility.ReadByteArray(bodyBytes, ref offset, dirNameBytesLen));
+                Bag.MessageData.Add(ParseUtility.ReadByteArray(bodyBytes, ref offset, dirNameBytesLen));
 
             }
             else
@@ -87,15 +87,15 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
             // 设备地址数据
             int deviceAddressBytesLen = ParseUtility.ReadInt32(bodyBytes, ref offset);      // 地址长度
-            ((List<object>)Bag.MessageData).Add(deviceAddressBytesLen);
-            ((List<object>)Bag.MessageData).Add(ParseUtility.ReadByteArray(bodyBytes, ref offset, deviceAddressBytesLen));                 // 设备地址数据
+            Bag.MessageData.Add(deviceAddressBytesLen);
+            Bag.MessageData.Add(ParseUtility.ReadByteArray(bodyBytes, ref offset, deviceAddressBytesLen));                 // 设备地址数据
 
             int pointNameLen = ParseUtility.ReadInt32(bodyBytes, ref offset);
 
-            ((List<object>)Bag.MessageData).Add(pointNameLen);             // 采集点名长度
-            ((List<object>)Bag.MessageData).Add(ParseUtility.ReadByteArray(bodyBytes, ref offset, pointNameLen));         // 采集点名数据
-            ((List<object>)Bag.MessageData).Add(ParseUtility.ReadDateTime(bodyBytes, ref offset)); // 开始过滤时间
-            ((List<object>)Bag.MessageData).Add(ParseUtility.ReadDateTime(bodyBytes, ref offset)); // 结束过滤时间
+            Bag.MessageData.Add(pointNameLen);             // 采集点名长度
+            Bag.MessageData.Add(ParseUtility.ReadByteArray(bodyBytes, ref offset, pointNameLen));         // 采集点名数据
+            Bag.MessageData.Add(ParseUtility.ReadDateTime(bodyBytes, ref offset)); // 开始过滤时间
+            Bag.MessageData.Add(ParseUtility.ReadDateTime(bodyBytes, ref offset)); // 结束过滤时间
 
             return Bag;
         }
@@ -107,31 +107,31 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[0]);
-            ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[1]);
-            ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[2]);
-            ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[3]);
+            ParseUtility.WriteObject(stream, (int)bag.MessageData[0]);
+            ParseUtility.WriteObject(stream, (int)bag.MessageData[1]);
+            ParseUtility.WriteObject(stream, (int)bag.MessageData[2]);
+            ParseUtility.WriteObject(stream, (int)bag.MessageData[3]);
 
-            if ((int)((List<object>)bag.MessageData)[3] == 1 || (int)((List<object>)bag.MessageData)[3] == 2)
+            if ((int)bag.MessageData[3] == 1 || (int)bag.MessageData[3] == 2)
             {
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[4]);
-                ParseUtility.WriteObject(stream, (byte[])((List<object>)bag.MessageData)[5]);
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[6]);
-                ParseUtility.WriteObject(stream, (byte[])((List<object>)bag.MessageData)[7]);
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[8]);
-                ParseUtility.WriteObject(stream, (byte[])((List<object>)bag.MessageData)[9]);
-                ParseUtility.WriteObject(stream, (DateTime)((List<object>)bag.MessageData)[10]);  // 开始时间
-                ParseUtility.WriteObject(stream, (DateTime)((List<object>)bag.MessageData)[11]);  // 结束时间
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[4]);
+                ParseUtility.WriteObject(stream, (byte[])bag.MessageData[5]);
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[6]);
+                ParseUtility.WriteObject(stream, (byte[])bag.MessageData[7]);
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[8]);
+                ParseUtility.WriteObject(stream, (byte[])bag.MessageData[9]);
+                ParseUtility.WriteObject(stream, (DateTime)bag.MessageData[10]);  // 开始时间
+                ParseUtility.WriteObject(stream, (DateTime)bag.MessageData[11]);  // 结束时间
                 return;
             }
-            if ((int)((List<object>)bag.MessageData)[3] == 0)
+            if ((int)bag.MessageData[3] == 0)
             {
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[4]);
-                ParseUtility.WriteObject(stream, (byte[])((List<object>)bag.MessageData)[5]);
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[6]);
-                ParseUtility.WriteObject(stream, (byte[])((List<object>)bag.MessageData)[7]);
-                ParseUtility.WriteObject(stream, (DateTime)((List<object>)bag.MessageData)[8]);  // 开始时间
-                ParseUtility.WriteObject(stream, (DateTime)((List<object>)bag.MessageData)[9]);
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[4]);
+                ParseUtility.WriteObject(stream, (byte[])bag.MessageData[5]);
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[6]);
+                ParseUtility.WriteObject(stream, (byte[])bag.MessageData[7]);
+                ParseUtility.WriteObject(stream, (DateTime)bag.MessageData[8]);  // 开始时间
+                ParseUtility.WriteObject(stream, (DateTime)bag.MessageData[9]);
             }
         }
     }

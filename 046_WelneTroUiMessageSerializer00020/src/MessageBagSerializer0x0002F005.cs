@@ -25,8 +25,8 @@ namespace WelneTro.UiMessageSerializer0002_0003
             int offset = 0;
             Bag.MessageData = new List<object>();
 
-            ((List<object>)Bag.MessageData).Add(ParseUtility.ReadUiClassID(bodyBytes,ref offset));   // 图元类型  无用
-            ((List<object>)Bag.MessageData).Add(ParseUtility.ReadInt32(bodyBytes, ref offset));   // 图元id    无用
+            Bag.MessageData.Add(ParseUtility.ReadUiClassID(bodyBytes,ref offset));   // 图元类型  无用
+            Bag.MessageData.Add(ParseUtility.ReadInt32(bodyBytes, ref offset));   // 图元id    无用
             int devicePointCount =  ParseUtility.ReadInt32(bodyBytes, ref offset);
             List<DevicePoint> devicePointLst = new List<DevicePoint>();
 
@@ -50,7 +50,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
                 devicePointLst.Add(devicePoint);
             }
-            ((List<object>)Bag.MessageData).Add(devicePointLst);
+            Bag.MessageData.Add(devicePointLst);
             return Bag;
         }
     }

@@ -31,8 +31,8 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
             int bytesCount = ParseUtility.ReadInt32(bodyBytes, ref offset);
             UiNameObject uiNameObject = ParseUtility.ReadUiNameObject(bodyBytes, ref offset, bytesCount);
-            ((List<object>)Bag.MessageData).Add(uiMJokeyLst);
-            ((List<object>)Bag.MessageData).Add(uiNameObject); 
+            Bag.MessageData.Add(uiMJokeyLst);
+            Bag.MessageData.Add(uiNameObject); 
             return Bag;
         }
 

@@ -30,8 +30,8 @@ namespace WelneTro.UiMessageSerializer0002_0003
                 uiNameObjectLst.Add(ParseUtility.ReadUiNameObject(bodyBytes, ref offset, bytesCount));
             }
 
-            ((List<object>)Bag.MessageData).Add(getMapFileNameLst);
-            ((List<object>)Bag.MessageData).Add(uiNameObjectLst);
+            Bag.MessageData.Add(getMapFileNameLst);
+            Bag.MessageData.Add(uiNameObjectLst);
 
             return Bag;
         }

@@ -48,7 +48,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
             // The count is read here and passed to ReadUiNameObject. One object is added whatever
             // the count is.
             int count = ParseUtility.ReadInt32(bodyBytes, ref offset);
-            ((List<object>)uimb.MessageData).Add(ParseUtility.ReadUiNameObject(bodyBytes, ref offset, count));
+            uimb.MessageData.Add(ParseUtility.ReadUiNameObject(bodyBytes, ref offset, count));
             
             return uimb;
         }
@@ -111,30 +111,30 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			//场景ID
-			ParseUtility.WriteObject(stream,(int)((List<object>)bag.MessageData)[0]);
+			ParseUtility.WriteObject(stream,(int)bag.MessageData[0]);
 			//场景类型
-			ParseUtility.WriteObject(stream,(int)((List<object>)bag.MessageData)[1]);
+			ParseUtility.WriteObject(stream,(int)bag.MessageData[1]);
 			//样貌数据流
-			ParseUtility.WriteObject(stream,(byte[])((List<object>)bag.MessageData)[2]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[3]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[4]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[5]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[6]);
+			ParseUtility.WriteObject(stream,(byte[])bag.MessageData[2]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[3]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[4]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[5]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[6]);
 			//武器id
-			ParseUtility.WriteObject(stream,(int)((List<object>)bag.MessageData)[7]);
+			ParseUtility.WriteObject(stream,(int)bag.MessageData[7]);
 			//进入场景方式
-			ParseUtility.WriteObject(stream,(int)((List<object>)bag.MessageData)[8]);
+			ParseUtility.WriteObject(stream,(int)bag.MessageData[8]);
 			//物品数据
-			ParseUtility.WriteObject(stream,(byte[])((List<object>)bag.MessageData)[9]);
+			ParseUtility.WriteObject(stream,(byte[])bag.MessageData[9]);
 			// Unlike fields 2 and 9, this blob is written as an Int32 length and then its bytes,
 			// so the reader can find the end of the logo data before the optional pet list.
 			byte[] bytesField10 = MessageBagSerializer0x00040001.LOGOINFO;
 			ParseUtility.WriteObject(stream, bytesField10.Length);
 			ParseUtility.WriteObject(stream, bytesField10);
 			//是否带了宠物列表
-			if (((List<object>)bag.MessageData).Count > 10)
+			if (bag.MessageData.Count > 10)
 			{
-				ParseUtility.WriteObject(stream,(int[])((List<object>)bag.MessageData)[10]);
+				ParseUtility.WriteObject(stream,(int[])bag.MessageData[10]);
 			}
 		}
 	}
@@ -162,12 +162,12 @@ namespace WelneTro.UiMessageSerializer0004_0005
 			UiMessageBag bag258Msg = ((UiMessageBag)bag);
 			// Fewer than four entries writes nothing at all, so the body is empty rather than
 			// partly written.
-			if (((List<object>)bag.MessageData).Count >= 4)
+			if (bag.MessageData.Count >= 4)
 			{
-				UiClassID classField0 = (UiClassID)((List<object>)bag258Msg.MessageData)[0];
-				int intField1 = (int)((List<object>)bag258Msg.MessageData)[1];
-				string strField2 = (string)((List<object>)bag258Msg.MessageData)[2];
-				List<UiPrivilegeID> listField3 = ((List<object>)bag258Msg.MessageData)[3] as List<UiPrivilegeID>;
+				UiClassID classField0 = (UiClassID)bag258Msg.MessageData[0];
+				int intField1 = (int)bag258Msg.MessageData[1];
+				string strField2 = (string)bag258Msg.MessageData[2];
+				List<UiPrivilegeID> listField3 = bag258Msg.MessageData[3] as List<UiPrivilegeID>;
 				
 				ParseUtility.WriteObject(stream, classField0);
 				ParseUtility.WriteObject(stream, intField1);
@@ -205,12 +205,12 @@ namespace WelneTro.UiMessageSerializer0004_0005
 			UiMessageBag bag258Msg = ((UiMessageBag)bag);
 			// Same shape as the map-enter with a string, except field 2 here is an Int32. Fewer
 			// than four entries gives an empty body.
-			if (((List<object>)bag.MessageData).Count >= 4)
+			if (bag.MessageData.Count >= 4)
 			{
-				UiClassID classField0 = (UiClassID)((List<object>)bag258Msg.MessageData)[0];
-				int intField1 = (int)((List<object>)bag258Msg.MessageData)[1];
-				int intField2 = (int)((List<object>)bag258Msg.MessageData)[2];
-				List<UiPrivilegeID> listField3 = ((List<object>)bag258Msg.MessageData)[3] as List<UiPrivilegeID>;
+				UiClassID classField0 = (UiClassID)bag258Msg.MessageData[0];
+				int intField1 = (int)bag258Msg.MessageData[1];
+				int intField2 = (int)bag258Msg.MessageData[2];
+				List<UiPrivilegeID> listField3 = bag258Msg.MessageData[3] as List<UiPrivilegeID>;
 				
 				ParseUtility.WriteObject(stream, classField0);
 				ParseUtility.WriteObject(stream, intField1);
@@ -245,7 +245,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			UiMessageBag uiMessageBag = bag;
-			ParseUtility.WriteObject(stream, (UiObjectIdentity)((List<object>)uiMessageBag.MessageData)[0]);
+			ParseUtility.WriteObject(stream, (UiObjectIdentity)uiMessageBag.MessageData[0]);
 		}
 	}
     //GameLoadSituation
@@ -261,9 +261,9 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		{
 			// An empty data list or a null blob writes nothing. Otherwise the blob goes out as an
 			// Int32 length and then its bytes, so 3 bytes become 4 + 3 = 7 bytes.
-			if (((List<object>)bag.MessageData).Count > 0)
+			if (bag.MessageData.Count > 0)
 			{
-				byte[] bytesField0 = (byte[])((List<object>)bag.MessageData)[0];
+				byte[] bytesField0 = (byte[])bag.MessageData[0];
 				if (bytesField0 != null)
 				{
 					ParseUtility.WriteObject(stream, bytesField0.Length);
@@ -290,9 +290,9 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		{
 			// All three entries must be strings. A missing entry throws before anything later is
 			// written, but anything written earlier stays in the stream.
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[0]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[1]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[2]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[0]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[1]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[2]);
 		}
 	}
     //GameAreaLoadProgress
@@ -308,9 +308,9 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		{
 			// Same framing as load situation: nothing for an empty or null blob, otherwise an
 			// Int32 length then the bytes.
-			if (((List<object>)bag.MessageData).Count > 0)
+			if (bag.MessageData.Count > 0)
 			{
-				byte[] bytesField0 = (byte[])((List<object>)bag.MessageData)[0];
+				byte[] bytesField0 = (byte[])bag.MessageData[0];
 				if (bytesField0 != null)
 				{
 					ParseUtility.WriteObject(stream, bytesField0.Length);
@@ -337,7 +337,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			UiMessageBag bag271Msg = ((UiMessageBag)bag);
-			ParseUtility.WriteObject(stream, (string)((List<object>)bag271Msg.MessageData)[0]);
+			ParseUtility.WriteObject(stream, (string)bag271Msg.MessageData[0]);
 		}
 	}
     //TryEnterSceneSuccess
@@ -356,14 +356,14 @@ namespace WelneTro.UiMessageSerializer0004_0005
 			// The entry time is the only field in the body and is stored as MessageData[0],
 			// matching what ToBytes writes from index 0.
 			DateTime dField1 = ParseUtility.ReadDateTime(bodyBytes, ref offset);
-			((List<object>)uiMessageBag.MessageData).Add(dField1);
+			uiMessageBag.MessageData.Add(dField1);
 			return uiMessageBag;
 		}
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			UiMessageBag uiMessageBag = bag;
-			ParseUtility.WriteObject(stream, (DateTime)((List<object>)uiMessageBag.MessageData)[0]);
+			ParseUtility.WriteObject(stream, (DateTime)uiMessageBag.MessageData[0]);
 		}
 	}
     //GameData
@@ -407,9 +407,9 @@ namespace WelneTro.UiMessageSerializer0004_0005
 				if (!dicField3.ContainsKey(upidStrField32))
 					dicField3.Add(upidStrField32, boolField33);
 			}
-			((List<object>)uiMessageBag.MessageData).Add(uiCidField0);
-			((List<object>)uiMessageBag.MessageData).Add(uiIndexField1);
-			((List<object>)uiMessageBag.MessageData).Add(dicField3);
+			uiMessageBag.MessageData.Add(uiCidField0);
+			uiMessageBag.MessageData.Add(uiIndexField1);
+			uiMessageBag.MessageData.Add(dicField3);
 			return uiMessageBag;
 		}
 		public override void ToBytes(UiMessageBag bag, Stream stream)
@@ -434,7 +434,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			UiMessageBag uiMessageBag = bag;
-			List<uint> listField0 = (List<uint>)((List<object>)uiMessageBag.MessageData)[0];
+			List<uint> listField0 = (List<uint>)uiMessageBag.MessageData[0];
 			// The count is written before the elements so the receiver knows how many uint values
 			// follow. An empty list writes just the count 0.
 			ParseUtility.WriteObject(stream, listField0.Count);
@@ -462,8 +462,8 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			UiMessageBag uiMessageBag = bag;
-			ParseUtility.WriteObject(stream, (string)((List<object>)uiMessageBag.MessageData)[0]);
-			ParseUtility.WriteObject(stream, (string)((List<object>)uiMessageBag.MessageData)[1]);
+			ParseUtility.WriteObject(stream, (string)uiMessageBag.MessageData[0]);
+			ParseUtility.WriteObject(stream, (string)uiMessageBag.MessageData[1]);
 		}
 	}
     //GameCmd
@@ -510,9 +510,9 @@ namespace WelneTro.UiMessageSerializer0004_0005
 				if (!dicField3.ContainsKey(upidStrField32))
 					dicField3.Add(upidStrField32, boolField33);
 			}
-			((List<object>)uiMessageBag.MessageData).Add(uiCidField0);
-			((List<object>)uiMessageBag.MessageData).Add(uiIndexField1);
-			((List<object>)uiMessageBag.MessageData).Add(dicField3);
+			uiMessageBag.MessageData.Add(uiCidField0);
+			uiMessageBag.MessageData.Add(uiIndexField1);
+			uiMessageBag.MessageData.Add(dicField3);
 			return uiMessageBag;
 		}
 		public override void ToBytes(UiMessageBag bag, Stream stream)
@@ -532,8 +532,8 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		{
 			// The two Int32 values are written in list order. Swapping the entries changes what
 			// the receiver reads.
-			ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[0]);
-			ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[1]);
+			ParseUtility.WriteObject(stream, (int)bag.MessageData[0]);
+			ParseUtility.WriteObject(stream, (int)bag.MessageData[1]);
 		}
 	}
     //EnterAreaRequest
@@ -557,8 +557,8 @@ namespace WelneTro.UiMessageSerializer0004_0005
 			
 			// Two booleans are written in order, index 0 then index 1. The receiver depends on
 			// that order.
-			ParseUtility.WriteObject(stream, (bool)((List<object>)bag273Msg.MessageData)[0]);
-			ParseUtility.WriteObject(stream, (bool)((List<object>)bag273Msg.MessageData)[1]);
+			ParseUtility.WriteObject(stream, (bool)bag273Msg.MessageData[0]);
+			ParseUtility.WriteObject(stream, (bool)bag273Msg.MessageData[1]);
 		}
 	}
 }

@@ -31,7 +31,7 @@ namespace WelneTro.UiMessageSerializer0008_0009
             UiMessageBag m0002Bag = bag as UiMessageBag;
             // MessageData[0] must be a string, and it is written as the whole body. Any
             // exception here is passed on to the caller.
-            ParseUtility.WriteObject(stream, (string)((List<object>)m0002Bag.MessageData)[0]);
+            ParseUtility.WriteObject(stream, (string)m0002Bag.MessageData[0]);
         }
     }
 }

@@ -27,10 +27,10 @@ namespace WelneTro.UiMessageSerializer0008_0009
             // empty table at index 3, so GroupMessageBag can always read a table from that slot.
             if (bodyBytes.Length == 8)
             {
-                ((List<object>)m0001Bag.MessageData).Add(0);
-                ((List<object>)m0001Bag.MessageData).Add(0);
-                ((List<object>)m0001Bag.MessageData).Add(-1);
-                ((List<object>)m0001Bag.MessageData).Add(table);
+                m0001Bag.MessageData.Add(0);
+                m0001Bag.MessageData.Add(0);
+                m0001Bag.MessageData.Add(-1);
+                m0001Bag.MessageData.Add(table);
                 return m0001Bag;
             }
             int index = 0;
@@ -41,9 +41,9 @@ namespace WelneTro.UiMessageSerializer0008_0009
             RecordsetLockingType = ParseUtility.ReadInt32(bodyBytes, ref index);
             RecordsetLockingType2 = ParseUtility.ReadInt32(bodyBytes, ref index);
             int iCount = 0;
-            ((List<object>)m0001Bag.MessageData).Add(RecordsetLockingType);
-            ((List<object>)m0001Bag.MessageData).Add(RecordsetLockingType2);
-            ((List<object>)m0001Bag.MessageData).Add(ParseUtility.ReadInt32(bodyBytes, ref index));
+            m0001Bag.MessageData.Add(RecordsetLockingType);
+            m0001Bag.MessageData.Add(RecordsetLockingType2);
+            m0001Bag.MessageData.Add(ParseUtility.ReadInt32(bodyBytes, ref index));
 
             iCount = ParseUtility.ReadInt32(bodyBytes, ref index);
             // Each row needs at least a 4-byte prefix plus a 12-byte cell header per column. For
@@ -168,7 +168,7 @@ namespace WelneTro.UiMessageSerializer0008_0009
                     }
                 }
             }
-            ((List<object>)m0001Bag.MessageData).Add(table);
+            m0001Bag.MessageData.Add(table);
             return m0001Bag;
         }
 
@@ -202,8 +202,8 @@ namespace WelneTro.UiMessageSerializer0008_0009
 
 
             // Both parts must have been produced by ParseBody, which puts the table at index 3.
-            DataTable tableFront = ((List<object>)bagFront.MessageData)[3] as DataTable;
-            DataTable talbeBack = ((List<object>)bagBack.MessageData)[3] as DataTable;
+            DataTable tableFront = bagFront.MessageData[3] as DataTable;
+            DataTable talbeBack = bagBack.MessageData[3] as DataTable;
 
             if (tableFront == null || talbeBack == null)
             {
@@ -215,7 +215,7 @@ namespace WelneTro.UiMessageSerializer0008_0009
             {
                 tableFront.ImportRow(dataRow);
             }
-            ((List<object>)bagFront.MessageData)[3] = tableFront;
+            bagFront.MessageData[3] = tableFront;
             // The merged bag takes the follow-up flag from the later part, so merging continues
             // until the last reply arrives.
             bagFront.Head.HasFollowMsg = bagBack.Head.HasFollowMsg;

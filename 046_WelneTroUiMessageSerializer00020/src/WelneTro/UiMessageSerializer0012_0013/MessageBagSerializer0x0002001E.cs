@@ -21,10 +21,10 @@ namespace WelneTro.UiMessageSerializer0012_0013
         /// </summary>
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            if (((List<object>)bag.MessageData).Count > 1)
+            if (bag.MessageData.Count > 1)
             {
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[0]);
-                ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[1]);
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[0]);
+                ParseUtility.WriteObject(stream, (int)bag.MessageData[1]);
             }
         }
     }
