@@ -20,7 +20,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
 
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            var messageBody = bag as UiMessageBag;
+            var messageBody = bag;
             ParseUtility.WriteObject(stream, (MessageCommonStruct.UiObjectIdentity)messageBody.MessageData[0]);
             // The false argument is passed so the name object is written without a length prefix;
             // it must be the last field.

@@ -21,7 +21,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
         public override void ToBytes(UiMessageBag bag, System.IO.Stream stream)
         {
             
-            var messageBody = bag as UiMessageBag;
+            var messageBody = bag;
             // Casting straight from bag means a null bag throws here; slot 0 must be a
             // UiObjectIdentity.
             ParseUtility.WriteObject(stream, (MessageCommonStruct.UiObjectIdentity)bag.MessageData[0]);

@@ -43,7 +43,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
         /// </summary>
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            UiMessageBag messageBody = bag as UiMessageBag;
+            UiMessageBag messageBody = bag;
             //添加对象保存状态
             ParseUtility.WriteObject(stream, (int)messageBody.MessageData[0]);
             //添加系类类型 UiObjectIdentity      UiObjectIdentity

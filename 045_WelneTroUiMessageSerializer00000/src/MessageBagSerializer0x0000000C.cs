@@ -44,7 +44,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
         /// </summary>
         public override void ToBytes(UiMessageBag bag, System.IO.Stream stream)
         {
-            var messageBody = bag as UiMessageBag;
+            var messageBody = bag;
             ParseUtility.WriteObject(stream, (int)messageBody.MessageData[0]);
             ParseUtility.WriteObject(stream, (UiObject.UiClassID)messageBody.MessageData[1]);
             ParseUtility.WriteObject(stream, (bool)bag.MessageData[2]);

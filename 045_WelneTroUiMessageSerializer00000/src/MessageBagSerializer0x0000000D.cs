@@ -30,7 +30,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
         /// </summary>
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            var messageBody = bag as UiMessageBag;
+            var messageBody = bag;
 
             // If slot 0 is not a List of UiNameObject, the as cast gives null and a zero count is
             // written instead of throwing.

@@ -35,7 +35,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
         /// </summary>
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            var messageBody = bag as UiMessageBag;
+            var messageBody = bag;
             // Slot 0 must hold a boxed int; unboxing any other type throws InvalidCastException.
             byte[] len = BitConverter.GetBytes((int)messageBody.MessageData[0]);
             ParseUtility.Write(stream, len);

@@ -20,7 +20,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
         /// </summary>
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            UiMessageBag messageBody = bag as UiMessageBag;
+            UiMessageBag messageBody = bag;
             int data = 0;
             if(int.TryParse(messageBody.MessageData[0].ToString(), out data))
             ParseUtility.WriteObject(stream, data);

@@ -26,7 +26,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
         /// </summary>
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {
-            var messageBody = bag as UiMessageBag;
+            var messageBody = bag;
             ParseUtility.WriteObject(stream, (MessageCommonStruct.UiObjectIdentity)bag.MessageData[0]);
                 // A non-string slot 1 becomes null through the as cast, and how that is written
                 // depends on WriteObject.

@@ -27,7 +27,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
             // On a failed error code nothing is written.
             if (ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode))
             {
-                var messageBody = bag as UiMessageBag;
+                var messageBody = bag;
 
                 ParseUtility.WriteObject(stream, (UiObjectIdentity)bag.MessageData[0]);
             }

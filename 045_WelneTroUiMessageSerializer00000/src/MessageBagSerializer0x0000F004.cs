@@ -40,7 +40,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
             // On a failed error code nothing is written, giving an empty body.
             if (ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode))
             {
-                var messageBody = bag as UiMessageBag;
+                var messageBody = bag;
 
                 ParseUtility.WriteObject(stream, (int)bag.MessageData[0]);
 

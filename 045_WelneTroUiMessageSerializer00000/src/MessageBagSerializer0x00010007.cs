@@ -95,7 +95,7 @@ namespace WelneTro.UiMessageSerializer0000_0001
             // A failed error code writes nothing.
             if (ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode))
             {
-                var data                             = bag as UiMessageBag;
+                var data                             = bag;
                 List<OperatingResultsStruct>   lstObjs = null;
                 List<byte[]>                   data3 = null;
                 

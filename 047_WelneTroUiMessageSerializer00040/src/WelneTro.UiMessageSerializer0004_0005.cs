@@ -159,7 +159,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
-			UiMessageBag bag258Msg = ((UiMessageBag)bag);
+			UiMessageBag bag258Msg = bag;
 			// Fewer than four entries writes nothing at all, so the body is empty rather than
 			// partly written.
 			if (bag.MessageData.Count >= 4)
@@ -202,7 +202,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
-			UiMessageBag bag258Msg = ((UiMessageBag)bag);
+			UiMessageBag bag258Msg = bag;
 			// Same shape as the map-enter with a string, except field 2 here is an Int32. Fewer
 			// than four entries gives an empty body.
 			if (bag.MessageData.Count >= 4)
@@ -336,7 +336,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
-			UiMessageBag bag271Msg = ((UiMessageBag)bag);
+			UiMessageBag bag271Msg = bag;
 			ParseUtility.WriteObject(stream, (string)bag271Msg.MessageData[0]);
 		}
 	}
@@ -553,7 +553,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
-			UiMessageBag bag273Msg = ((UiMessageBag)bag);
+			UiMessageBag bag273Msg = bag;
 			
 			// Two booleans are written in order, index 0 then index 1. The receiver depends on
 			// that order.
