@@ -2,7 +2,7 @@ using System.IO;
 
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
-using ddd = WelneTro.MessageCommonStruct;
+using MessageCommonStruct = WelneTro.MessageCommonStruct;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013
@@ -24,7 +24,7 @@ namespace WelneTro.UiMessageSerializer0012_0013
         {
             UiMessage.UiMessageBag messageBag = new UiMessage.UiMessageBag(head);
             int position = 0;
-            ddd.UiObjectIdentity operations = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position);
+            MessageCommonStruct.UiObjectIdentity operations = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position);
             int objectCount = UiMessage.ParseUtility.ReadInt32(bodyBytes, ref position);
             
             // The items are added in wire order: the identity at index 0 and the count at index 1.
@@ -51,7 +51,7 @@ namespace WelneTro.UiMessageSerializer0012_0013
         public override void ToBytes(UiMessage.UiMessageBag bag, Stream stream)
         {
             // A bag whose items differ from these types throws before anything is written.
-            ddd.UiObjectIdentity operations = (ddd.UiObjectIdentity)bag.MessageData[0];
+            MessageCommonStruct.UiObjectIdentity operations = (MessageCommonStruct.UiObjectIdentity)bag.MessageData[0];
             int objectCount = (int)bag.MessageData[1];
           
             UiMessage.ParseUtility.WriteObject(stream, operations);

@@ -2,7 +2,7 @@ using System.IO;
 
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
-using ddd = WelneTro.MessageCommonStruct;
+using MessageCommonStruct = WelneTro.MessageCommonStruct;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013
@@ -25,7 +25,7 @@ namespace WelneTro.UiMessageSerializer0012_0013
             UiMessage.UiMessageBag messageBag = new UiMessage.UiMessageBag(head);
             int position = 0;
             // 粗时间段内的精时间段标识
-            ddd.UiObjectIdentity detailPeriod = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position);
+            MessageCommonStruct.UiObjectIdentity detailPeriod = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position);
             // The identity is always added, even when the head carries an error, so index 0 exists
             // whenever parsing succeeds.
             messageBag.MessageData.Add(detailPeriod);
@@ -50,7 +50,7 @@ namespace WelneTro.UiMessageSerializer0012_0013
         public override void ToBytes(UiMessage.UiMessageBag bag, Stream stream)
         {
             // 粗时间段内的精时间段标识
-            ddd.UiObjectIdentity detailPeriod = (ddd.UiObjectIdentity)bag.MessageData[0];
+            MessageCommonStruct.UiObjectIdentity detailPeriod = (MessageCommonStruct.UiObjectIdentity)bag.MessageData[0];
             // ToBytes expects a UiObjectIdentity at index 0; any other type fails the cast.
             UiMessage.ParseUtility.WriteObject(stream, detailPeriod);
            

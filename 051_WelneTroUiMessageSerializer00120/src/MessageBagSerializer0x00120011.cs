@@ -2,7 +2,7 @@ using System.IO;
 
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
-using ddd = WelneTro.MessageCommonStruct;
+using MessageCommonStruct = WelneTro.MessageCommonStruct;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
-using ddd = WelneTro.MessageCommonStruct;
+using MessageCommonStruct = WelneTro.MessageCommonStruct;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013
@@ -51,8 +51,8 @@ namespace WelneTro.UiMessageSerializer0012_0013
             if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode))
             {
                 UiMessage.UiMessageBag messageBag = bag;
-                ddd.UiObjectIdentity device = (ddd.UiObjectIdentity)messageBag.MessageData[0];
-                HashSet<ddd.UiObjectIdentity> date = messageBag.MessageData[1] as HashSet<ddd.UiObjectIdentity>;
+                MessageCommonStruct.UiObjectIdentity device = (MessageCommonStruct.UiObjectIdentity)messageBag.MessageData[0];
+                HashSet<MessageCommonStruct.UiObjectIdentity> date = messageBag.MessageData[1] as HashSet<MessageCommonStruct.UiObjectIdentity>;
                 // If item 1 is not a HashSet, the device identity is skipped too, so the body is
                 // empty.
                 if (date != null)

@@ -2,7 +2,7 @@ using System.IO;
 
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
-using ddd = WelneTro.MessageCommonStruct;
+using MessageCommonStruct = WelneTro.MessageCommonStruct;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013
@@ -52,7 +52,7 @@ namespace WelneTro.UiMessageSerializer0012_0013
             {
                 UiMessage.UiMessageBag messageBag = bag;
                 // A non-identity at index 0 throws InvalidCastException.
-                ddd.UiObjectIdentity droper = (ddd.UiObjectIdentity)messageBag.MessageData[0];
+                MessageCommonStruct.UiObjectIdentity droper = (MessageCommonStruct.UiObjectIdentity)messageBag.MessageData[0];
                 UiMessage.ParseUtility.WriteObject(stream, droper);
             }
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
-using ddd = WelneTro.MessageCommonStruct;
+using MessageCommonStruct = WelneTro.MessageCommonStruct;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013
@@ -57,7 +57,7 @@ namespace WelneTro.UiMessageSerializer0012_0013
             {
                 int c1 = (int)messageBag.MessageData[0];
                 int c2 = (int)messageBag.MessageData[1];
-                HashSet<ddd.UiObjectIdentity> date = messageBag.MessageData[2] as HashSet<ddd.UiObjectIdentity>;
+                HashSet<MessageCommonStruct.UiObjectIdentity> date = messageBag.MessageData[2] as HashSet<MessageCommonStruct.UiObjectIdentity>;
                 // If item 2 is not a HashSet, nothing is written, including the two IDs.
                 if (date != null)
                 {

@@ -2,7 +2,7 @@ using System.IO;
 
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
-using ddd = WelneTro.MessageCommonStruct;
+using MessageCommonStruct = WelneTro.MessageCommonStruct;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013
@@ -26,8 +26,8 @@ namespace WelneTro.UiMessageSerializer0012_0013
 
             if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(head.ErrorCode))
             {
-                ddd.UiObjectIdentity operations = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position); // 读取操作码
-                ddd.UiObjectIdentity words = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position);// 读取口令
+                MessageCommonStruct.UiObjectIdentity operations = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position); // 读取操作码
+                MessageCommonStruct.UiObjectIdentity words = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position);// 读取口令
 
                 // The items are added only on success, with the operation at index 0 and the
                 // second identity at index 1.
@@ -55,8 +55,8 @@ namespace WelneTro.UiMessageSerializer0012_0013
         {
             if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode))
             {
-                ddd.UiObjectIdentity operations = (ddd.UiObjectIdentity)bag.MessageData[0]; // 读取操作码
-                ddd.UiObjectIdentity words = (ddd.UiObjectIdentity)bag.MessageData[1]; // 读取口令
+                MessageCommonStruct.UiObjectIdentity operations = (MessageCommonStruct.UiObjectIdentity)bag.MessageData[0]; // 读取操作码
+                MessageCommonStruct.UiObjectIdentity words = (MessageCommonStruct.UiObjectIdentity)bag.MessageData[1]; // 读取口令
                 // The write order must match the read order, because both fields have the same
                 // type and a swap would go undetected.
                 UiMessage.ParseUtility.WriteObject(stream, operations);

@@ -2,7 +2,7 @@ using System.IO;
 
 using WelneTro.UiMessageCommonStruct;
 using WelneTro.UiMessageWorkStationStruct;
-using ddd = WelneTro.MessageCommonStruct;
+using MessageCommonStruct = WelneTro.MessageCommonStruct;
 
 
 namespace WelneTro.UiMessageSerializer0012_0013
@@ -30,7 +30,7 @@ namespace WelneTro.UiMessageSerializer0012_0013
                 // an empty MessageData rather than an exception.
                 try
                 {
-                    ddd.UiObjectIdentity serverIdentity = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position);//返回操作标识
+                    MessageCommonStruct.UiObjectIdentity serverIdentity = UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position);//返回操作标识
                     int len = UiMessage.ParseUtility.ReadInt32(bodyBytes, ref position);//返回节目单二进制长度
                     byte[] messagebuf = UiMessage.ParseUtility.ReadByteArray(bodyBytes, ref position, len);//返回节目单二进制数据
 
@@ -64,7 +64,7 @@ namespace WelneTro.UiMessageSerializer0012_0013
         {
             if (WelneTro.MessageCommonStruct.ResultCodeEnumJudgeHelper.IsSucceeded(bag.Head.ErrorCode))
             {
-                ddd.UiObjectIdentity serverIdentity = (ddd.UiObjectIdentity)bag.MessageData[0];//返回操作标识
+                MessageCommonStruct.UiObjectIdentity serverIdentity = (MessageCommonStruct.UiObjectIdentity)bag.MessageData[0];//返回操作标识
                 UiMessage.ParseUtility.WriteObject(stream, serverIdentity);
                 byte[] messagebuf = bag.MessageData[1] as byte[];//返回节目单二进制数据
                 // If item 1 is not a byte array, only the identity is written, with no length or
