@@ -16,38 +16,38 @@ namespace WelneTro.UiMessageSerializer0012_0013
         public override WelneTro.UiMessage.UiMessageBag ParseBody(WelneTro.UiMessage.MessageHead head, byte[] bodyBytes)
         {
             WelneTro.UiMessage.UiMessageBag bag = new WelneTro.UiMessage.UiMessageBag(head);
-            WelneTro.MessageCommonStruct.UiObjectIdentity temp_0;
-            System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity> temp_5;
-            int temp_1;
+            WelneTro.MessageCommonStruct.UiObjectIdentity identity;
+            System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity> identities;
+            int count;
             int temp_2;
             System.DateTime temp_3;
             int temp_4;
-            int temp_120009 = 0;
+            int position = 0;
             // The read offset starts at 0 and each ParseUtility call advances it, so these reads
             // must stay in the same order as the writes in ToBytes.
-            temp_0 = WelneTro.UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref temp_120009);
-            temp_2 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref temp_120009);
-            temp_3 = WelneTro.UiMessage.ParseUtility.ReadDateTime(bodyBytes, ref temp_120009);
-            temp_4 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref temp_120009);
-            int temp_value_120009 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref temp_120009);
-            temp_5 = new System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity>();
+            identity = WelneTro.UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position);
+            temp_2 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref position);
+            temp_3 = WelneTro.UiMessage.ParseUtility.ReadDateTime(bodyBytes, ref position);
+            temp_4 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref position);
+            int temp_value_120009 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref position);
+            identities = new System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity>();
             {
                 // The list is prefixed by an Int32 count. A count of zero or less leaves the list
                 // empty, and each counted entry is one identity read in sequence.
-                temp_1 = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref temp_120009);
-                for (int i = 0; i < temp_1; i++)
+                count = WelneTro.UiMessage.ParseUtility.ReadInt32(bodyBytes, ref position);
+                for (int i = 0; i < count; i++)
                 {
-                    temp_5.Add(WelneTro.UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref temp_120009));
+                    identities.Add(WelneTro.UiMessage.ParseUtility.ReadUiObjectIdentity(bodyBytes, ref position));
                 }
             }
             // The bag order must match the indices ToBytes casts from: [0] identity through [5]
             // list.
-            bag.MessageData.Add(temp_0);
+            bag.MessageData.Add(identity);
             bag.MessageData.Add(temp_2);
             bag.MessageData.Add(temp_3);
             bag.MessageData.Add(temp_4);
             bag.MessageData.Add(temp_value_120009);
-            bag.MessageData.Add(temp_5);
+            bag.MessageData.Add(identities);
             return bag;
         }
 
@@ -68,32 +68,32 @@ namespace WelneTro.UiMessageSerializer0012_0013
         /// </summary>
         public override void ToBytes(WelneTro.UiMessage.UiMessageBag bag, Stream stream)
         {
-            WelneTro.MessageCommonStruct.UiObjectIdentity aa_uid = (WelneTro.MessageCommonStruct.UiObjectIdentity)(bag.MessageData[0]);
-            System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity> temp_0;
-            int temp_1;
+            WelneTro.MessageCommonStruct.UiObjectIdentity identity = (WelneTro.MessageCommonStruct.UiObjectIdentity)(bag.MessageData[0]);
+            System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity> identities;
+            int count;
             int temp_2 = (int)(bag.MessageData[1]);
             System.DateTime temp_3 = (System.DateTime)(bag.MessageData[2]);
             int temp_4 = (int)(bag.MessageData[3]);
             int temp_value_120009 = (int)(bag.MessageData[4]);
-            WelneTro.UiMessage.ParseUtility.WriteObject(stream, aa_uid);
+            WelneTro.UiMessage.ParseUtility.WriteObject(stream, identity);
             WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_2);
             WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_3);
             WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_4);
             WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_value_120009);
-            temp_1 = 0;
+            count = 0;
             // The "as" cast turns a null or non-list entry at [5] into a count of 0 with no
             // entries, so the output still parses as an empty list.
-            temp_0 = bag.MessageData[5] as System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity>;
-            if (temp_0 != null)
+            identities = bag.MessageData[5] as System.Collections.Generic.List<WelneTro.MessageCommonStruct.UiObjectIdentity>;
+            if (identities != null)
             {
-                temp_1 = temp_0.Count;
+                count = identities.Count;
             }
-            WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_1);
-            if (temp_0 != null)
+            WelneTro.UiMessage.ParseUtility.WriteObject(stream, count);
+            if (identities != null)
             {
-                foreach (WelneTro.MessageCommonStruct.UiObjectIdentity temp_value_120009_0 in temp_0)
+                foreach (WelneTro.MessageCommonStruct.UiObjectIdentity item in identities)
                 {
-                    WelneTro.UiMessage.ParseUtility.WriteObject(stream, temp_value_120009_0);
+                    WelneTro.UiMessage.ParseUtility.WriteObject(stream, item);
                 }
             }
 
