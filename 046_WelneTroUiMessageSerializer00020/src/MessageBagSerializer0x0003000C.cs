@@ -19,7 +19,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
          //结构如下：
          //保留(4个字节) + al2count(4个字节) + size（4个字节）+ al2（size个字节）
-         UiMessage.UiMessageBag tagCustomAlarm27Bag = new UiMessage.UiMessageBag(head);
+         UiMessage.UiMessageBag bag = new UiMessage.UiMessageBag(head);
 
          if (ResultCodeEnumJudgeHelper.IsSucceeded(head.ErrorCode))
          {
@@ -33,9 +33,9 @@ namespace WelneTro.UiMessageSerializer0002_0003
                UiNameObject obj = UiMessage.ParseUtility.ReadUiNameObject(bodyBytes, ref byteIndex, size);
                result.Add(obj);
             }
-            tagCustomAlarm27Bag.MessageData.Add(result);
+            bag.MessageData.Add(result);
          }
-         return tagCustomAlarm27Bag;
+         return bag;
       }
 
       public override int[] SerializeCommandIDs

@@ -19,7 +19,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
       public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
       {
          //结构如下：oidCount（4B）+ serverNo(4B)+ oid（4B）+ size（4B）+ 实际的自定义告警结构：size（Byte） + Count (4B) + X (TagCustomAlarm27.size())
-         UiMessage.UiMessageBag tagCustomAlarm21Bag = new UiMessage.UiMessageBag(head);
+         UiMessage.UiMessageBag bag = new UiMessage.UiMessageBag(head);
          if (ResultCodeEnumJudgeHelper.IsSucceeded(head.ErrorCode))
          {
             int byteIndex = 0;
@@ -49,9 +49,9 @@ namespace WelneTro.UiMessageSerializer0002_0003
                   }
                }
             }
-            tagCustomAlarm21Bag.MessageData.Add(result);
+            bag.MessageData.Add(result);
          }
-         return tagCustomAlarm21Bag;
+         return bag;
       }
 
       public override void ToBytes(UiMessage.UiMessageBag bag, Stream stream)

@@ -18,7 +18,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
       public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
       {
-         UiMessage.UiMessageBag tagCustomAlarm27Bag = new UiMessage.UiMessageBag(head);
+         UiMessage.UiMessageBag bag = new UiMessage.UiMessageBag(head);
 
          int byteIndex = 0;
 
@@ -78,8 +78,8 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
             }
          }
-         tagCustomAlarm27Bag.MessageData.Add(DevicePointMsgReturnList);
-         return tagCustomAlarm27Bag;
+         bag.MessageData.Add(DevicePointMsgReturnList);
+         return bag;
       }
 
       public override void ToBytes(UiMessage.UiMessageBag bag, Stream stream)

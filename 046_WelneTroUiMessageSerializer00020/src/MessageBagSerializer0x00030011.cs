@@ -22,7 +22,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
       /// <returns></returns>
       public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
       {
-         UiMessage.UiMessageBag tagCustomAlarm27Bag = new UiMessage.UiMessageBag(head);
+         UiMessage.UiMessageBag bag = new UiMessage.UiMessageBag(head);
          if (ResultCodeEnumJudgeHelper.IsSucceeded(head.ErrorCode))
          {
             int byteIndex = 0;
@@ -38,9 +38,9 @@ namespace WelneTro.UiMessageSerializer0002_0003
                   result.Add(member, state);
                }
             }
-            tagCustomAlarm27Bag.MessageData.Add(result);
+            bag.MessageData.Add(result);
          }
-         return tagCustomAlarm27Bag;
+         return bag;
       }
 
       public override void ToBytes(UiMessage.UiMessageBag bag, Stream stream)

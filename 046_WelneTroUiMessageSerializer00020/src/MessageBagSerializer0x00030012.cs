@@ -20,7 +20,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
       public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
       {
          //结构如下： count(4个字节) + 老成员（4个字节） + 错误码(4B) + 成员状态(4)
-         UiMessage.UiMessageBag tagCustomAlarm27Bag = new UiMessage.UiMessageBag(head);
+         UiMessage.UiMessageBag bag = new UiMessage.UiMessageBag(head);
          if (ResultCodeEnumJudgeHelper.IsSucceeded(head.ErrorCode))
          {
             int byteIndex = 0;
@@ -36,9 +36,9 @@ namespace WelneTro.UiMessageSerializer0002_0003
                   result.Add(member, state);
                }
             }
-            tagCustomAlarm27Bag.MessageData.Add(result);
+            bag.MessageData.Add(result);
          }
-         return tagCustomAlarm27Bag;
+         return bag;
       }
 
       #endregion

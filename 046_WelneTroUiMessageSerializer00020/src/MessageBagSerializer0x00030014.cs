@@ -25,7 +25,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
       /// <returns></returns>
       public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
       {
-         UiMessage.UiMessageBag tagCustomAlarm27Bag = new UiMessage.UiMessageBag(head);
+         UiMessage.UiMessageBag bag = new UiMessage.UiMessageBag(head);
 
          int byteIndex = 0;
          int count = UiMessage.ParseUtility.ReadInt32(bodyBytes, ref byteIndex);
@@ -53,8 +53,8 @@ namespace WelneTro.UiMessageSerializer0002_0003
                }
             }
          }
-         tagCustomAlarm27Bag.MessageData.Add(result);
-         return tagCustomAlarm27Bag;
+         bag.MessageData.Add(result);
+         return bag;
       }
 
       private string MakeKey(UiClassID classID, int id)

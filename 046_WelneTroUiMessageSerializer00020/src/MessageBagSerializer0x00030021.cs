@@ -20,8 +20,8 @@ namespace WelneTro.UiMessageSerializer0002_0003
 		/// <returns></returns>
 		public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
 		{
-			UiMessage.UiMessageBag tagCustomAlarm27Bag = new UiMessage.UiMessageBag(head);
-			return tagCustomAlarm27Bag;
+			UiMessage.UiMessageBag bag = new UiMessage.UiMessageBag(head);
+			return bag;
 		}
 		#endregion
 	}

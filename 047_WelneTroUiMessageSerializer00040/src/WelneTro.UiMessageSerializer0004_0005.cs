@@ -399,13 +399,13 @@ namespace WelneTro.UiMessageSerializer0004_0005
 			// A negative count skips the loop and gives an empty dictionary. A duplicate privilege
 			// ID keeps its first value and its second is dropped, though its bytes are still read
 			// so the offset stays aligned. For example, pairs (5,1),(5,0) give {5: true}.
-			for (int xfInt239 = 0; xfInt239 < countField2; xfInt239++)
+			for (int i = 0; i < countField2; i++)
 			{
-				UiPrivilegeID upidStrField32 = (UiPrivilegeID)ParseUtility.ReadInt32(bodyBytes, ref offset);
+				UiPrivilegeID privilegeID = (UiPrivilegeID)ParseUtility.ReadInt32(bodyBytes, ref offset);
 				// Only the exact value 1 maps to true; 0, 2 and any other Int32 read as false.
-				bool boolField33 = ParseUtility.ReadInt32(bodyBytes, ref offset) == 1;
-				if (!dicField3.ContainsKey(upidStrField32))
-					dicField3.Add(upidStrField32, boolField33);
+				bool flag = ParseUtility.ReadInt32(bodyBytes, ref offset) == 1;
+				if (!dicField3.ContainsKey(privilegeID))
+					dicField3.Add(privilegeID, flag);
 			}
 			uiMessageBag.MessageData.Add(uiCidField0);
 			uiMessageBag.MessageData.Add(uiIndexField1);
@@ -503,12 +503,12 @@ namespace WelneTro.UiMessageSerializer0004_0005
 			// Same layout and rules as the attribute packet: each entry is a pair of Int32 values
 			// (ID, flag), a duplicate ID keeps its first flag, and a count of zero or less gives
 			// an empty dictionary.
-			for (int xfInt239 = 0; xfInt239 < countField2; xfInt239++)
+			for (int i = 0; i < countField2; i++)
 			{
-				UiPrivilegeID upidStrField32 = (UiPrivilegeID)ParseUtility.ReadInt32(bodyBytes, ref offset);
-				bool boolField33 = ParseUtility.ReadInt32(bodyBytes, ref offset) == 1;
-				if (!dicField3.ContainsKey(upidStrField32))
-					dicField3.Add(upidStrField32, boolField33);
+				UiPrivilegeID privilegeID = (UiPrivilegeID)ParseUtility.ReadInt32(bodyBytes, ref offset);
+				bool flag = ParseUtility.ReadInt32(bodyBytes, ref offset) == 1;
+				if (!dicField3.ContainsKey(privilegeID))
+					dicField3.Add(privilegeID, flag);
 			}
 			uiMessageBag.MessageData.Add(uiCidField0);
 			uiMessageBag.MessageData.Add(uiIndexField1);

@@ -104,7 +104,7 @@ namespace WelneTro.UiMessageSerializer000E_000F
 			
 			// Reads at fixed offsets 0, 8 and 12, with 4 used as the step and index starting at 1
 			// because slot 0 is read as an Int64.
-			int sizeofint16 = 4;
+			int sizeofInt32 = 4;
 			
 			int index = 1;
 
@@ -112,10 +112,10 @@ namespace WelneTro.UiMessageSerializer000E_000F
 			bag.MessageData.Add(ParseUtility.ToInt64(bodyBytes, 0));
 
 			index++;
-			bag.MessageData.Add(ParseUtility.ToInt32(bodyBytes, sizeofint16 * index));
+			bag.MessageData.Add(ParseUtility.ToInt32(bodyBytes, sizeofInt32 * index));
 
 			index++;
-			bag.MessageData.Add(ParseUtility.ToInt32(bodyBytes, sizeofint16 * index));
+			bag.MessageData.Add(ParseUtility.ToInt32(bodyBytes, sizeofInt32 * index));
 			
 			return bag;
 		}
@@ -217,7 +217,7 @@ namespace WelneTro.UiMessageSerializer000E_000F
 		{
 			UiMessageBag bag = new UiMessageBag(head);
 			
-			int sizeofint16 = 4;
+			int sizeofInt32 = 4;
 			
 			int index = 1;
 
@@ -225,10 +225,10 @@ namespace WelneTro.UiMessageSerializer000E_000F
 			bag.MessageData.Add(ParseUtility.ToInt64(bodyBytes, 0));
 
 			index++;
-			bag.MessageData.Add(ParseUtility.ToInt32(bodyBytes, sizeofint16 * index));
+			bag.MessageData.Add(ParseUtility.ToInt32(bodyBytes, sizeofInt32 * index));
 
 			index++;
-			bag.MessageData.Add(ParseUtility.ToInt32(bodyBytes, sizeofint16 * index));
+			bag.MessageData.Add(ParseUtility.ToInt32(bodyBytes, sizeofInt32 * index));
 			
 			return bag;
 		}
