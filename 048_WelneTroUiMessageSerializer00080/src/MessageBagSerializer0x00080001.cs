@@ -28,10 +28,9 @@ namespace WelneTro.UiMessageSerializer0008_0009
 
         public override void ToBytes(WelneTro.UiMessage.UiMessageBag bag, System.IO.Stream stream)
         {
-            UiMessageBag m0002Bag = bag;
             // MessageData[0] must be a string, and it is written as the whole body. Any
             // exception here is passed on to the caller.
-            ParseUtility.WriteObject(stream, (string)m0002Bag.MessageData[0]);
+            ParseUtility.WriteObject(stream, (string)bag.MessageData[0]);
         }
     }
 }
