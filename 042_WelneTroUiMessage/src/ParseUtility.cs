@@ -250,8 +250,7 @@ namespace WelneTro.UiMessage
 
         public static byte ReadByte(this byte[] buffer, ref int position)
         {
-            byte value = buffer[position++];
-            return value;
+            return buffer[position++];
         }
 
         public static UiObjectIdentity ReadUiObjectIdentity(this byte[] buffer, ref int position)
@@ -562,8 +561,7 @@ namespace WelneTro.UiMessage
             int hi = buffer.ReadInt32(ref position);
             int lo = buffer.ReadInt32(ref position);
             int mid = buffer.ReadInt32(ref position);
-            decimal value = new decimal(lo, mid, hi, isNegative, scale);
-            return value;
+            return new decimal(lo, mid, hi, isNegative, scale);
         }
 
         public static DateTime ReadDateTime(this byte[] buffer, ref int position)

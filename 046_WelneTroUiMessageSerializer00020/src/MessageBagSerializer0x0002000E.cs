@@ -19,8 +19,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
         /// <returns>消息包。</returns>
         public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
         {
-            var bag = new UiMessageBag(head);
-            return bag;
+            return new UiMessageBag(head);
         }
         /// <summary>
         /// 适配的消息类型ID。

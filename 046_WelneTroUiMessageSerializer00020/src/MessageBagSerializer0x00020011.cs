@@ -13,8 +13,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
     {
         public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
         {
-            UiMessageBag Bag = new UiMessageBag(head);
-            return Bag;
+            return new UiMessageBag(head);
         }
 
         public override int[] SerializeCommandIDs

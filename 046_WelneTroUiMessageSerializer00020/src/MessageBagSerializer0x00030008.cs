@@ -28,8 +28,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
         public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
         {
             // This reply carries no body data, so the bag holds only the head.
-            var bag = new UiMessageBag(head);
-            return bag;
+            return new UiMessageBag(head);
         }
 
         /// <summary>

@@ -28,8 +28,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
         public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
         {
             // The reply carries no body data, so only the head is kept.
-            var bag = new UiMessageBag(head);
-            return bag;
+            return new UiMessageBag(head);
         }
 
         /// <summary>

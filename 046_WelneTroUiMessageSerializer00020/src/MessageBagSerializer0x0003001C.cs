@@ -15,8 +15,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
       public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
       {
-         UiMessage.UiMessageBag findTargetObjBag = new UiMessage.UiMessageBag(head);
-         return findTargetObjBag;
+         return new UiMessage.UiMessageBag(head);
       }
 
       

@@ -11,8 +11,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 
       public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
       {
-         UiMessage.UiMessageBag realtimeSnapShotBag = new UiMessage.UiMessageBag(head);
-         return realtimeSnapShotBag;
+         return new UiMessage.UiMessageBag(head);
       }
       #endregion
 

@@ -20,8 +20,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 		/// <returns></returns>
 		public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
 		{
-			UiMessage.UiMessageBag bag = new UiMessage.UiMessageBag(head);
-			return bag;
+			return new UiMessage.UiMessageBag(head);
 		}
 		#endregion
 	}

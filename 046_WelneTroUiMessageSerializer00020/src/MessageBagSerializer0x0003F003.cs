@@ -8,8 +8,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 		#region 实现接口
 		public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
 		{
-			UiMessage.UiMessageBag serverDiagnosisBag = new UiMessage.UiMessageBag(head);
-			return serverDiagnosisBag;
+			return new UiMessage.UiMessageBag(head);
 		}
 
 		public override int[] SerializeCommandIDs

@@ -460,8 +460,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
         public override UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
         {
-            UiMessageBag bag = new UiMessageBag(head);
-            return bag;
+            return new UiMessageBag(head);
         }
     }
     /// <summary>
@@ -545,8 +544,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
         public override UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
         {
-            UiMessageBag uiMessageBag = new UiMessageBag(head);
-            return uiMessageBag;
+            return new UiMessageBag(head);
         }
         public override void ToBytes(UiMessageBag bag, Stream stream)
         {

@@ -21,8 +21,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
         public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
         {
-            UiMessageBag uimb = new UiMessageBag(head);
-            return uimb;
+            return new UiMessageBag(head);
         }
 
         public override void ToBytes(UiMessageBag bag, Stream stream)
@@ -282,8 +281,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		
 		public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
 		{
-			UiMessageBag uiMessageBag = new UiMessageBag(head);
-			return uiMessageBag;
+			return new UiMessageBag(head);
 		}
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
@@ -427,8 +425,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		
 		public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
 		{
-			UiMessageBag uiMessageBag = new UiMessageBag(head);
-			return uiMessageBag;
+			return new UiMessageBag(head);
 		}
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
@@ -477,8 +474,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		
 		public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
 		{
-			UiMessageBag uiMessageBag = new UiMessageBag(head);
-			return uiMessageBag;
+			return new UiMessageBag(head);
 		}
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)

@@ -21,8 +21,7 @@ namespace WelneTro.UiMessageSerializer000A_000B
         public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
         {
             // The body and ErrorCode are ignored, so a heartbeat reply yields only its head.
-            UiMessageBag bag = new UiMessageBag(head);
-            return bag;
+            return new UiMessageBag(head);
         }
 
     }

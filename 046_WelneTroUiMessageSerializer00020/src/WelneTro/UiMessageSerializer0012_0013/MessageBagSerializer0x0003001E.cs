@@ -9,8 +9,7 @@ namespace WelneTro.UiMessageSerializer0012_0013
       #region 实现接口
       public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
       {
-         UiMessage.UiMessageBag allTraceProviderCountBag = new UiMessage.UiMessageBag(head);
-         return allTraceProviderCountBag;
+         return new UiMessage.UiMessageBag(head);
       }
 
       public override int[] SerializeCommandIDs
