@@ -20,8 +20,7 @@ namespace WelneTro.UiMessageSerializer0002_0003
 		/// <returns></returns>
 		public override UiMessage.UiMessageBag ParseBody(UiMessage.MessageHead head, byte[] bodyBytes)
 		{
-			UiMessage.UiMessageBag tagCustomAlarm27Bag = new UiMessage.UiMessageBag(head);
-			return tagCustomAlarm27Bag;
+			return new UiMessage.UiMessageBag(head);
 		}
 		#endregion
 	}

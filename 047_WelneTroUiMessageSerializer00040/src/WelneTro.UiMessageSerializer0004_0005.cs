@@ -21,8 +21,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
         public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
         {
-            UiMessageBag uimb = new UiMessageBag(head);
-            return uimb;
+            return new UiMessageBag(head);
         }
 
         public override void ToBytes(UiMessageBag bag, Stream stream)
@@ -48,7 +47,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
             // The count is read here and passed to ReadUiNameObject. One object is added whatever
             // the count is.
             int count = ParseUtility.ReadInt32(bodyBytes, ref offset);
-            ((List<object>)uimb.MessageData).Add(ParseUtility.ReadUiNameObject(bodyBytes, ref offset, count));
+            uimb.MessageData.Add(ParseUtility.ReadUiNameObject(bodyBytes, ref offset, count));
             
             return uimb;
         }
@@ -111,30 +110,30 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			//场景ID
-			ParseUtility.WriteObject(stream,(int)((List<object>)bag.MessageData)[0]);
+			ParseUtility.WriteObject(stream,(int)bag.MessageData[0]);
 			//场景类型
-			ParseUtility.WriteObject(stream,(int)((List<object>)bag.MessageData)[1]);
+			ParseUtility.WriteObject(stream,(int)bag.MessageData[1]);
 			//样貌数据流
-			ParseUtility.WriteObject(stream,(byte[])((List<object>)bag.MessageData)[2]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[3]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[4]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[5]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[6]);
+			ParseUtility.WriteObject(stream,(byte[])bag.MessageData[2]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[3]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[4]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[5]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[6]);
 			//武器id
-			ParseUtility.WriteObject(stream,(int)((List<object>)bag.MessageData)[7]);
+			ParseUtility.WriteObject(stream,(int)bag.MessageData[7]);
 			//进入场景方式
-			ParseUtility.WriteObject(stream,(int)((List<object>)bag.MessageData)[8]);
+			ParseUtility.WriteObject(stream,(int)bag.MessageData[8]);
 			//物品数据
-			ParseUtility.WriteObject(stream,(byte[])((List<object>)bag.MessageData)[9]);
+			ParseUtility.WriteObject(stream,(byte[])bag.MessageData[9]);
 			// Unlike fields 2 and 9, this blob is written as an Int32 length and then its bytes,
 			// so the reader can find the end of the logo data before the optional pet list.
 			byte[] bytesField10 = MessageBagSerializer0x00040001.LOGOINFO;
 			ParseUtility.WriteObject(stream, bytesField10.Length);
 			ParseUtility.WriteObject(stream, bytesField10);
 			//是否带了宠物列表
-			if (((List<object>)bag.MessageData).Count > 10)
+			if (bag.MessageData.Count > 10)
 			{
-				ParseUtility.WriteObject(stream,(int[])((List<object>)bag.MessageData)[10]);
+				ParseUtility.WriteObject(stream,(int[])bag.MessageData[10]);
 			}
 		}
 	}
@@ -159,15 +158,15 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
-			UiMessageBag bag258Msg = ((UiMessageBag)bag);
+			UiMessageBag bag258Msg = bag;
 			// Fewer than four entries writes nothing at all, so the body is empty rather than
 			// partly written.
-			if (((List<object>)bag.MessageData).Count >= 4)
+			if (bag.MessageData.Count >= 4)
 			{
-				UiClassID classField0 = (UiClassID)((List<object>)bag258Msg.MessageData)[0];
-				int intField1 = (int)((List<object>)bag258Msg.MessageData)[1];
-				string strField2 = (string)((List<object>)bag258Msg.MessageData)[2];
-				List<UiPrivilegeID> listField3 = ((List<object>)bag258Msg.MessageData)[3] as List<UiPrivilegeID>;
+				UiClassID classField0 = (UiClassID)bag258Msg.MessageData[0];
+				int intField1 = (int)bag258Msg.MessageData[1];
+				string strField2 = (string)bag258Msg.MessageData[2];
+				List<UiPrivilegeID> listField3 = bag258Msg.MessageData[3] as List<UiPrivilegeID>;
 				
 				ParseUtility.WriteObject(stream, classField0);
 				ParseUtility.WriteObject(stream, intField1);
@@ -202,15 +201,15 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
-			UiMessageBag bag258Msg = ((UiMessageBag)bag);
+			UiMessageBag bag258Msg = bag;
 			// Same shape as the map-enter with a string, except field 2 here is an Int32. Fewer
 			// than four entries gives an empty body.
-			if (((List<object>)bag.MessageData).Count >= 4)
+			if (bag.MessageData.Count >= 4)
 			{
-				UiClassID classField0 = (UiClassID)((List<object>)bag258Msg.MessageData)[0];
-				int intField1 = (int)((List<object>)bag258Msg.MessageData)[1];
-				int intField2 = (int)((List<object>)bag258Msg.MessageData)[2];
-				List<UiPrivilegeID> listField3 = ((List<object>)bag258Msg.MessageData)[3] as List<UiPrivilegeID>;
+				UiClassID classField0 = (UiClassID)bag258Msg.MessageData[0];
+				int intField1 = (int)bag258Msg.MessageData[1];
+				int intField2 = (int)bag258Msg.MessageData[2];
+				List<UiPrivilegeID> listField3 = bag258Msg.MessageData[3] as List<UiPrivilegeID>;
 				
 				ParseUtility.WriteObject(stream, classField0);
 				ParseUtility.WriteObject(stream, intField1);
@@ -245,7 +244,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			UiMessageBag uiMessageBag = bag;
-			ParseUtility.WriteObject(stream, (UiObjectIdentity)((List<object>)uiMessageBag.MessageData)[0]);
+			ParseUtility.WriteObject(stream, (UiObjectIdentity)uiMessageBag.MessageData[0]);
 		}
 	}
     //GameLoadSituation
@@ -261,9 +260,9 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		{
 			// An empty data list or a null blob writes nothing. Otherwise the blob goes out as an
 			// Int32 length and then its bytes, so 3 bytes become 4 + 3 = 7 bytes.
-			if (((List<object>)bag.MessageData).Count > 0)
+			if (bag.MessageData.Count > 0)
 			{
-				byte[] bytesField0 = (byte[])((List<object>)bag.MessageData)[0];
+				byte[] bytesField0 = (byte[])bag.MessageData[0];
 				if (bytesField0 != null)
 				{
 					ParseUtility.WriteObject(stream, bytesField0.Length);
@@ -282,17 +281,16 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		
 		public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
 		{
-			UiMessageBag uiMessageBag = new UiMessageBag(head);
-			return uiMessageBag;
+			return new UiMessageBag(head);
 		}
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			// All three entries must be strings. A missing entry throws before anything later is
 			// written, but anything written earlier stays in the stream.
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[0]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[1]);
-			ParseUtility.WriteObject(stream,(string)((List<object>)bag.MessageData)[2]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[0]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[1]);
+			ParseUtility.WriteObject(stream,(string)bag.MessageData[2]);
 		}
 	}
     //GameAreaLoadProgress
@@ -308,9 +306,9 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		{
 			// Same framing as load situation: nothing for an empty or null blob, otherwise an
 			// Int32 length then the bytes.
-			if (((List<object>)bag.MessageData).Count > 0)
+			if (bag.MessageData.Count > 0)
 			{
-				byte[] bytesField0 = (byte[])((List<object>)bag.MessageData)[0];
+				byte[] bytesField0 = (byte[])bag.MessageData[0];
 				if (bytesField0 != null)
 				{
 					ParseUtility.WriteObject(stream, bytesField0.Length);
@@ -336,8 +334,8 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
-			UiMessageBag bag271Msg = ((UiMessageBag)bag);
-			ParseUtility.WriteObject(stream, (string)((List<object>)bag271Msg.MessageData)[0]);
+			UiMessageBag bag271Msg = bag;
+			ParseUtility.WriteObject(stream, (string)bag271Msg.MessageData[0]);
 		}
 	}
     //TryEnterSceneSuccess
@@ -356,14 +354,14 @@ namespace WelneTro.UiMessageSerializer0004_0005
 			// The entry time is the only field in the body and is stored as MessageData[0],
 			// matching what ToBytes writes from index 0.
 			DateTime dField1 = ParseUtility.ReadDateTime(bodyBytes, ref offset);
-			((List<object>)uiMessageBag.MessageData).Add(dField1);
+			uiMessageBag.MessageData.Add(dField1);
 			return uiMessageBag;
 		}
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			UiMessageBag uiMessageBag = bag;
-			ParseUtility.WriteObject(stream, (DateTime)((List<object>)uiMessageBag.MessageData)[0]);
+			ParseUtility.WriteObject(stream, (DateTime)uiMessageBag.MessageData[0]);
 		}
 	}
     //GameData
@@ -399,17 +397,17 @@ namespace WelneTro.UiMessageSerializer0004_0005
 			// A negative count skips the loop and gives an empty dictionary. A duplicate privilege
 			// ID keeps its first value and its second is dropped, though its bytes are still read
 			// so the offset stays aligned. For example, pairs (5,1),(5,0) give {5: true}.
-			for (int xfInt239 = 0; xfInt239 < countField2; xfInt239++)
+			for (int i = 0; i < countField2; i++)
 			{
-				UiPrivilegeID upidStrField32 = (UiPrivilegeID)ParseUtility.ReadInt32(bodyBytes, ref offset);
+				UiPrivilegeID privilegeID = (UiPrivilegeID)ParseUtility.ReadInt32(bodyBytes, ref offset);
 				// Only the exact value 1 maps to true; 0, 2 and any other Int32 read as false.
-				bool boolField33 = ParseUtility.ReadInt32(bodyBytes, ref offset) == 1;
-				if (!dicField3.ContainsKey(upidStrField32))
-					dicField3.Add(upidStrField32, boolField33);
+				bool flag = ParseUtility.ReadInt32(bodyBytes, ref offset) == 1;
+				if (!dicField3.ContainsKey(privilegeID))
+					dicField3.Add(privilegeID, flag);
 			}
-			((List<object>)uiMessageBag.MessageData).Add(uiCidField0);
-			((List<object>)uiMessageBag.MessageData).Add(uiIndexField1);
-			((List<object>)uiMessageBag.MessageData).Add(dicField3);
+			uiMessageBag.MessageData.Add(uiCidField0);
+			uiMessageBag.MessageData.Add(uiIndexField1);
+			uiMessageBag.MessageData.Add(dicField3);
 			return uiMessageBag;
 		}
 		public override void ToBytes(UiMessageBag bag, Stream stream)
@@ -427,14 +425,13 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		
 		public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
 		{
-			UiMessageBag uiMessageBag = new UiMessageBag(head);
-			return uiMessageBag;
+			return new UiMessageBag(head);
 		}
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			UiMessageBag uiMessageBag = bag;
-			List<uint> listField0 = (List<uint>)((List<object>)uiMessageBag.MessageData)[0];
+			List<uint> listField0 = (List<uint>)uiMessageBag.MessageData[0];
 			// The count is written before the elements so the receiver knows how many uint values
 			// follow. An empty list writes just the count 0.
 			ParseUtility.WriteObject(stream, listField0.Count);
@@ -462,8 +459,8 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
 			UiMessageBag uiMessageBag = bag;
-			ParseUtility.WriteObject(stream, (string)((List<object>)uiMessageBag.MessageData)[0]);
-			ParseUtility.WriteObject(stream, (string)((List<object>)uiMessageBag.MessageData)[1]);
+			ParseUtility.WriteObject(stream, (string)uiMessageBag.MessageData[0]);
+			ParseUtility.WriteObject(stream, (string)uiMessageBag.MessageData[1]);
 		}
 	}
     //GameCmd
@@ -477,8 +474,7 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		
 		public override UiMessageBag ParseBody(MessageHead head, byte[] bodyBytes)
 		{
-			UiMessageBag uiMessageBag = new UiMessageBag(head);
-			return uiMessageBag;
+			return new UiMessageBag(head);
 		}
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
@@ -503,16 +499,16 @@ namespace WelneTro.UiMessageSerializer0004_0005
 			// Same layout and rules as the attribute packet: each entry is a pair of Int32 values
 			// (ID, flag), a duplicate ID keeps its first flag, and a count of zero or less gives
 			// an empty dictionary.
-			for (int xfInt239 = 0; xfInt239 < countField2; xfInt239++)
+			for (int i = 0; i < countField2; i++)
 			{
-				UiPrivilegeID upidStrField32 = (UiPrivilegeID)ParseUtility.ReadInt32(bodyBytes, ref offset);
-				bool boolField33 = ParseUtility.ReadInt32(bodyBytes, ref offset) == 1;
-				if (!dicField3.ContainsKey(upidStrField32))
-					dicField3.Add(upidStrField32, boolField33);
+				UiPrivilegeID privilegeID = (UiPrivilegeID)ParseUtility.ReadInt32(bodyBytes, ref offset);
+				bool flag = ParseUtility.ReadInt32(bodyBytes, ref offset) == 1;
+				if (!dicField3.ContainsKey(privilegeID))
+					dicField3.Add(privilegeID, flag);
 			}
-			((List<object>)uiMessageBag.MessageData).Add(uiCidField0);
-			((List<object>)uiMessageBag.MessageData).Add(uiIndexField1);
-			((List<object>)uiMessageBag.MessageData).Add(dicField3);
+			uiMessageBag.MessageData.Add(uiCidField0);
+			uiMessageBag.MessageData.Add(uiIndexField1);
+			uiMessageBag.MessageData.Add(dicField3);
 			return uiMessageBag;
 		}
 		public override void ToBytes(UiMessageBag bag, Stream stream)
@@ -532,8 +528,8 @@ namespace WelneTro.UiMessageSerializer0004_0005
 		{
 			// The two Int32 values are written in list order. Swapping the entries changes what
 			// the receiver reads.
-			ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[0]);
-			ParseUtility.WriteObject(stream, (int)((List<object>)bag.MessageData)[1]);
+			ParseUtility.WriteObject(stream, (int)bag.MessageData[0]);
+			ParseUtility.WriteObject(stream, (int)bag.MessageData[1]);
 		}
 	}
     //EnterAreaRequest
@@ -553,12 +549,12 @@ namespace WelneTro.UiMessageSerializer0004_0005
 
 		public override void ToBytes(UiMessageBag bag, Stream stream)
 		{
-			UiMessageBag bag273Msg = ((UiMessageBag)bag);
+			UiMessageBag bag273Msg = bag;
 			
 			// Two booleans are written in order, index 0 then index 1. The receiver depends on
 			// that order.
-			ParseUtility.WriteObject(stream, (bool)((List<object>)bag273Msg.MessageData)[0]);
-			ParseUtility.WriteObject(stream, (bool)((List<object>)bag273Msg.MessageData)[1]);
+			ParseUtility.WriteObject(stream, (bool)bag273Msg.MessageData[0]);
+			ParseUtility.WriteObject(stream, (bool)bag273Msg.MessageData[1]);
 		}
 	}
 }
