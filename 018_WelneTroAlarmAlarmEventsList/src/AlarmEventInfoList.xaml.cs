@@ -465,8 +465,8 @@ namespace WelneTro.Alarm.AlarmEventsList
         private void SinglInstance_CommunicationLost(object sender, CommunicationEventArgs e)
         {
             UiServerTcpCommunication communication = e.Communication;
-            // All records from this top-level server are cleared from every grid when its
-            // connection drops. The local manager's counts are not changed here.
+            // All records from this top-level server are cleared from every grid and from the
+            // local manager when its connection drops.
             ClearAlarmEventRecordByCommunication(communication);
         }
 
@@ -507,6 +507,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                         // held.
                         if (CanAcceptNewAlarmRecord)
                         {
+                            m_alarmEventRecordManager.AddOrUpdateAlarmRecord(alarmEventRecord as AlarmRecord);
                             UpdateAlarmGridView(alarmEventRecord as AlarmRecord);
                         }
                     }
@@ -520,6 +521,7 @@ namespace WelneTro.Alarm.AlarmEventsList
 
                         if (CanAcceptNewEventRecord)
                         {
+                            m_alarmEventRecordManager.AddEventRecord(alarmEventRecord as EventRecord);
                             UpdateEventGridView(alarmEventRecord as EventRecord);
                         }
                     }
@@ -610,6 +612,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                 {
                     if (CanAcceptNewAlarmRecord)
                     {
+                        m_alarmEventRecordManager.AddOrUpdateAlarmRecord(alarmRecord);
                         UpdateAlarmGridView(alarmRecord);
                     }
                 }
@@ -619,6 +622,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                 {
                     if (CanAcceptNewAlarmRecord)
                     {
+                        m_alarmEventRecordManager.AddOrUpdateAlarmRecord(alarmRecord);
                         UpdateAlarmGridView(alarmRecord);
                     }
                 }
@@ -628,6 +632,7 @@ namespace WelneTro.Alarm.AlarmEventsList
                 {
                     if (CanAcceptNewEventRecord)
                     {
+                        m_alarmEventRecordManager.AddEventRecord(eventRecord);
                         UpdateEventGridView(eventRecord);
                     }
                 }
@@ -893,6 +898,8 @@ namespace WelneTro.Alarm.AlarmEventsList
             if (communicator != null)
             {
                 int tlsNodeID = communicator.TopLevelServerNodeID;
+                m_alarmEventRecordManager.ClearAlarmRecord(tlsNodeID);
+                m_alarmEventRecordManager.ClearEventRecord(tlsNodeID);
                 foreach (AlarmGridView gridView in m_alarmGridViewList)
                 {
                     gridView.ClearAlarmRecord(tlsNodeID);
