@@ -152,7 +152,7 @@ namespace SyvoRo.MapControl
             // The class ID goes in the high 32 bits and the object ID is added below it. For
             // example, class 5 and id 7 give 5 * 2^32 + 7.
             var keylong = ((long)m_graitem.Value.ChildClassID << 32) + m_graitem.Value.ChildID;
-            long mapkeylong = ((long)m_graitem.Value.ChildClassID<<32+m_graitem.Value.ChildID);
+            long mapkeylong = ((long)m_graitem.Value.ChildClassID << 32) + m_graitem.Value.ChildID;
             Dictionary<long, Dictionary<int, int>> dicFirst;
             // The per-server object plan table is tried first. The second table is used only when
             // the first has no entry for this server.
