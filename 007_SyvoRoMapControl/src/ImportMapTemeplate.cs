@@ -26,7 +26,8 @@ namespace SyvoRo.MapControl
     public class ImportMapTemeplate
     {
         /// <summary>
-        /// Items loaded so far. It is cleared only when m_Count reaches m_LoadCellCount.
+        /// Items loaded so far. It is cleared when a selection import starts and when m_Count
+        /// reaches m_LoadCellCount.
         /// </summary>
         List<MapItem> m_LoadSuressMapItem=new List<MapItem>();
         MapTemeplateType m_TemeplateType;
@@ -183,6 +184,9 @@ namespace SyvoRo.MapControl
                 UiMessageBox.ShowDialog(MultiLanguageHelper.GetMultiLanguage("ImportMapTemeplate.SeletesTemeplate"));
                 return false;
             }
+            m_TemeplateType = MapTemeplateType.SelectsType;
+            m_LoadSuressMapItem.Clear();
+            m_Count = 0;
 
             // When this call returns, items are loaded only if no record waits on a server reply.
             // Any item still pending is added later by its callback and does not take part in the
