@@ -11,7 +11,7 @@ namespace SyvoRo.MapControl.MapUtility
         private static ShowAlarmHelp s_ShowAlarmHelp;
         private XmlDocument m_doc;
 
-        public event System.Action<GraphicItem, string> ChangeNodeEventArge;
+        public event System.Func<GraphicItem, string> ChangeNodeEventArge;
 
         private ShowAlarmHelp()
         {
@@ -62,7 +62,7 @@ namespace SyvoRo.MapControl.MapUtility
         {
             string fineNodePath = null;
             if (ChangeNodeEventArge != null)
-                ChangeNodeEventArge(graItem, fineNodePath);
+                fineNodePath = ChangeNodeEventArge(graItem);
             return fineNodePath; 
         }
     }
