@@ -323,7 +323,7 @@ namespace WelneTro.MapCtrl
         {
             foreach (MapItem item in m_Canvas.Children)
             {
-                if (item.ClassID == classID && item.ObjectID == objectID || item.ObjectID == objectID)
+                if (item.ClassID == classID && item.ObjectID == objectID)
                     return false;
             }
             return true;
