@@ -321,9 +321,10 @@ namespace WelneTro.MapCtrl
         /// <returns></returns>
         public bool HasItem(int classID, int objectID)
         {
-            foreach (MapItem item in m_Canvas.Children)
+            foreach (Visual visual in m_Canvas.Children)
             {
-                if (item.ClassID == classID && item.ObjectID == objectID)
+                MapItem item = visual as MapItem;
+                if (item != null && item.ClassID == classID && item.ObjectID == objectID)
                     return false;
             }
             return true;
