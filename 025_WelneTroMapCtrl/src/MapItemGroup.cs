@@ -559,9 +559,10 @@ namespace WelneTro.MapCtrl
             // Only children already on the canvas can be matched, so the group must load after its
             // members. Unmatched ids are dropped, and children are kept in canvas order, not in
             // saved order.
-            foreach (MapItem item in m_Canvas.Children)
+            foreach (Visual visual in m_Canvas.Children)
             {
-                if (muids.Contains(item.IndexID))
+                MapItem item = visual as MapItem;
+                if (item != null && muids.Contains(item.IndexID))
                 {
                     m_ChildMapItem.Add(item);
                 }
