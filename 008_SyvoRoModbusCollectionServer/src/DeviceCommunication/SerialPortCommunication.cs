@@ -647,6 +647,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                             {
                                 startAdd = startAdd % 10000;
                             }
+                            startAdd += m_AddressOffset;   //点表的地址加上偏移量
 
                             // Byte swaps match the ones done when reading, so a value written and
                             // read back decodes the same way.
