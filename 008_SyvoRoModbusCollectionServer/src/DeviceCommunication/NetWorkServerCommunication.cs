@@ -121,9 +121,9 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                 }
 
                 byte[] macBytes = null;
-                // deviceInfo is never filled in this method, so its byMac stays at its default; in
-                // the NothingDevice branch below this decides whether the entry is added or the
-                // client is disposed.
+                // deviceInfo is filled by searching the device at its address in the NothingDevice
+                // branch below; a device found there is kept under its MAC, otherwise the client is
+                // disposed.
                 SearchNetworkDeviceInfo deviceInfo = new SearchNetworkDeviceInfo();
                 macBytes = GetDeviceMACAddress(port.m_szIp, hConnec);
                 
@@ -165,7 +165,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                     }
 
 
-                                    if (deviceInfo.byMac != null)
+                                    if (TCPSearchDevice(port.m_szIp, out deviceInfo) || UDPSearchDevice(port.m_szIp, out deviceInfo))
                                     {
                                         m_NetWorkCommunicationInfoList.Add(hConnec, new KeyValuePair<NetWorkClientCommunication, SearchNetworkDeviceInfo>(clientCommunication, deviceInfo));
                                     }
