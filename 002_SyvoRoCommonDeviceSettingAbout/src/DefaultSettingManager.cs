@@ -495,8 +495,7 @@ namespace SyvoRo.Common.DeviceSettingAbout
                             device.HeaderTimeout = 0;
                             device.SpanTimeout = 0;
                         }
-                        // No passowrd override in this branch: the Modbus gateway keeps the
-                        // stored password or the fallback 0.
+                        device.Password = passowrd;
                         needToSet = VCom.Windows.Common.DeviceDataParse.StructToBytes(device);
                     }
 
