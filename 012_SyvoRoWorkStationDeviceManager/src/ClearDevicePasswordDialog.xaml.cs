@@ -39,7 +39,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         private void passowrd_TextInput(object sender, TextCompositionEventArgs e)
         {
             uint result = 0;
-            if (uint.TryParse(e.Text, out result))
+            if (!uint.TryParse(e.Text, out result))
             {
                 e.Handled = true;
             }
