@@ -182,7 +182,7 @@ namespace SyvoRo.WorkStation.DeviceManager
         private void passowrd_TextInput(object sender, TextCompositionEventArgs e)
         {
             uint val = 0;
-            if (UInt32.TryParse(e.Text, out val))
+            if (!UInt32.TryParse(e.Text, out val))
             {
                 e.Handled = true;
             }
