@@ -379,9 +379,9 @@ namespace SyvoRo.WorkStation.DeviceManager
                 {
                     return false;
                 }
-                // There are 13 placeholders, bound by position in the order the parameters are
-                // added below. SaveTime and the later save fields are not written.
-                string iQuery = "INSERT INTO [" + worksheets.Rows[0]["Table_Name"] + "]VALUES (?,?,?,?,?,?,?,?,?,?,?,?,?)";
+                // There are 14 placeholders, bound by position in the order the parameters are
+                // added below, as the readers' columns 0-13. The later save fields are not written.
+                string iQuery = "INSERT INTO [" + worksheets.Rows[0]["Table_Name"] + "]VALUES (?,?,?,?,?,?,?,?,?,?,?,?,?,?)";
                 foreach (GeneralDevicePoint dp in deviceDataPoint)
                 {
                     OleDbCommand cmd = new OleDbCommand(iQuery, conn); // 创建命令对象
@@ -408,6 +408,8 @@ namespace SyvoRo.WorkStation.DeviceManager
                     cmd.Parameters.AddWithValue("?", dp.Formula ?? string.Empty);
                     //动态点或值域点
                     cmd.Parameters.AddWithValue("?", dp.DynamicPointOrValuePoint ?? string.Empty);
+                    //保存时间
+                    cmd.Parameters.AddWithValue("?", dp.SaveTime);
                     //小数位数
                     cmd.Parameters.AddWithValue("?", dp.Accuracy);
                     //是否显示
