@@ -564,13 +564,13 @@ namespace WelneTro.Services
                 // Trims only the server just added to. The excess is measured over all servers,
                 // but alarms are taken from this server's ordered ID set, lowest ID first.
                 // Example: max 5000, 5003 stored alarms across servers, so 3 removals here. If
-                // this server holds fewer alarm IDs than the excess, ElementAt(0) on the emptied
-                // set throws.
+                // this server holds fewer alarm IDs than the excess, trimming stops once its set
+                // is empty.
                 if ((exceedCnt = TotalAlarmCount - NormalEventCount -MaxAlarmCount) > 0)
                 {
                     if (m_alarmIDSet.TryGetValue(topLevelServerId, out orderedALIDList))
                     {
-                        for (int i = 0; i < exceedCnt; i++)
+                        for (int i = 0; i < exceedCnt && orderedALIDList.Count > 0; i++)
                         {                            
                             // Index 0 of a SortedSet is its smallest ID. RemoveAlarm drops that ID
                             // from the set, so each pass removes a new lowest entry and the loop

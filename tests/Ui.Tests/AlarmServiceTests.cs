@@ -39,5 +39,28 @@ namespace Ui.Tests
             Assert.False(alarms.Contains(server, 3));
             Assert.True(alarms.Contains(server, 2));
         }
+
+        [Theory]
+        [InlineData(1)]
+        public void CapOverAllServersTrimsNoMoreThanTheServerHolds(int level)
+        {
+            AlarmService alarms = AlarmService.AlarmManager;
+            int maxAlarms = alarms.MaxAlarmCount, maxEvents = alarms.MaxEventCount;
+            alarms.AddAlarm(601, Alarm(10, level, 80));
+            alarms.AddAlarm(601, Alarm(11, level, 80));
+            if (level > 0)
+                alarms.MaxAlarmCount = alarms.TotalAlarmCount - alarms.NormalEventCount - 1;
+            else
+                alarms.MaxEventCount = alarms.NormalEventCount - 1;
+
+            alarms.AddAlarm(602, Alarm(12, level, 81));   // 2 over the cap, server 602 holds 1
+            alarms.MaxAlarmCount = maxAlarms;
+            alarms.MaxEventCount = maxEvents;
+
+            Assert.False(alarms.Contains(602, 12));
+            Assert.True(alarms.Contains(601, 10));
+            alarms.RemoveAlarm(601, 10);
+            alarms.RemoveAlarm(601, 11);
+        }
     }
 }
