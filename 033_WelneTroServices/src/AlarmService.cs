@@ -585,7 +585,7 @@ namespace WelneTro.Services
                 {
                     if (m_eventIDSet.TryGetValue(topLevelServerId, out orderedEVIDList))
                     {
-                        for (int i = 0; i < exceedCnt; i++)
+                        for (int i = 0; i < exceedCnt && orderedEVIDList.Count > 0; i++)
                         {
                             // Same trimming as above, applied to this server's ordered event IDs.
                             // RemoveAlarm raises AlarmRemoved for each event it drops.

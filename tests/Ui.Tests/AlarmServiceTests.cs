@@ -42,6 +42,7 @@ namespace Ui.Tests
 
         [Theory]
         [InlineData(1)]
+        [InlineData(0)]
         public void CapOverAllServersTrimsNoMoreThanTheServerHolds(int level)
         {
             AlarmService alarms = AlarmService.AlarmManager;
