@@ -12,13 +12,13 @@ namespace WelneTro.Services
         private string m_configfileName = "";
         /// <summary>
         /// A missing file or unreadable XML leaves the defaults false and 0. The file name is kept
-        /// only if the file exists, so SaveConfig then has an empty path.
+        /// either way, so SaveConfig creates the file when it does not exist yet.
         /// </summary>
         public OfflineControllorService(string configFileName)
         {
+            m_configfileName = configFileName;
             if (File.Exists(configFileName))
             {
-                m_configfileName = configFileName;
                 try
                 {
                     using (FileStream fs = new FileStream(m_configfileName, FileMode.Open, FileAccess.Read))
