@@ -348,10 +348,10 @@ namespace WelneTro.BaseProcessIsolationManage
                     if (fileName == p.ProcessName.ToLower())
                     {
                         // Reading MainModule of another process can throw, for example on access
-                        // denied; the catches skip that process.
-                        if (p.MainModule != null && !string.IsNullOrEmpty(p.MainModule.FileName))
+                        // denied; the catch skips that process.
+                        try
                         {
-                            try
+                            if (p.MainModule != null && !string.IsNullOrEmpty(p.MainModule.FileName))
                             {
                                 if (Path.GetFullPath(processPath).ToLower() == Path.GetFullPath(p.MainModule.FileName).ToLower())
                                 {
@@ -359,11 +359,11 @@ namespace WelneTro.BaseProcessIsolationManage
                                     isFind = true;
                                     break;
                                 }
-                            } 
-                            catch
-                            { 
-                            
                             }
+                        }
+                        catch
+                        { 
+                        
                         }
                     }
                 }
