@@ -7,11 +7,15 @@ namespace WelneTro.Tree
     public class UiTempObject : UiNameObject
     {
         /// <summary>
-        /// Creates a native UiProductCheckFile object while the base class is given a zero handle.
+        /// Creates a native UiProductCheckFile object and keeps its handle; the base class starts
+        /// with a zero handle.
         /// </summary>
         public UiTempObject():base(IntPtr.Zero)
         {
-            UiNameObject.CreateObject(UiClassID.UiProductCheckFile);
+            using (UiNameObject created = UiNameObject.CreateObject(UiClassID.UiProductCheckFile))
+            {
+                this.SetObject(created.GetIntPtr());
+            }
         }
 
         public void SetClassId( UiClassID classId )
