@@ -113,6 +113,7 @@ namespace WelneTro
                 cStream.Write(bin, 0, bReadCount);
                 readPos += bReadCount;
             }
+            cStream.FlushFinalBlock();
             Convert.ToBase64String(bin);
 
             fout.Close();
