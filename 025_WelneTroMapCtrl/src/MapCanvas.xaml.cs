@@ -1048,9 +1048,9 @@ namespace WelneTro.MapCtrl
 							mapItemImage.ReDraw();
 
 							Visual visual = mapItemImage.GetShowObject();
-							// The image is added only when HasItem accepts the class and object
-							// ids. Otherwise the method returns null.
-							if (visual != null && mapItemImage.HasItem(classID, objectID))
+							// The image is added only when no item on the canvas has the class and
+							// object ids yet. Otherwise the method returns null.
+							if (visual != null && !mapItemImage.HasItem(classID, objectID))
 							{
 								lock (m_ChildrenLock)
 								{

@@ -325,9 +325,9 @@ namespace WelneTro.MapCtrl
             {
                 MapItem item = visual as MapItem;
                 if (item != null && item.ClassID == classID && item.ObjectID == objectID)
-                    return false;
+                    return true;
             }
-            return true;
+            return false;
         }
         /// <summary>
         /// 保存数据
