@@ -1409,8 +1409,7 @@ namespace WelneTro.Services
         #region Statistics
 
         /// <summary>
-        /// Adds up the Count of each inner dictionary. Given how AddAlarm fills them, that is at
-        /// most 1 per server, not a sum of alarms.
+        /// Adds up over all servers the number of stored alarms of the class.
         /// </summary>
         public int GetAlarmTotalCountByClass(int alarmClass)
         {
@@ -1419,7 +1418,7 @@ namespace WelneTro.Services
             {
                 if (kvpItem.Value.ContainsKey(alarmClass))
                 {
-                    count += kvpItem.Value[alarmClass].Count;
+                    count += kvpItem.Value[alarmClass][alarmClass];
                 }
             }
             return count;
@@ -1433,7 +1432,7 @@ namespace WelneTro.Services
                 Dictionary<int, Dictionary<Int32, int>> statisticsClassDict = m_AlarmClassCountList[topLevelServerId];
                 if (statisticsClassDict.ContainsKey(alarmClass))
                 {
-                    count = statisticsClassDict[alarmClass].Count;
+                    count = statisticsClassDict[alarmClass][alarmClass];
                 }
             }
 

@@ -40,6 +40,17 @@ namespace Ui.Tests
             Assert.True(alarms.Contains(server, 2));
         }
 
+        [Fact]
+        public void TotalCountOfAClassIsTheNumberOfItsAlarms()
+        {
+            AlarmService alarms = AlarmService.AlarmManager;
+            alarms.AddAlarm(701, Alarm(20, 1, 90));
+            alarms.AddAlarm(701, Alarm(21, 1, 91));
+
+            Assert.Equal(2, alarms.GetAlarmTotalCountByClass(701, 4));
+            alarms.RemoveAllAlarm(701);
+        }
+
         [Theory]
         [InlineData(1)]
         [InlineData(0)]
