@@ -654,12 +654,12 @@ namespace WelneTro.Services
                         }
                     }
 
-                    // The device level lists are reduced unconditionally, unlike the server lists
-                    // above. An already confirmed or cleared alarm still takes a count off the
-                    // device unconfirmed and uncleared lists, if that level is present in them.
+                    // The device unconfirmed and uncleared lists are reduced as the server lists above.
                     RemoveDeviceAlarmLevelList(m_deviceAlarmLevelList, alarmObject.AlarmSource, topLevelServerId, alarmObject.Level);
-                    RemoveDeviceAlarmLevelList(m_deviceAlarmUnconfirmedLevelList, alarmObject.AlarmSource, topLevelServerId, alarmObject.Level);
-                    RemoveDeviceAlarmLevelList(m_deviceAlarmUnendLevelList, alarmObject.AlarmSource, topLevelServerId, alarmObject.Level);
+                    if (!alarmObject.IsConfirmed())
+                        RemoveDeviceAlarmLevelList(m_deviceAlarmUnconfirmedLevelList, alarmObject.AlarmSource, topLevelServerId, alarmObject.Level);
+                    if (!alarmObject.IsCleared())
+                        RemoveDeviceAlarmLevelList(m_deviceAlarmUnendLevelList, alarmObject.AlarmSource, topLevelServerId, alarmObject.Level);
 
                     if (m_deviceAlarmConditionList.TryGetValue(topLevelServerId, out conditionStatisticsDict))
                     {

@@ -6,9 +6,9 @@ namespace Ui.Tests
 {
     public class AlarmServiceTests
     {
-        private static UiAlarm Alarm(ulong id, int level, int device)
+        private static UiAlarm Alarm(ulong id, int level, int device, int status = 0)
         {
-            return new UiAlarm { ID = id, Level = level, AlarmSource = device, AlarmClass = 4, AreaID = 9 };
+            return new UiAlarm { ID = id, Level = level, AlarmSource = device, AlarmClass = 4, AreaID = 9, Status = status };
         }
 
         [Fact]
@@ -49,6 +49,18 @@ namespace Ui.Tests
 
             Assert.Equal(2, alarms.GetAlarmTotalCountByClass(701, 4));
             alarms.RemoveAllAlarm(701);
+        }
+
+        [Fact]
+        public void RemovingAConfirmedAlarmLeavesTheDevicesUnconfirmedOne()
+        {
+            AlarmService alarms = AlarmService.AlarmManager;
+            alarms.AddAlarm(702, Alarm(30, 2, 92));
+            alarms.AddAlarm(702, Alarm(31, 2, 92, UiAlarm.StatusConfirmed));
+            alarms.RemoveAlarm(702, 31);
+
+            Assert.Equal(2, alarms.GetMaxUnConfirmedAlarmLevel(92, 702));
+            alarms.RemoveAllAlarm(702);
         }
 
         [Theory]
