@@ -382,7 +382,7 @@ namespace WelneTro.Services
                     AddAlarmLevel(m_alarmAllLevelList, topLevelServerId, alarmObject.Level);
 
                 // Unconfirmed and uncleared entries are counted from the alarm's state at add
-                // time. Later changes to that state are not reflected in these lists.
+                // time. RefreshAlarmStatus takes them back when it stores a confirmed or cleared version.
                 if (NewAlarm && !alarmObject.IsConfirmed())
                 {
                     AddAlarmLevel(m_alarmUnconfirmedLevelList, topLevelServerId, alarmObject.Level);
@@ -629,8 +629,8 @@ namespace WelneTro.Services
                     if (!alarmObject.IsConfirmed())
                     {
                         // The confirmed and cleared checks use the current state of the stored
-                        // object. If that state changed after adding, the unconfirmed or uncleared
-                        // level count is never taken back.
+                        // object, which RefreshAlarmStatus keeps in step with these lists when it
+                        // stores a new version.
                         RemoveAlarmLevelList(m_alarmUnconfirmedLevelList, topLevelServerId, alarmObject.Level);
                     }
 
@@ -1397,6 +1397,18 @@ namespace WelneTro.Services
                 {
                     if (alarmObjectList.ContainsKey(uiAlarm.ID))
                     {
+                        // A version now confirmed or cleared takes back the entries counted while it was not
+                        UiAlarm oldAlarm = alarmObjectList[uiAlarm.ID];
+                        if (!oldAlarm.IsConfirmed() && uiAlarm.IsConfirmed())
+                        {
+                            RemoveAlarmLevelList(m_alarmUnconfirmedLevelList, topLevelServerId, oldAlarm.Level);
+                            RemoveDeviceAlarmLevelList(m_deviceAlarmUnconfirmedLevelList, oldAlarm.AlarmSource, topLevelServerId, oldAlarm.Level);
+                        }
+                        if (!oldAlarm.IsCleared() && uiAlarm.IsCleared())
+                        {
+                            RemoveAlarmLevelList(m_alarmUnendLevelList, topLevelServerId, oldAlarm.Level);
+                            RemoveDeviceAlarmLevelList(m_deviceAlarmUnendLevelList, oldAlarm.AlarmSource, topLevelServerId, oldAlarm.Level);
+                        }
                         alarmObjectList[uiAlarm.ID] = uiAlarm;
                         OnAlarmStatusRefresh(new AlarmEventArgs(topLevelServerId, uiAlarm));
                     }

@@ -63,6 +63,17 @@ namespace Ui.Tests
             alarms.RemoveAllAlarm(702);
         }
 
+        [Fact]
+        public void AlarmRefreshedAsConfirmedAndRemovedLeavesNoUnconfirmedLevel()
+        {
+            AlarmService alarms = AlarmService.AlarmManager;
+            alarms.AddAlarm(703, Alarm(40, 2, 93));
+            alarms.RefreshAlarmStatus(703, Alarm(40, 2, 93, UiAlarm.StatusConfirmed));
+            alarms.RemoveAlarm(703, 40);
+
+            Assert.Equal(-1, alarms.GetMaxUnConfirmedAlarmLevel(703));
+        }
+
         [Theory]
         [InlineData(1)]
         [InlineData(0)]
