@@ -1345,12 +1345,15 @@ namespace WelneTro.MapCtrl
                 }
             }
 
-            // The position is stored as a fraction of the canvas size, Y first and then X, to
-            // match the order LoadData reads. For example, Y = 300 on a canvas 600 high is stored
-            // as 0.5.
-            typeBytes = BitConverter.GetBytes(m_Pt.Y / m_Canvas.ActualHeight);
+            // The position is stored as a fraction of the background size, Y first and then X, to
+            // match the order LoadData reads. For example, Y = 300 on a background 600 high is
+            // stored as 0.5. A missing or zero-sized background counts as 1, the same rule
+            // SetScalePoint uses to multiply the fractions back.
+            double backHeight = m_Canvas.BackImage != null && m_Canvas.BackImage.ActualHeight != 0 ? m_Canvas.BackImage.ActualHeight : 1;
+            double backWidth = m_Canvas.BackImage != null && m_Canvas.BackImage.ActualWidth != 0 ? m_Canvas.BackImage.ActualWidth : 1;
+            typeBytes = BitConverter.GetBytes(m_Pt.Y / backHeight);
             ms.Write(typeBytes, 0, typeBytes.Length);
-            typeBytes = BitConverter.GetBytes(m_Pt.X / m_Canvas.ActualWidth);
+            typeBytes = BitConverter.GetBytes(m_Pt.X / backWidth);
             ms.Write(typeBytes, 0, typeBytes.Length);
             typeBytes = BitConverter.GetBytes(m_dMaxGifHeight);
             ms.Write(typeBytes, 0, typeBytes.Length);
