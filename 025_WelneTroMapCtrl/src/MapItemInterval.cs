@@ -365,13 +365,21 @@ namespace WelneTro.MapCtrl
                 start += len;
 
                 MapItemImage image = new MapItemImage(m_Canvas);
-                BitmapImage bmg = new BitmapImage();
-                bmg.BeginInit();
-                bmg.StreamSource = new MemoryStream(result);
-                bmg.EndInit();
-                // Loaded images always become still bitmaps, including images that were GIFs when
-                // saved.
-                image.AddImage(bmg);
+                // A GIF keeps its raw bytes and every frame, as when the interval was added. Any
+                // other image becomes a still bitmap.
+                if (Encoding.ASCII.GetString(result, 0, 3) == "GIF")
+                {
+                    image.m_GifSourse = result;
+                    image.LoadGif(result);
+                }
+                else
+                {
+                    BitmapImage bmg = new BitmapImage();
+                    bmg.BeginInit();
+                    bmg.StreamSource = new MemoryStream(result);
+                    bmg.EndInit();
+                    image.AddImage(bmg);
+                }
                 // A record whose ends clash with existing keys is skipped, but its bytes have
                 // already been consumed, so the following records stay aligned.
                 if (!m_DicSortImage.ContainsKey(key) && !m_DicSortImage.ContainsKey(value))
