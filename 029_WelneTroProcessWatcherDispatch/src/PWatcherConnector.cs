@@ -203,7 +203,7 @@ namespace WelneTro.ProcessWatcher.Dispatch
         private void StartPWatcher(string pwatcherName, string pwatcherName2)
         {
             // m_isStart keeps a second caller from queuing another start loop while one is
-            // running. It is cleared only after Process.Start succeeds.
+            // running. It is cleared once Process.Start succeeds or throws.
             if (m_isStart)
             {
                 return;
@@ -248,7 +248,20 @@ namespace WelneTro.ProcessWatcher.Dispatch
                             Process proc = new Process();
                             proc.StartInfo = startInfo;
 
-                            bool ret = proc.Start();
+                            bool ret = false;
+                            try
+                            {
+                                ret = proc.Start();
+                            }
+                            catch (Exception ex)
+                            {
+                                // The file cannot be started, e.g. it is not executable: the loop
+                                // gives up without retrying, and m_isStart is cleared so that a
+                                // later call can start again.
+                                TestHelper.OutputMsg(ex.ToString(), true);
+                                m_isStart = false;
+                                return;
+                            }
 
                             if (ret)
                             {
