@@ -697,9 +697,8 @@ namespace WelneTro.Reporting.Reports
         {
             string sql = string.Empty;
             bool isMoreSetting = false;
-            // With no per-server custom classes selected, the query has no custom-id part; if the
-            // dictionary is non-empty but has no entry for this machine code, the result is an
-            // empty string.
+            // With no per-server custom classes selected, or none for this machine code, the query
+            // has no custom-id part.
             if (m_selectedCustomAlarmClass == null)
             {
                 isMoreSetting = true;
@@ -722,7 +721,7 @@ namespace WelneTro.Reporting.Reports
                     }
                 }
             }
-            if (isMoreSetting)
+            if (isMoreSetting || string.IsNullOrEmpty(sql))
             {
                 sql = GenerateSQL(m_tempBeginTime, m_tempEndTime, maxRecordCount, null, alarmConditon, searchCondition);
             }
