@@ -763,21 +763,21 @@ namespace WelneTro.Reporting.Reports
                     }
                 }
             }
-            // Custom alarm ids are appended to m_selectAlarmClass itself, so the field grows on
-            // each call; a second server in the same search sees the first server's custom ids as
-            // well.
-            if (!string.IsNullOrEmpty(selectedCustomAlarmID) && !string.IsNullOrEmpty(m_selectAlarmClass))
+            // Custom alarm ids are appended to a copy of m_selectAlarmClass, so each server's query
+            // has only its own custom ids.
+            string selectAlarmClass = m_selectAlarmClass;
+            if (!string.IsNullOrEmpty(selectedCustomAlarmID) && !string.IsNullOrEmpty(selectAlarmClass))
             {
-                m_selectAlarmClass = m_selectAlarmClass + "," + selectedCustomAlarmID;
+                selectAlarmClass = selectAlarmClass + "," + selectedCustomAlarmID;
             }
             else if (!string.IsNullOrEmpty(selectedCustomAlarmID))
             {
-                m_selectAlarmClass = selectedCustomAlarmID;
+                selectAlarmClass = selectedCustomAlarmID;
             }
 
-            if (!string.IsNullOrEmpty(m_selectAlarmClass))
+            if (!string.IsNullOrEmpty(selectAlarmClass))
             {
-                sqlBuilder.Append(" and a.nAlarmClass in (" + m_selectAlarmClass + ")");
+                sqlBuilder.Append(" and a.nAlarmClass in (" + selectAlarmClass + ")");
             }
 
             //取得查询报警条件
