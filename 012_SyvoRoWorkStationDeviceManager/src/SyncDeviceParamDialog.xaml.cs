@@ -415,6 +415,8 @@ namespace SyvoRo.WorkStation.DeviceManager
                             {
                                 if (deviceInfo.Value != null && deviceInfo.Value.Count > 0)
                                 {
+                                    int pendingCount = deviceInfo.Value.Count;
+                                    bool allAdded = true;
                                     foreach (UiComDeviceBase device in deviceInfo.Value)
                                     {
                                         // A sub-device with no name gets the model string of its
@@ -423,21 +425,23 @@ namespace SyvoRo.WorkStation.DeviceManager
                                         {
                                             device.FullName = DeviceModelManager.Single.GetSubDeviceModelString(device.ComDeviceType);
                                         }
-                                        // The adds are started with no callback. Success is
-                                        // reported without waiting for them and without checking
-                                        // their results.
-                                        UiNameObjectManager.Single.AddNameObject(m_Communication, m_CurrentDeviceObject.ObjectClassId, m_CurrentDeviceObject.Id, device, null);
-                                    }
-                                    // An empty or null sub-device list still counts as success. In
-                                    // that case the old sub-devices have already been removed and
-                                    // nothing replaces them.
-                                    if (action != null)
-                                    {
-                                        action(true);
+                                        // The result is reported once every add has answered, and
+                                        // is a failure when any add failed.
+                                        UiNameObjectManager.Single.AddNameObject(m_Communication, m_CurrentDeviceObject.ObjectClassId, m_CurrentDeviceObject.Id, device, addErrorCode =>
+                                        {
+                                            allAdded &= ResultCodeEnumJudgeHelper.IsSucceeded(addErrorCode);
+                                            if (--pendingCount == 0 && action != null)
+                                            {
+                                                action(allAdded);
+                                            }
+                                        });
                                     }
                                 }
                                 else
                                 {
+                                    // An empty or null sub-device list still counts as success. In
+                                    // that case the old sub-devices have already been removed and
+                                    // nothing replaces them.
                                     if (action != null)
                                     {
                                         action(true);
