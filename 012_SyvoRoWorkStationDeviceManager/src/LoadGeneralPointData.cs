@@ -351,13 +351,13 @@ namespace SyvoRo.WorkStation.DeviceManager
         {
             try
             {
+                string createQuery = null;
                 //打开或生成Excel文件
                 if (!File.Exists(filePath))
                 {
-                    // The stream is closed at once so that Jet can open the file. Only the file is
-                    // created here; the sheet lookup below still needs an existing table.
-                    FileStream file = File.Create(filePath);
-                    file.Close();
+                    // Jet creates the workbook when this table is created on the open connection
+                    // below. The sheet gets the 14 written columns, their names in the first row.
+                    createQuery = "CREATE TABLE [Sheet1] ([DeviceClassId] INT,[PointIndex] INT,[PointClassId] INT,[PointName] MEMO,[PointInputOutPut] INT,[OpenAndClose0Value] INT,[OpenAndClose1Value] INT,[OpenAndClosePulseLength] INT,[Unit] MEMO,[Formula] MEMO,[DynamicPointOrValuePoint] MEMO,[SaveTime] INT,[Accuracy] INT,[IsDisplay] INT)";
                 }
                 else
                 {
@@ -371,6 +371,10 @@ namespace SyvoRo.WorkStation.DeviceManager
 
                 OleDbConnection conn = new OleDbConnection(connectionString);
                 conn.Open(); // 打开数据库连接
+                if (createQuery != null)
+                {
+                    new OleDbCommand(createQuery, conn).ExecuteNonQuery();
+                }
 
                 // 读取Excel工作表架构              
                 DataTable worksheets = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null);
