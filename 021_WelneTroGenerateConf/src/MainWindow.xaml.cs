@@ -1541,7 +1541,7 @@ namespace WelneTro.GenerateConf
                     // last moves to each new copy, so GenIndex or GenIndexASC always starts from
                     // the newest index.
                     copyPoint.Index = isEnsureIndexAsc ? GenIndexASC(last.Index) : GenIndex(last.Index);
-                    copyPoint.Address = PreAddress + 1;
+                    copyPoint.Address = ++PreAddress;
                     copyPoint.Area = item.Area;
                     copyPoint.Bit = item.Bit;
                     copyPoint.Count = item.Count;
