@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using VCom.DeviceAPI;
 using VCom.Windows.Common;
 using WelneTro.UiObject;
@@ -9,12 +10,14 @@ namespace Modbus.Tests
     /// <summary>
     /// A door controller the device stand-in knows (its shipped Config\DeviceAPI\Devices.xml), on 127.0.0.1 by
     /// its MAC, whose model has one writable point (index 1, a 32-bit value at registers 10 and 11) and its
-    /// version at point 2 in the point config the collection server reads.
+    /// version at point 2 in the point config the collection server reads; beside it a coil device model whose
+    /// points 1 to 9 are coils 0 to 8, read in one block.
     /// </summary>
     static class DoorDevice
     {
         public const int Model = 5001;
         public const int Register = 10;
+        public const int CoilModel = 5002;
 
         static DoorDevice()
         {
@@ -25,8 +28,10 @@ namespace Modbus.Tests
             Directory.CreateDirectory(DevicePointConfigManager.Single.ConfigFolder);
             File.WriteAllText(Path.Combine(DevicePointConfigManager.Single.ConfigFolder, "Door.xml"),
                 "<DevicePoints><DevicePoint Index=\"1\" Name=\"Lock\" Address=\"10\" Count=\"2\" ReadCommand=\"3\" WriteSingleCommand=\"6\" WriteMultipleCommand=\"16\" Type=\"FourSignedChar\" /></DevicePoints>");
+            File.WriteAllText(Path.Combine(DevicePointConfigManager.Single.ConfigFolder, "Coils.xml"), "<DevicePoints>" + string.Concat(Enumerable.Range(0, 9).Select(i =>
+                "<DevicePoint Index=\"" + (i + 1) + "\" Address=\"" + i + "\" Count=\"1\" ReadCommand=\"1\" WriteMultipleCommand=\"15\" />")) + "</DevicePoints>");
             File.WriteAllText(Path.GetDirectoryName(baseDir) + "\\Config\\DevicePoint\\DevicePointConfig.xml",
-                "<Devices><Device Model=\"5001\" Name=\"Door\" RelationFile=\"Door.xml\" VersionPoint=\"2\" /></Devices>");
+                "<Devices><Device Model=\"5001\" Name=\"Door\" RelationFile=\"Door.xml\" VersionPoint=\"2\" /><Device Model=\"5002\" Name=\"Coils\" RelationFile=\"Coils.xml\" /></Devices>");
         }
 
         /// <summary>

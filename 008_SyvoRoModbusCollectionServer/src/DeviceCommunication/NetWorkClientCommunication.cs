@@ -1015,12 +1015,13 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
 
                                                     for (int i = 0; i < responseDataBytes; i++)
                                                     {
-                                                        responseBit += Convert.ToString(responseData[i], 2).PadLeft(8, '0');//字符串（8）转为2进制
+                                                        responseBit = Convert.ToString(responseData[i], 2).PadLeft(8, '0') + responseBit;//字符串（8）转为2进制
                                                     }
 
-                                                    // Bit i is read from the end of the binary string,
-                                                    // so bit 0 is the lowest bit of the last byte. For
-                                                    // example, bytes 00 05 give bits 1,0,1,0,… and the
+                                                    // Each byte goes in front of the bytes before it and
+                                                    // bit i is read from the end of the binary string,
+                                                    // so bit 0 is the lowest bit of the first byte. For
+                                                    // example, bytes 05 00 give bits 1,0,1,0,… and the
                                                     // output words 00 01, 00 00, 00 01. Bits beyond the
                                                     // received data become 0.
                                                     for (int i = 0; i < actualAddressCount; i++)

@@ -340,12 +340,12 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                                                         for (int c = 0; c < returnLen; c++)
                                                         {
                                                             // Each byte becomes eight characters, most
-                                                            // significant bit first, so the last character of
-                                                            // the string holds bit 0 of the first byte. Example:
-                                                            // bytes 0x05,0x01 give "0000010100000001", whose
-                                                            // last character is bit 0 of the second byte, not
-                                                            // the first.
-                                                            bitStr += Convert.ToString(data[c], 2).PadLeft(8, '0');
+                                                            // significant bit first, put in front of the bytes
+                                                            // before it, so the last character of the string
+                                                            // holds bit 0 of the first byte. Example: bytes
+                                                            // 0x05,0x01 give "0000000100000101", whose last
+                                                            // character is bit 0 of the first byte.
+                                                            bitStr = Convert.ToString(data[c], 2).PadLeft(8, '0') + bitStr;
                                                         }
                                                         for (int bitIndex = 0; bitIndex < addCount; bitIndex++)
                                                         {
