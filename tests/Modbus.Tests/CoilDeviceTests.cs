@@ -67,5 +67,21 @@ namespace Modbus.Tests
                 KonNaDAPI.CloseKndHandle(device);
             }
         }
+
+        /// <summary>A coil write of a value that is not a byte string, a boolean, sends nothing and is not reported as done.</summary>
+        [Fact]
+        public void ACoilWriteOfABooleanIsNotReportedAsDone()
+        {
+            SerialPortCommunication communication = Cascaded(22);
+            communication.StartCollectData();
+            try
+            {
+                Assert.False(communication.SetDevicePoint(1, true));
+            }
+            finally
+            {
+                communication.Dispose();
+            }
+        }
     }
 }

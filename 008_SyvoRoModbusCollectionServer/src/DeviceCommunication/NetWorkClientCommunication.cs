@@ -1558,6 +1558,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                             {
                                 // Coil writes send a single byte parsed from the value.
                                 byte bitValue = 0;
+                                nret = 65543;   // no byte in the value: nothing is sent, so the write fails
                                 if (Byte.TryParse(value.ToString(), out bitValue))
                                 {
                                     if (info.WriteSingleCommand == 5)

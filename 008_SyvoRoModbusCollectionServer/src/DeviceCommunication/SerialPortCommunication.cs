@@ -738,6 +738,7 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
                             if (devicePointRelationInfo.WriteMultipleCommand == 15)  //如果是按位设置，那么只写一个数据。
                             {
                                 byte bitByte = 0;
+                                returnValue = 65543;   // A value that is not a byte sends nothing and counts as failed.
                                 if (byte.TryParse(value.ToString(), out bitByte))
                                 {
                                     byte c = (byte)(0x00 - bitByte);
