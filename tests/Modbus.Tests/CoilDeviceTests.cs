@@ -83,5 +83,25 @@ namespace Modbus.Tests
                 communication.Dispose();
             }
         }
+
+        /// <summary>A cascaded device that is disposed is no longer bound to its main device.</summary>
+        [Fact]
+        public void ADisposedCascadedDeviceIsUnboundFromTheMainDevice()
+        {
+            SerialPortCommunication communication = Cascaded(23);
+            ManualResetEvent bound = new ManualResetEvent(false);
+            communication.StartInit(result => bound.Set());
+            Assert.True(bound.WaitOne(10000));
+            Assert.Contains(23, CascadedAddresses());
+            communication.Dispose();
+            Assert.DoesNotContain(23, CascadedAddresses());
+        }
+
+        private int[] CascadedAddresses()
+        {
+            SearchCascadeDeviceInfo info = new SearchCascadeDeviceInfo();
+            int count = KonNaDAPI.C2000_SearchCascadeDevice(m_Connect, m_Main, ref info, 255, 1000);
+            return info.CascadeDevice.Take(count).Select(device => device.nAddress485).ToArray();
+        }
     }
 }

@@ -871,6 +871,11 @@ namespace SyvoRo.ModbusCollectionServer.DeviceCommunication
 
                 if (m_DeviceHandle != IntPtr.Zero)
                 {
+                    if (VCom.DeviceAPI.KonNaDAPI.KanNaDHandleIsTrue(m_MainDeviceHandle))
+                    {
+                        // A cascaded device is unbound from the main device, as in CloseHandle.
+                        VCom.DeviceAPI.KonNaDAPI.BindCascadeDevice(m_MainDeviceHandle, m_DeviceHandle, -1);
+                    }
                     VCom.DeviceAPI.KonNaDAPI.CloseKndHandle(m_DeviceHandle);
                     m_DeviceHandle = IntPtr.Zero;
                 }
